@@ -1,0 +1,6 @@
+namespace APICalsarex.Contratos.V1.VarejoFacilResponses
+{
+    public class FinanceiroMotivoDevolucaoResponse: SetupClassResponse
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using APICalsarex.Dominio.Enumerados;
+using Microsoft.AspNetCore.Http;
+
+namespace APICalsarex.Contratos.V1.VarejoFacilResponses
+{
+    /// <summary>
+    /// Has no members, so nothing from the payload is kept.
+    /// </summary>
+    public class PDVSangriaResponse
+    {
+        
+    }
+}

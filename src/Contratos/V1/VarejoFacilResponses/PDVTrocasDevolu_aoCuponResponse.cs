@@ -1,0 +1,10 @@
+namespace APICalsarex.Contratos.V1.VarejoFacilResponses
+{
+    /// <summary>
+    /// Has no members, and the type name contains a non-ASCII character.
+    /// </summary>
+    public class PDVTrocasDevoluçaoCuponResponse
+    {
+        
+    }
+}

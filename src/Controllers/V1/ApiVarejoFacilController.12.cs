@@ -1,0 +1,911 @@
+using APICalsarex.Contratos.V1.VarejoFacilResponses;
+using APICalsarex.Dominio.Contratos;
+using APICalsarex.Dominio.Entidades.VarejoFacil;
+using APICalsarex.Helpers;
+using AutoMapper;
+
+using Microsoft.AspNetCore.Mvc;
+
+using Refit;
+
+using System;
+using System.Linq;
+
+namespace APICalsarex.Controllers.V1
+{
+    public partial class ApiVarejoFacilController : Controller
+    {
+        [HttpGet]
+        [Route("api/APIVarejoFacilSHOPPING_GUARARAPES_PE")]
+        public ActionResult APIVarejoFacilSHOPPING_GUARARAPES_PE()
+        {
+            // Two clients share one host. Authentication goes through the base address, and every
+            // data call goes through the "v1" address.
+            var varejofacilOriginal = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>("https://cliente.varejofacil.example/api/");
+            var varejofacil = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>("https://cliente.varejofacil.example/api/v1");
+            // This first token is never used for data. Each page below authenticates again and
+            // overwrites "resposta" before its request.
+            var resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+
+            // Stays null if fetching or saving the subscriber fails. Every later section still
+            // runs and passes this value on to its repository and entities.
+            Dominio.Entidades.VarejoFacil.Assinante assinante = null;
+            try
+            {
+                var ass = varejofacil.Assinante().Result;
+
+                assinante = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Assinante>(ass);
+                assinante.idVarejoFacil = ass.id;
+
+                // The subscriber is added only when ValidarId returns true for its remote id.
+                // Repeat runs for an already stored subscriber skip the insert.
+                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante))
+                {
+                    _assinanteRepositorio.Adicionar(assinante);
+                }
+
+                // Reloads the subscriber by CNPJ so later sections attach the stored row, whether
+                // it was just added or was already there, rather than the freshly mapped object.
+                assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
+            }
+            catch (Exception ex)
+            {
+                // Any failure here, including an exception wrapped by ".Result", is swallowed. The
+                // sync carries on with whatever "assinante" holds at this point.
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // The start offset comes from local state, so a rerun resumes after what is
+                // already stored instead of paging from zero.
+                var ultimoRegistro_devolucao = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                DevolucaoResponse resultado = null;
+                // do/while always sends at least one request, even when the stored offset already
+                // equals the remote total.
+                do
+                {
+                    // A fresh token is fetched before every page, so a long paging run does not
+                    // depend on one token's lifetime.
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.FinanceiroMotivoDevolucao(resposta.accessToken, ultimoRegistro_devolucao).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao devolucao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao>(item);
+
+                        devolucao.idVarejoFacil = item.id;
+
+                        devolucao.assinante = assinante;
+                        _devolucaoRepositorio.Adicionar(devolucao);
+                    }
+                    // The offset advances by the number of rows the page returned. With total 250
+                    // and pages of 100, the offset goes 0 → 100 → 200 → 250 and the loop stops.
+                    ultimoRegistro_devolucao = ultimoRegistro_devolucao + resultado.count;
+
+                }
+                while (ultimoRegistro_devolucao < resultado.total);
+            }
+            catch (Exception ex)
+            {
+                // A failure ends only this section. Rows already handed to Adicionar stay, and the
+                // next section still runs.
+                ex.ToString();
+            }
+
+            #region FinanceiroCategoria
+            try
+            {
+                // Same resume-and-page pattern as return reasons: a stored offset, a token per
+                // page, and the offset advanced by "count" until it reaches "total".
+                var ultimoRegistro_FinanceiroCategoria = _financeiroCategoria.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+
+                    resultado = varejofacil.FinanceiroCategoria(resposta.accessToken, ultimoRegistro_FinanceiroCategoria).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        var categoriaFinanceira = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
+                        _financeiroCategoria.Adicionar(categoriaFinanceira);
+                    }
+                    // The loop condition relies on "count" and "total" from the same response
+                    // being consistent.
+                    ultimoRegistro_FinanceiroCategoria += resultado.count;
+
+                } while (ultimoRegistro_FinanceiroCategoria < resultado.total);
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region PDVPagamento
+            try
+            {
+                // Payments resume from the locally stored offset, like the other sections.
+                var ultimoRegistro_PDVPagamento = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    // Payments are requested 500 per page. The loop still advances by the "count"
+                    // returned, so a shorter page is handled the same way.
+                    resultado = varejofacil.PDVPagamento(resposta.accessToken, ultimoRegistro_PDVPagamento, 500).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        // Built field by field instead of through AutoMapper. A field added to the
+                        // response stays unstored until it is copied here.
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento pagamento = new APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento();
+
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
+
+                        // Null child lists are skipped, so a payment without coupon returns is
+                        // saved with an empty collection.
+                        if (item.devolucoesDeCupomIds != null)
+                        {
+                            foreach (var a in item.devolucoesDeCupomIds)
+                            {
+                                APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoPagamento devolucao = new APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoPagamento();
+                                // Each remote coupon-return id becomes its own child row under
+                                // this payment.
+                                devolucao.IdDevolucao = a;
+                                pagamento.devolucoesDeCupomIds.Add(devolucao);
+                            }
+                        }
+                        if (item.finalizacoes != null)
+                        {
+                            foreach (var a in item.finalizacoes)
+                            {
+                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento>(a);
+
+                                // The remote finalization id is kept in FinalizacaoPagamentoId.
+                                registro.FinalizacaoPagamentoId = a.id;
+                                // "id" is zeroed so Entity Framework treats the row as new and
+                                // generates the local key, instead of reusing the remote id
+                                // AutoMapper may have copied.
+                                registro.id = 0;
+                                pagamento.finalizacoes.Add(registro);
+                            }
+                        }
+                        if (item.itensPagamento != null)
+                        {
+                            foreach (var a in item.itensPagamento)
+                            {
+                                // Payment items keep whatever id AutoMapper maps. Unlike
+                                // finalizations, no key is reset here.
+                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento>(a);
+                                pagamento.itensPagamento.Add(registro);
+                            }
+                        }
+
+                        _pagamentoRepositorio.Adicionar(pagamento);
+                    }
+                    ultimoRegistro_PDVPagamento += resultado.count;
+
+                } while (ultimoRegistro_PDVPagamento < resultado.total);
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region PDVRecebimento
+            try
+            {
+                // Receipts resume from the stored offset and use the service's default page size.
+                var ultimoRegistro_PDVRecebimento = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                PDVRecebimentoResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.PDVRecebimento(resposta.accessToken, ultimoRegistro_PDVRecebimento).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento recebimento = new APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento();
+                        recebimento.assinante = assinante;
+                        // The local key is cleared so the row is inserted as new. The remote id
+                        // goes into idVarejoFacil below.
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
+
+                        if (item.finalizacoes != null)
+                        {
+                            foreach (var a in item.finalizacoes)
+                            {
+                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(a);
+                                // The remote finalization id is stored as finalizadoraId before
+                                // the local key is zeroed.
+                                registro.finalizadoraId = a.id;
+                                // Zeroed so Entity Framework generates the key for each
+                                // finalization row.
+                                registro.id = 0;
+                                recebimento.finalizacoes.Add(registro);
+                            }
+                        }
+                        if (item.itensRecebimento != null)
+                        {
+                            foreach (var a in item.itensRecebimento)
+                            {
+                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento>(a);
+                                // The remote item id is kept in ItemRecebimentoId, and the local
+                                // "id" is reset for insertion.
+                                registro.ItemRecebimentoId = a.id;
+                                registro.id = 0;
+                                recebimento.itensRecebimento.Add(registro);
+                            }
+                        }
+
+                        _recebimentoRepositorio.Adicionar(recebimento);
+                    }
+                    ultimoRegistro_PDVRecebimento += resultado.count;
+
+                } while (ultimoRegistro_PDVRecebimento < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region PDVTrocasDevolucao
+            try
+            {
+                // Coupon returns resume from the stored offset, like the other flat sections.
+                var ultimoRegistro_devolucao_cupom = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.PDVTrocasDevolucaoCupon(resposta.accessToken, ultimoRegistro_devolucao_cupom).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom devolucao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom>(item);
+
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucao);
+                    }
+                    ultimoRegistro_devolucao_cupom = ultimoRegistro_devolucao_cupom + resultado.count;
+
+                } while (ultimoRegistro_devolucao_cupom < resultado.total);
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region Loja
+            try
+            {
+                // Stores resume from the stored offset. Sales further down look up a store's CNPJ
+                // locally, so this section has to run before sales.
+                var ultimoRegistro_Loja = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.Loja(resposta.accessToken, ultimoRegistro_Loja).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Loja loja = new APICalsarex.Dominio.Entidades.VarejoFacil.Loja();
+
+                        // Each store location id becomes a child row.
+                        foreach (var a in item.locaisDaLojaId)
+                        {
+                            APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId registro = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
+                            registro.idLoja = a;
+                            loja.locaisDaLojaId.Add(registro);
+                        }
+
+
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
+
+                        _lojaRepositorio.Adicionar(loja);
+                    }
+                    ultimoRegistro_Loja += resultado.count;
+
+                } while (ultimoRegistro_Loja < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region ProdutoPreco 
+            try
+            {
+                // Prices follow the same mapped, resume-and-page pattern as return reasons.
+                var ultimoRegistro_ProdutoPreco = _precoRepositorio.PegarUltimoValor(assinante);
+                PrecoResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.ProdutoPreco(resposta.accessToken, ultimoRegistro_ProdutoPreco).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Preco preco = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
+                    }
+                    ultimoRegistro_ProdutoPreco += resultado.count;
+
+                } while (ultimoRegistro_ProdutoPreco < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region ProdutoGenero
+            try
+            {
+                // Product kinds follow the same mapped, resume-and-page pattern.
+                var ultimoRegistro_ProdutoGenero = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.ProdutoGenero(resposta.accessToken, ultimoRegistro_ProdutoGenero).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Genero genero = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
+                    }
+                    ultimoRegistro_ProdutoGenero += resultado.count;
+
+                } while (ultimoRegistro_ProdutoGenero < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region ProdutoCusto
+            try
+            {
+                // Costs follow the same mapped, resume-and-page pattern.
+                var ultimoRegistro_ProdutoCusto = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.ProdutoCusto(resposta.accessToken, ultimoRegistro_ProdutoCusto).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Custo produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Custo>(item);
+                        produto.idVarejoFacil = item.id;
+                        produto.assinante = assinante;
+                        _custoRepositorio.Adicionar(produto);
+                    }
+                    ultimoRegistro_ProdutoCusto += resultado.count;
+
+                } while (ultimoRegistro_ProdutoCusto < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region ProdutoProduto
+            try
+            {
+                // Products resume from the stored offset and are copied field by field.
+                var ultimoRegistro_ProdutoProduto = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.ProdutoProduto(resposta.accessToken, ultimoRegistro_ProdutoProduto).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        // Built by hand, so any new response field must be copied explicitly to be
+                        // stored.
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Produto produto = new APICalsarex.Dominio.Entidades.VarejoFacil.Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
+
+                        // Each optional child list is mapped only when present. A null list leaves
+                        // the product's collection empty.
+                        if (item.aplicacoesIds != null)
+                        {
+                            foreach (var a in item.aplicacoesIds)
+                            {
+                                APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds aplicacao = new APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds();
+                                aplicacao.aplicacoesIds = a;
+                                produto.AplicacoesIds.Add(aplicacao);
+                            }
+                        }
+                        if (item.caracteristicasIds != null)
+                        {
+                            foreach (var a in item.caracteristicasIds)
+                            {
+                                APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds aplicacao = new APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds();
+                                aplicacao.caracteristicasIds = a;
+                                produto.caracteristicasIds.Add(aplicacao);
+                            }
+                        }
+                        if (item.componentes != null)
+                        {
+                            foreach (var a in item.componentes)
+                            {
+                                var componente = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Componente>(a);
+                                // The remote component id is kept in ComponenteId, and the local
+                                // "id" is cleared so the database assigns it.
+                                componente.ComponenteId = a.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
+                            }
+                        }
+                        if (item.regimesDoProduto != null)
+                        {
+                            foreach (var a in item.regimesDoProduto)
+                            {
+                                // Regimes, guide values and stock rows keep whatever keys
+                                // AutoMapper produces. No remote id is moved aside for them.
+                                var regimesDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.RegimeEstadualProduto>(a);
+                                produto.RegimeEstadualProduto.Add(regimesDoProduto);
+                            }
+                        }
+                        if (item.pautasDoProduto != null)
+                        {
+                            foreach (var a in item.pautasDoProduto)
+                            {
+                                var pautaDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.PautaDoProduto>(a);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
+                            }
+                        }
+                        if (item.estoqueDoProduto != null)
+                        {
+                            foreach (var a in item.estoqueDoProduto)
+                            {
+                                var estoqueDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.EstoqueDoProduto>(a);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
+                            }
+                        }
+                        if (item.itensImpostosFederais != null)
+                        {
+                            foreach (var a in item.itensImpostosFederais)
+                            {
+                                var impostosFederais = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemImpostoFederal>(a);
+                                // The remote federal tax item id is kept in ItemImpostoFederalId,
+                                // and "id" is nulled for a generated key.
+                                impostosFederais.ItemImpostoFederalId = a.id;
+                                impostosFederais.id = null;
+                                produto.ItemImpostoFederal.Add(impostosFederais);
+                            }
+                        }
+                        _produtoRepositorio.Adicionar(produto);
+                    }
+                    ultimoRegistro_ProdutoProduto += resultado.count;
+
+                } while (ultimoRegistro_ProdutoProduto < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+
+            #region ProdutoGrupo
+            try
+            {
+                // Sections are paged from the stored offset. Each row is added only if ValidarId
+                // accepts its id for this subscriber, so repeated sections are not duplicated.
+                var ultimoRegistro_ProdutoSecao = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.ProdutoSecao(resposta.accessToken, ultimoRegistro_ProdutoSecao).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Secao produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Secao>(item);
+                        produto.assinante = assinante;
+                        // The remote id is stored as a string here, and the group and subgroup
+                        // lookups below pass it back as a string.
+                        produto.idVarejoFacil = Convert.ToString(item.id);
+                        if (_secaoRepositorio.ValidarId(produto.idVarejoFacil, produto.assinante))
+                        {
+                            _secaoRepositorio.Adicionar(produto);
+                        }
+                    }
+                    ultimoRegistro_ProdutoSecao += resultado.count;
+
+                } while (ultimoRegistro_ProdutoSecao < resultado.total);
+
+                // Loads every stored section of this subscriber, old and new, so groups are
+                // fetched for all of them. The filter runs in memory after ObterTodos returns
+                // everything.
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+
+                foreach (var itemsecao in secoes)
+                {
+                    // Groups are paged from zero for each section every run. Duplicates are kept
+                    // out only by ValidarId.
+                    var ultimoRegistro_ProdutoGrupo = 0;
+                    GrupoResponse resultado2 = null;
+                    do
+                    {
+                        resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                        // Groups are requested per section, so the number of calls grows with the
+                        // number of stored sections times their pages.
+                        resultado2 = varejofacil.Grupo(resposta.accessToken, itemsecao.idVarejoFacil, ultimoRegistro_ProdutoGrupo).Result;
+
+                        foreach (var item in resultado2.items)
+                        {
+                            APICalsarex.Dominio.Entidades.VarejoFacil.Grupo produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Grupo>(item);
+                            produto.assinante = assinante;
+                            produto.idVarejoFacil = Convert.ToString(item.id);
+                            // A group counts as a duplicate only when id, subscriber and section
+                            // all match. The same group id under another section is added.
+                            if (_grupoRepositorio.ValidarId(produto.idVarejoFacil, produto.assinante, produto.secaoId))
+                            {
+                                _grupoRepositorio.Adicionar(produto);
+                            }                     
+                        }
+                        ultimoRegistro_ProdutoGrupo += resultado2.count;
+
+                    } while (ultimoRegistro_ProdutoGrupo < resultado2.total);
+                }
+
+                // Reloads every stored group of this subscriber, including ones added just above,
+                // as parents for the subgroup requests.
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+
+                foreach (var itemgrupo in grupos)
+                {
+                    // Subgroups are also paged from zero for every group on each run.
+                    var ultimoRegistro_ProdutoSubGrupo = 0;
+                    SubGrupoResponse resultado3 = null;
+                    do
+                    {
+                        resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                        // A subgroup request needs both the group id and its section id. The
+                        // section id is converted to a string for the route.
+                        resultado3 = varejofacil.SubGrupo(resposta.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), ultimoRegistro_ProdutoSubGrupo).Result;
+
+                        foreach (var item in resultado3.items)
+                        {
+                            APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo>(item);
+                            produto.assinante = assinante;
+                            produto.idVarejoFacil = Convert.ToString(item.id);
+                            // Subgroups are deduplicated by id, subscriber and section. The group
+                            // is not part of the check.
+                            if (_subGrupoRepositorio.ValidarId(produto.idVarejoFacil, produto.assinante, produto.secaoId))
+                            {
+                                _subGrupoRepositorio.Adicionar(produto);
+                            }
+                        }
+                        ultimoRegistro_ProdutoSubGrupo += resultado3.count;
+
+                    } while (ultimoRegistro_ProdutoSubGrupo < resultado3.total);
+                }
+            }
+            catch (Exception ex)
+            {
+                // A failure in any of the three stages ends sections, groups and subgroups
+                // together, since they share this one try block.
+                ex.ToString();
+            }
+            #endregion
+
+            #region VendaCuponFiscal
+            try
+            {
+                // Sales resume from the stored offset and are requested 250 per page.
+                var ultimoRegistro_Venda = _vendaRepositorio.PegarUltimoValor(assinante);
+                VendaResponse resultado = null;
+                do
+                {
+                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resultado = varejofacil.VendaCuponFiscal(resposta.accessToken, ultimoRegistro_Venda, 250).Result;
+
+                    foreach (var item in resultado.items)
+                    {
+                        APICalsarex.Dominio.Entidades.VarejoFacil.Venda venda = new APICalsarex.Dominio.Entidades.VarejoFacil.Venda();
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
+                        // The CNPJ is read from the locally stored stores. Convert.ToInt64 returns
+                        // 0 for a null string and throws on non-numeric text, and a throw ends the
+                        // whole sales section.
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
+                        // Also throws if "assinante" is null or its CNPJ is not numeric, which
+                        // stops the sales section.
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
+
+                        if (item.itensVenda != null)
+                        {
+                            foreach (var a in item.itensVenda)
+                            {
+                                var itensVenda = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda>(a);
+                                itensVenda.ItemVendaId = a.id;
+                                // Each item keeps its parent sale's remote id alongside its own
+                                // remote id in ItemVendaId.
+                                itensVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                // Zeroed so each sale item is inserted with a generated key.
+                                itensVenda.id = 0;
+                                venda.itensVenda.Add(itensVenda);
+                            }
+                        }
+                        _vendaRepositorio.Adicionar(venda);
+                    }
+                    ultimoRegistro_Venda += resultado.count;
+
+                } while (ultimoRegistro_Venda < resultado.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+            #endregion
+            // Always returns 200, even when every section failed, because each failure is caught
+            // and discarded above.
+            return Ok();
+        }
+    }
+}

@@ -1,0 +1,962 @@
+using APICalsarex.Contratos.V1.VarejoFacilResponses;
+using APICalsarex.Dominio.Contratos;
+using APICalsarex.Dominio.Entidades.VarejoFacil;
+using APICalsarex.Helpers;
+using APICalsarex.InterfaceConsumoVarejoFacil;
+using AutoMapper;
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Linq;
+
+namespace APICalsarex.Controllers.V1
+{
+  public partial class ApiVarejoFacilController:Controller
+    {
+
+
+
+
+
+
+       /// <summary>
+       /// Pulls every feed for one subscriber in a fixed order: subscriber, return reasons, finance
+       /// categories, payments, receipts, coupon returns, stores, prices, product types, costs,
+       /// products, sections with groups and subgroups, then sales. Each feed has its own try
+       /// block. An exception ends only that feed's remaining pages, and the rows it already added
+       /// stay added.
+       /// </summary>
+       [HttpGet("api/APIVarejoFacilSHOPPING_FENVITEC_OLINDA_PE")]
+        public ActionResult APIVarejoFacilSHOPPING_FENVITEC_OLINDA_PE()
+        {
+            // The token request goes to the base path, while the data requests use the v1 client
+            // below. The two clients differ only in their base address.
+            IAPIVarejoFacil varejoFacilModeloApi = Refit.RestService.For<IAPIVarejoFacil>("https://cliente.example/api/");
+            IAPIVarejoFacil varejoFacilModeloApiV1 = Refit.RestService.For<IAPIVarejoFacil>("https://cliente.example/api/v1");
+            // This first token is replaced before every page request. The assignment is kept so
+            // the variable is definitely set.
+            var auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+            // This stays null until the subscriber block below resolves it. If that block throws,
+            // every later feed receives a null subscriber for its resume position and its new
+            // rows.
+            Assinante assinante = null;
+            try
+            {
+
+                var RetornoAssinante = varejoFacilModeloApiV1.Assinante().Result;
+                assinante = _mapper.Map<Assinante>(RetornoAssinante);
+                // The remote id is stored in its own field. The mapped entity keeps a separate
+                // local identity.
+                assinante.idVarejoFacil = RetornoAssinante.id;
+
+                // The subscriber is added only when ValidarId returns true for this remote id, so
+                // repeated calls do not store it a second time.
+                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante))
+                {
+                    _assinanteRepositorio.Adicionar(assinante);
+                }
+
+                // The subscriber is read back by CNPJ even when it already existed. Every later
+                // row then links to the stored entity rather than the mapped copy.
+                assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
+
+
+
+            }
+
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+            try
+            {
+                // The feed resumes from the position stored for this subscriber. Each page moves
+                // the position forward by the number of items it returned, and paging stops once
+                // the position reaches the remote total. With a start of 0, pages of 500 and a
+                // total of 1200, requests go out at 0, 500 and 1000, then 1500 ends the loop.
+                // Because this is a do-while, one request is made even when the feed is already
+                // complete.
+                var startindex = _devolucaoRepositorio.PegarUltimoValor(assinante);
+
+                DevolucaoResponse RetornoDevolucao = null;
+
+                do
+                {
+                    // A new token is requested for every page, so a long run never sends a token
+                    // that has expired between pages.
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    // .Result blocks the request thread until the page arrives. A failed call
+                    // surfaces as an exception here and ends this feed.
+                    RetornoDevolucao = varejoFacilModeloApiV1.FinanceiroMotivoDevolucao(auth.accessToken, startindex).Result;
+
+                    foreach (var item in RetornoDevolucao.items)
+                    {
+                        var itemModelAdd = _mapper.Map<Devolucao>(item);
+                        itemModelAdd.idVarejoFacil = item.id;
+
+                        itemModelAdd.assinante = assinante;
+
+                        _devolucaoRepositorio.Adicionar(itemModelAdd);
+                    }
+                    // The position advances by the count the server reports, not by a fixed page
+                    // size, so a short last page still lands exactly on the total.
+                    startindex += RetornoDevolucao.count;
+                } while (startindex < RetornoDevolucao.total);
+            }
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // This is resumed per subscriber in the same way as the return reasons above.
+                var startindex = _financeiroCategoria.PegarUltimoValor(assinante);
+
+
+                FinanceiroCategoriaResponse retornoFC = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoFC = varejoFacilModeloApiV1.FinanceiroCategoria(auth.accessToken, startindex).Result;
+                    foreach (var item in retornoFC.items)
+                    {
+                        var itemModelAdd = _mapper.Map<CategoriaFinanceira>(item);
+                        itemModelAdd.assinante = assinante;
+                        itemModelAdd.idVarejoFacil = item.id;
+                        _financeiroCategoria.Adicionar(itemModelAdd);
+                    }
+
+                    startindex += retornoFC.count;
+                } while (startindex < retornoFC.total);
+            }
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // The resume position comes from the stored payments of this subscriber.
+                var startindex = _pagamentoRepositorio.PegarUltimoValor(assinante);
+
+                PDVPagamentoResponse retornoPagamento = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    // This requests pages of 500, so the position normally grows in steps of 500
+                    // until the final short page.
+                    retornoPagamento = varejoFacilModeloApiV1.PDVPagamento(auth.accessToken, startindex, 500).Result;
+                    foreach (var itemRequest in retornoPagamento.items)
+                    {
+                        // The payment is built field by field instead of through the mapper, so a
+                        // new remote field is stored only if a line is added here.
+                        var itemModelAdd = new Pagamento();
+                        itemModelAdd.idVarejoFacil = itemRequest.id;
+                        itemModelAdd.assinante = assinante;
+                        itemModelAdd.autorizadorId = itemRequest.autorizadorId;
+                        itemModelAdd.codigoImpressora = itemRequest.codigoImpressora;
+                        itemModelAdd.contadorDocumento = itemRequest.contadorDocumento;
+                        itemModelAdd.coo = itemRequest.coo;
+                        itemModelAdd.data = itemRequest.data;
+                        itemModelAdd.dataHoraAberturaPagamento = itemRequest.dataHoraAberturaPagamento;
+                        itemModelAdd.dataHoraFechamentoPagamento = itemRequest.dataHoraFechamentoPagamento;
+
+                        itemModelAdd.funcionarioId = itemRequest.funcionarioId;
+                        itemModelAdd.hora = itemRequest.hora;
+                        itemModelAdd.idExterno = itemRequest.idExterno;
+                        itemModelAdd.lojaId = itemRequest.lojaId;
+                        itemModelAdd.numeroCaixa = itemRequest.numeroCaixa;
+                        itemModelAdd.numeroEquipamento = itemRequest.numeroEquipamento;
+                        itemModelAdd.sequencial = itemRequest.sequencial;
+                        itemModelAdd.sequencialOperador = itemRequest.sequencialOperador;
+                        itemModelAdd.serieEquipamento = itemRequest.serieEquipamento;
+                        itemModelAdd.valor = itemRequest.valor;
+
+                        // Null child lists are skipped, so a payment without coupon returns is
+                        // still stored with an empty collection.
+                        if (itemRequest.devolucoesDeCupomIds != null)
+                        {
+                            foreach (var itemRequestdevolucoesDeCupomIds in itemRequest.devolucoesDeCupomIds)
+                            {
+                                var addItem = new DevolucaoPagamento();
+                                // Only the remote return id is kept. Each id becomes its own child
+                                // row of this payment.
+                                addItem.IdDevolucao = itemRequestdevolucoesDeCupomIds;
+                                itemModelAdd.devolucoesDeCupomIds.Add(addItem);
+                            }
+                        }
+
+                        if (itemRequest.finalizacoes != null)
+                        {
+                            foreach (var itemFinalizacoes in itemRequest.finalizacoes)
+                            {
+                                var addItem = _mapper.Map<FinalizacaoPagamento>(itemFinalizacoes);
+                                // The remote finalization id moves to its own field.
+                                addItem.FinalizacaoPagamentoId = itemFinalizacoes.id;
+                                // The mapped id is reset to 0 so the store assigns the key.
+                                // Keeping the remote value would clash with rows stored for other
+                                // payments.
+                                addItem.id = 0;
+                                itemModelAdd.finalizacoes.Add(addItem);
+                            }
+                        }
+
+                        if (itemRequest.itensPagamento != null)
+                        {
+                            foreach (var itemItensPagamento in itemRequest.itensPagamento)
+                            {
+                                // The mapped payment items are added as they are, with no id
+                                // reset, unlike the finalizations above.
+                                var addItem = _mapper.Map<ItemPagamento>(itemItensPagamento);
+
+                                itemModelAdd.itensPagamento.Add(addItem);
+                            }
+                        }
+
+                        // Children are attached before this call, so they are stored together with
+                        // their payment.
+                        _pagamentoRepositorio.Adicionar(itemModelAdd);
+                    }
+                    startindex += retornoPagamento.count;
+                } while (startindex < retornoPagamento.total);
+            }
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+            try
+            {
+                // The resume position comes from the stored receipts of this subscriber.
+                var startIndex = _recebimentoRepositorio.PegarUltimoValor(assinante);
+
+                PDVRecebimentoResponse retornoRecebimento = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoRecebimento = varejoFacilModeloApiV1.PDVRecebimento(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoRecebimento.items)
+                    {
+                        var itemModelAdd = new Recebimento();
+                        itemModelAdd.assinante = assinante;
+                        // The local key is cleared so the store generates it. The remote id goes
+                        // to idVarejoFacil on the next line.
+                        itemModelAdd.RecebimentoId = null;
+                        itemModelAdd.idVarejoFacil = itemRequest.id;
+                        itemModelAdd.idExterno = itemRequest.idExterno;
+                        itemModelAdd.sequencial = itemRequest.sequencial;
+                        itemModelAdd.numeroCaixa = itemRequest.numeroCaixa;
+                        itemModelAdd.data = itemRequest.data;
+                        itemModelAdd.lojaId = itemRequest.lojaId;
+                        itemModelAdd.dataHoraAberturaRecebimento = itemRequest.dataHoraAberturaRecebimento;
+                        itemModelAdd.dataHoraFechamentoRecebimento = itemRequest.dataHoraFechamentoRecebimento;
+                        itemModelAdd.funcionarioId = itemRequest.funcionarioId;
+                        itemModelAdd.autorizadorId = itemRequest.autorizadorId;
+                        itemModelAdd.codigoImpressora = itemRequest.codigoImpressora;
+                        itemModelAdd.contadorDocumento = itemRequest.contadorDocumento;
+                        itemModelAdd.coo = itemRequest.coo;
+                        itemModelAdd.numeroEquipamento = itemRequest.numeroEquipamento;
+                        itemModelAdd.sequencialOperador = itemRequest.sequencialOperador;
+                        itemModelAdd.serieEquipamento = itemRequest.serieEquipamento;
+                        itemModelAdd.valor = itemRequest.valor;
+                        if (itemRequest.finalizacoes != null)
+                        {
+                            foreach (var itemFinalizacoes in itemRequest.finalizacoes)
+                            {
+                                var addItem = _mapper.Map<FinalizacaoRecebimento>(itemFinalizacoes);
+                                // The remote finalization id is kept in finalizadoraId, and the
+                                // key is reset on the next line so the store assigns it.
+                                addItem.finalizadoraId = itemFinalizacoes.id;
+                                addItem.id = 0;
+                                itemModelAdd.finalizacoes.Add(addItem);
+                            }
+                        }
+
+                        if (itemRequest.itensRecebimento != null)
+                        {
+                            foreach (var itemItensRecebimento in itemRequest.itensRecebimento)
+                            {
+                                var addItem = _mapper.Map<ItemRecebimento>(itemItensRecebimento);
+                                // The remote receipt item id is kept apart from the local key, and
+                                // the key is zeroed so the store assigns it.
+                                addItem.ItemRecebimentoId = itemItensRecebimento.id;
+                                addItem.id = 0;
+                                itemModelAdd.itensRecebimento.Add(addItem);
+                            }
+                        }
+
+
+
+                        _recebimentoRepositorio.Adicionar(itemModelAdd);
+                    }
+                    startIndex += retornoRecebimento.count;
+                } while (startIndex < retornoRecebimento.total);
+            }
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+            try
+            {
+                // The resume position comes from the stored coupon returns of this subscriber.
+                var startIndex = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+
+                DevolucaoCupomResponse retornoDC = null;
+
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    // Each coupon return page is mapped whole. Only the remote id and the
+                    // subscriber are set by hand.
+                    retornoDC = varejoFacilModeloApiV1.PDVTrocasDevolucaoCupon(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoDC.items)
+                    {
+                        var itemModelAdd = _mapper.Map<DevolucaoCupom>(itemRequest);
+                        itemModelAdd.idVarejoFacil = itemRequest.id;
+                        itemModelAdd.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(itemModelAdd);
+                    }
+                    startIndex += retornoDC.count;
+                } while (startIndex < retornoDC.total);
+            }
+
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // The resume position comes from the stored stores of this subscriber.
+                var startIndex = _lojaRepositorio.PegarUltimoValor(assinante);
+
+                LojaResponse retornoLoja = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoLoja = varejoFacilModeloApiV1.Loja(auth.accessToken, startIndex).Result;
+                    foreach (var item in retornoLoja.items)
+                    {
+                        // The store is copied field by field, so new remote fields need a line
+                        // here to be stored.
+                        var loja = new Loja();
+                        // Each store location id becomes its own child row of the store.
+                        foreach (var itemModelAdd in item.locaisDaLojaId)
+                        {
+                            var lojalocaisId = new LocaisDaLojaId();
+                            lojalocaisId.idLoja = itemModelAdd;
+                            loja.locaisDaLojaId.Add(lojalocaisId);
+                        }
+
+
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
+
+                        // The stores stored here are later used to look up the CNPJ for each sale.
+                        // That is why this feed runs before sales.
+                        _lojaRepositorio.Adicionar(loja);
+                    }
+                    startIndex += retornoLoja.count;
+                } while (startIndex < retornoLoja.total);
+            }
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // Prices resume from their own stored position and are mapped whole.
+                var startIndex = _precoRepositorio.PegarUltimoValor(assinante);
+
+                PrecoResponse retornoPreco = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoPreco = varejoFacilModeloApiV1.ProdutoPreco(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoPreco.items)
+                    {
+                        var itemModelAdd = _mapper.Map<Preco>(itemRequest);
+                        itemModelAdd.assinante = assinante;
+                        itemModelAdd.idVarejoFacil = itemRequest.id;
+                        _precoRepositorio.Adicionar(itemModelAdd);
+                    }
+                    startIndex += retornoPreco.count;
+                } while (startIndex < retornoPreco.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // Product types resume from their own stored position and are mapped whole.
+                var startIndex = _generoRepositorio.PegarUltimoValor(assinante);
+
+                GeneroResponse retornoGenero = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoGenero = varejoFacilModeloApiV1.ProdutoGenero(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoGenero.items)
+                    {
+                        var itemModelAdd = _mapper.Map<Genero>(itemRequest);
+                        itemModelAdd.idVarejoFacil = itemRequest.id;
+                        itemModelAdd.assinante = assinante;
+                        _generoRepositorio.Adicionar(itemModelAdd);
+                    }
+
+                    startIndex += retornoGenero.count;
+                } while (startIndex < retornoGenero.total);
+            }
+
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // Costs resume from their own stored position and are mapped whole.
+                var startIndex = _custoRepositorio.PegarUltimoValor(assinante);
+
+                CustoResponse retornoCusto = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoCusto = varejoFacilModeloApiV1.ProdutoCusto(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoCusto.items)
+                    {
+                        var itemModelAdd = _mapper.Map<Custo>(itemRequest);
+                        itemModelAdd.idVarejoFacil = itemRequest.id;
+                        itemModelAdd.assinante = assinante;
+                        _custoRepositorio.Adicionar(itemModelAdd);
+                    }
+
+                    startIndex += retornoCusto.count;
+                } while (startIndex < retornoCusto.total);
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+            try
+            {
+                // The resume position comes from the stored products of this subscriber.
+                var startIndex = _produtoRepositorio.PegarUltimoValor(assinante);
+
+                ProdutoResponse retornoProduto = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoProduto = varejoFacilModeloApiV1.ProdutoProduto(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoProduto.items)
+                    {
+                        // The product is copied field by field. Its child lists follow below, and
+                        // each one is skipped when null.
+                        var produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = itemRequest.id;
+                        produto.altura = itemRequest.altura;
+                        produto.ativoNoEcommerce = itemRequest.ativoNoEcommerce;
+                        produto.atualizaFamilia = itemRequest.atualizaFamilia;
+                        produto.baixaNaVendaComposto = itemRequest.baixaNaVendaComposto;
+                        produto.cest = itemRequest.cest;
+                        produto.codigoANP = itemRequest.codigoANP;
+                        produto.codigoInterno = itemRequest.codigoInterno;
+                        produto.comissaoCapitacao = itemRequest.comissaoCapitacao;
+                        produto.comissaoProducao = itemRequest.comissaoProducao;
+                        produto.comissaoVenda = itemRequest.comissaoVenda;
+                        produto.compoeTotalDaNota = itemRequest.compoeTotalDaNota;
+                        produto.composicao = itemRequest.composicao;
+                        produto.comprimento = itemRequest.comprimento;
+                        produto.controlaEstoque = itemRequest.controlaEstoque;
+                        produto.controlaNumeroSerie = itemRequest.controlaNumeroSerie;
+                        produto.controlaValidade = itemRequest.controlaValidade;
+                        produto.custoMedio = itemRequest.custoMedio;
+                        produto.dataAlteracao = itemRequest.dataAlteracao;
+                        produto.dataInclusao = itemRequest.dataInclusao;
+                        produto.dataSaida = itemRequest.dataSaida;
+                        produto.descontoMaximo1 = itemRequest.descontoMaximo1;
+                        produto.descontoMaximo2 = itemRequest.descontoMaximo2;
+                        produto.descontoMaximo3 = itemRequest.descontoMaximo3;
+                        produto.descricao = itemRequest.descricao;
+                        produto.descricaoReduzida = itemRequest.descricaoReduzida;
+                        produto.descricaoVariavel = itemRequest.descricaoVariavel;
+                        produto.diasDeSeguranca = itemRequest.diasDeSeguranca;
+                        produto.endereco = itemRequest.endereco;
+                        produto.enviaBalanca = itemRequest.enviaBalanca;
+                        produto.fatorBonificacao = itemRequest.fatorBonificacao;
+                        produto.fatorRendimentoCusto = itemRequest.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = itemRequest.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = itemRequest.finalidadeProduto;
+                        produto.foraDeLinha = itemRequest.foraDeLinha;
+                        produto.fornecedorId = itemRequest.fornecedorId;
+                        produto.frenteLoja = itemRequest.frenteLoja;
+                        produto.funcionarioId = itemRequest.funcionarioId;
+                        produto.generoId = itemRequest.generoId;
+                        produto.grupoId = itemRequest.grupoId;
+                        produto.identificadorDeOrigem = itemRequest.identificadorDeOrigem;
+                        produto.idExterno = itemRequest.idExterno;
+                        produto.imagem = itemRequest.imagem;
+                        produto.incentivoZonaFranca = itemRequest.incentivoZonaFranca;
+                        produto.incidenciaIPI = itemRequest.incidenciaIPI;
+                        produto.indiceAT = itemRequest.indiceAT;
+                        produto.ipi = itemRequest.ipi;
+                        produto.itensEmbalagem = itemRequest.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = itemRequest.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = itemRequest.itensEmbalagemVenda;
+                        produto.largura = itemRequest.largura;
+                        produto.localDeImpressaoId = itemRequest.localDeImpressaoId;
+                        produto.marcaId = itemRequest.marcaId;
+                        produto.medidaReferencial = itemRequest.medidaReferencial;
+                        produto.mix = itemRequest.mix;
+                        produto.modelo = itemRequest.modelo;
+                        produto.naturezaDeImpostoFederalId = itemRequest.naturezaDeImpostoFederalId;
+                        produto.naturezaId = itemRequest.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = itemRequest.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = itemRequest.nomeclaturaMercosulId;
+                        produto.pagaComissao = itemRequest.pagaComissao;
+                        produto.percentualPerda = itemRequest.percentualPerda;
+                        produto.permiteDesconto = itemRequest.permiteDesconto;
+                        produto.pesoBruto = itemRequest.pesoBruto;
+                        produto.pesoLiquido = itemRequest.pesoLiquido;
+                        produto.pesoVariavel = itemRequest.pesoVariavel;
+                        produto.precoVariavel = itemRequest.precoVariavel;
+                        produto.producao = itemRequest.producao;
+                        produto.produtoDestinoId = itemRequest.produtoDestinoId;
+                        produto.qtdMaximaVenda = itemRequest.qtdMaximaVenda;
+                        produto.quantidadeComposto = itemRequest.quantidadeComposto;
+                        produto.quantidadeEtiqueta = itemRequest.quantidadeEtiqueta;
+                        produto.secaoId = itemRequest.secaoId;
+                        produto.situacaoFiscalId = itemRequest.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = itemRequest.situacaoFiscalSaidaId;
+                        produto.subgrupoId = itemRequest.subgrupoId;
+                        produto.tabelaA = itemRequest.tabelaA;
+                        produto.textoDaReceita = itemRequest.textoDaReceita;
+                        produto.tipoAgregacao = itemRequest.tipoAgregacao;
+                        produto.tipoBonificacao = itemRequest.tipoBonificacao;
+                        produto.tipoFatorKit = itemRequest.tipoFatorKit;
+                        produto.tipoIPI = itemRequest.tipoIPI;
+                        produto.tributacaoId = itemRequest.tributacaoId;
+                        produto.unidadeDeCompra = itemRequest.unidadeDeCompra;
+                        produto.unidadeDeReferencia = itemRequest.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = itemRequest.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = itemRequest.unidadeDeVenda;
+                        produto.validade = itemRequest.validade;
+                        produto.validadeMinima = itemRequest.validadeMinima;
+                        produto.valorAgregacao = itemRequest.valorAgregacao;
+                        produto.associacao = itemRequest.associacao;
+
+                        if (itemRequest.aplicacoesIds != null)
+                        {
+                            foreach (var aplicacoesIds in itemRequest.aplicacoesIds)
+                            {
+                                // Each application id is wrapped in its own child row.
+                                var aplicacoesIdsadd = new AplicacoesIds();
+                                aplicacoesIdsadd.aplicacoesIds = aplicacoesIds;
+                                produto.AplicacoesIds.Add(aplicacoesIdsadd);
+                            }
+                        }
+
+                        if (itemRequest.caracteristicasIds != null)
+                        {
+                            foreach (var caracteristicasIds in itemRequest.caracteristicasIds)
+                            {
+                                // Each characteristic id is wrapped in its own child row.
+                                var caracteristicasIdsadd = new CaracteristicasIds();
+                                caracteristicasIdsadd.caracteristicasIds = caracteristicasIds;
+                                produto.caracteristicasIds.Add(caracteristicasIdsadd);
+                            }
+                        }
+                        if (itemRequest.componentes != null)
+                        {
+                            foreach (var Componentes in itemRequest.componentes)
+                            {
+                                var ComponentesAdd = _mapper.Map<Componente>(Componentes);
+                                // The remote component id is kept in ComponenteId. The key is set
+                                // to null on the next line so the store generates it.
+                                ComponentesAdd.ComponenteId = Componentes.id;
+                                ComponentesAdd.id = null;
+                                produto.Componentes.Add(ComponentesAdd);
+                            }
+                        }
+
+                        if (itemRequest.regimesDoProduto != null)
+                        {
+                            foreach (var regimesDoProduto in itemRequest.regimesDoProduto)
+                            {
+                                // Regimes, tariff rows and stock rows are added as mapped, without
+                                // touching their ids.
+                                var RegimeEstadualProdutoAdd = _mapper.Map<RegimeEstadualProduto>(regimesDoProduto);
+                                produto.RegimeEstadualProduto.Add(RegimeEstadualProdutoAdd);
+                            }
+                        }
+                        if (itemRequest.pautasDoProduto != null)
+                        {
+                            foreach (var pautasDoProduto in itemRequest.pautasDoProduto)
+                            {
+                                var PautaDoProdutoAdd = _mapper.Map<PautaDoProduto>(pautasDoProduto);
+                                produto.PautaDoProduto.Add(PautaDoProdutoAdd);
+                            }
+                        }
+
+                        if (itemRequest.estoqueDoProduto != null)
+                        {
+                            foreach (var estoqueDoProduto in itemRequest.estoqueDoProduto)
+                            {
+                                var EstoqueDoProdutoAdd = _mapper.Map<EstoqueDoProduto>(estoqueDoProduto);
+                                produto.EstoqueDoProduto.Add(EstoqueDoProdutoAdd);
+                            }
+                        }
+
+                        if (itemRequest.itensImpostosFederais != null)
+                        {
+                            foreach (var itensImpostosFederais in itemRequest.itensImpostosFederais)
+                            {
+                                var ItemImpostoFederalAdd = _mapper.Map<ItemImpostoFederal>(itensImpostosFederais);
+                                // The remote federal tax item id is kept apart from the key, and
+                                // the key is nulled so the store assigns it.
+                                ItemImpostoFederalAdd.ItemImpostoFederalId = itensImpostosFederais.id;
+                                ItemImpostoFederalAdd.id = null;
+                                produto.ItemImpostoFederal.Add(ItemImpostoFederalAdd);
+                            }
+                        }
+
+
+                        // All child collections are filled before this call, so they are stored
+                        // with the product.
+                        _produtoRepositorio.Adicionar(produto);
+                    }
+                    startIndex += retornoProduto.count;
+                } while (startIndex < retornoProduto.total);
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+
+            try
+            {
+                // Sections resume from their stored position. Groups and subgroups below always
+                // start from 0.
+                var startIndex = _secaoRepositorio.PegarUltimoValor(assinante);
+
+                SecaoResponse retornoSecao = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    retornoSecao = varejoFacilModeloApiV1.ProdutoSecao(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in retornoSecao.items)
+                    {
+                        var itemModelAdd = _mapper.Map<Secao>(itemRequest);
+                        itemModelAdd.assinante = assinante;
+                        // Remote ids are stored as strings here, because the group and subgroup
+                        // requests take the section and group ids as strings.
+                        itemModelAdd.idVarejoFacil = Convert.ToString(itemRequest.id);
+                        // A section is added only when ValidarId returns true for this id and
+                        // subscriber. Re-reading pages does not duplicate sections.
+                        if (_secaoRepositorio.ValidarId(itemModelAdd.idVarejoFacil, itemModelAdd.assinante))
+                        {
+                            _secaoRepositorio.Adicionar(itemModelAdd);
+                        }
+                    }
+                    startIndex += retornoSecao.count;
+                } while (startIndex < retornoSecao.total);
+
+                // This reads all stored sections and keeps those of this subscriber, including
+                // sections stored by earlier runs. Their groups are fetched again every time.
+                var ListaSecao =  _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                foreach (var itemSecao in ListaSecao)
+                {
+                    // Group paging starts at 0 for each section, so every run re-reads all groups.
+                    // ValidarId is what keeps repeats out.
+                    var startIndexGrupo = 0;
+                    GrupoResponse retornoGrupo = null;
+                    do
+                    {
+                        auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+
+                        // Groups are requested one section at a time, using the section's remote
+                        // id.
+                        retornoGrupo = varejoFacilModeloApiV1.Grupo(auth.accessToken, itemSecao.idVarejoFacil, startIndexGrupo).Result;
+
+                        foreach (var itemRequest in retornoGrupo.items)
+                        {
+                            var itemModelAdd = _mapper.Map<Grupo>(itemRequest);
+                            itemModelAdd.assinante = assinante;
+                            itemModelAdd.idVarejoFacil = Convert.ToString(itemRequest.id);
+                            // The duplicate check for groups also takes the section id, so the
+                            // same group id can be stored under different sections.
+                            if (_grupoRepositorio.ValidarId(itemModelAdd.idVarejoFacil, itemModelAdd.assinante,itemModelAdd.secaoId))
+                            {
+                                _grupoRepositorio.Adicionar(itemModelAdd);
+                            }
+                        }
+                        startIndexGrupo += retornoGrupo.count;
+                    } while (startIndexGrupo < retornoGrupo.total);
+
+                }
+
+                // This runs only after all sections have been walked, so groups added in this run
+                // are included.
+                var ListaGrupo = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+
+                foreach (var itemGrupo in ListaGrupo)
+                {
+                    var startIndexSubGrupo = 0;
+                    SubGrupoResponse retornoSubGrupo = null;
+                    do
+                    {
+                        auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+
+
+                        // The subgroup request needs both the group's remote id and its section
+                        // id, which is converted to a string for the call.
+                        retornoSubGrupo = varejoFacilModeloApiV1.SubGrupo(auth.accessToken, itemGrupo.idVarejoFacil, Convert.ToString(itemGrupo.secaoId), startIndexSubGrupo).Result;
+
+
+
+
+                        foreach (var itemRequest in retornoSubGrupo.items)
+                        {
+                            var itemModelAdd = _mapper.Map<SubGrupo>(itemRequest);
+                            itemModelAdd.assinante = assinante;
+                            itemModelAdd.idVarejoFacil = Convert.ToString(itemRequest.id);
+                            // Subgroups get the same per-section duplicate check as groups.
+                            if (_subGrupoRepositorio.ValidarId(itemModelAdd.idVarejoFacil, itemModelAdd.assinante, itemModelAdd.secaoId))
+                            {
+                                _subGrupoRepositorio.Adicionar(itemModelAdd);
+                            }
+
+
+                        }
+                        startIndexSubGrupo += retornoSubGrupo.count;
+                    } while (startIndexSubGrupo < retornoSubGrupo.total);
+                }
+
+                
+
+            }
+            catch (Exception ex)
+            {
+                ex.ToString();
+            }
+
+
+
+
+
+
+
+
+            try
+            {
+                // The resume position comes from the stored sales of this subscriber.
+                var startIndex = _vendaRepositorio.PegarUltimoValor(assinante);
+
+                VendaResponse retornoVenda = null;
+                do
+                {
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+
+                    // This requests pages of 250.
+                    retornoVenda = varejoFacilModeloApiV1.VendaCuponFiscal(auth.accessToken, startIndex,250).Result;
+                    foreach (var itemRequest in retornoVenda.items)
+                    {
+                        var venda = new Venda();
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = itemRequest.id;
+                        venda.data = itemRequest.data;                      
+                        venda.lojaId = itemRequest.lojaId;
+                        // The store CNPJ is looked up from the stores stored earlier and converted
+                        // to a number. A null result becomes 0, while a non-numeric value throws
+                        // and ends this feed.
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(itemRequest.lojaId, assinante));
+                        venda.valor = itemRequest.valor;
+                        venda.acrescimo = itemRequest.acrescimo;
+                        venda.desconto = itemRequest.desconto;
+                        venda.qtdUnidadesCanceladas = itemRequest.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = itemRequest.valorItensCancelados;
+                        venda.dataVenda = itemRequest.dataVenda;
+                        venda.hora = itemRequest.hora;
+                        venda.cancelada = itemRequest.cancelada;
+                        // The subscriber CNPJ is converted to a number as well, so a non-numeric
+                        // value ends the sales feed on the first sale.
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
+                        if (itemRequest.itensVenda != null)
+                        {
+                            foreach (var itemVenda in itemRequest.itensVenda)
+                            {
+                                var itemModelAdd = _mapper.Map<ItemVenda>(itemVenda);
+                                itemModelAdd.ItemVendaId= itemVenda.id;
+                                // Each item keeps its sale's remote id. The item can then be
+                                // matched to its sale without the local key.
+                                itemModelAdd.idVarejoFacilVenda = venda.idVarejoFacil;
+                                // The key is zeroed so the store assigns it. The remote item id is
+                                // kept in ItemVendaId.
+                                itemModelAdd.id = 0;
+                                venda.itensVenda.Add(itemModelAdd);
+                            }
+                        }
+
+
+                        // Items are attached first, so the sale and its items are stored together.
+                        _vendaRepositorio.Adicionar(venda);
+                    }
+                    startIndex += retornoVenda.count;
+                } while (startIndex < retornoVenda.total);
+            }
+            catch (Exception ex)
+            {
+
+                ex.ToString();
+            }
+
+
+
+
+
+            // This returns 200 whenever the method finishes, because every feed catches its own
+            // exceptions.
+            return Ok();
+        }
+
+
+
+
+
+
+    }
+}

@@ -1,0 +1,1220 @@
+using APICalsarex.Contratos.V1;
+using APICalsarex.Contratos.V1.VarejoFacilResponses;
+using APICalsarex.Dominio.Contratos;
+using APICalsarex.Dominio.Entidades.VarejoFacil;
+using APICalsarex.Helpers;
+using APICalsarex.InterfaceConsumoVarejoFacil;
+using APICalsarex.Repositorio;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Configuration;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+
+namespace APICalsarex.Controllers.V1
+{
+    public partial class ApiVarejoFacilController : Controller
+    {
+        /// <summary>
+        /// Single GET action that runs every extraction in a fixed order and always answers 200 OK,
+        /// even when some or all steps fail, because every step swallows its own exceptions.
+        /// </summary>
+        [HttpGet("api/APIVarejoFacilSHOPPING_RIO_MAR_CE")]
+        public ActionResult APIVarejoFacilSHOPPING_RIO_MAR_CE()
+        {
+            // Base address without the version segment, used only for the authentication call;
+            // every data request goes through apiCall below, which targets the v1 path.
+            var apiCall1 = Refit.RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/");
+
+            // Client for all data endpoints; requests built from it are relative to the v1 path.
+            var apiCall = Refit.RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/v1");
+
+            //EndPoint com auntenticação, evitar chamada em varias ações. 
+            AuthResponse Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+
+            // Stays null if the subscriber lookup fails. Every later step then receives a null
+            // assinante, and whether PegarUltimoValor and the repositories accept that depends on
+            // their own code.
+            Assinante assinante = null;
+
+            // Subscriber registration must run before the extraction steps, because every saved
+            // record is linked to the assinante resolved here.
+            try
+            {
+                // .Result blocks the request thread until the HTTP call finishes. A failure
+                // arrives wrapped in an AggregateException, which the catch below also absorbs.
+                AssinanteResponse diretorio = apiCall.Assinante().Result;
+
+                assinante = _mapper.Map<Assinante>(diretorio);
+
+                // The remote id is copied by hand after mapping, so the local key and the remote
+                // id remain separate fields.
+                assinante.idVarejoFacil = diretorio.id;
+
+                // Adicionar runs only when ValidarId returns true. Its result decides whether a
+                // second run of this endpoint inserts the subscriber again.
+                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante))
+                {
+                    _assinanteRepositorio.Adicionar(assinante);
+                }
+                // Reloads the subscriber by CNPJ so the instance used from here on comes from the
+                // repository and not from the mapped copy, including when the insert was skipped.
+                assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
+            }
+            catch (Exception erro)
+            {
+                // The string is built and then discarded, so any failure in this step leaves no
+                // trace.
+                erro.ToString();
+            }
+
+            
+
+
+         
+            //Extração
+            try
+            {
+               // The starting offset comes from local storage, so each run continues where the
+               // previously saved records stop instead of starting again at zero.
+               int conteudo = _devolucaoRepositorio.PegarUltimoValor(assinante);
+
+                DevolucaoResponse devolucao = null;
+
+                // do/while ensures at least one page is requested, even when the starting offset
+                // is already at or past the total.
+                do
+                {
+                    // A new token is requested before every page, which costs one extra round trip
+                    // per page but avoids a token expiring during a long run.
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+
+                    devolucao = apiCall.FinanceiroMotivoDevolucao(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in devolucao.items)
+                    {
+
+                        Devolucao dev = _mapper.Map<Devolucao>(item);
+
+                        dev.idVarejoFacil = item.id;
+
+                        dev.assinante = assinante;
+
+                        _devolucaoRepositorio.Adicionar(dev);
+                    }
+
+                    // The offset advances by the number of items the server says it returned.
+                    // Example: start 0, count 50, total 120 gives pages at 0, 50 and 100, then 150
+                    // >= 120 ends the loop. If the server ever reports count 0 while offset <
+                    // total, the loop never ends.
+                    conteudo += devolucao.count;
+
+                } while (conteudo < devolucao.total);
+
+
+                
+            }
+            catch (Exception erro)
+            {
+                // The exception is discarded, and execution moves on to the next step.
+                erro.ToString();
+            }
+
+
+            try
+            {
+                // Same offset-based paging as the return-reason step, here applied to finance
+                // categories.
+                int i = _financeiroCategoria.PegarUltimoValor(assinante);
+
+                FinanceiroCategoriaResponse a = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+
+                    a = apiCall.FinanceiroCategoria(Autenticacao.accessToken, i).Result;
+
+                    foreach (var item in a.items)
+                    {
+
+                        CategoriaFinanceira dev = _mapper.Map<CategoriaFinanceira>(item);
+
+                        dev.assinante = assinante;
+
+                        dev.idVarejoFacil = item.id;
+
+                        _financeiroCategoria.Adicionar(dev);
+                    }
+
+                    i += a.count;
+
+                } while (i < a.total);
+
+
+
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+            try
+            {
+                // Payments are fetched with an explicit page size of 500. The offset still
+                // advances by the count the server returns, not by 500.
+                int conteudo = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                
+                PDVPagamentoResponse pagamento = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+
+                    pagamento = apiCall.PDVPagamento(Autenticacao.accessToken, conteudo, 500).Result;
+
+
+                    foreach (var item in pagamento.items)
+                    {
+
+                        // Built field by field instead of through AutoMapper, so any property
+                        // added to the response has to be copied here by hand.
+                        Pagamento pag = new Pagamento();
+
+                        pag.idVarejoFacil = item.id;
+                        pag.assinante = assinante;
+                        pag.autorizadorId = item.autorizadorId;
+                        pag.codigoImpressora = item.codigoImpressora;
+                        pag.contadorDocumento = item.contadorDocumento;
+                        pag.coo = item.coo;
+                        pag.data = item.data;
+                        pag.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pag.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pag.funcionarioId = item.funcionarioId;
+                        pag.hora = item.hora;
+                        pag.idExterno = item.idExterno;
+                        pag.lojaId = item.lojaId;
+                        pag.numeroCaixa = item.numeroCaixa;
+                        pag.numeroEquipamento = item.numeroEquipamento;
+                        pag.sequencial = item.sequencial;
+                        pag.sequencialOperador = item.sequencialOperador;
+                        pag.serieEquipamento = item.serieEquipamento;
+                        pag.valor = item.valor;
+
+
+                        // The nested lists may come back null. Without these checks the foreach
+                        // would throw, and the catch would abandon all remaining payment pages.
+                        if (item.devolucoesDeCupomIds != null)
+                        {
+                            foreach (var item2 in item.devolucoesDeCupomIds)
+                            {
+                                DevolucaoPagamento dev = new DevolucaoPagamento();
+                                // Every returned coupon-return id becomes its own child row
+                                // attached to the payment.
+                                dev.IdDevolucao = item2; 
+                                pag.devolucoesDeCupomIds.Add(dev);
+                            }
+                        }
+
+                        if (item.finalizacoes != null)
+                        {
+                            foreach (var item2 in item.finalizacoes)
+                            {
+                                FinalizacaoPagamento fin = _mapper.Map<FinalizacaoPagamento>(item2);
+                                // The remote finalization id moves into FinalizacaoPagamentoId and
+                                // id is zeroed, so the database treats the row as new instead of
+                                // reusing the remote key as the local key.
+                                fin.FinalizacaoPagamentoId = item2.id;
+                                fin.id = 0;
+                                pag.finalizacoes.Add(fin);
+                            }
+                        }
+
+                         
+
+                        if (item.itensPagamento != null)
+                        {
+                            foreach (var item2 in item.itensPagamento)
+                            {
+                                // Payment items keep whatever id the mapper produces. Unlike the
+                                // finalizations, it is not reset here.
+                                ItemPagamento fin = _mapper.Map<ItemPagamento>(item2);
+                                pag.itensPagamento.Add(fin);
+                            }
+                        }
+
+                        // Each record is saved as soon as it is built. Records stored before a
+                        // failure remain, and that saved count sets the starting offset for the
+                        // next run.
+                        _pagamentoRepositorio.Adicionar(pag);
+                    }
+
+                    conteudo += pagamento.count;
+
+                } while (conteudo < pagamento.total);
+
+
+
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+            try
+            {
+                // Receipts use the server's default page size, because no limit argument is
+                // passed.
+                int conteudo = _recebimentoRepositorio.PegarUltimoValor(assinante);
+
+                PDVRecebimentoResponse recebimentoResponse = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+
+                    recebimentoResponse = apiCall.PDVRecebimento(Autenticacao.accessToken, conteudo).Result;
+                    
+                    foreach (var item in recebimentoResponse.items)
+                    {
+
+                        Recebimento pag = new Recebimento();
+                        pag.assinante = assinante;
+
+                        // Cleared so the local key is not taken from the remote record. The remote
+                        // id is kept separately in idVarejoFacil.
+                        pag.RecebimentoId = null;
+
+                        pag.idVarejoFacil = item.id;
+
+                        pag.idExterno = item.idExterno;
+
+                        pag.sequencial = item.sequencial;
+
+                        pag.numeroCaixa = item.numeroCaixa;
+
+                        pag.data = item.data;
+
+                        pag.lojaId = item.lojaId;
+
+                        pag.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+
+                        pag.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+
+                        pag.funcionarioId = item.funcionarioId;
+
+                        pag.autorizadorId = item.autorizadorId;
+
+                        pag.codigoImpressora = item.codigoImpressora;
+
+                        pag.contadorDocumento = item.contadorDocumento;
+
+                        pag.coo = item.coo;
+
+                        pag.numeroEquipamento = item.numeroEquipamento;
+
+                        pag.sequencialOperador = item.sequencialOperador;
+
+                        pag.serieEquipamento = item.serieEquipamento;
+
+                        pag.valor = item.valor;
+
+                        if (item.finalizacoes != null)
+                        {
+                            foreach (var item2 in item.finalizacoes)
+                            {
+                                FinalizacaoRecebimento fin = _mapper.Map<FinalizacaoRecebimento>(item2);
+                                // For receipt finalizations the remote id is stored in
+                                // finalizadoraId, and the local id is zeroed so a new key is
+                                // generated.
+                                fin.finalizadoraId = item2.id ;
+                                fin.id = 0 ;
+                                pag.finalizacoes.Add(fin);
+                            }
+                        }
+
+                        if (item.itensRecebimento != null)
+                        {
+                            foreach (var item2 in item.itensRecebimento)
+                            {
+                                ItemRecebimento fin = _mapper.Map<ItemRecebimento>(item2);
+                                // The remote item id is kept in ItemRecebimentoId, and id is reset
+                                // so each item is inserted as a new row.
+                                fin.ItemRecebimentoId = item2.id;
+                                fin.id = 0;
+                                pag.itensRecebimento.Add(fin);
+                            }
+                        }
+
+                        _recebimentoRepositorio.Adicionar(pag);
+                    }
+
+                    conteudo += recebimentoResponse.count;
+
+                } while (conteudo < recebimentoResponse.total);
+
+
+
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+            //Trocasdevolucao, api reversa para devolução.
+
+            try
+            {
+                // Coupon returns are paged by offset in the same way as the other steps.
+                int conteudo = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+
+                DevolucaoCupomResponse devolucao = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    devolucao = apiCall.PDVTrocasDevolucaoCupon(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in devolucao.items)
+                    {
+
+                        DevolucaoCupom dev = _mapper.Map<DevolucaoCupom>(item);
+
+                        dev.idVarejoFacil = item.id;
+                        dev.assinante = assinante;
+
+                        _devolucaoCupomRepositorio.Adicionar(dev);
+                    }
+
+                    conteudo += devolucao.count;
+
+                } while (conteudo < devolucao.total);
+
+
+
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+
+
+
+            try
+            {
+                // Stores are synced before sales. The sales step reads each store's CNPJ from the
+                // records saved here.
+                int conteudo = _lojaRepositorio.PegarUltimoValor(assinante);
+
+                LojaResponse loja = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    loja = apiCall.Loja(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in loja.items)
+                    {
+                        Loja Lojaitem = new Loja();
+
+                        // locaisDaLojaId has no null check, unlike the nested lists in other
+                        // steps. A null would throw and end the store step.
+                        foreach (var idlojas in item.locaisDaLojaId)
+                        {
+                            LocaisDaLojaId id = new LocaisDaLojaId();
+                            // Each remote location id becomes its own child row linked to the
+                            // store.
+                            id.idLoja = idlojas;
+                            Lojaitem.locaisDaLojaId.Add(id);
+
+                        }
+                        
+
+                        Lojaitem.assinante = assinante;
+                        Lojaitem.idVarejoFacil = item.id;
+                        Lojaitem.agenteValidacao = item.agenteValidacao;
+                        Lojaitem.aliquotaTotal = item.aliquotaTotal;
+                        Lojaitem.atividadeEconomicaEnum = item.atividadeEconomica;
+                        Lojaitem.ativo = item.ativo;
+                        Lojaitem.bairro = item.bairro;
+                        Lojaitem.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        Lojaitem.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+
+                        // This property is filled from the remote DescontosRecebidos field.
+                        Lojaitem.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+
+                        Lojaitem.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+
+                        Lojaitem.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+
+                        Lojaitem.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+
+                        Lojaitem.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+
+                        // Both the MultasPagas and MultasRecebidas properties are filled from the
+                        // remote MultasRecebidas field.
+                        Lojaitem.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        Lojaitem.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+
+                        Lojaitem.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+
+                        Lojaitem.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+
+                        Lojaitem.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+
+                        Lojaitem.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+
+                        Lojaitem.cei = item.cei;
+
+                        Lojaitem.cep = item.cep;
+
+                        Lojaitem.chaveDoServer = item.chaveDoServer;
+
+                        Lojaitem.codigoIbge = item.codigoIbge;
+
+                        Lojaitem.codigoPais = item.codigoPais;
+
+                        Lojaitem.codReceitaCOFINS = item.codReceitaCOFINS;
+
+                        Lojaitem.codReceitaICMS = item.codReceitaICMS;
+
+                        Lojaitem.codReceitaICMSST = item.codReceitaICMSST;
+
+                        Lojaitem.codReceitaPIS = item.codReceitaPIS;
+
+                        Lojaitem.codRecolherICMSST = item.codRecolherICMSST;
+
+                        Lojaitem.cofins = item.cofins;
+
+                        Lojaitem.complemento = item.complemento;
+
+                        Lojaitem.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+
+                        Lojaitem.conciliadora = item.conciliadora;
+
+                        Lojaitem.contaDeEmailId = item.contaDeEmailId;
+
+                        Lojaitem.controlaCartao = item.controlaCartao;
+
+                        Lojaitem.controlaValidade = item.controlaValidade;
+
+                        Lojaitem.cpp = item.cpp;
+
+                        Lojaitem.crt = item.crt;
+
+                        Lojaitem.csll = item.csll;
+
+                        Lojaitem.descricaoMunicipio = item.descricaoMunicipio;
+
+                        Lojaitem.ecommerce = item.ecommerce;
+
+                        Lojaitem.email = item.email;
+
+                        Lojaitem.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+
+                        Lojaitem.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+
+                        Lojaitem.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+
+                        Lojaitem.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+
+                        Lojaitem.faixaFinal = item.faixaFinal;
+
+                        Lojaitem.faixaInicial = item.faixaInicial;
+
+                        Lojaitem.fantasia = item.fantasia;
+
+                        Lojaitem.faturamedoInicial = item.faturamedoInicial;
+
+                        Lojaitem.fax = item.fax;
+
+                        Lojaitem.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+
+                        Lojaitem.holdingId = item.holdingId;
+
+                        Lojaitem.homePage = item.homePage;
+
+                        Lojaitem.icms = item.icms;
+
+                        Lojaitem.idExterno = item.idExterno;
+
+                        Lojaitem.inscricaoMunicipal = item.inscricaoMunicipal;
+
+                        Lojaitem.integracaoRmsAtiva = item.integracaoRmsAtiva;
+
+                        Lojaitem.ip = item.ip;
+
+                        Lojaitem.ipi = item.ipi;
+
+                        Lojaitem.irpj = item.irpj;
+
+                        Lojaitem.iss = item.iss;
+
+                        Lojaitem.logradouro = item.logradouro;
+
+                        Lojaitem.matriz = item.matriz;
+
+                        Lojaitem.meses = item.meses;
+
+                        Lojaitem.metroQuadrado = item.metroQuadrado;
+
+                        Lojaitem.mix = item.mix;
+
+                        Lojaitem.nome = item.nome;
+
+                        Lojaitem.numero = item.numero;
+
+                        Lojaitem.numeroDeIdentificacao = item.numeroDeIdentificacao;
+
+                        Lojaitem.numeroDoDocumento = item.numeroDoDocumento;
+
+                        Lojaitem.orgaoExpedidor = item.orgaoExpedidor;
+
+                        Lojaitem.perfilFiscal = item.perfilFiscal;
+
+                        Lojaitem.pis = item.pis;
+
+                        Lojaitem.pontoReferencia = item.pontoReferencia;
+
+                        Lojaitem.porta = item.porta;
+
+                        Lojaitem.precoAplicado = item.precoAplicado;
+
+                        Lojaitem.ramoAtuacaoId = item.ramoAtuacaoId;
+
+                        Lojaitem.redeSocial = item.redeSocial;
+
+                        Lojaitem.regimeEstadual = item.regimeEstadual;
+
+                        Lojaitem.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+
+                        Lojaitem.regimeFederal = item.regimeFederal;
+
+                        Lojaitem.regimeMunicipal = item.regimeMunicipal;
+
+                        Lojaitem.sigla = item.sigla;
+
+                        Lojaitem.suframa = item.suframa;
+
+                        Lojaitem.telefone1 = item.telefone1;
+
+                        Lojaitem.telefone2 = item.telefone2;
+
+                        Lojaitem.tipo = item.tipo;
+
+                        Lojaitem.tipoContribuinte = item.tipoContribuinte;
+
+                        Lojaitem.tokenBRWS = item.tokenBRWS;
+
+                        Lojaitem.tokenNetpoints = item.tokenNetpoints;
+
+                        Lojaitem.twitter = item.twitter;
+
+                        Lojaitem.uf = item.uf;
+
+                        Lojaitem.validarIcms = item.validarIcms;
+
+                        Lojaitem.validarPisCofins = item.validarPisCofins;
+
+                        Lojaitem.versaoDoPDV = item.versaoDoPDV;
+
+                        Lojaitem.versaoDoServer = item.versaoDoServer;
+
+                        Lojaitem.versaoNFe = item.versaoNFe;
+
+                        // Each store is persisted as soon as it is built.
+                        _lojaRepositorio.Adicionar(Lojaitem);
+                    }
+
+                    conteudo += loja.count;
+
+                } while (conteudo < loja.total);
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+            try
+            {
+                // Prices are paged by offset. The variable name loja is reused here for the price
+                // response.
+                int conteudo = _precoRepositorio.PegarUltimoValor(assinante);
+
+                PrecoResponse loja = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                 
+                    loja = apiCall.ProdutoPreco(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in loja.items)
+                    {
+                        Preco lojaitem = _mapper.Map<Preco>(item);
+
+                        lojaitem.assinante = assinante;
+
+                        lojaitem.idVarejoFacil = item.id;
+
+
+
+                        _precoRepositorio.Adicionar(lojaitem);
+                    }
+
+                    conteudo += loja.count;
+
+                } while (conteudo < loja.total);
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+
+
+
+
+
+
+            try
+            {
+                // Product types (genero) follow the same offset-based paging.
+                int conteudo = _generoRepositorio.PegarUltimoValor(assinante);
+
+                GeneroResponse loja = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    loja = apiCall.ProdutoGenero(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in loja.items)
+                    {
+                        Genero lojaitem = _mapper.Map<Genero>(item);
+
+                        lojaitem.idVarejoFacil = item.id;
+
+                        lojaitem.assinante = assinante;
+
+                        _generoRepositorio.Adicionar(lojaitem);
+                    }
+
+                    conteudo += loja.count;
+
+                } while (conteudo < loja.total);
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+
+            try
+            {
+                // Costs follow the same offset-based paging.
+                int conteudo = _custoRepositorio.PegarUltimoValor(assinante);
+
+                CustoResponse loja = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    loja = apiCall.ProdutoCusto(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in loja.items)
+                    {
+                        Custo lojaitem = _mapper.Map<Custo>(item);
+
+                        lojaitem.idVarejoFacil = item.id;
+
+                        lojaitem.assinante = assinante;
+
+                        _custoRepositorio.Adicionar(lojaitem);
+                    }
+
+                    conteudo += loja.count;
+
+                } while (conteudo < loja.total);
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+
+
+            try
+            {
+                // Products resume from the locally stored offset, and each page's records are
+                // built by hand.
+                int conteudo = _produtoRepositorio.PegarUltimoValor(assinante);
+
+                ProdutoResponse produtoResponse = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    produtoResponse = apiCall.ProdutoProduto(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in produtoResponse.items)
+                    {
+                        Produto produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
+
+
+
+
+                        // Each collection of ids is expanded into one child row per id, and a null
+                        // collection is skipped.
+                        if (item.aplicacoesIds != null) {
+                            foreach (var teste in item.aplicacoesIds)
+                            {
+
+                                AplicacoesIds aplicacoes = new AplicacoesIds();
+                                aplicacoes.aplicacoesIds = teste;
+                                produto.AplicacoesIds.Add(aplicacoes);
+                            }
+                        }
+
+
+
+
+                          if (item.caracteristicasIds != null) { 
+
+                            foreach (var teste in item.caracteristicasIds)
+                            {
+
+                                CaracteristicasIds caracteristica = new CaracteristicasIds();
+                                caracteristica.caracteristicasIds = teste;
+                                produto.caracteristicasIds.Add(caracteristica);
+
+                            }
+
+                        }
+
+                         
+
+
+                        if (item.componentes != null) {
+                            foreach (var teste in item.componentes)
+                            {
+
+                                Componente componente = _mapper.Map<Componente>(teste);
+                                componente.ComponenteId = teste.id;
+                                // The component's local id is set to null and the remote id is
+                                // kept in ComponenteId, so the database generates the key.
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
+
+                            }
+                        }
+
+                        if (item.regimesDoProduto != null) {
+                            foreach (var teste in item.regimesDoProduto)
+                            {
+
+                                // State regimes, tax schedules and stock entries keep the ids
+                                // produced by the mapper, with no reset.
+                                RegimeEstadualProduto regime = _mapper.Map<RegimeEstadualProduto>(teste);
+
+                                produto.RegimeEstadualProduto.Add(regime);
+
+                            }
+
+                        }
+
+                        if (item.pautasDoProduto != null) {
+                            foreach (var teste in item.pautasDoProduto)
+                            {
+
+                                PautaDoProduto pauta = _mapper.Map<PautaDoProduto>(teste);
+
+                                produto.PautaDoProduto.Add(pauta);
+
+                            }
+
+                        }
+
+
+                        if (item.estoqueDoProduto != null) {
+                            foreach (var teste in item.estoqueDoProduto)
+                            {
+
+                                EstoqueDoProduto estoque = _mapper.Map<EstoqueDoProduto>(teste);
+
+                                produto.EstoqueDoProduto.Add(estoque);
+
+                            }
+
+                        }
+
+
+                        if (item.itensImpostosFederais != null) { 
+                            foreach (var teste in item.itensImpostosFederais)
+                            {
+
+                                ItemImpostoFederal imposto = _mapper.Map<ItemImpostoFederal>(teste);
+                                imposto.ItemImpostoFederalId = teste.id;
+                                // Same remapping as for components: the remote id goes to
+                                // ItemImpostoFederalId and the local id is cleared.
+                                imposto.id = null;
+                                produto.ItemImpostoFederal.Add(imposto);
+
+                            }
+
+                        }
+
+
+
+
+
+
+
+
+
+
+
+
+                        _produtoRepositorio.Adicionar(produto);
+                    }
+
+                    conteudo += produtoResponse.count;
+
+                } while (conteudo < produtoResponse.total);
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+
+
+
+
+
+
+
+            try
+            {
+                // The paging offset for sections comes from local storage. New sections are saved
+                // only when ValidarId returns true, so already-known ids are skipped.
+                int conteudo = _secaoRepositorio.PegarUltimoValor(assinante);
+
+                SecaoResponse secao = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    secao = apiCall.ProdutoSecao(Autenticacao.accessToken, conteudo).Result;
+
+                    foreach (var item in secao.items)
+                    {
+                        Secao sec = _mapper.Map<Secao>(item);
+                        sec.assinante = assinante;
+                        sec.idVarejoFacil = Convert.ToString(item.id);
+                        // Sections are checked by remote id and subscriber before inserting,
+                        // unlike the steps that insert every record they receive.
+                        if (_secaoRepositorio.ValidarId(sec.idVarejoFacil, sec.assinante) == true)
+                        {
+                            _secaoRepositorio.Adicionar(sec);
+                        }
+                    }
+
+                    conteudo += secao.count;
+
+                } while (conteudo < secao.total);
+
+
+
+                // Every stored section for this subscriber, not only the new ones, is used to
+                // drive the group requests. Groups therefore are fetched for all sections on every
+                // run.
+                List<Secao> SecaoLista = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+
+                foreach (var item in SecaoLista)
+                {
+                    // Group paging starts at 0 for every section instead of using a stored offset,
+                    // because the repository check below filters out duplicates.
+                    int grupocont = 0;
+                    GrupoResponse grupor = null;
+
+                    do
+                    {
+                        Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        // The section id is passed as a string because idVarejoFacil on Secao is a
+                        // string, converted when the section was saved.
+                        grupor = apiCall.Grupo(Autenticacao.accessToken, item.idVarejoFacil, grupocont).Result;
+
+                        foreach (var teste in grupor.items)
+                        {
+
+                            Grupo grupo = _mapper.Map<Grupo>(teste);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(teste.id);
+                            // The duplicate check for groups also includes secaoId, so the same
+                            // remote id under different sections is treated as a different group.
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId) == true)
+                            {
+                                _grupoRepositorio.Adicionar(grupo);
+                            }
+                        }
+
+                        grupocont += grupor.count;
+
+                    } while (grupocont < grupor.total);
+                }
+
+
+
+                
+                // Subgroups are fetched for every stored group of the subscriber. They need both
+                // the group id and its section id.
+                List<Grupo> GrupoLista = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+
+                foreach (var item in GrupoLista)
+                {
+                    int subgrupocont = 0;
+                    SubGrupoResponse subgrupoR = null;
+
+                    do
+                    {
+                        Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        // secaoId is converted to a string to match the request parameter, and
+                        // grupo's idVarejoFacil is already a string.
+                        subgrupoR = apiCall.SubGrupo(Autenticacao.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), subgrupocont).Result;
+
+                        foreach (var teste in subgrupoR.items)
+                        {
+
+                            SubGrupo subgrupo = _mapper.Map<SubGrupo>(teste);
+                            subgrupo.assinante = assinante;
+                            subgrupo.idVarejoFacil = Convert.ToString(teste.id);
+                            // The duplicate check for subgroups uses the remote id, the subscriber
+                            // and secaoId.
+                            if (_subGrupoRepositorio.ValidarId(subgrupo.idVarejoFacil, subgrupo.assinante, subgrupo.secaoId) == true)
+                            {
+                                _subGrupoRepositorio.Adicionar(subgrupo);
+                            }
+                        }
+
+                        subgrupocont += subgrupoR.count;
+
+                    } while (subgrupocont < subgrupoR.total);
+                }
+
+            }
+            catch (Exception erro)
+            {
+                // Any failure in sections, groups or subgroups ends all three, because they share
+                // this single try block.
+                erro.ToString();
+            }
+
+            //VendaCuponFiscal
+            try
+            {
+                // Sales run last, so the stores they look up for CNPJ have already been saved by
+                // the step above.
+                int conteudo = _vendaRepositorio.PegarUltimoValor(assinante);
+
+                VendaResponse venda = null;
+
+                do
+                {
+                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    // Sales use a smaller explicit page size of 250. The offset still advances by
+                    // the count the server returns.
+                    venda = apiCall.VendaCuponFiscal(Autenticacao.accessToken, conteudo, 250).Result;
+
+                    foreach (var item in venda.items)
+                    {
+                        Venda sec = new Venda();
+
+                        sec.assinante = assinante;
+
+                        sec.idVarejoFacil = item.id;
+
+                        sec.data = item.data;
+
+                        sec.lojaId = item.lojaId;
+
+                        // Convert.ToInt64 throws if the stored CNPJ is not purely numeric, for
+                        // example when it contains punctuation. That throw would end the whole
+                        // sales step.
+                        sec.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+
+                        sec.valor = item.valor;
+
+                        sec.acrescimo = item.acrescimo;
+
+                        sec.desconto = item.desconto;
+
+                        sec.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+
+                        sec.valorItensCancelados = item.valorItensCancelados;
+
+                        sec.dataVenda = item.dataVenda;
+
+                        sec.hora = item.hora;
+
+                        sec.cancelada = item.cancelada;
+
+                        // The subscriber's CNPJ has to be purely numeric text for this conversion
+                        // to succeed.
+                        sec.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+
+                        sec.assinante = assinante;
+
+                        if (item.itensVenda != null)
+                        {
+                            foreach (var teste in item.itensVenda)
+                            {
+                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(teste);
+                                itemVenda.ItemVendaId = teste.id;
+                                // Each sale item carries its parent sale's remote id in addition
+                                // to the relationship, and id is zeroed so the row gets a new
+                                // local key.
+                                itemVenda.idVarejoFacilVenda= sec.idVarejoFacil;
+                                itemVenda.id = 0;
+                                sec.itensVenda.Add(itemVenda);
+                            }
+                        }
+
+                        _vendaRepositorio.Adicionar(sec);
+                    }
+
+                    conteudo += venda.count;
+
+                } while (conteudo < venda.total);
+
+            }
+            catch (Exception erro)
+            {
+                erro.ToString();
+            }
+
+
+            // Returned whatever happened in the steps above, so the caller cannot tell a full sync
+            // from a failed one.
+            return Ok();
+        }
+    }
+}

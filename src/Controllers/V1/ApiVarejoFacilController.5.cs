@@ -1,0 +1,905 @@
+using System;
+using System.Linq;
+using APICalsarex.Contratos.V1;
+using APICalsarex.Contratos.V1.Request;
+using APICalsarex.Contratos.V1.VarejoFacilResponses;
+using APICalsarex.Dominio.Contratos;
+using APICalsarex.Dominio.Entidades.VarejoFacil;
+using APICalsarex.Helpers;
+using APICalsarex.InterfaceConsumoVarejoFacil;
+using APICalsarex.Repositorio;
+using APICalsarex.Services;
+using AutoMapper;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using Microsoft.IdentityModel.Tokens;
+using Refit;
+
+namespace APICalsarex.Controllers.V1
+{
+    public partial class ApiVarejoFacilController : Controller
+    {
+        /// <summary>
+        /// Runs the whole import in one synchronous request. Each section below resumes from the
+        /// offset its repository reports for this subscriber, so calling it again continues where
+        /// the previous run stopped.
+        /// </summary>
+        [HttpGet("api/APIVarejoFacilMELVORIO")]
+        public ActionResult APIVarejoFacilMELVORIO()
+        {
+            
+            // Two clients on the same host. `api` is used only for sign-in and `api2` for every
+            // data call, because their base paths differ.
+            var api = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/");
+            var api2 = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/v1");
+
+            // This first token is never used for a data call. Every page below signs in again
+            // before it makes its request.
+            var resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+
+            Assinante Varejo = null;
+
+            try
+            {
+                // `.Result` blocks until the call finishes. Any failure here, in mapping or in the
+                // repository skips straight to the catch, and `Varejo` keeps whatever value it had
+                // at that point.
+                var resultAssinante = api2.Assinante().Result;
+                Varejo = _mapper.Map<Assinante>(resultAssinante);
+                // The remote id is kept in `idVarejoFacil`, separate from the local key.
+                Varejo.idVarejoFacil = resultAssinante.id;
+
+                // The subscriber is added only when `ValidarId` returns true for its remote id.
+                // Otherwise the row that is already stored is used.
+                if (_assinanteRepositorio.ValidarId(Varejo.idVarejoFacil,Varejo))
+                {
+                    _assinanteRepositorio.Adicionar(Varejo);
+                }
+                // Reloaded by CNPJ so that `Varejo` is the stored instance. Every entity below
+                // points its `assinante` at this instance, and the sales section also reads
+                // `Varejo.cnpj` from it.
+                Varejo = _assinanteRepositorio.ObterPorCNPJ(Varejo.cnpj);
+            }
+            catch (Exception e)
+            {
+                // The exception is discarded and execution continues with the next section. Every
+                // section below follows the same rule, so one failing section does not stop the
+                // ones after it.
+                e.ToString();
+            }
+
+            #region Devolução
+            try 
+            { 
+                // Paging rule shared by the sections below. The offset starts at what the
+                // repository reports for this subscriber and grows by each page's `count` until it
+                // reaches the server's `total`. Example: start 0, pages of 500, total 1200 gives
+                // requests at 0, 500 and 1000, and the loop ends at 1200.
+                int setDevolucao = _devolucaoRepositorio.PegarUltimoValor(Varejo);
+                DevolucaoResponse resultadoDevolucao2 = null;
+                do
+                {
+                    // Signs in again before every page, so each request carries a token obtained
+                    // just before it.
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoDevolucao2 = api2.FinanceiroMotivoDevolucao(resultado.accessToken, setDevolucao).Result;
+                    foreach (var item in resultadoDevolucao2.items)
+                    {
+                        Devolucao devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil =item.id;
+                        devolucao.assinante = Varejo;
+                        _devolucaoRepositorio.Adicionar(devolucao);
+                    }
+                    // The offset moves by the number of items the server actually returned, not by
+                    // a fixed page size.
+                    setDevolucao = setDevolucao+resultadoDevolucao2.count;
+                } while (setDevolucao < resultadoDevolucao2.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+
+            #region Financeiro Categoria
+            try
+            {
+                // Same paging and resume rule as the returns section above.
+                int setFinanceiroCategoria = _financeiroCategoria.PegarUltimoValor(Varejo);
+                FinanceiroCategoriaResponse resultadoFinanceiroCategoria2;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoFinanceiroCategoria2 = api2.FinanceiroCategoria(resultado.accessToken, setFinanceiroCategoria).Result;
+                    foreach (var item in resultadoFinanceiroCategoria2.items)
+                    {
+                        CategoriaFinanceira categoriafinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriafinanceira.assinante = Varejo;
+                        categoriafinanceira.idVarejoFacil = item.id;
+                        _financeiroCategoria.Adicionar(categoriafinanceira);
+                    }
+                    setFinanceiroCategoria = setFinanceiroCategoria + resultadoFinanceiroCategoria2.count;
+                } while (setFinanceiroCategoria < resultadoFinanceiroCategoria2.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Pagamento
+            try
+            {
+                // Same paging and resume rule, with an explicit page size of 500 passed to the
+                // call.
+                int setPagamento = _pagamentoRepositorio.PegarUltimoValor(Varejo);
+                PDVPagamentoResponse resultadoPDVPagamento = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    // The third argument is the page size. The offset still moves by the returned
+                    // `count`, so a shorter final page is handled.
+                    resultadoPDVPagamento = api2.PDVPagamento(resultado.accessToken, setPagamento,500).Result;
+                    foreach (var item in resultadoPDVPagamento.items)
+                    {
+                        // Built by hand instead of through AutoMapper. A field added to
+                        // `Pagamento` must be copied here, or it stays at its default.
+                        Pagamento PagamentoPDV = new Pagamento();
+                        PagamentoPDV.idVarejoFacil  =item.id;
+                        PagamentoPDV.assinante      = Varejo;
+                        PagamentoPDV.autorizadorId  = item.autorizadorId;
+                        PagamentoPDV.codigoImpressora = item.codigoImpressora;
+                        PagamentoPDV.contadorDocumento = item.contadorDocumento;
+                        PagamentoPDV.coo            = item.coo;
+                        PagamentoPDV.data           = item.data;
+                        PagamentoPDV.dataHoraAberturaPagamento  = item.dataHoraAberturaPagamento;
+                        PagamentoPDV.dataHoraFechamentoPagamento  = item.dataHoraFechamentoPagamento;
+                        PagamentoPDV.funcionarioId = item.funcionarioId;
+                        PagamentoPDV.hora = item.hora;
+                        PagamentoPDV.idExterno = item.idExterno;
+                        PagamentoPDV.lojaId = item.lojaId;
+                        PagamentoPDV.numeroCaixa = item.numeroCaixa;
+                        PagamentoPDV.numeroEquipamento = item.numeroEquipamento;
+                        PagamentoPDV.sequencial = item.sequencial;
+                        PagamentoPDV.sequencialOperador = item.sequencialOperador;
+                        PagamentoPDV.serieEquipamento = item.serieEquipamento;
+                        PagamentoPDV.valor = item.valor;
+
+                        // Each nested list may come back null. It is then skipped and the child
+                        // collection stays as it was created.
+                        if (item.devolucoesDeCupomIds != null)
+                        {
+                            foreach (var ar in item.devolucoesDeCupomIds)
+                            {
+                                DevolucaoPagamento devolucao = new DevolucaoPagamento();
+                                devolucao.IdDevolucao = ar;
+                                PagamentoPDV.devolucoesDeCupomIds.Add(devolucao);
+                            }
+                        }
+                        if (item.finalizacoes != null)
+                        {
+                            foreach (var ar in item.finalizacoes)
+                            {
+                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(ar);
+                                // The remote id of the finalization is kept in
+                                // `FinalizacaoPagamentoId`, and `id` is zeroed so the local key is
+                                // not taken from the remote one.
+                                finalizacao.FinalizacaoPagamentoId = ar.id;
+                                finalizacao.id = 0;
+                                PagamentoPDV.finalizacoes.Add(finalizacao);
+                            }
+                        }
+
+                        if (item.itensPagamento != null)
+                        {
+                            foreach (var ar in item.itensPagamento)
+                            {
+                                ItemPagamento itenPagamento = _mapper.Map<ItemPagamento>(ar);
+                                PagamentoPDV.itensPagamento.Add(itenPagamento);
+                            }
+                        }
+                        _pagamentoRepositorio.Adicionar(PagamentoPDV);
+                    }
+                    setPagamento = setPagamento + resultadoPDVPagamento.count;
+                } while (setPagamento < resultadoPDVPagamento.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Recebimento
+            try
+            {
+                // Same paging and resume rule as the sections above.
+                int setRecebimento = _recebimentoRepositorio.PegarUltimoValor(Varejo);
+                PDVRecebimentoResponse resultadoPDVRecebimento = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoPDVRecebimento = api2.PDVRecebimento(resultado.accessToken, setRecebimento).Result;
+                    foreach (var item in resultadoPDVRecebimento.items)
+                    {
+                        // Built by hand. New fields on `Recebimento` must be copied explicitly.
+                        Recebimento Recebimento = new Recebimento();
+                        Recebimento.assinante = Varejo;
+                        // Cleared so this receipt's local key does not carry any value over.
+                        Recebimento.RecebimentoId = null;
+                        Recebimento.idVarejoFacil = item.id;
+                        Recebimento.idExterno = item.idExterno;
+                        Recebimento.sequencial = item.sequencial;
+                        Recebimento.numeroCaixa = item.numeroCaixa;
+                        Recebimento.data = item.data;
+                        Recebimento.lojaId = item.lojaId;
+                        Recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        Recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        Recebimento.funcionarioId = item.funcionarioId;
+                        Recebimento.autorizadorId = item.autorizadorId;
+                        Recebimento.codigoImpressora = item.codigoImpressora;
+                        Recebimento.contadorDocumento = item.contadorDocumento;
+                        Recebimento.coo = item.coo;
+                        Recebimento.numeroEquipamento = item.numeroEquipamento;
+                        Recebimento.sequencialOperador = item.sequencialOperador;
+                        Recebimento.serieEquipamento = item.serieEquipamento;
+                        Recebimento.valor = item.valor;
+                       
+                        if (item.finalizacoes != null)
+                        {
+                            foreach (var ar in item.finalizacoes)
+                            {
+                                FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(ar);
+                                // The remote finalization id goes into `finalizadoraId`, and the
+                                // local `id` is reset to zero.
+                                finalizacao.finalizadoraId = ar.id;
+                                finalizacao.id = 0;
+                                Recebimento.finalizacoes.Add(finalizacao);
+                            }
+                        }
+
+
+                        if (item.itensRecebimento != null)
+                        {
+                            foreach (var ar in item.itensRecebimento)
+                            {
+                                ItemRecebimento itenRecebimento = _mapper.Map<ItemRecebimento>(ar);
+                                // The remote item id is kept in `ItemRecebimentoId`, and `id` is
+                                // reset so the remote value does not become the local key.
+                                itenRecebimento.ItemRecebimentoId = ar.id;
+                                itenRecebimento.id = 0;
+                                Recebimento.itensRecebimento.Add(itenRecebimento);
+                            }
+                        }
+                        _recebimentoRepositorio.Adicionar(Recebimento);
+                    }
+                    setRecebimento = setRecebimento + resultadoPDVRecebimento.count;
+                } while (setRecebimento < resultadoPDVRecebimento.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Devolução Cupom
+            try 
+            { 
+                // Same paging and resume rule as the sections above.
+                int setDevolucaoCupom = _devolucaoCupomRepositorio.PegarUltimoValor(Varejo);
+                DevolucaoCupomResponse resultadoDevolucaoCupom = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoDevolucaoCupom = api2.PDVTrocasDevolucaoCupon(resultado.accessToken, setDevolucaoCupom).Result;
+
+                    foreach (var item in resultadoDevolucaoCupom.items)
+                    {
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = Varejo;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
+                    }
+                    setDevolucaoCupom = setDevolucaoCupom + resultadoDevolucaoCupom.count;
+                } while (setDevolucaoCupom < resultadoDevolucaoCupom.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Loja
+            try 
+            { 
+                // Same paging and resume rule as the sections above.
+                int setLoja = _lojaRepositorio.PegarUltimoValor(Varejo);
+                LojaResponse resultadoLoja = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoLoja = api2.Loja(resultado.accessToken, setLoja).Result;
+
+                    foreach (var item in resultadoLoja.items)
+                    {
+                        Loja loja = new Loja();
+                        // `locaisDaLojaId` is iterated without a null check. A null list throws,
+                        // and the rest of the store section is abandoned through the catch.
+                        foreach (var ar in item.locaisDaLojaId)
+                        {
+                            LocaisDaLojaId lojaId = new LocaisDaLojaId();
+                            lojaId.idLoja = ar;
+                            loja.locaisDaLojaId.Add(lojaId);
+                        }
+                        // Built by hand, field by field. A new store field must be added here to
+                        // be stored.
+                        loja.assinante = Varejo;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;                     
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
+
+                        _lojaRepositorio.Adicionar(loja);
+                    }
+                    setLoja = setLoja + resultadoLoja.count;
+                } while (setLoja < resultadoLoja.total);
+            }
+            catch (Exception e)
+            {
+
+                e.ToString();
+            }
+
+            #endregion
+
+
+            #region Preco
+            try
+            {
+                // Same paging and resume rule as the sections above.
+                int setPreco = _precoRepositorio.PegarUltimoValor(Varejo);
+                PrecoResponse resultadoPreco = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoPreco = api2.ProdutoPreco(resultado.accessToken, setPreco).Result;
+
+                    foreach (var item in resultadoPreco.items)
+                    {
+                        Preco preco = _mapper.Map<Preco>(item);
+                        preco.assinante = Varejo;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
+                    }
+                    setPreco = setPreco + resultadoPreco.count;
+                } while (setPreco < resultadoPreco.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Genero
+            try 
+            { 
+                // Same paging and resume rule as the sections above.
+                int setGenero = _generoRepositorio.PegarUltimoValor(Varejo);
+                GeneroResponse resultadoGenero = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoGenero = api2.ProdutoGenero(resultado.accessToken, setGenero).Result;
+
+                    foreach (var item in resultadoGenero.items)
+                    {
+                        Genero generos = _mapper.Map<Genero>(item);
+                        generos.idVarejoFacil = item.id;
+                        generos.assinante = Varejo;
+                        _generoRepositorio.Adicionar(generos);
+                    }
+                    setGenero = setGenero + resultadoGenero.count;
+                } while (setGenero < resultadoGenero.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Custo
+            try 
+            { 
+                // Same paging and resume rule as the sections above.
+                int setCusto = _custoRepositorio.PegarUltimoValor(Varejo);
+                CustoResponse resultadoCusto = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoCusto = api2.ProdutoCusto(resultado.accessToken, setCusto).Result;
+
+                    foreach (var item in resultadoCusto.items)
+                    {
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = Varejo;
+                        _custoRepositorio.Adicionar(custo);
+                    }
+                    setCusto = setCusto + resultadoCusto.count;
+                } while (setCusto < resultadoCusto.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Produtos
+            try 
+            { 
+                // Same paging and resume rule as the sections above.
+                int setProduto = _produtoRepositorio.PegarUltimoValor(Varejo);
+                ProdutoResponse resultadoProduto = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoProduto = api2.ProdutoProduto(resultado.accessToken, setProduto).Result;
+
+                    foreach (var item in resultadoProduto.items)
+                    {
+                        // Built by hand. Every scalar field of `Produto` that should be stored
+                        // needs its own line here.
+                        Produto produto = new Produto();
+                        produto.assinante = Varejo;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
+
+                        // Each nested list is optional. A null list leaves the matching collection
+                        // on `produto` untouched.
+                        if (item.aplicacoesIds != null)
+                        {
+                            foreach (var item2 in item.aplicacoesIds)
+                            {
+                                AplicacoesIds aplicacoes = new AplicacoesIds();
+                                aplicacoes.aplicacoesIds = item2;
+                                produto.AplicacoesIds.Add(aplicacoes);
+                            }
+                        }
+
+                        if (item.caracteristicasIds != null)
+                        {
+                            foreach (var item3 in item.caracteristicasIds)
+                            {
+                                CaracteristicasIds caracteristicas = new CaracteristicasIds();
+                                caracteristicas.caracteristicasIds = item3;
+                                produto.caracteristicasIds.Add(caracteristicas);
+                            }
+                        }
+
+                        if (item.componentes != null)
+                        {
+                            foreach (var item4 in item.componentes)
+                            {
+                                Componente componente = _mapper.Map<Componente>(item4);
+                                // The remote component id moves to `ComponenteId`, and `id` is set
+                                // to null so the remote value does not become the local key.
+                                componente.ComponenteId =item4.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
+                            }
+                        }
+                        if (item.regimesDoProduto != null)
+                        {
+                            foreach (var item5 in item.regimesDoProduto)
+                            {
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(item5);      
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
+                            }
+                        }
+
+                        if (item.pautasDoProduto != null)
+                        {
+                            foreach (var item6 in item.pautasDoProduto)
+                            {
+                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(item6);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
+                            }
+                        }
+
+                        if (item.estoqueDoProduto != null)
+                        {
+                            foreach (var item7 in item.estoqueDoProduto)
+                            {
+                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(item7);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
+                            }
+                        }
+
+                        if (item.itensImpostosFederais != null)
+                        {
+                            foreach (var item8 in item.itensImpostosFederais)
+                            {
+                                ItemImpostoFederal ItemImposto = _mapper.Map<ItemImpostoFederal>(item8);
+                                // Same pattern as components: the remote id is kept in
+                                // `ItemImpostoFederalId`, and `id` is cleared.
+                                ItemImposto.ItemImpostoFederalId = item8.id;
+                                ItemImposto.id = null;
+                                produto.ItemImpostoFederal.Add(ItemImposto);
+                            }
+                        }
+
+
+                        _produtoRepositorio.Adicionar(produto);
+                    }
+                    setProduto = setProduto + resultadoProduto.count;
+                } while (setProduto < resultadoProduto.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Seção
+            try 
+            { 
+                // Sections, groups and subgroups share one try block. A failure in sections skips
+                // groups and subgroups too, because they are read from what the sections step
+                // stored.
+                int setSecao = _secaoRepositorio.PegarUltimoValor(Varejo);
+                SecaoResponse resultadoSecao = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoSecao = api2.ProdutoSecao(resultado.accessToken, setSecao).Result;
+
+                    foreach (var item in resultadoSecao.items)
+                    {
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = Varejo;
+                        // The remote id is stored as a string here, unlike the numeric ids in the
+                        // other sections. Grupo and SubGrupo use the same form.
+                        secao.idVarejoFacil = Convert.ToString(item.id);
+                        // Only added when `ValidarId` returns true for this id and subscriber, so
+                        // a section that is already stored is not added again on a rerun.
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil,secao.assinante))
+                        {
+                            _secaoRepositorio.Adicionar(secao);
+                        }
+                    }
+                    setSecao = setSecao + resultadoSecao.count;
+                } while (setSecao < resultadoSecao.total);
+
+            #region Grupo
+                // Must run after the section loop, because it iterates every stored section of
+                // this subscriber, including those added just above.
+                var ResultadoListaSecao = _secaoRepositorio.ObterTodos().Result
+                                         .Where(x => x.assinante == Varejo).ToList();
+                foreach (Secao secao in ResultadoListaSecao)
+                {
+                    // Groups are always fetched from offset 0 for every section. There is no
+                    // stored resume point, so reruns depend on `ValidarId` to avoid adding
+                    // duplicates.
+                    int setGrupo = 0;
+                    GrupoResponse resultadoGrupo = null;
+                    do
+                    {
+                        resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                        // Groups are requested per section, using the section's remote id.
+                        resultadoGrupo = api2.Grupo(resultado.accessToken, secao.idVarejoFacil, setGrupo).Result;
+                        foreach (var item in resultadoGrupo.items)
+                        {
+                            Grupo grupo = _mapper.Map<Grupo>(item);
+                            grupo.assinante = Varejo;
+                            grupo.idVarejoFacil = Convert.ToString(item.id);
+                            // The duplicate check covers the remote id, the subscriber and the
+                            // section.
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
+                            {
+                                _grupoRepositorio.Adicionar(grupo);
+                            }
+                        }
+                        setGrupo = setGrupo = setGrupo + resultadoGrupo.count;
+                    } while (setGrupo < resultadoGrupo.total);
+                }
+            #endregion
+
+            #region SubGrupo
+
+                // Runs after all groups are stored, because subgroups are requested per stored
+                // group.
+                var ResultadoListaGrupo = _grupoRepositorio.ObterTodos().Result
+                                         .Where(x => x.assinante == Varejo).ToList();
+                foreach (Grupo grupo in ResultadoListaGrupo)
+                {
+                    // Like groups, subgroups always start at offset 0. Repeats are filtered by
+                    // `ValidarId` on the remote id, the subscriber and the section.
+                    int subgrupo = 0;
+                    SubGrupoResponse resultadoSubGrupo = null;
+                    do
+                    {
+                        resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                        // A subgroup request needs both the group's remote id and its section id.
+                        // The section id is sent as a string.
+                        resultadoSubGrupo = api2.SubGrupo(resultado.accessToken, grupo.idVarejoFacil,Convert.ToString(grupo.secaoId), subgrupo).Result;
+                        foreach (var item in resultadoSubGrupo.items)
+                        {
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(item);
+                            subGrupo.assinante = Varejo;
+                            subGrupo.idVarejoFacil = Convert.ToString(item.id);
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
+                            {
+                                _subGrupoRepositorio.Adicionar(subGrupo);
+                            }
+                        }
+                        subgrupo = subgrupo + resultadoSubGrupo.count;
+                    } while (subgrupo < resultadoSubGrupo.total);
+                }
+
+                #endregion
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+            #endregion
+
+            #region Venda
+            try 
+            { 
+                // Same paging and resume rule, with pages of 250. This section must stay after the
+                // store section, because it reads stored stores to find each sale's CNPJ.
+                int setVenda = _vendaRepositorio.PegarUltimoValor(Varejo);
+                VendaResponse resultadoProduto = null;
+                do
+                {
+                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultadoProduto = api2.VendaCuponFiscal(resultado.accessToken, setVenda, 250).Result;
+
+                    foreach (var item in resultadoProduto.items)
+                    {
+                        // Built by hand. The item lines are mapped, and each one is tied back to
+                        // the sale through its remote id.
+                        Venda venda = new Venda();
+                        venda.assinante = Varejo;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
+                        // The store CNPJ comes from the stores already stored for this subscriber.
+                        // If the text returned cannot be parsed as a 64-bit integer, the
+                        // conversion throws and the rest of the sales import stops at the catch.
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, Varejo));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
+                        // The subscriber's CNPJ string is parsed to a number, and the same parse
+                        // rule applies: if it is not numeric, the conversion throws and the rest
+                        // of the sales import stops at the catch.
+                        venda.assinanteCNPJ = Convert.ToInt64(Varejo.cnpj);
+                        venda.assinante = Varejo;
+
+                        if (item.itensVenda != null)
+                        {
+                            foreach (var item1 in item.itensVenda)
+                            {
+                                ItemVenda ItemVenda = _mapper.Map<ItemVenda>(item1);
+                                // The remote item id goes to `ItemVendaId`, and the parent sale's
+                                // remote id is copied to `idVarejoFacilVenda`. The local `id` is
+                                // reset to zero.
+                                ItemVenda.ItemVendaId = item1.id;
+                                ItemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                ItemVenda.id = 0;
+                                venda.itensVenda.Add(ItemVenda);
+                            }
+                        }
+
+
+                        _vendaRepositorio.Adicionar(venda);
+
+
+                    }
+                    setVenda = setVenda + resultadoProduto.count;
+                } while (setVenda < resultadoProduto.total);
+            }
+            catch (Exception e)
+            {
+                e.ToString();
+            }
+
+            #endregion
+            // Always returns 200, even when sections failed, because every exception was caught
+            // and discarded above.
+            return Ok();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Options;
+
+namespace APICalsarex.Controllers.V1
+{
+    [ApiController]
+    public class ContaEmailVarejoFacilController : Controller
+    {
+        private const string REFRESHTOKEN = "RefreshToken";
+        private const string ACESSTOKEN = "AcessToken";
+        private const string ASSINANTECNPJ = "ASSINANTECNPJ";
+
+        public ContaEmailVarejoFacilController()
+        {
+
+        }
+    }
+}

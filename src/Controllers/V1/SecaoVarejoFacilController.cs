@@ -1,0 +1,38 @@
+using AutoMapper;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Options;
+using APICalsarex.Contratos.V1;
+using APICalsarex.Contratos.V1.Requests;
+using APICalsarex.Contratos.V1.Responses;
+using APICalsarex.Dominio.Contratos;
+using APICalsarex.Dominio.Entidades;
+
+namespace APICalsarex.Controllers.V1
+{
+    [ApiController]
+    public class SecaoVarejoFacilController : Controller
+    {
+        private const string REFRESHTOKEN = "RefreshToken";
+        private const string ACESSTOKEN = "AcessToken";
+        private const string ASSINANTECNPJ = "ASSINANTECNPJ";
+
+        private readonly IAssinanteRepositorio _assinanteRepositorio;
+        private readonly ISecaoRepositorio _secaoRepositorio;
+        private readonly IGrupoRepositorio _grupoRepositorio;
+        private readonly ISubGrupoRepositorio _subGrupoRepositorio;
+        private readonly ISetorRepositorio _setorRepositorio;
+        private readonly IMapper _mapper;
+
+        public SecaoVarejoFacilController(ISetorRepositorio setorRepositorio, ISubGrupoRepositorio subGrupoRepositorio, IGrupoRepositorio grupoRepositorio, ISecaoRepositorio secaoRepositorio, IAssinanteRepositorio assinanteRepositorio, IMapper mapper)
+        {
+            _assinanteRepositorio = assinanteRepositorio;
+            _subGrupoRepositorio = subGrupoRepositorio;
+            _grupoRepositorio = grupoRepositorio;
+            _setorRepositorio = setorRepositorio;
+            _secaoRepositorio = secaoRepositorio;
+            _mapper = mapper;
+        }
+    }
+}
