@@ -12,7 +12,7 @@ namespace APICalsarex.InterfaceConsumoVarejoFacil
     /// request relative to the client's base address and deserializes the response body into the
     /// declared type.
     /// </summary>
-    public interface IAPIVarejoFacil
+    public interface IAPI
     {
         /// <summary>
         /// The Usuario argument has no attribute, so Refit serializes it as the request body of
@@ -195,7 +195,7 @@ namespace APICalsarex.InterfaceConsumoChefWeb
     /// None of these methods takes an Authorization parameter, so no per-call header is added by
     /// this interface.
     /// </summary>
-    public interface IAPIChefWeb
+    public interface IAPI
     {
         /// <summary>
         /// The body is the serialized UsuarioChefWeb object.
