@@ -24,8 +24,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients are built on the same host. Login goes through the base path and every
             // data call goes through the /v1 path.
-            var api = RestService.For<IAPIVarejoFacil>("https://loja.example/api/");
-            var api1 = RestService.For<IAPIVarejoFacil>("https://loja.example/api/v1");
+            var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_SHOPPING_MACEIO_AL"]);
+            var api1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_SHOPPING_MACEIO_AL"] + "v1");
             // This first token is only a starting value. Every page request below logs in again
             // and replaces it, so a token that expires during a long run is renewed before the
             // next page.

@@ -23,9 +23,9 @@ namespace APICalsarex.Controllers.V1
         {
             // The login call goes to the base address and the data calls go to the /v1 address, so
             // both clients are needed.
-            var apiVarejoFacil = RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api");
+            var apiVarejoFacil = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PARQUE_SHOP_MACEIO_AL"]);
             var apiVarejoFacilv1 =
-                RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/v1");
+                RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PARQUE_SHOP_MACEIO_AL"] + "v1");
             AuthResponse token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
 
             // Stays null if anything in the block below throws. Every later step then passes null

@@ -21,8 +21,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients share one host. Authentication goes through the base address, and every
             // data call goes through the "v1" address.
-            var varejofacilOriginal = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>("https://cliente.varejofacil.example/api/");
-            var varejofacil = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>("https://cliente.varejofacil.example/api/v1");
+            var varejofacilOriginal = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"]);
+            var varejofacil = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"] + "v1");
             // This first token is never used for data. Each page below authenticates again and
             // overwrites "resposta" before its request.
             var resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");

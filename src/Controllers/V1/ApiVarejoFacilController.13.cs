@@ -19,8 +19,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Authentication and data calls use two clients because they sit on different base
             // paths.
-            var autenticacao = RestService.For<IAPIVarejoFacil>("https://loja.example/api/");
-            var API_VarejoFacil = RestService.For<IAPIVarejoFacil>("https://loja.example/api/v1");
+            var autenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RECIFE_PE"]);
+            var API_VarejoFacil = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RECIFE_PE"] + "v1");
 
             // This first token is replaced before each page below; the subscriber call itself is
             // sent without it.

@@ -1,4 +1,3 @@
-using APICalsarex.Negocio;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using APICalsarex.Helpers;
@@ -6,7 +5,6 @@ using Refit;
 using System;
 using System.Linq;
 using APICalsarex.Contratos.V1.Requests;
-using APICalsarex.Contratos.V1.Responses.Brws;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.InterfaceConsumoVarejoFacil;
@@ -19,9 +17,9 @@ namespace APICalsarex.Controllers.V1
         [Route("api/APIVarejoFacilSHOPPING_PAULISTA_PE")]
         public ActionResult APIVarejoFacilSHOPPING_PAULISTA_PE()
         {
-            var autoVarejo = RestService.For<IAPIVarejoFacil>("https://lojaexemplo.varejofacil.example/api/");
+            var autoVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"]);
 
-            var moniVarejo = RestService.For<IAPIVarejoFacil>("https://lojaexemplo.varejofacil.example/api/v1");
+            var moniVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"] + "v1");
 
             AuthResponse token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
 

@@ -25,8 +25,8 @@ namespace APICalsarex.Controllers.V1
         [HttpGet(template: "api/APIVarejoFacilSHOPPING_TORVARO_PE")]
         public ActionResult APIVarejoFacilSHOPPING_TORVARO_PE()
         {
-            var gerenciadorAutenticacao = RestService.For<IAPIVarejoFacil>("https://erp-loja.example/api/");
-            var gerenciadorDados = RestService.For<IAPIVarejoFacil>("https://erp-loja.example/api/v1");
+            var gerenciadorAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_TORVARO_PE"]);
+            var gerenciadorDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_TORVARO_PE"] + "v1");
             // This first token is used by no section. Every paged section asks for a new token
             // before each page request.
             var result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

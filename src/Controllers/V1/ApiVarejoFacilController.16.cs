@@ -30,8 +30,8 @@ namespace APICalsarex.Controllers.V1
         {
             // The token request goes to the base path, while the data requests use the v1 client
             // below. The two clients differ only in their base address.
-            IAPIVarejoFacil varejoFacilModeloApi = Refit.RestService.For<IAPIVarejoFacil>("https://cliente.example/api/");
-            IAPIVarejoFacil varejoFacilModeloApiV1 = Refit.RestService.For<IAPIVarejoFacil>("https://cliente.example/api/v1");
+            IAPIVarejoFacil varejoFacilModeloApi = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"]);
+            IAPIVarejoFacil varejoFacilModeloApiV1 = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"] + "v1");
             // This first token is replaced before every page request. The assignment is kept so
             // the variable is definitely set.
             var auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");

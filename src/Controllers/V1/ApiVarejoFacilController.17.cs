@@ -25,8 +25,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients on the same host. The unversioned base is used only for authentication,
             // and every data call goes through the "/v1" client.
-            var gitHubApi = RestService.For<IAPIVarejoFacil>("https://loja.example/api/");
-            var gitHubApiVersion = RestService.For<IAPIVarejoFacil>("https://loja.example/api/v1");
+            var gitHubApi = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"]);
+            var gitHubApiVersion = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"] + "v1");
             // This first token is never used for data. Every paging loop below signs in again
             // before each request.
             var variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

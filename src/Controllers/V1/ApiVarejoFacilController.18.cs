@@ -19,8 +19,8 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilTALDEMEX_CAMPINA_GRANDE_PB")]
         public ActionResult APIVarejoFacilTALDEMEX_CAMPINA_GRANDE_PB()
         {
-            var apiVarejoFacilHelper = Refit.RestService.For<IAPIVarejoFacil>("https://cliente.varejofacil.example/api/");
-            var apiVarejoFacil = Refit.RestService.For<IAPIVarejoFacil>("https://cliente.varejofacil.example/api/v1");
+            var apiVarejoFacilHelper = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"]);
+            var apiVarejoFacil = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"] + "v1");
             var auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
             Assinante assinante = null;
             try

@@ -24,8 +24,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients for one host. The one without "v1" is used only to authenticate, and
             // every data call goes through the "v1" client.
-            var API_VAREJO_FACIL = RestService.For<IAPIVarejoFacil>("https://loja-cliente.example/api/");
-            var API_VAREJO_FACIL_v1 = RestService.For<IAPIVarejoFacil>("https://loja-cliente.example/api/v1");
+            var API_VAREJO_FACIL = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"]);
+            var API_VAREJO_FACIL_v1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"] + "v1");
             // This token is never used for a data call, because every page loop signs in again
             // before each request.
             var responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

@@ -23,8 +23,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients are built: this one, on the base path, is used only for authentication,
             // while the one below, whose base address ends in "/v1", serves every data call.
-            var clienteAPIVarejoFacil = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>("https://loja-cliente.example/api/");
-            var clienteAPIVarejoFacilSemVersao = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>("https://loja-cliente.example/api/v1");
+            var clienteAPIVarejoFacil = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"]);
+            var clienteAPIVarejoFacilSemVersao = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"] + "v1");
             // This first token is never read: every paging loop below authenticates again before
             // its own request.
             var auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

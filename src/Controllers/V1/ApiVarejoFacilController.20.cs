@@ -10,7 +10,6 @@ using Refit;
 using APICalsarex.Contratos.V1;
 using APICalsarex.Helpers;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Dominio.Enums.VarejoFacil;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -22,9 +21,9 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients share one host. This one, at the API root, is used only for
             // authentication; the second adds the "v1" segment and serves every data feed.
-            var ClientAPIVarejoFacil = RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/");
+            var ClientAPIVarejoFacil = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:NATAL_SHOPPING_RN"]);
 
-            var ClientAPIVarejoFacil2 = RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/v1");
+            var ClientAPIVarejoFacil2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:NATAL_SHOPPING_RN"] + "v1");
 
 
             // This token is never used for the subscriber call below. Every feed further down

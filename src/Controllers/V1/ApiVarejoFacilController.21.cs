@@ -26,10 +26,10 @@ namespace APICalsarex.Controllers.V1
         {
             // Base address without the version segment, used only for the authentication call;
             // every data request goes through apiCall below, which targets the v1 path.
-            var apiCall1 = Refit.RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/");
+            var apiCall1 = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"]);
 
             // Client for all data endpoints; requests built from it are relative to the v1 path.
-            var apiCall = Refit.RestService.For<IAPIVarejoFacil>("https://loja-exemplo.example/api/v1");
+            var apiCall = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"] + "v1");
 
             //EndPoint com auntenticação, evitar chamada em varias ações. 
             AuthResponse Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

@@ -3,7 +3,6 @@ using APICalsarex.InterfaceConsumoVarejoFacil;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 using AutoMapper;
-using APICalsarex.Dominio.Repositorio;
 using APICalsarex.Repositorio;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,8 +21,8 @@ namespace APICalsarex.Controllers.V1
         {
             // The data client's base includes the version segment and the auth client's does not,
             // so each route is resolved against a different root.
-            IAPIVarejoFacil varejoFacilUrl = RestService.For<IAPIVarejoFacil>(baseUrl: "https://cliente.varejofacil.example/api/");
-            IAPIVarejoFacil varejoFacilUrlApi = RestService.For<IAPIVarejoFacil>(baseUrl: "https://cliente.varejofacil.example/api/v1");
+            IAPIVarejoFacil varejoFacilUrl = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"]);
+            IAPIVarejoFacil varejoFacilUrlApi = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"] + "v1");
             // This token is replaced before every page request below; each later call takes a new
             // token right before it is used.
             APICalsarex.Contratos.V1.VarejoFacilResponses.AuthResponse auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

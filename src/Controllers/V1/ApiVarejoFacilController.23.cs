@@ -26,8 +26,8 @@ namespace APICalsarex.Controllers.V1
         {
             // The sign-in client and the data client use different base paths. Token requests go
             // through the first one and every data request through the second.
-            IAPIVarejoFacil autenticacao = RestService.For<IAPIVarejoFacil>("https://store-host.example/api/");
-            IAPIVarejoFacil chamadaAPI = RestService.For<IAPIVarejoFacil>("https://store-host.example/api/v1");
+            IAPIVarejoFacil autenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:JOQUEI_CE"]);
+            IAPIVarejoFacil chamadaAPI = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:JOQUEI_CE"] + "v1");
 
             // This token is never read before each loop below fetches a fresh one. A failure here,
             // though, is outside any try block and ends the whole request before any import runs.

@@ -23,10 +23,10 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilIMPERATRIZ_SHOPPING_MA")]
         public ActionResult APIVarejoFacilIMPERATRIZ_SHOPPING_MA()
         {
-            IAPIVarejoFacil api = RestService.For<IAPIVarejoFacil>("https://cliente-exemplo.example/api/");
+            IAPIVarejoFacil api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:IMPERATRIZ_SHOPPING_MA"]);
 
             IAPIVarejoFacil api2 =
-                RestService.For<IAPIVarejoFacil>("https://cliente-exemplo.example/api/v1");
+                RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:IMPERATRIZ_SHOPPING_MA"] + "v1");
 
             // This first token is never used, because every page below requests a fresh one before
             // its own call.

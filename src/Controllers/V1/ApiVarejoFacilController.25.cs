@@ -3,9 +3,7 @@ using System.Linq;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using Microsoft.AspNetCore.Mvc;
-using Newtonsoft.Json.Linq;
 using APICalsarex.Contratos.V1.Responses;
-using APICalsarex.Contratos.V1.Resquests;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Contratos;
 using Contracts = APICalsarex.Contratos;
@@ -27,8 +25,8 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients on the same host: the one without the version path is only used for
             // authentication, and the one ending in v1 serves every data request below.
-            var apiBase = Refit.RestService.For<IAPIVarejoFacil>("https://cliente-demo.example/api/");
-            var api = Refit.RestService.For<IAPIVarejoFacil>("https://cliente-demo.example/api/v1");
+            var apiBase = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_NORTE_SAO_LUIS_MA"]);
+            var api = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_NORTE_SAO_LUIS_MA"] + "v1");
 
             // This token is used only for the subscriber request. Every paged request below
             // fetches a new token right before it, so a long run does not depend on this one

@@ -1,16 +1,11 @@
 using System;
 using System.Linq;
 using APICalsarex.Contratos.V1;
-using APICalsarex.Contratos.V1.FiadosResponse;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Dominio.Servicos;
-using APICalsarex.Dominio.Util;
 using APICalsarex.Helpers;
-using APICalsarex.Helpers.Pagination;
-using APICalsarex.InterfaceConsumoFiados;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
@@ -31,8 +26,8 @@ namespace APICalsarex.Controllers.V1
            
             // Two clients share one interface: the base address is used for authentication and the
             // /v1 address for all data calls.
-            var ApiVarejo = RestService.For<IAPIVarejoFacil>("https://tenant.varejofacil.example/api/");
-            var ApiVarejoV1 = RestService.For<IAPIVarejoFacil>("https://tenant.varejofacil.example/api/v1");
+            var ApiVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_POTY_PI"]);
+            var ApiVarejoV1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_POTY_PI"] + "v1");
             
             var variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
           

@@ -45,7 +45,7 @@ namespace APICalsarex.Controllers.V1
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
                     Senha = "SENHA",
-                    UrlBase = "https://chefweb.bematech.com.br/chefwebapi/api/",
+                    UrlBase = _configuration["ChefWeb:UrlBase"],
                     Usuario = "integrador"
                 };
 
@@ -220,7 +220,7 @@ namespace APICalsarex.Controllers.V1
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
                     Senha = "SENHA",
-                    UrlBase = "https://chefweb.bematech.com.br/chefwebapi/api/",
+                    UrlBase = _configuration["ChefWeb:UrlBase"],
                     Usuario = "integrador"
                 };
 
@@ -381,7 +381,7 @@ namespace APICalsarex.Controllers.V1
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
                     Senha = "SENHA",
-                    UrlBase = "https://chefweb.bematech.com.br/chefwebapi/api/",
+                    UrlBase = _configuration["ChefWeb:UrlBase"],
                     Usuario = "integrador"
                 };
 
@@ -541,7 +541,7 @@ namespace APICalsarex.Controllers.V1
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
                     Senha = "SENHA",
-                    UrlBase = "https://chefweb.bematech.com.br/chefwebapi/api/",
+                    UrlBase = _configuration["ChefWeb:UrlBase"],
                     Usuario = "integrador"
                 };
 

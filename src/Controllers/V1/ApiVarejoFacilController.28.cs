@@ -12,19 +12,14 @@ using APICalsarex.Dominio.ObjetoDeValor.ConfigurationChefWeb;
 
 namespace APICalsarex.Controllers.V1
 {
-    [ApiController]
-    public class ApiVarejoFacilController : Controller
+    public partial class ApiVarejoFacilController : Controller
     {
-        private readonly IMapper _mapper;
-        private readonly IVendaChefWebRepositorio _vendachefwebRepositorio;
-        private readonly IFechamentoChefWebRepositorio _fechamentochefwebRepositorio;
-
         [HttpGet("api/CapaVenda/ListPorDataIntegracaoChefWeb/BELAVISTA")]
         public ActionResult VendaBELAVISTA()
         {
             try
             {
-                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = "http://chefweb.bematech.com.br/chefwebapi/api/", Usuario = "integrador" };
+                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
                 DateTime diae = _vendachefwebRepositorio.BuscarUltimaData("SAL E BRASA HORTO BELA VISTA");
                 DateTime datainicial = diae;
                 DateTime datafinal = datainicial.AddDays(1);
@@ -124,7 +119,7 @@ namespace APICalsarex.Controllers.V1
         {
             try
             {
-                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = "http://chefweb.bematech.com.br/chefwebapi/api/", Usuario = "integrador" };
+                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
                 DateTime diae = _vendachefwebRepositorio.BuscarUltimaData("SAL E BRASA MANAIRA");
                 DateTime datainicial = diae;
                 DateTime datafinal = datainicial.AddDays(1);
@@ -224,7 +219,7 @@ namespace APICalsarex.Controllers.V1
         {
             try
             {
-                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = "http://chefweb.bematech.com.br/chefwebapi/api/", Usuario = "integrador" };
+                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
                 DateTime dataeFechamento = _fechamentochefwebRepositorio.BuscarUltimaData();
                 DateTime datainicial = dataeFechamento;
                 DateTime datafinal = datainicial.AddDays(30);

@@ -24,8 +24,8 @@ namespace APICalsarex.Controllers.V1
         public ActionResult APIVarejoFacilEXTRA_PARALELA()
         {
 
-            IAPIVarejoFacil client = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/");
-            IAPIVarejoFacil client2 = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/v1");
+            IAPIVarejoFacil client = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"]);
+            IAPIVarejoFacil client2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"] + "v1");
 
 
             AuthResponse x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");

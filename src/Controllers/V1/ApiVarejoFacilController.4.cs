@@ -2,15 +2,12 @@ using System;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Contratos;
-using APICalsarex.Dominio.DTOs;
-using APICalsarex.Dominio.Entidades.BlueCard;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using APICalsarex.Repositorio;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Redis;
 using Refit;
 
 namespace APICalsarex.Controllers.V1
@@ -21,8 +18,8 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilSHOPPING_BELA_VISTA")]
         public ActionResult APIVarejoFacilSHOPPING_BELA_VISTA()
         {
-            var api = RestService.For<IAPIVarejoFacil>("https://cliente-exemplo.varejofacil.example/api/");
-            var api1 = RestService.For<IAPIVarejoFacil>("https://cliente-exemplo.varejofacil.example/api/v1");
+            var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"]);
+            var api1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"] + "v1");
             var authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
 
 

@@ -1,20 +1,17 @@
 using System;
 using System.Linq;
 using APICalsarex.Contratos.V1;
-using APICalsarex.Contratos.V1.Request;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using APICalsarex.Repositorio;
-using APICalsarex.Services;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
-using Microsoft.IdentityModel.Tokens;
 using Refit;
 
 namespace APICalsarex.Controllers.V1
@@ -32,8 +29,8 @@ namespace APICalsarex.Controllers.V1
             
             // Two clients on the same host. `api` is used only for sign-in and `api2` for every
             // data call, because their base paths differ.
-            var api = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/");
-            var api2 = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/v1");
+            var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"]);
+            var api2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"] + "v1");
 
             // This first token is never used for a data call. Every page below signs in again
             // before it makes its request.

@@ -18,8 +18,8 @@ namespace APICalsarex.Controllers.V1
             [HttpGet("api/APIVarejoFacilSHOPPING_PARALELA")]
             public ActionResult APIVarejoFacilSHOPPING_PARALELA()
             {
-                var apiClient = RestService.For<IAPIVarejoFacil>("https://loja.example/api/");
-                var apiClient2 = RestService.For<IAPIVarejoFacil>("https://loja.example/api/v1");
+                var apiClient = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"]);
+                var apiClient2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"] + "v1");
                 var para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
 
                

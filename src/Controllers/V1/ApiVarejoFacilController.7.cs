@@ -4,18 +4,13 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using APICalsarex.Contratos.V1;
-using APICalsarex.Contratos.V1.Request;
 using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Controllers.V1Mapper;
 using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades;
-using APICalsarex.Dominio.Entidades.Concursos;
-using APICalsarex.Dominio.Entidades.Telesena;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Filters;
 using APICalsarex.Helpers;
-using APICalsarex.InterfaceConsumoPrincipalSorteSoma.TelesenaResponse;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
@@ -32,8 +27,8 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilSHOPPING_CENTER_LAPA")]
         public ActionResult APIVarejoFacilSHOPPING_CENTER_LAPA()
         {
-            var consumo = RestService.For<IAPIVarejoFacil>("https://loja01.erp.example/api/v1");
-            var consumoLogin = RestService.For<IAPIVarejoFacil>("https://loja01.erp.example/api/");
+            var consumo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_CENTER_LAPA"] + "v1");
+            var consumoLogin = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_CENTER_LAPA"]);
             
 
             var login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");

@@ -1,19 +1,12 @@
 using System;
 using System.Linq;
-using APICalsarex.Clients;
-using APICalsarex.Contratos.Common;
-using APICalsarex.Contratos.Requests.V1;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Services.Varejo_Facil;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Dominio.Entidades.VarejoFacil.Denormalizados;
-using APICalsarex.Dominio.Entidades.VarejoFacil.ValueObjects; 
 using APICalsarex.Repositorio.Repositorios.VarejoFacil; 
 using Microsoft.AspNetCore.Mvc;
-using Newtonsoft.Json;
 using Refit; 
 using APICalsarex.Dominio.Contratos;
 using AutoMapper;
@@ -33,9 +26,9 @@ namespace APICalsarex.Controllers.V1
 		{
 			// This client uses the base address and is used only to sign in. All data requests go
 			// through the v1 client below.
-			var varejoApi = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/");
+			var varejoApi = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:DORTEZA_JD_SE"]);
 
-			var varejoApiMes = RestService.For<IAPIVarejoFacil>("https://cliente.example/api/v1");
+			var varejoApiMes = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:DORTEZA_JD_SE"] + "v1");
 
 			// This first token is replaced before every request below, so it only matters if no
 			// section runs.

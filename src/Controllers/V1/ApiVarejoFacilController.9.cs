@@ -9,7 +9,6 @@ using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Refit;
-using Swashbuckle.AspNetCore.Swagger;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -22,8 +21,8 @@ namespace APICalsarex.Controllers.V1
             // for authentication. Client b is rooted at the v1 path and is used for every data
             // call. Keep each call on its own client, or the relative routes resolve against the
             // wrong root.
-            var a = RestService.For<IAPIVarejoFacil>("https://loja.example/api/");
-            var b = RestService.For<IAPIVarejoFacil>("https://loja.example/api/v1");
+            var a = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"]);
+            var b = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"] + "v1");
             // This first token is only used implicitly. The subscriber call takes no token, and
             // every paged block below authenticates again before each request.
             AuthResponse authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");

@@ -1,6 +1,7 @@
 using APICalsarex.Dominio.Contratos;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Configuration;
 using System;
 
 namespace APICalsarex.Controllers.V1
@@ -27,6 +28,7 @@ namespace APICalsarex.Controllers.V1
         private readonly ISetorRepositorio _setorRepositorio;
         private readonly IVendaChefWebRepositorio _vendachefwebRepositorio;
         private readonly IFechamentoChefWebRepositorio _fechamentochefwebRepositorio;
+        private readonly IConfiguration _configuration;
         public ApiVarejoFacilController(IVendaChefWebRepositorio vendachefwebRepositorio, IFechamentoChefWebRepositorio fechamentochefwebRepositorio, IVendaRepositorio vendaRepositorio,
                                         ISetorRepositorio setorRepositorio,
                                          ISubGrupoRepositorio subGrupoRepositorio,
@@ -43,7 +45,8 @@ namespace APICalsarex.Controllers.V1
                                          IDevolucaoRepositorio devolucaoRepositorio,
                                          ICategoriaFinanceiraRepositorio financeiroCategoria,
                                          IAssinanteRepositorio assinanteRepositorio,
-                                         IMapper mapper)
+                                         IMapper mapper,
+                                         IConfiguration configuration)
         {
             _vendachefwebRepositorio = vendachefwebRepositorio;
             _fechamentochefwebRepositorio = fechamentochefwebRepositorio;
@@ -64,6 +67,7 @@ namespace APICalsarex.Controllers.V1
             _secaoRepositorio = secaoRepositorio;
             _vendaRepositorio = vendaRepositorio;
             _mapper = mapper;
+            _configuration = configuration;
         } 
 
         [HttpGet("api/GERAL")]
@@ -74,20 +78,20 @@ namespace APICalsarex.Controllers.V1
                 while (true)
                 {
                     APIVarejoFacilPARQUE_SHOP_MACEIO_AL();
-                    APIVarejoFacilSALVADOR_SHOPPING();
+                    APIVarejoFacilMELVORIO();
                     APIVarejoFacilSHOPPING_PARALELA();
                     APIVarejoFacilSHOPPING_CENTER_LAPA();
-                    APIVarejoFacilRANCHO_DO_CUPIM_JD_SE();
+                    APIVarejoFacilDORTEZA_JD_SE();
                     APIVarejoFacilSHOPPING_RIO_MAR_SE();
                     APIVarejoFacilPATIO_SHOPPING_MACEIO_AL();
                     APIVarejoFacilSHOPPING_GUARARAPES_PE();
                     APIVarejoFacilSHOPPING_RECIFE_PE();
                     APIVarejoFacilSHOPPING_PAULISTA_PE();
-                    APIVarejoFacilSHOPPING_COSTA_DOURADA_PE();
-                    APIVarejoFacilSHOPPING_PATTEO_OLINDA_PE();
-                    APIVarejoFacilSHOPPING_CARPINA_PE();
-                    APIVarejoFacilPARTAGE_CAMPINA_GRANDE_PB();
-                    APIVarejoFacilPATIO_ALTIPLANO_SHOPPING_PB();
+                    APIVarejoFacilSHOPPING_TORVARO_PE();
+                    APIVarejoFacilSHOPPING_FENVITEC_OLINDA_PE();
+                    APIVarejoFacilSHOPPING_LORVALOR_PE();
+                    APIVarejoFacilTALDEMEX_CAMPINA_GRANDE_PB();
+                    APIVarejoFacilSYREVEX_SHOPPING_PB();
                     APIVarejoFacilNATAL_SHOPPING_RN();
                     APIVarejoFacilSHOPPING_RIO_MAR_CE();
                     APIVarejoFacilOFF_OUTLET_CE();

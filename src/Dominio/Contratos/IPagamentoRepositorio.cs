@@ -1,0 +1,9 @@
+using APICalsarex.Dominio.Entidades.VarejoFacil;
+
+namespace APICalsarex.Dominio.Contratos
+{
+    public interface IPagamentoRepositorio : IRepositorioPadrao<Pagamento>
+    {
+        int PegarUltimoValor(Assinante assinante);
+    }
+}

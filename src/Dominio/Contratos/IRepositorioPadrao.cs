@@ -1,0 +1,7 @@
+namespace APICalsarex.Dominio.Contratos
+{
+    public interface IRepositorioPadrao<TEntidade> where TEntidade : class
+    {
+        void Adicionar(TEntidade entidade);
+    }
+}

@@ -1,0 +1,6 @@
+namespace APICalsarex.Dominio.Contratos
+{
+    public interface ISetorRepositorio
+    {
+    }
+}

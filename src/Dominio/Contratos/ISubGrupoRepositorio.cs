@@ -1,0 +1,9 @@
+using APICalsarex.Dominio.Entidades.VarejoFacil;
+
+namespace APICalsarex.Dominio.Contratos
+{
+    public interface ISubGrupoRepositorio : IRepositorioPadrao<SubGrupo>
+    {
+        bool ValidarId(string idVarejoFacil, Assinante assinante, int secaoId);
+    }
+}

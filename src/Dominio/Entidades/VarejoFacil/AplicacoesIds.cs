@@ -1,0 +1,7 @@
+namespace APICalsarex.Dominio.Entidades.VarejoFacil
+{
+    public class AplicacoesIds
+    {
+        public int aplicacoesIds { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace APICalsarex.Dominio.Entidades.VarejoFacil
+{
+    public class CaracteristicasIds
+    {
+        public int caracteristicasIds { get; set; }
+    }
+}

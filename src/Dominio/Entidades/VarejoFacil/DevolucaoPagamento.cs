@@ -1,0 +1,7 @@
+namespace APICalsarex.Dominio.Entidades.VarejoFacil
+{
+    public class DevolucaoPagamento
+    {
+        public int IdDevolucao { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace APICalsarex.Dominio.Entidades.VarejoFacil
+{
+    public class LocaisDaLojaId
+    {
+        public int idLoja { get; set; }
+    }
+}

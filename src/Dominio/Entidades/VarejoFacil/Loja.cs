@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using APICalsarex.Dominio.Enumerados;
+
+namespace APICalsarex.Dominio.Entidades.VarejoFacil
+{
+    public class Loja
+    {
+        public string idExterno { get; set; }
+        public PerfilFiscalEnum perfilFiscal { get; set; }
+        public string ramoAtuacaoId { get; set; }
+        public AgenteValidacaoEnum agenteValidacao { get; set; }
+        public ConciliadoraEnum conciliadora { get; set; }
+        public int regimeEstadualTributarioId { get; set; }
+        public int contaDeEmailId { get; set; }
+        public string codReceitaICMS { get; set; }
+        public string codReceitaICMSST { get; set; }
+        public string codReceitaPIS { get; set; }
+        public string codReceitaCOFINS { get; set; }
+        public string codRecolherICMSST { get; set; }
+        public int crt { get; set; }
+        public int precoAplicado { get; set; }
+        public int meses { get; set; }
+        public int porta { get; set; }
+        public string tokenNetpoints { get; set; }
+        public string mix { get; set; }
+        public bool matriz { get; set; }
+        public bool controlaValidade { get; set; }
+        public string sigla { get; set; }
+        public string hashMd5DoSysPDV { get; set; }
+        public string chaveDoServer { get; set; }
+        public string versaoDoServer { get; set; }
+        public string versaoDoPDV { get; set; }
+        public VersaoNFeEnum versaoNFe { get; set; }
+        public string regimeFederal { get; set; }
+        public string regimeEstadual { get; set; }
+        public string regimeMunicipal { get; set; }
+        public string especializacaoSimplesNacional { get; set; }
+        public string ip { get; set; }
+        public string tokenBRWS { get; set; }
+        public bool entradaDeNotaPorAtendimentoDePedido { get; set; }
+        public bool controlaCartao { get; set; }
+        public bool entradaDeNotaPorConferenciaDeMercadoria { get; set; }
+        public bool entradaDeNotaPorRecepcao { get; set; }
+        public bool ativo { get; set; }
+        public bool ecommerce { get; set; }
+        public bool validarIcms { get; set; }
+        public bool validarPisCofins { get; set; }
+        public bool integracaoRmsAtiva { get; set; }
+        public double faturamedoInicial { get; set; }
+        public double metroQuadrado { get; set; }
+        public double faixaInicial { get; set; }
+        public double faixaFinal { get; set; }
+        public double irpj { get; set; }
+        public double csll { get; set; }
+        public double cofins { get; set; }
+        public double pis { get; set; }
+        public double cpp { get; set; }
+        public double icms { get; set; }
+        public double ipi { get; set; }
+        public double iss { get; set; }
+        public double aliquotaTotal { get; set; }
+        public int categoriaFinanceiraDeJurosPagosId { get; set; }
+        public int categoriaFinanceiraDeMultasPagasId { get; set; }
+        public int categoriaFinanceiraDeEstornosDePagamentoId { get; set; }
+        public int categoriaFinanceiraDeJurosRecebidosId { get; set; }
+        public int categoriaFinanceiraDeMultasRecebidasId { get; set; }
+        public int categoriaFinanceiraDeDescontosConcedidosId { get; set; }
+        public int categoriaFinanceiraDeEstornosDeRecebimentoId { get; set; }
+        public int categoriaFinanceiraDeAcrescimosEmComprasId { get; set; }
+        public int categoriaFinanceiraDeAcrescimosEmVendasId { get; set; }
+        public int categoriaFinanceiraDePagamentosId { get; set; }
+        public int categoriaFinanceiraDeRecebimentosId { get; set; }
+        public int categoriaFinanceiraDeQuebraId { get; set; }
+        public int categoriaFinanceiraDeSobraId { get; set; }
+        public string numeroDoDocumento { get; set; }
+        public string numeroDeIdentificacao { get; set; }
+        public string orgaoExpedidor { get; set; }
+        public string cei { get; set; }
+        public string inscricaoMunicipal { get; set; }
+        public string nome { get; set; }
+        public string fantasia { get; set; }
+        public string telefone1 { get; set; }
+        public string telefone2 { get; set; }
+        public string fax { get; set; }
+        public string email { get; set; }
+        public string homePage { get; set; }
+        public string redeSocial { get; set; }
+        public string twitter { get; set; }
+        public string comunicadorDeMensagensInstantaneas { get; set; }
+        public string suframa { get; set; }
+        public TipoPessoaEnum tipo { get; set; }
+        public TipoContribuinteEnum tipoContribuinte { get; set; }
+        public int holdingId { get; set; }
+        public string cep { get; set; }
+        public string uf { get; set; }
+        public int codigoPais { get; set; }
+        public string logradouro { get; set; }
+        public string numero { get; set; }
+        public string bairro { get; set; }
+        public string complemento { get; set; }
+        public string pontoReferencia { get; set; }
+        public int codigoIbge { get; set; }
+        public string descricaoMunicipio { get; set; }
+        public string atividadeEconomicaEnum { get; set; }
+        public string idVarejoFacil { get; set; }
+        public Assinante assinante { get; set; }
+        public ICollection<LocaisDaLojaId> locaisDaLojaId { get; set; } = new List<LocaisDaLojaId>();
+    }
+}

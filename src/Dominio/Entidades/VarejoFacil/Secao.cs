@@ -1,0 +1,12 @@
+namespace APICalsarex.Dominio.Entidades.VarejoFacil
+{
+    public class Secao
+    {
+        public int id { get; set; }
+        public string itemSecaoId { get; set; }
+        public string idExterno { get; set; }
+        public string descricao { get; set; }
+        public string idVarejoFacil { get; set; }
+        public Assinante assinante { get; set; }
+    }
+}
