@@ -209,7 +209,7 @@ namespace APICalsarex.InterfaceConsumoVarejoFacil
         /// match the hierarchy the server holds.
         /// </summary>
         [Get("/produto/secoes/{secaoId}/grupos/{grupoId}/subgrupos?start={start}")]
-        Task<SubGrupoResponse> SubGrupo([Query(CollectionFormat.Multi)] [Header("Authorization ")] string Authorization, [AliasAs("secaoId")] string secaoId, [AliasAs("grupoId")] string grupoId, [AliasAs("start")] int start = 0);
+        Task<SubGrupoResponse> SubGrupo([Query(CollectionFormat.Multi)] [Header("Authorization ")] string Authorization, [AliasAs("grupoId")] string grupoId, [AliasAs("secaoId")] string secaoId, [AliasAs("start")] int start = 0);
 
         #endregion
         #region venda

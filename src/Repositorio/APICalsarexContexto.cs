@@ -41,7 +41,8 @@ namespace APICalsarex.Repositorio
             modelBuilder.Entity<Componente>().HasKey(x => x.id);
             modelBuilder.Entity<ItemImpostoFederal>().HasKey(x => x.id);
             modelBuilder.Entity<ItemVenda>().HasKey(x => x.id);
-            // ItemRecebimento already has a recebimentoId of the remote service's.
+            // The remote service's produtoId and recebimentoId of these two are no links to their parents.
+            modelBuilder.Entity<Produto>().HasMany(x => x.Componentes).WithOne().HasForeignKey("ProdutoChave");
             modelBuilder.Entity<Recebimento>().HasMany(x => x.itensRecebimento).WithOne().HasForeignKey("RecebimentoChave");
             var comChaveDoImportador = new[] { typeof(Recebimento), typeof(FinalizacaoPagamento), typeof(FinalizacaoRecebimento),
                 typeof(ItemRecebimento), typeof(Componente), typeof(ItemImpostoFederal), typeof(ItemVenda) };

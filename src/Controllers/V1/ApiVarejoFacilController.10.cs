@@ -222,9 +222,9 @@ namespace APICalsarex.Controllers.V1
                             foreach(var finalizacao in item.finalizacoes)
                             {
                                 var finalizacoes = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
-                                // The remote id is stored in finalizadoraId, and id is reset to 0
+                                // The remote id is stored in FinalizacaoRecebimentoId, and id is reset to 0
                                 // for the database to assign.
-                                finalizacoes.finalizadoraId = finalizacao.id;
+                                finalizacoes.FinalizacaoRecebimentoId = finalizacao.id;
                                 finalizacoes.id = 0;
                                 recebimento.finalizacoes.Add(finalizacoes);
                             }
@@ -310,12 +310,12 @@ namespace APICalsarex.Controllers.V1
                         loja.bairro = item.bairro;
                         loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -240,9 +240,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var itemfina in item.finalizacoes)
                             {
                                 var finalizacao = _mapper.Map<FinalizacaoRecebimento>(itemfina);
-                                // The remote id goes into finalizadoraId and the local key is set
+                                // The remote id goes into FinalizacaoRecebimentoId and the local key is set
                                 // to 0, so the database generates the key for each new row.
-                                finalizacao.finalizadoraId = itemfina.id;
+                                finalizacao.FinalizacaoRecebimentoId = itemfina.id;
                                 finalizacao.id = 0;
                                 rebimento.finalizacoes.Add(finalizacao);
                             }
@@ -332,13 +332,13 @@ namespace APICalsarex.Controllers.V1
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
                         // Each target field takes the source field written on its line, even where
                         // the two names differ.
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId =
                             item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -257,9 +257,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var a in item.finalizacoes)
                             {
                                 var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(a);
-                                // The remote finalization id is stored as finalizadoraId before
+                                // The remote finalization id is stored as FinalizacaoRecebimentoId before
                                 // the local key is zeroed.
-                                registro.finalizadoraId = a.id;
+                                registro.FinalizacaoRecebimentoId = a.id;
                                 // Zeroed so Entity Framework generates the key for each
                                 // finalization row.
                                 registro.id = 0;
@@ -355,12 +355,12 @@ namespace APICalsarex.Controllers.V1
                         loja.bairro = item.bairro;
                         loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

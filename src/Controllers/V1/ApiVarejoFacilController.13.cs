@@ -242,9 +242,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var item1 in item.finalizacoes)
                             {
                                 var itensMap = _mapper.Map<FinalizacaoRecebimento>(item1);
-                                // The remote finalization id is stored as finalizadoraId and id is
+                                // The remote finalization id is stored as FinalizacaoRecebimentoId and id is
                                 // reset to 0 so the database generates the key.
-                                itensMap.finalizadoraId = item1.id;
+                                itensMap.FinalizacaoRecebimentoId = item1.id;
                                 itensMap.id = 0;
                                 verify.finalizacoes.Add(itensMap);
                             }
@@ -335,16 +335,12 @@ namespace APICalsarex.Controllers.V1
                         verify.bairro = item.bairro;
                         verify.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         verify.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        // The granted-discount column is filled from the received-discount field
-                        // of the response.
-                        verify.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        verify.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         verify.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         verify.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         verify.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         verify.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        // The paid-fines column is filled from the received-fines field of the
-                        // response.
-                        verify.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        verify.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         verify.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         verify.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         verify.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

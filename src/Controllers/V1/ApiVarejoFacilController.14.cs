@@ -237,7 +237,7 @@ namespace APICalsarex.Controllers.V1
                                 FinalizacaoRecebimento finalizacao = _mapper
                                     .Map<FinalizacaoRecebimento>(itemFinalizacoes);
 
-                                finalizacao.finalizadoraId = itemFinalizacoes.id;
+                                finalizacao.FinalizacaoRecebimentoId = itemFinalizacoes.id;
 
                                 finalizacao.id = 0;
 
@@ -342,12 +342,12 @@ namespace APICalsarex.Controllers.V1
                         _loja.bairro = item.bairro;
                         _loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         _loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        _loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        _loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         _loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         _loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         _loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         _loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        _loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        _loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         _loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         _loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         _loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

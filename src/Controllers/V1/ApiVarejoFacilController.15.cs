@@ -263,9 +263,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 var novaFinalizacao = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
                                 // For receipts, the remote finalization id is kept in
-                                // finalizadoraId, and id is set to 0 so the store generates the
+                                // FinalizacaoRecebimentoId, and id is set to 0 so the store generates the
                                 // key.
-                                novaFinalizacao.finalizadoraId = finalizacao.id;
+                                novaFinalizacao.FinalizacaoRecebimentoId = finalizacao.id;
                                 novaFinalizacao.id = 0;
                                 recebimento.finalizacoes.Add(novaFinalizacao);
                             }
@@ -357,12 +357,12 @@ namespace APICalsarex.Controllers.V1
                         novaLoja.bairro = item.bairro;
                         novaLoja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         novaLoja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        novaLoja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        novaLoja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         novaLoja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         novaLoja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         novaLoja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         novaLoja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        novaLoja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        novaLoja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         novaLoja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         novaLoja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         novaLoja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -275,9 +275,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var itemFinalizacoes in itemRequest.finalizacoes)
                             {
                                 var addItem = _mapper.Map<FinalizacaoRecebimento>(itemFinalizacoes);
-                                // The remote finalization id is kept in finalizadoraId, and the
+                                // The remote finalization id is kept in FinalizacaoRecebimentoId, and the
                                 // key is reset on the next line so the store assigns it.
-                                addItem.finalizadoraId = itemFinalizacoes.id;
+                                addItem.FinalizacaoRecebimentoId = itemFinalizacoes.id;
                                 addItem.id = 0;
                                 itemModelAdd.finalizacoes.Add(addItem);
                             }
@@ -375,12 +375,12 @@ namespace APICalsarex.Controllers.V1
                         loja.bairro = item.bairro;
                         loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

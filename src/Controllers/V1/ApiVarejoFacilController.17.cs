@@ -263,10 +263,10 @@ namespace APICalsarex.Controllers.V1
                             foreach (var finalizacoes in res.finalizacoes)
                             {
                                 var dadosFinalizacoes = _mapper.Map<FinalizacaoRecebimento>(finalizacoes);
-                                // The remote finalization id goes into finalizadoraId and the
+                                // The remote finalization id goes into FinalizacaoRecebimentoId and the
                                 // local id is zeroed, the same re-keying the payment finalizations
                                 // use.
-                                dadosFinalizacoes.finalizadoraId = finalizacoes.id;
+                                dadosFinalizacoes.FinalizacaoRecebimentoId = finalizacoes.id;
                                 dadosFinalizacoes.id = 0;
                                 dadosRecebimento.finalizacoes.Add(dadosFinalizacoes);
                             }
@@ -360,12 +360,12 @@ namespace APICalsarex.Controllers.V1
                         dadosLoja.bairro = res.bairro;
                         dadosLoja.categoriaFinanceiraDeAcrescimosEmComprasId = res.categoriaFinanceiraDeAcrescimosEmComprasId;
                         dadosLoja.categoriaFinanceiraDeAcrescimosEmVendasId = res.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        dadosLoja.categoriaFinanceiraDeDescontosConcedidosId = res.categoriaFinanceiraDeDescontosRecebidosId;
+                        dadosLoja.categoriaFinanceiraDeDescontosConcedidosId = res.categoriaFinanceiraDeDescontosConcedidosId;
                         dadosLoja.categoriaFinanceiraDeEstornosDePagamentoId = res.categoriaFinanceiraDeEstornosDePagamentoId;
                         dadosLoja.categoriaFinanceiraDeEstornosDeRecebimentoId = res.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         dadosLoja.categoriaFinanceiraDeJurosPagosId = res.categoriaFinanceiraDeJurosPagosId;
                         dadosLoja.categoriaFinanceiraDeJurosRecebidosId = res.categoriaFinanceiraDeJurosRecebidosId;
-                        dadosLoja.categoriaFinanceiraDeMultasPagasId = res.categoriaFinanceiraDeMultasRecebidasId;
+                        dadosLoja.categoriaFinanceiraDeMultasPagasId = res.categoriaFinanceiraDeMultasPagasId;
                         dadosLoja.categoriaFinanceiraDeMultasRecebidasId = res.categoriaFinanceiraDeMultasRecebidasId;
                         dadosLoja.categoriaFinanceiraDePagamentosId = res.categoriaFinanceiraDePagamentosId;
                         dadosLoja.categoriaFinanceiraDeQuebraId = res.categoriaFinanceiraDeQuebraId;

@@ -205,7 +205,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 var objFinalizacaoRecebimento =
                                     _mapper.Map<FinalizacaoRecebimento>(itemFinalizacaoRecebimento);
-                                objFinalizacaoRecebimento.finalizadoraId = itemFinalizacaoRecebimento.id;
+                                objFinalizacaoRecebimento.FinalizacaoRecebimentoId = itemFinalizacaoRecebimento.id;
                                 objFinalizacaoRecebimento.id = 0;
                                 recebimentoDto.finalizacoes.Add(objFinalizacaoRecebimento);
                             }
@@ -295,14 +295,14 @@ namespace APICalsarex.Controllers.V1
                         lojaDto.categoriaFinanceiraDeAcrescimosEmVendasId =
                             item.categoriaFinanceiraDeAcrescimosEmVendasId;
                         lojaDto.categoriaFinanceiraDeDescontosConcedidosId =
-                            item.categoriaFinanceiraDeDescontosRecebidosId;
+                            item.categoriaFinanceiraDeDescontosConcedidosId;
                         lojaDto.categoriaFinanceiraDeEstornosDePagamentoId =
                             item.categoriaFinanceiraDeEstornosDePagamentoId;
                         lojaDto.categoriaFinanceiraDeEstornosDeRecebimentoId =
                             item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         lojaDto.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         lojaDto.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojaDto.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        lojaDto.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         lojaDto.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         lojaDto.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         lojaDto.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

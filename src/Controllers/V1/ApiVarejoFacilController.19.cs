@@ -258,9 +258,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var subitem in item.finalizacoes)
                             {
                                 var auxFinalizacao = _mapper.Map<FinalizacaoRecebimento>(subitem);
-                                // The remote finalisation id goes into finalizadoraId. The key is
+                                // The remote finalisation id goes into FinalizacaoRecebimentoId. The key is
                                 // reset to 0, so the database generates it.
-                                auxFinalizacao.finalizadoraId = subitem.id;
+                                auxFinalizacao.FinalizacaoRecebimentoId = subitem.id;
                                 auxFinalizacao.id = 0;
                                 auxRecebimento.finalizacoes.Add(auxFinalizacao);
                             }
@@ -349,16 +349,12 @@ namespace APICalsarex.Controllers.V1
                         auxLoja.bairro = item.bairro;
                         auxLoja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         auxLoja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        // The target and source property names differ here. The value comes from
-                        // the "received discounts" id while the target is "granted discounts".
-                        auxLoja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        auxLoja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         auxLoja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         auxLoja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         auxLoja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         auxLoja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        // The target and source property names differ here too. "Fines paid" is
-                        // filled from the "fines received" id.
-                        auxLoja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        auxLoja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         auxLoja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         auxLoja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         auxLoja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

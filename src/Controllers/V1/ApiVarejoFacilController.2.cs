@@ -260,10 +260,10 @@ namespace APICalsarex.Controllers.V1
                             {
                                 var finalizacoesDomain =
                                     _mapper.Map<FinalizacaoRecebimento>(finalizacoesItem);
-                                // Here the remote id of the finalisation is stored in
-                                // finalizadoraId, not in a field named after the finalisation
-                                // itself.
-                                finalizacoesDomain.finalizadoraId = finalizacoesItem.id;
+                                // The remote id of the finalisation is kept in
+                                // FinalizacaoRecebimentoId, as payments keep theirs in
+                                // FinalizacaoPagamentoId.
+                                finalizacoesDomain.FinalizacaoRecebimentoId = finalizacoesItem.id;
                                 finalizacoesDomain.id = 0;
                                 recebimento.finalizacoes.Add(finalizacoesDomain);
                             }
@@ -360,17 +360,13 @@ namespace APICalsarex.Controllers.V1
                         loja.categoriaFinanceiraDeAcrescimosEmComprasId =
                             item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        // The source is the "recebidos" field while the target is the "concedidos"
-                        // one; the names differ and are copied as they stand.
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId =
                             item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        // Both multas fields are filled from the same response field,
-                        // categoriaFinanceiraDeMultasRecebidasId.
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -281,9 +281,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 var finalizacao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(finalziacoes);
 
-                                // The remote id lands in `finalizadoraId` here. The Pagamento feed
+                                // The remote id lands in `FinalizacaoRecebimentoId` here. The Pagamento feed
                                 // uses `FinalizacaoPagamentoId` for the same purpose.
-                                finalizacao.finalizadoraId = finalziacoes.id;
+                                finalizacao.FinalizacaoRecebimentoId = finalziacoes.id;
 
                                 // Clearing the key lets the store generate it, as in the payment
                                 // finalisations.
@@ -386,7 +386,7 @@ namespace APICalsarex.Controllers.V1
                         }
 
                         // All remaining fields are copied one by one. Note that the source
-                        // property names differ from the local ones on a few lines.
+                        // property name differs from the local one on one line.
                         item2.assinante = assinante;
                         item2.idVarejoFacil = item.id;
                         item2.agenteValidacao = item.agenteValidacao;
@@ -396,12 +396,12 @@ namespace APICalsarex.Controllers.V1
                         item2.bairro = item.bairro;
                         item2.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         item2.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        item2.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        item2.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         item2.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         item2.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         item2.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         item2.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        item2.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        item2.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         item2.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         item2.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         item2.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

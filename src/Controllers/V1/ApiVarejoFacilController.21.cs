@@ -332,9 +332,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 FinalizacaoRecebimento fin = _mapper.Map<FinalizacaoRecebimento>(item2);
                                 // For receipt finalizations the remote id is stored in
-                                // finalizadoraId, and the local id is zeroed so a new key is
+                                // FinalizacaoRecebimentoId, and the local id is zeroed so a new key is
                                 // generated.
-                                fin.finalizadoraId = item2.id ;
+                                fin.FinalizacaoRecebimentoId = item2.id ;
                                 fin.id = 0 ;
                                 pag.finalizacoes.Add(fin);
                             }
@@ -453,8 +453,7 @@ namespace APICalsarex.Controllers.V1
                         Lojaitem.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         Lojaitem.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
 
-                        // This property is filled from the remote DescontosRecebidos field.
-                        Lojaitem.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        Lojaitem.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
 
                         Lojaitem.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
 
@@ -464,9 +463,7 @@ namespace APICalsarex.Controllers.V1
 
                         Lojaitem.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
 
-                        // Both the MultasPagas and MultasRecebidas properties are filled from the
-                        // remote MultasRecebidas field.
-                        Lojaitem.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        Lojaitem.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         Lojaitem.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
 
                         Lojaitem.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;

@@ -246,9 +246,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento finalizacaoRecebimento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(x);
 
-                                // The remote id goes into finalizadoraId and the local key is
+                                // The remote id goes into FinalizacaoRecebimentoId and the local key is
                                 // reset to 0, so the row is inserted as new.
-                                finalizacaoRecebimento.finalizadoraId = x.id;
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = x.id;
                                 finalizacaoRecebimento.id = 0;
 
                                 item.finalizacoes.Add(finalizacaoRecebimento);
@@ -344,12 +344,12 @@ namespace APICalsarex.Controllers.V1
                         item.bairro = i.bairro;
                         item.categoriaFinanceiraDeAcrescimosEmComprasId = i.categoriaFinanceiraDeAcrescimosEmComprasId;
                         item.categoriaFinanceiraDeAcrescimosEmVendasId = i.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        item.categoriaFinanceiraDeDescontosConcedidosId = i.categoriaFinanceiraDeDescontosRecebidosId;
+                        item.categoriaFinanceiraDeDescontosConcedidosId = i.categoriaFinanceiraDeDescontosConcedidosId;
                         item.categoriaFinanceiraDeEstornosDePagamentoId = i.categoriaFinanceiraDeEstornosDePagamentoId;
                         item.categoriaFinanceiraDeEstornosDeRecebimentoId = i.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         item.categoriaFinanceiraDeJurosPagosId = i.categoriaFinanceiraDeJurosPagosId;
                         item.categoriaFinanceiraDeJurosRecebidosId = i.categoriaFinanceiraDeJurosRecebidosId;
-                        item.categoriaFinanceiraDeMultasPagasId = i.categoriaFinanceiraDeMultasRecebidasId;
+                        item.categoriaFinanceiraDeMultasPagasId = i.categoriaFinanceiraDeMultasPagasId;
                         item.categoriaFinanceiraDeMultasRecebidasId = i.categoriaFinanceiraDeMultasRecebidasId;
                         item.categoriaFinanceiraDePagamentosId = i.categoriaFinanceiraDePagamentosId;
                         item.categoriaFinanceiraDeQuebraId = i.categoriaFinanceiraDeQuebraId;

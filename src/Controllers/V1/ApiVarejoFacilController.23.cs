@@ -236,9 +236,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var finaliza in item.finalizacoes)
                             {
                                 FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(finaliza);
-                                // The service's id is copied into finalizadoraId, and the local
+                                // The service's id is copied into FinalizacaoRecebimentoId, and the local
                                 // key is cleared to 0 so the database generates it.
-                                finalizacao.finalizadoraId = finaliza.id;
+                                finalizacao.FinalizacaoRecebimentoId = finaliza.id;
                                 finalizacao.id = 0;
                                 recebimento.finalizacoes.Add(finalizacao);
                             }
@@ -319,15 +319,12 @@ namespace APICalsarex.Controllers.V1
                         lojas.bairro = item.bairro;
                         lojas.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         lojas.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        // Some target fields take a source property with a different name, here
-                        // and in the fines line below. A change to either side must keep these
-                        // pairs as they stand.
-                        lojas.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        lojas.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         lojas.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         lojas.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         lojas.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         lojas.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojas.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        lojas.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         lojas.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         lojas.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         lojas.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

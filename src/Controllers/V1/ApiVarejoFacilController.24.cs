@@ -257,9 +257,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 var finalizacaoRecebimento =
                                     _mapper.Map<FinalizacaoRecebimento>(FinalizacaoItem);
-                                // Unlike payments, the receipt finalization keeps the remote id in
-                                // finalizadoraId before resetting its own key to 0.
-                                finalizacaoRecebimento.finalizadoraId = FinalizacaoItem.id;
+                                // Like payments, the receipt finalization keeps the remote id in
+                                // FinalizacaoRecebimentoId before resetting its own key to 0.
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = FinalizacaoItem.id;
                                 finalizacaoRecebimento.id = 0;
                                 recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
@@ -356,13 +356,13 @@ namespace APICalsarex.Controllers.V1
                             item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId =
                             item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId =
                             item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -290,9 +290,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento finalizacao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(finalizacoesRecebimento);
 
-                                // The remote finalization id is stored in finalizadoraId, and id
+                                // The remote finalization id is stored in FinalizacaoRecebimentoId, and id
                                 // is reset to 0 so the database assigns the key.
-                                finalizacao.finalizadoraId = finalizacoesRecebimento.id;
+                                finalizacao.FinalizacaoRecebimentoId = finalizacoesRecebimento.id;
 
                                 finalizacao.id = 0;
 
@@ -406,16 +406,12 @@ namespace APICalsarex.Controllers.V1
                         loja.bairro = item.bairro;
                         loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        // The source and target names differ on this line: discounts given are
-                        // filled from the field for discounts received.
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        // The source and target names differ on this line: fines paid are filled
-                        // from the field for fines received, the same value as the next line.
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

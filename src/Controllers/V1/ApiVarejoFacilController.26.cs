@@ -263,9 +263,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var final in item.finalizacoes)
                             {
                                 var finalC = _mapper.Map<FinalizacaoRecebimento>(final);
-                                // The remote id is stored in finalizadoraId, and id is reset to 0
+                                // The remote id is stored in FinalizacaoRecebimentoId, and id is reset to 0
                                 // so the database assigns the key.
-                                finalC.finalizadoraId = final.id;
+                                finalC.FinalizacaoRecebimentoId = final.id;
                                 finalC.id = 0;
                                 receb.finalizacoes.Add(finalC);
                             }
@@ -357,12 +357,12 @@ namespace APICalsarex.Controllers.V1
                         lojaN.bairro = item.bairro;
                         lojaN.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         lojaN.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojaN.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        lojaN.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         lojaN.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         lojaN.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         lojaN.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         lojaN.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojaN.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        lojaN.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         lojaN.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         lojaN.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         lojaN.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -227,7 +227,7 @@ namespace APICalsarex.Controllers.V1
                             foreach (var item in pdvrec.finalizacoes)
                             {
                                 var finalizacaorec = _mapper.Map<FinalizacaoRecebimento>(item);
-                                finalizacaorec.finalizadoraId = item.id;
+                                finalizacaorec.FinalizacaoRecebimentoId = item.id;
                                 finalizacaorec.id = 0;
 
                                 recebimento.finalizacoes.Add(finalizacaorec);
@@ -313,12 +313,12 @@ namespace APICalsarex.Controllers.V1
                         lojas.bairro = item.bairro;
                         lojas.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         lojas.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojas.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        lojas.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         lojas.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         lojas.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         lojas.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         lojas.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojas.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        lojas.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         lojas.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         lojas.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         lojas.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -227,7 +227,7 @@ namespace APICalsarex.Controllers.V1
                             foreach (var itemfinalizacao in item.finalizacoes)
                             {
                                 FinalizacaoRecebimento finalizacaoPagamento = _mapper.Map<FinalizacaoRecebimento>(itemfinalizacao);
-                                finalizacaoPagamento.finalizadoraId = itemfinalizacao.id;
+                                finalizacaoPagamento.FinalizacaoRecebimentoId = itemfinalizacao.id;
                                 finalizacaoPagamento.id = 0;
                                 recebimento.finalizacoes.Add(finalizacaoPagamento);
                             }
@@ -330,12 +330,12 @@ namespace APICalsarex.Controllers.V1
                         lojaDoBancoDeDados.bairro = itemitem.bairro;
                         lojaDoBancoDeDados.categoriaFinanceiraDeAcrescimosEmComprasId = itemitem.categoriaFinanceiraDeAcrescimosEmComprasId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeAcrescimosEmVendasId = itemitem.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeDescontosConcedidosId = itemitem.categoriaFinanceiraDeDescontosRecebidosId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeDescontosConcedidosId = itemitem.categoriaFinanceiraDeDescontosConcedidosId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeEstornosDePagamentoId = itemitem.categoriaFinanceiraDeEstornosDePagamentoId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeEstornosDeRecebimentoId = itemitem.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeJurosPagosId = itemitem.categoriaFinanceiraDeJurosPagosId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeJurosRecebidosId = itemitem.categoriaFinanceiraDeJurosRecebidosId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeMultasPagasId = itemitem.categoriaFinanceiraDeMultasRecebidasId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeMultasPagasId = itemitem.categoriaFinanceiraDeMultasPagasId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeMultasRecebidasId = itemitem.categoriaFinanceiraDeMultasRecebidasId;
                         lojaDoBancoDeDados.categoriaFinanceiraDePagamentosId = itemitem.categoriaFinanceiraDePagamentosId;
                         lojaDoBancoDeDados.categoriaFinanceiraDeQuebraId = itemitem.categoriaFinanceiraDeQuebraId;

@@ -249,9 +249,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var ar in item.finalizacoes)
                             {
                                 FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(ar);
-                                // The remote finalization id goes into `finalizadoraId`, and the
+                                // The remote finalization id goes into `FinalizacaoRecebimentoId`, and the
                                 // local `id` is reset to zero.
-                                finalizacao.finalizadoraId = ar.id;
+                                finalizacao.FinalizacaoRecebimentoId = ar.id;
                                 finalizacao.id = 0;
                                 Recebimento.finalizacoes.Add(finalizacao);
                             }
@@ -341,12 +341,12 @@ namespace APICalsarex.Controllers.V1
                         loja.bairro = item.bairro;
                         loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

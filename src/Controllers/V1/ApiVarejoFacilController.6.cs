@@ -222,7 +222,7 @@ namespace APICalsarex.Controllers.V1
                             foreach (var dd in Receb.finalizacoes)
                             {
                                 FinalizacaoRecebimento itenscompra = _mapper.Map<FinalizacaoRecebimento>(dd);
-                                itenscompra.finalizadoraId = dd.id;
+                                itenscompra.FinalizacaoRecebimentoId = dd.id;
                                 itenscompra.id = 0;
                                 Receive.finalizacoes.Add(itenscompra);
                             }
@@ -320,12 +320,12 @@ namespace APICalsarex.Controllers.V1
                         lo.bairro = item.bairro;
                         lo.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         lo.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lo.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        lo.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         lo.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         lo.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         lo.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         lo.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lo.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        lo.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         lo.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         lo.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         lo.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

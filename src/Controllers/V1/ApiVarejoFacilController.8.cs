@@ -271,9 +271,9 @@ namespace APICalsarex.Controllers.V1
                             foreach (var finalizacao in item.finalizacoes)
                             {
                                 var finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
-                                // The remote finalization id is stored in finalizadoraId, and id
+                                // The remote finalization id is stored in FinalizacaoRecebimentoId, and id
                                 // is set to 0 so the database assigns the key.
-                                finalizacaoRecebimento.finalizadoraId = finalizacao.id;
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacao.id;
                                 finalizacaoRecebimento.id = 0;
 
                                 recebimento.finalizacoes.Add(finalizacaoRecebimento);
@@ -375,12 +375,12 @@ namespace APICalsarex.Controllers.V1
 						loja.bairro = item.bairro;
 						loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
 						loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-						loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+						loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
 						loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
 						loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
 						loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-						loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+						loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
 						loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
 						loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
 						loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

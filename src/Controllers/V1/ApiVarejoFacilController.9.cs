@@ -264,9 +264,9 @@ namespace APICalsarex.Controllers.V1
                             foreach(FinalizacaoRecebimentoResponse finalizacao in item.finalizacoes)
                             {
                                 FinalizacaoRecebimento fr = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
-                                // The remote id of the finalization goes to finalizadoraId. The
+                                // The remote id of the finalization goes to FinalizacaoRecebimentoId. The
                                 // key is then zeroed so the database generates it.
-                                fr.finalizadoraId = finalizacao.id;
+                                fr.FinalizacaoRecebimentoId = finalizacao.id;
                                 fr.id = 0;
                                 a1.finalizacoes.Add(fr);
                             }
@@ -362,12 +362,12 @@ namespace APICalsarex.Controllers.V1
                         a1.bairro = item.bairro;
                         a1.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
                         a1.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        a1.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosRecebidosId;
+                        a1.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
                         a1.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
                         a1.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
                         a1.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
                         a1.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        a1.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        a1.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
                         a1.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
                         a1.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
                         a1.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;

@@ -38,9 +38,14 @@ namespace APICalsarex.Repositorio.RepositorioPadrao
             return await _contexto.Set<TEntidade>().Include("assinante").ToListAsync();
         }
 
+        /// <summary>
+        /// The records of this subscriber (of none, when it is null), matched on the key column
+        /// that the database gave the stored subscriber.
+        /// </summary>
         protected IQueryable<TEntidade> DoAssinante(Assinante assinante)
         {
-            return _contexto.Set<TEntidade>().Where(x => EF.Property<Assinante>(x, "assinante") == assinante);
+            var chave = assinante == null ? null : (int?)_contexto.Entry(assinante).Property("Chave").CurrentValue;
+            return _contexto.Set<TEntidade>().Where(x => EF.Property<int?>(x, "assinanteChave") == chave);
         }
     }
 }

@@ -43,5 +43,6 @@ namespace APICalsarex.Dominio.Entidades.VarejoFacil
         public double descontoMoeda { get; set; }
         public double trocoDoacao { get; set; }
         public LocalTefEnum LocalTef { get; set; }
+        public int FinalizacaoRecebimentoId { get; set; }
     }
 }
