@@ -56,15 +56,25 @@ namespace APICalsarex.Tests.Apoio
 
         public APICalsarexContexto Contexto()
         {
-            return new APICalsarexContexto(new DbContextOptionsBuilder<APICalsarexContexto>().UseSqlite("Data Source=" + _banco).Options);
+            return Contexto(_banco);
+        }
+
+        public int TotalDeRegistros()
+        {
+            return TotalDeRegistros(_banco);
+        }
+
+        public static APICalsarexContexto Contexto(string banco)
+        {
+            return new APICalsarexContexto(new DbContextOptionsBuilder<APICalsarexContexto>().UseSqlite("Data Source=" + banco).Options);
         }
 
         /// <summary>
         /// Every stored row of every table, to tell whether a call stored anything.
         /// </summary>
-        public int TotalDeRegistros()
+        public static int TotalDeRegistros(string banco)
         {
-            using var contexto = Contexto();
+            using var contexto = Contexto(banco);
             var conexao = contexto.Database.GetDbConnection();
             conexao.Open();
             return contexto.Model.GetEntityTypes().Sum(tipo =>
