@@ -41,9 +41,6 @@ namespace APICalsarex.Repositorio
             modelBuilder.Entity<Componente>().HasKey(x => x.id);
             modelBuilder.Entity<ItemImpostoFederal>().HasKey(x => x.id);
             modelBuilder.Entity<ItemVenda>().HasKey(x => x.id);
-            // The remote service's produtoId and recebimentoId of these two are no links to their parents.
-            modelBuilder.Entity<Produto>().HasMany(x => x.Componentes).WithOne().HasForeignKey("ProdutoChave");
-            modelBuilder.Entity<Recebimento>().HasMany(x => x.itensRecebimento).WithOne().HasForeignKey("RecebimentoChave");
             var comChaveDoImportador = new[] { typeof(Recebimento), typeof(FinalizacaoPagamento), typeof(FinalizacaoRecebimento),
                 typeof(ItemRecebimento), typeof(Componente), typeof(ItemImpostoFederal), typeof(ItemVenda) };
 
@@ -54,6 +51,11 @@ namespace APICalsarex.Repositorio
                 modelBuilder.Entity(tipo).Property<int>("Chave");
                 modelBuilder.Entity(tipo).HasKey("Chave");
             }
+
+            // The produtoId of a component and the recebimentoId of a receipt item are the remote
+            // service's, not links to their parents.
+            modelBuilder.Entity<Produto>().HasMany(x => x.Componentes).WithOne().HasForeignKey("ProdutoChave");
+            modelBuilder.Entity<Recebimento>().HasMany(x => x.itensRecebimento).WithOne().HasForeignKey("RecebimentoChave");
         }
     }
 }
