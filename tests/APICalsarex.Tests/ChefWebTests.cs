@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Text.Json.Nodes;
 using APICalsarex.Dominio.Entidades.ChefWeb;
+using APICalsarex.Repositorio;
 using APICalsarex.Repositorio.Repositorios.ChefWeb;
 using APICalsarex.Tests.Apoio;
 using Microsoft.EntityFrameworkCore;
@@ -125,7 +126,7 @@ namespace APICalsarex.Tests
         /// <summary>
         /// Each store holds the served sales of its code, with all their parts.
         /// </summary>
-        internal static void ConfereVendas(APICalsarex.Repositorio.APICalsarexContexto contexto, JsonObject dados)
+        internal static void ConfereVendas(APICalsarexContexto contexto, JsonObject dados)
         {
             foreach (var loja in dados[Vendas].AsArray().GroupBy(x => x["Loja"]["Nome"].ToString()))
             {
@@ -136,7 +137,7 @@ namespace APICalsarex.Tests
             }
         }
 
-        internal static void ConfereFechamentos(APICalsarex.Repositorio.APICalsarexContexto contexto, JsonObject dados)
+        internal static void ConfereFechamentos(APICalsarexContexto contexto, JsonObject dados)
         {
             var servidos = dados[Fechamentos].AsArray();
             var guardados = Programa.Completos<FechamentoChefWeb>(contexto).ToList();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -107,7 +108,7 @@ namespace APICalsarex.Tests.Apoio
                     continue;
                 if (valor is JsonArray lista)
                 {
-                    var guardados = guardado.GetType().GetProperty(campo.Key).GetValue(guardado) as System.Collections.IEnumerable;
+                    var guardados = guardado.GetType().GetProperty(campo.Key).GetValue(guardado) as IEnumerable;
                     var itens = guardados.Cast<object>().ToList();
                     Assert.Equal(lista.Count, itens.Count);
                     for (var i = 0; i < lista.Count; i++)
