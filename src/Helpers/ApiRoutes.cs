@@ -56,21 +56,14 @@ namespace APICalsarex.Helpers
             public const string Venda20 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/MANAIRA";
 
             //Fechamento
-            public const string Fechamento = BaseChefWeb + "FechamentoCaixa/ObterFechamentoCaixa";
+            public const string Fechamento = BaseChefWeb + "/FechamentoCaixa/ObterFechamentoCaixa";
         }
 
         public static class Identity
         {
-            /// <summary>
-            /// No slash separates Base and the suffix here, so this evaluates to
-            /// "api/v1identity/login", not "api/v1/identity/login".
-            /// </summary>
-            public const string Login = Base + "identity/login";
+            public const string Login = Base + "/identity/login";
 
-            /// <summary>
-            /// Same joining as Login above: this evaluates to "api/v1identity/register".
-            /// </summary>
-            public const string Register = Base + "identity/register";
+            public const string Register = Base + "/identity/register";
 
             public const string teste = Base + "/login/teste";
         }//identity

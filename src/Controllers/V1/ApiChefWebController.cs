@@ -13,18 +13,12 @@ namespace APICalsarex.Controllers.V1
     [ApiController]
     public class ApiChefWebController : Controller
     {
-        /// <summary>
-        /// These fields are static, so every request's constructor call overwrites the same
-        /// instance for all controller instances. All concurrent requests share whichever
-        /// repositories were assigned last.
-        /// </summary>
-        private static IVendaChefWebRepositorio _vendachefwebRepositorio;
-        private static IFechamentoChefWebRepositorio _fechamentochefwebRepositorio;
-        private static IMapper _mapper;
+        private readonly IVendaChefWebRepositorio _vendachefwebRepositorio;
+        private readonly IFechamentoChefWebRepositorio _fechamentochefwebRepositorio;
+        private readonly IMapper _mapper;
 
         /// <summary>
-        /// All three dependencies come from DI for each request and are stored in the shared static
-        /// fields above.
+        /// All three dependencies come from DI for each request and are stored in the fields above.
         /// </summary>
         public ApiChefWebController(IVendaChefWebRepositorio vendachefwebRepositorio
                                    ,IFechamentoChefWebRepositorio fechamentochefwebRepositorio

@@ -11,10 +11,7 @@ namespace APICalsarex.Contratos.V1.VarejoFacilResponses
         
 
         public int retencao { get; set; }
-        /// <summary>
-        /// observacao is an int here, so a text value in the reply cannot bind to it.
-        /// </summary>
-        public int observacao { get; set; }  
+        public string observacao { get; set; }  
         public TipoImpostoEnum tipoImposto { get; set; }
         public ICollection<ImpostoFederalGeral> impostoFederalGeral { get; set; }
         public ICollection<ImpostoFederalAtacado> impostoFederalAtacado { get; set; }

@@ -40,11 +40,7 @@ namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 
         public string serieEquipamento { get; set; }
 
-        /// <summary>
-        /// valor is an int here, while the payment and receipt responses use double, so a
-        /// fractional amount cannot be held in this field.
-        /// </summary>
-        public int valor { get; set; }
+        public double valor { get; set; }
 
         public string hora { get; set; }
 
@@ -143,10 +139,7 @@ namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 
             public string descricaoFinalizadora { get; set; }
 
-            /// <summary>
-            /// valorFinalizadora is an int, unlike the string amounts in the rest of this class.
-            /// </summary>
-            public int valorFinalizadora { get; set; }
+            public double valorFinalizadora { get; set; }
 
             public string modalidadeDePagamento { get; set; }
 

@@ -43,11 +43,7 @@ namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 
         public int clienteId { get; set; }
 
-        /// <summary>
-        /// valor is a long while every other amount here is a double, so a fractional value in the
-        /// payload will not fit this property.
-        /// </summary>
-        public long valor { get; set; }
+        public double valor { get; set; }
 
         public double acrescimo { get; set; }
 

@@ -8,7 +8,7 @@ namespace APICalsarex.Dominio.Entidades.VarejoFacil
         public string idVarejoFacil { get; set; }
         public DateTime data { get; set; }
         public int lojaId { get; set; }
-        public long valor { get; set; }
+        public double valor { get; set; }
         public double acrescimo { get; set; }
         public double desconto { get; set; }
         public double qtdUnidadesCanceladas { get; set; }
