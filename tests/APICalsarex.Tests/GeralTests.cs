@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using APICalsarex.Dominio.Entidades.ChefWeb;
@@ -66,6 +67,14 @@ namespace APICalsarex.Tests
                 SqliteConnection.ClearAllPools();
                 File.Delete(banco);
             }
+        }
+
+        [Fact]
+        public void GeralAnswersAnErrorWhenAnImportCannotSignIn()
+        {
+            using var programa = new Programa("http://127.0.0.1:" + ServicoRemoto.PortaLivre() + "/");
+
+            Assert.Equal(HttpStatusCode.BadRequest, programa.Get("api/GERAL").StatusCode);
         }
 
         private static void Esperar(Action confere)

@@ -28,7 +28,10 @@ namespace APICalsarex.Tests
         public void EveryStoreRouteStoresAllTheServiceServes()
         {
             // One subscriber a route, so that each route's own code imports into the same database.
+            // A store without its location list and a sale with cents are stored like the others.
             var dados = ServicoRemoto.Amostra();
+            dados["pessoa/lojas"][2].AsObject().Remove("locaisDaLojaId");
+            dados["venda/cupons-fiscais"][0]["valor"] = 112.5;
             using var servico = new ServicoRemoto(dados);
             using var programa = new Programa(servico.Url);
             for (var i = 0; i < Lojas.Length; i++)
@@ -42,6 +45,48 @@ namespace APICalsarex.Tests
                 using var contexto = programa.Contexto();
                 ConfereImportacao(contexto, dados, Lojas[i]);
             }
+        }
+
+        [Fact]
+        public void AFailedStepIsAnsweredAsAnErrorAfterTheOtherSteps()
+        {
+            // The sales step can't read this store document as a number; the steps before it store.
+            var dados = ServicoRemoto.Amostra();
+            dados["pessoa/lojas"][0]["numeroDoDocumento"] = "11.222.333/0001-02";
+            using var servico = new ServicoRemoto(dados);
+            using var programa = new Programa(servico.Url);
+            for (var i = 0; i < Lojas.Length; i++)
+            {
+                dados["assinante"]["id"] = "assinante " + i;
+                dados["assinante"]["cnpj"] = (11222333000100 + i).ToString();
+                servico.Gravar(dados);
+
+                var resposta = programa.Get("api/APIVarejoFacil" + Lojas[i]);
+
+                Assert.Equal(HttpStatusCode.BadRequest, resposta.StatusCode);
+                Assert.Contains("11.222.333/0001-02", resposta.Content.ReadAsStringAsync().Result);
+                using var contexto = programa.Contexto();
+                Assert.Equal(dados["produto/produtos"].AsArray().Count, contexto.Set<Produto>().Count(x => x.assinante.cnpj == dados["assinante"]["cnpj"].ToString()));
+            }
+        }
+
+        [Fact]
+        public void WithoutItsSubscriberOrItsSignInARouteStoresNothing()
+        {
+            var semAssinante = ServicoRemoto.Amostra();
+            semAssinante.Remove("assinante");
+            using var servico = new ServicoRemoto(semAssinante);
+            using var programa = new Programa(servico.Url);
+            using var outro = new ServicoRemoto(ServicoRemoto.Amostra());
+            using var semSenha = new Programa(outro.Url, ajustes: Lojas.ToDictionary(loja => "VarejoFacilSenha:" + loja, loja => ""));
+
+            foreach (var loja in Lojas)
+            {
+                Assert.Equal(HttpStatusCode.BadRequest, programa.Get("api/APIVarejoFacil" + loja).StatusCode);
+                Assert.Equal(HttpStatusCode.InternalServerError, semSenha.Get("api/APIVarejoFacil" + loja).StatusCode);
+            }
+            Assert.Equal(0, programa.TotalDeRegistros());
+            Assert.Equal(0, semSenha.TotalDeRegistros());
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using APICalsarex.InterfaceConsumoVarejoFacil;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 using System;
+using System.Collections.Generic;
 using APICalsarex.Helpers;
 using System.Net.Http;
 using AutoMapper;
@@ -15,9 +16,9 @@ namespace APICalsarex.Controllers.V1
     public partial class ApiVarejoFacilController : Controller
     {
         /// <summary>
-        /// Pulls every entity set for one tenant in a fixed order and always answers 200 OK. Each
-        /// set sits in its own try block, so a failure in one set ends only that set and the later
-        /// ones still run.
+        /// Pulls every entity set for one tenant in a fixed order and answers 200 OK when all of
+        /// them worked, else 400 with the failures' messages. Each set sits in its own try block,
+        /// so a failure in one set ends only that set and the later ones still run.
         /// </summary>
         [HttpGet("api/APIVarejoFacilPATIO_SHOPPING_MACEIO_AL")]
         public ActionResult APIVarejoFacilPATIO_SHOPPING_MACEIO_AL()
@@ -29,14 +30,19 @@ namespace APICalsarex.Controllers.V1
             // This first token is only a starting value. Every page request below logs in again
             // and replaces it, so a token that expires during a long run is renewed before the
             // next page.
-            var auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
-            // Stays null if the subscriber step fails. Every later set then passes null as the
-            // owner, both to PegarUltimoValor and to the new rows.
+            var usuario = _configuration["VarejoFacilUsuario:PATIO_SHOPPING_MACEIO_AL"];
+            var senha = _configuration["VarejoFacilSenha:PATIO_SHOPPING_MACEIO_AL"];
+            var auth = ApiRoutes.auth(api, usuario, senha);
+            // Set by the subscriber step below. If that step fails, the endpoint answers 400 and
+            // no later set runs.
             Assinante assinante1 = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks until the call finishes. A failed call surfaces as an
-                // AggregateException, which the catch below takes.
+                // AggregateException, which the catch below answers with 400.
                 var retorno = api1.Assinante().Result;
                 assinante1 = _mapper.Map<Assinante>(retorno);
                 assinante1.idVarejoFacil = retorno.id;
@@ -52,9 +58,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                // The exception text is built and then dropped. Nothing is logged, and the method
-                // moves on to the next set.
-                ex.ToString();
+                // A failure here ends the whole import: the answer is 400 with the exception's
+                // message, and no later set runs.
+                return BadRequest(ex.Message);
             }
             try
             {
@@ -68,7 +74,7 @@ namespace APICalsarex.Controllers.V1
                 // already equals the total.
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
                     retorno_devolucao = api1.FinanceiroMotivoDevolucao(auth.accessToken, contador).Result;
                     foreach (var item in retorno_devolucao.items)
                     {
@@ -85,7 +91,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -93,7 +99,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse retorno_finannceiro;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
                     retorno_finannceiro = api1.FinanceiroCategoria(auth.accessToken, contador).Result;
                     foreach (var item in retorno_finannceiro.items)
                     {
@@ -107,7 +113,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -115,7 +121,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
                     // Asks for up to 500 payments per page. The other sets leave the page size to
                     // the API, except sales, which ask for 250.
                     retorno = api1.PDVPagamento(auth.accessToken, contador, 500).Result;
@@ -184,7 +190,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -192,7 +198,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
                     retorno = api1.PDVRecebimento(auth.accessToken, contador).Result;
                     foreach (var item in retorno.items)
                     {
@@ -250,7 +256,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -258,7 +264,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
                     // This call returns the cupom returns that payments refer to through
                     // devolucoesDeCupomIds.
                     retorno = api1.PDVTrocasDevolucaoCupon(auth.accessToken, contador).Result;
@@ -275,7 +281,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -283,21 +289,22 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     retorno = api1.Loja(auth.accessToken, contador).Result;
                     foreach (var item in retorno.items)
                     {
                         var loja = new Loja();
 
-                        // locaisDaLojaId is read without a null check. A store whose list is null
-                        // throws here, and that ends the store set for the rest of this run.
-                        foreach (var lojaID in item.locaisDaLojaId)
-                        {
-                            var idLoja = new LocaisDaLojaId();
-                            idLoja.idLoja = lojaID;
-                            loja.locaisDaLojaId.Add(idLoja);
-                        }
+                        // locaisDaLojaId is read only when it is not null. A store whose list is
+                        // null is stored without location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var lojaID in item.locaisDaLojaId)
+                            {
+                                var idLoja = new LocaisDaLojaId();
+                                idLoja.idLoja = lojaID;
+                                loja.locaisDaLojaId.Add(idLoja);
+                            }
                         loja.assinante = assinante1;
                         // Sales later look up the store CNPJ by this remote store id, so stores
                         // are loaded before sales.
@@ -408,7 +415,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -419,7 +426,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     retorno = api1.ProdutoPreco(auth.accessToken, contador).Result;
                     foreach(var item in retorno.items)
@@ -435,7 +442,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -443,7 +450,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     retorno = api1.ProdutoGenero(auth.accessToken, contador).Result;
                     foreach(var item in retorno.items)
@@ -460,7 +467,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -468,7 +475,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     retorno = api1.ProdutoCusto(auth.accessToken, contador).Result;
                     foreach(var item in retorno.items)
@@ -484,7 +491,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -492,7 +499,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     retorno = api1.ProdutoProduto(auth.accessToken, contador).Result;
                     foreach (var item in retorno.items)
@@ -677,7 +684,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
                 try
             {
@@ -687,7 +694,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     retorno = api1.ProdutoSecao(auth.accessToken, contador).Result;
                     foreach (var item in retorno.items)
@@ -717,7 +724,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse retornoGrupo;
                     do
                     {
-                        auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                        auth = ApiRoutes.auth(api, usuario, senha);
 
                         // A group request is scoped to a single section id.
                         retornoGrupo = api1.Grupo(auth.accessToken, item.idVarejoFacil, contadorIterno).Result;
@@ -746,7 +753,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse retornoSubGrupo;
                     do
                     {
-                        auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                        auth = ApiRoutes.auth(api, usuario, senha);
 
                         // A subgroup request needs both the group id and that group's section id,
                         // as text.
@@ -773,7 +780,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -781,7 +788,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse retorno;
                 do
                 {
-                    auth = ApiRoutes.auth(api, "<usuario>", "<senha>");
+                    auth = ApiRoutes.auth(api, usuario, senha);
 
                     // Asks for up to 250 sales per page.
                     retorno = api1.VendaCuponFiscal(auth.accessToken, contador, 250).Result;
@@ -804,8 +811,8 @@ namespace APICalsarex.Controllers.V1
                         venda.dataVenda = item.dataVenda;
                         venda.hora = item.hora;
                         venda.cancelada = item.cancelada;
-                        // The tenant CNPJ is converted to a number in the same way. If the
-                        // subscriber step left assinante1 null, this line throws.
+                        // The tenant CNPJ is converted to a number in the same way. If
+                        // ObterPorCNPJ found no subscriber, assinante1 is null and this line throws.
                         venda.assinanteCNPJ = Convert.ToInt64(assinante1.cnpj);
                         venda.assinante = assinante1;
                         if (item.itensVenda != null)
@@ -831,11 +838,11 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
-            // OK is returned even when some or all of the sets failed, because every failure was
-            // caught above.
-            return Ok();
+            // OK is returned only when every set worked; otherwise 400 with the message of each
+            // failure caught above.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

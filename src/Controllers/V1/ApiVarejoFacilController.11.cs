@@ -15,8 +15,9 @@ namespace APICalsarex.Controllers.V1
     public partial class ApiVarejoFacilController : Controller
     {
         /// <summary>
-        /// Pulls every list for one fixed subscriber and always answers 200 OK. Each list runs in
-        /// its own try block, so an exception ends only that list and the next one still starts.
+        /// Pulls every list for one fixed subscriber and answers 200 OK when all of them worked,
+        /// else 400 with the failures' messages. Each list runs in its own try block, so an
+        /// exception ends only that list and the next one still starts.
         /// </summary>
         [HttpGet("api/APIVarejoFacilPARQUE_SHOP_MACEIO_AL")]
         public ActionResult APIVarejoFacilPARQUE_SHOP_MACEIO_AL()
@@ -26,15 +27,20 @@ namespace APICalsarex.Controllers.V1
             var apiVarejoFacil = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PARQUE_SHOP_MACEIO_AL"]);
             var apiVarejoFacilv1 =
                 RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PARQUE_SHOP_MACEIO_AL"] + "v1");
-            AuthResponse token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:PARQUE_SHOP_MACEIO_AL"];
+            var senha = _configuration["VarejoFacilSenha:PARQUE_SHOP_MACEIO_AL"];
+            AuthResponse token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
 
-            // Stays null if anything in the block below throws. Every later step then passes null
-            // as the owner to PegarUltimoValor and to the saved records.
+            // Set by the block below. If anything in it throws, the endpoint answers 400 and no
+            // later step runs.
             Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks the request thread until the call finishes. A failed call
-                // surfaces as an AggregateException, which the catch below absorbs.
+                // surfaces as an AggregateException, which the catch below answers with 400.
                 var assinanteread = apiVarejoFacilv1.Assinante().Result;
 
                 assinante = _mapper.Map<Assinante>(assinanteread);
@@ -52,7 +58,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
             }
 
             try
@@ -68,7 +74,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is requested before every page rather than once per run, so a
                     // long paging loop does not run past the token's lifetime.
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     motivoDevolucao = apiVarejoFacilv1.FinanceiroMotivoDevolucao(token.accessToken, ultimaBusca)
                         .Result;
                     // A page that throws partway leaves the items added before the failure in
@@ -89,7 +95,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -100,7 +106,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse txResquest = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     txResquest = apiVarejoFacilv1.FinanceiroCategoria(token.accessToken, ultimaBusca).Result;
                     foreach (var t in txResquest.items)
                     {
@@ -115,7 +121,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -126,7 +132,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse pagamentoPDVResquest = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     pagamentoPDVResquest =
                         apiVarejoFacilv1.PDVPagamento(token.accessToken, ultimaBusca, 500).Result;
                     foreach (var item in pagamentoPDVResquest.items)
@@ -199,7 +205,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -209,7 +215,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse recebimentoPDVResquest = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     recebimentoPDVResquest = apiVarejoFacilv1.PDVRecebimento(token.accessToken, ultimaBusca).Result;
                     foreach (var item in recebimentoPDVResquest.items)
                     {
@@ -269,7 +275,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -279,7 +285,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse devolucaoCupomResquest = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     devolucaoCupomResquest = apiVarejoFacilv1.PDVTrocasDevolucaoCupon(token.accessToken, ultimaBusca)
                         .Result;
                     foreach (var item in devolucaoCupomResquest.items)
@@ -295,7 +301,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -306,19 +312,20 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse lojaResquest = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     lojaResquest = apiVarejoFacilv1.Loja(token.accessToken, ultimaBusca).Result;
                     foreach (var item in lojaResquest.items)
                     {
                         Loja loja = new Loja();
-                        // locaisDaLojaId is iterated without a null check. A store without that
-                        // list throws here, which ends the stores step for the rest of this run.
-                        foreach (var itemrecebo in item.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId locais = new LocaisDaLojaId();
-                            locais.idLoja = itemrecebo;
-                            loja.locaisDaLojaId.Add(locais);
-                        }
+                        // locaisDaLojaId is iterated only when present. A store without that list
+                        // is stored without location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemrecebo in item.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId locais = new LocaisDaLojaId();
+                                locais.idLoja = itemrecebo;
+                                loja.locaisDaLojaId.Add(locais);
+                            }
 
                         loja.assinante = assinante;
                         loja.idVarejoFacil = item.id;
@@ -433,7 +440,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -444,7 +451,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse loja = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     loja = apiVarejoFacilv1.ProdutoPreco(token.accessToken, ultimaBusca).Result;
                     foreach (var item in loja.items)
                     {
@@ -459,7 +466,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -469,7 +476,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse loja = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     loja = apiVarejoFacilv1.ProdutoGenero(token.accessToken, ultimaBusca).Result;
                     foreach (var item in loja.items)
                     {
@@ -484,7 +491,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -494,7 +501,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse loja = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     loja = apiVarejoFacilv1.ProdutoCusto(token.accessToken, ultimaBusca).Result;
                     foreach (var item in loja.items)
                     {
@@ -509,7 +516,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -520,7 +527,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse loja = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     loja = apiVarejoFacilv1.ProdutoProduto(token.accessToken, ultimaBusca).Result;
                     foreach (var item in loja.items)
                     {
@@ -702,7 +709,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -713,7 +720,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse secaoResponse = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     secaoResponse = apiVarejoFacilv1.ProdutoSecao(token.accessToken, ultimaBusca).Result;
                     foreach (var item in secaoResponse.items)
                     {
@@ -744,7 +751,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupoResponse = null;
                     do
                     {
-                        token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                        token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                         grupoResponse = apiVarejoFacilv1.Grupo(token.accessToken, secao.idVarejoFacil, ultimo)
                             .Result;
                         foreach (var item in grupoResponse.items)
@@ -773,7 +780,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subGrupoResponse = null;
                     do
                     {
-                        token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                        token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                         subGrupoResponse = apiVarejoFacilv1.SubGrupo(token.accessToken, grupo.idVarejoFacil,
                             Convert.ToString(grupo.secaoId), ultimo).Result;
                         foreach (var item in subGrupoResponse.items)
@@ -796,7 +803,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sections, groups and subgroups share one try block. A failure while reading
                 // sections also skips the group and subgroup passes.
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -806,7 +813,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse vendaResquest = null;
                 do
                 {
-                    token = ApiRoutes.auth(apiVarejoFacil, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
                     vendaResquest = apiVarejoFacilv1.VendaCuponFiscal(token.accessToken, ultimaBusca, 250).Result;
                     foreach (var item in vendaResquest.items)
                     {
@@ -828,7 +835,7 @@ namespace APICalsarex.Controllers.V1
                         venda.hora = item.hora;
                         venda.cancelada = item.cancelada;
                         // Uses the subscriber's CNPJ from the record reloaded at the start. If
-                        // that step failed, assinante is null and this line throws for every sale.
+                        // that lookup found none, assinante is null and this line throws.
                         venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
                         venda.assinante = assinante;
                         if (item.itensVenda != null)
@@ -855,10 +862,10 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

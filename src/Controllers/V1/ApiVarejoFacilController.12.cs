@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Mvc;
 using Refit;
 
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace APICalsarex.Controllers.V1
@@ -25,11 +26,16 @@ namespace APICalsarex.Controllers.V1
             var varejofacil = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"] + "v1");
             // This first token is never used for data. Each page below authenticates again and
             // overwrites "resposta" before its request.
-            var resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_GUARARAPES_PE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_GUARARAPES_PE"];
+            var resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
 
-            // Stays null if fetching or saving the subscriber fails. Every later section still
-            // runs and passes this value on to its repository and entities.
+            // Set by the block below. If fetching or saving the subscriber fails, the endpoint
+            // answers 400 and no later section runs.
             Dominio.Entidades.VarejoFacil.Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 var ass = varejofacil.Assinante().Result;
@@ -50,9 +56,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                // Any failure here, including an exception wrapped by ".Result", is swallowed. The
-                // sync carries on with whatever "assinante" holds at this point.
-                ex.ToString();
+                // Any failure here, including an exception wrapped by ".Result", ends the sync: the
+                // answer is 400 with its message.
+                return BadRequest(ex.Message);
             }
 
 
@@ -68,7 +74,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A fresh token is fetched before every page, so a long paging run does not
                     // depend on one token's lifetime.
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.FinanceiroMotivoDevolucao(resposta.accessToken, ultimoRegistro_devolucao).Result;
 
                     foreach (var item in resultado.items)
@@ -91,7 +97,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // A failure ends only this section. Rows already handed to Adicionar stay, and the
                 // next section still runs.
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #region FinanceiroCategoria
@@ -103,7 +109,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
 
                     resultado = varejofacil.FinanceiroCategoria(resposta.accessToken, ultimoRegistro_FinanceiroCategoria).Result;
 
@@ -122,7 +128,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -134,7 +140,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     // Payments are requested 500 per page. The loop still advances by the "count"
                     // returned, so a shorter page is handled the same way.
                     resultado = varejofacil.PDVPagamento(resposta.accessToken, ultimoRegistro_PDVPagamento, 500).Result;
@@ -212,7 +218,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -224,7 +230,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.PDVRecebimento(resposta.accessToken, ultimoRegistro_PDVRecebimento).Result;
 
                     foreach (var item in resultado.items)
@@ -288,7 +294,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -300,7 +306,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.PDVTrocasDevolucaoCupon(resposta.accessToken, ultimoRegistro_devolucao_cupom).Result;
 
                     foreach (var item in resultado.items)
@@ -317,7 +323,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -330,7 +336,7 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.Loja(resposta.accessToken, ultimoRegistro_Loja).Result;
 
                     foreach (var item in resultado.items)
@@ -338,12 +344,13 @@ namespace APICalsarex.Controllers.V1
                         APICalsarex.Dominio.Entidades.VarejoFacil.Loja loja = new APICalsarex.Dominio.Entidades.VarejoFacil.Loja();
 
                         // Each store location id becomes a child row.
-                        foreach (var a in item.locaisDaLojaId)
-                        {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId registro = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
-                            registro.idLoja = a;
-                            loja.locaisDaLojaId.Add(registro);
-                        }
+                        if (item.locaisDaLojaId != null)
+                            foreach (var a in item.locaisDaLojaId)
+                            {
+                                APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId registro = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
+                                registro.idLoja = a;
+                                loja.locaisDaLojaId.Add(registro);
+                            }
 
 
                         loja.assinante = assinante;
@@ -455,7 +462,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -467,7 +474,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.ProdutoPreco(resposta.accessToken, ultimoRegistro_ProdutoPreco).Result;
 
                     foreach (var item in resultado.items)
@@ -484,7 +491,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -496,7 +503,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.ProdutoGenero(resposta.accessToken, ultimoRegistro_ProdutoGenero).Result;
 
                     foreach (var item in resultado.items)
@@ -513,7 +520,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -525,7 +532,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.ProdutoCusto(resposta.accessToken, ultimoRegistro_ProdutoCusto).Result;
 
                     foreach (var item in resultado.items)
@@ -542,7 +549,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -554,7 +561,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.ProdutoProduto(resposta.accessToken, ultimoRegistro_ProdutoProduto).Result;
 
                     foreach (var item in resultado.items)
@@ -734,7 +741,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -747,7 +754,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.ProdutoSecao(resposta.accessToken, ultimoRegistro_ProdutoSecao).Result;
 
                     foreach (var item in resultado.items)
@@ -779,7 +786,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse resultado2 = null;
                     do
                     {
-                        resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                        resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                         // Groups are requested per section, so the number of calls grows with the
                         // number of stored sections times their pages.
                         resultado2 = varejofacil.Grupo(resposta.accessToken, itemsecao.idVarejoFacil, ultimoRegistro_ProdutoGrupo).Result;
@@ -812,7 +819,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse resultado3 = null;
                     do
                     {
-                        resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                        resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                         // A subgroup request needs both the group id and its section id. The
                         // section id is converted to a string for the route.
                         resultado3 = varejofacil.SubGrupo(resposta.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), ultimoRegistro_ProdutoSubGrupo).Result;
@@ -838,7 +845,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // A failure in any of the three stages ends sections, groups and subgroups
                 // together, since they share this one try block.
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -850,7 +857,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse resultado = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, "USUARIO_VAREJOFACIL", "SENHA_VAREJOFACIL");
+                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
                     resultado = varejofacil.VendaCuponFiscal(resposta.accessToken, ultimoRegistro_Venda, 250).Result;
 
                     foreach (var item in resultado.items)
@@ -900,12 +907,12 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
-            // Always returns 200, even when every section failed, because each failure is caught
-            // and discarded above.
-            return Ok();
+            // Returns 200 when every section worked; otherwise 400 with the message of each
+            // failure caught above.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
@@ -24,10 +25,15 @@ namespace APICalsarex.Controllers.V1
 
             // This first token is replaced before each page below; the subscriber call itself is
             // sent without it.
-            var token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RECIFE_PE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_RECIFE_PE"];
+            var token = ApiRoutes.auth(autenticacao, usuario, senha);
 
             #region Assinante
             Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try 
             {
                 var response = API_VarejoFacil.Assinante().Result;
@@ -45,13 +51,12 @@ namespace APICalsarex.Controllers.V1
 
                 // The subscriber is reloaded by CNPJ so every later section links its rows to the
                 // stored instance rather than the freshly mapped one. If anything in this block
-                // throws, assinante stays null (or holds the mapped, unsaved object) and every
-                // later section runs with that value.
+                // throws, the endpoint answers 400 and no later section runs.
                 assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                return BadRequest(e.Message);
             }
             #endregion
 
@@ -67,7 +72,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A fresh token is requested before every page, so each page call runs with a
                     // newly issued token.
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.FinanceiroMotivoDevolucao(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -83,7 +88,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -94,7 +99,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new FinanceiroCategoriaResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.FinanceiroCategoria(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -110,7 +115,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -122,7 +127,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new PDVPagamentoResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     // Payments are requested 500 per page; the offset still advances by the count
                     // the service reports, not by 500.
                     response = API_VarejoFacil.PDVPagamento(token.accessToken, x, 500).Result;
@@ -198,7 +203,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -209,7 +214,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new PDVRecebimentoResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.PDVRecebimento(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -271,7 +276,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -282,7 +287,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new DevolucaoCupomResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.PDVTrocasDevolucaoCupon(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -298,7 +303,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                var exception = ex.ToString();
+                erros.Add(ex.Message);
 
             }
             #endregion
@@ -310,21 +315,21 @@ namespace APICalsarex.Controllers.V1
                 var response = new LojaResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.Loja(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
                     {
                         var verify = new Loja();
-                        // Unlike the other child lists, locaisDaLojaId is not null-checked, so a
-                        // store without it throws and ends the Loja section for the remaining
-                        // pages.
-                        foreach (var data2 in item.locaisDaLojaId)
-                        {
-                            var locaisDaLojaId = new LocaisDaLojaId();
-                            locaisDaLojaId.idLoja = data2;
-                            verify.locaisDaLojaId.Add(locaisDaLojaId);
-                        }
+                        // Like the other child lists, locaisDaLojaId is null-checked, so a store
+                        // without it is stored with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var data2 in item.locaisDaLojaId)
+                            {
+                                var locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = data2;
+                                verify.locaisDaLojaId.Add(locaisDaLojaId);
+                            }
 
                         verify.assinante = assinante;
                         verify.idVarejoFacil = item.id;
@@ -434,7 +439,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -445,7 +450,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new PrecoResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.ProdutoPreco(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -461,7 +466,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -472,7 +477,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new GeneroResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.ProdutoGenero(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -488,7 +493,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -499,7 +504,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new CustoResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.ProdutoCusto(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -515,7 +520,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -526,7 +531,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new ProdutoResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     response = API_VarejoFacil.ProdutoProduto(token.accessToken, x).Result;
 
                     foreach (var item in response.items)
@@ -707,7 +712,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -720,7 +725,7 @@ namespace APICalsarex.Controllers.V1
                 var secaoResponse = new SecaoResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     secaoResponse = API_VarejoFacil.ProdutoSecao(token.accessToken, SecaoIndex).Result;
                     
                     foreach (var data in secaoResponse.items)
@@ -751,7 +756,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                        token = ApiRoutes.auth(autenticacao, usuario, senha);
                         response = API_VarejoFacil.Grupo(token.accessToken, data.idVarejoFacil, GrupoIndex).Result;
 
                         foreach (var item in response.items)
@@ -782,7 +787,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                        token = ApiRoutes.auth(autenticacao, usuario, senha);
                         subGrupoResponse = API_VarejoFacil.SubGrupo(token.accessToken, data.idVarejoFacil, Convert.ToString(data.secaoId), SubGrupoIndex).Result;
                         
                         foreach (var item in subGrupoResponse.items)
@@ -804,7 +809,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -815,7 +820,7 @@ namespace APICalsarex.Controllers.V1
                 var response = new VendaResponse();
                 do
                 {
-                    token = ApiRoutes.auth(autenticacao, "<USUARIO>", "<SENHA>");
+                    token = ApiRoutes.auth(autenticacao, usuario, senha);
                     // Sales are requested 250 per page, while the offset still advances by the
                     // reported count.
                     response = API_VarejoFacil.VendaCuponFiscal(token.accessToken, x, 250).Result;
@@ -840,7 +845,7 @@ namespace APICalsarex.Controllers.V1
                         adicionar.dataVenda = item.dataVenda;
                         adicionar.hora = item.hora;
                         adicionar.cancelada = item.cancelada;
-                        // If the subscriber block failed, assinante is null here and this line
+                        // If ObterPorCNPJ found no subscriber, assinante is null here and this line
                         // throws for the first sale.
                         adicionar.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
                         adicionar.assinante = assinante;
@@ -867,12 +872,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                var exception = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
-            // Ok is returned whatever happened above, since every section catches its own
-            // exceptions.
-            return Ok();
+            // Ok is returned only when every section worked; otherwise 400 with the messages of
+            // the exceptions the sections caught.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
 
     }

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using APICalsarex.Helpers;
 using Refit;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.Requests;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
@@ -21,9 +22,14 @@ namespace APICalsarex.Controllers.V1
 
             var moniVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"] + "v1");
 
-            AuthResponse token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_PAULISTA_PE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_PAULISTA_PE"];
+            AuthResponse token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
             Assinante assinanteJaInserido = null;
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
@@ -41,7 +47,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
             }
 
             //Devolucao
@@ -54,7 +60,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     devolucao = moniVarejo.FinanceiroMotivoDevolucao(token_auth.accessToken, skip).Result;
 
@@ -75,7 +81,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //FinanceiroCategoria
@@ -88,7 +94,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     financeiroCategoria = moniVarejo.FinanceiroCategoria(token_auth.accessToken, skip).Result;
 
@@ -109,7 +115,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //PDVPagamento
@@ -121,7 +127,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     pagamento = moniVarejo.PDVPagamento(token_auth.accessToken, skip, 500).Result;
 
@@ -191,7 +197,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //PDVRecebimento
@@ -203,7 +209,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     recebimento = moniVarejo.PDVRecebimento(token_auth.accessToken, skip).Result;
 
@@ -266,7 +272,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //PDVTrocasDevolucao
@@ -279,7 +285,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     devolucaoCupom = moniVarejo.PDVTrocasDevolucaoCupon(token_auth.accessToken, skip).Result;
 
@@ -300,7 +306,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Loja
@@ -314,7 +320,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     loja = moniVarejo.Loja(token_auth.accessToken, skip).Result;
 
@@ -442,7 +448,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Preço
@@ -455,7 +461,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     preco = moniVarejo.ProdutoPreco(token_auth.accessToken, skip).Result;
 
@@ -476,7 +482,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Genero
@@ -489,7 +495,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     genero = moniVarejo.ProdutoGenero(token_auth.accessToken, skip).Result;
 
@@ -509,7 +515,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Custo
@@ -523,7 +529,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     custo = moniVarejo.ProdutoCusto(token_auth.accessToken, skip).Result;
 
@@ -543,7 +549,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Produto
@@ -557,7 +563,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     produto = moniVarejo.ProdutoProduto(token_auth.accessToken, skip).Result;
 
@@ -736,7 +742,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Seçao e grupo
@@ -749,7 +755,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     secao = moniVarejo.ProdutoSecao(token_auth.accessToken, skip).Result;
 
@@ -782,7 +788,7 @@ namespace APICalsarex.Controllers.V1
                     do
                     {
 
-                        token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                        token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                         grupo = moniVarejo.Grupo(token_auth.accessToken, item.idVarejoFacil, skipgrupo).Result;
 
@@ -817,7 +823,7 @@ namespace APICalsarex.Controllers.V1
                     do
                     {
 
-                        token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                        token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                         subGrupo = moniVarejo.SubGrupo(token_auth.accessToken, item.idVarejoFacil, Convert.ToString(item.secaoId), skip_Subgrupo).Result;
 
@@ -842,7 +848,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Venda
@@ -855,7 +861,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, "usuario_exemplo", "<SENHA>");
+                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
 
                     venda = moniVarejo.VendaCuponFiscal(token_auth.accessToken, skip, 250).Result;
 
@@ -904,10 +910,10 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

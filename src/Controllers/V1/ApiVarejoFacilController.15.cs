@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
@@ -20,7 +21,8 @@ namespace APICalsarex.Controllers.V1
         /// The sections run in a fixed order: subscriber, returns, financial categories, payments,
         /// receipts, coupon returns, stores, prices, product types, costs, products, sections with
         /// their groups and subgroups, then sales. Each section has its own try block, so an
-        /// exception stops only the rest of that section. The next section still runs.
+        /// exception stops only the rest of that section. The next section still runs, except
+        /// after a subscriber failure, which ends the request with 400.
         /// </summary>
         [HttpGet(template: "api/APIVarejoFacilSHOPPING_TORVARO_PE")]
         public ActionResult APIVarejoFacilSHOPPING_TORVARO_PE()
@@ -29,11 +31,16 @@ namespace APICalsarex.Controllers.V1
             var gerenciadorDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_TORVARO_PE"] + "v1");
             // This first token is used by no section. Every paged section asks for a new token
             // before each page request.
-            var result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
-            // This stays null if the subscriber section throws. All later sections then run with a
-            // null subscriber, both for their resume offset and as the owner set on new records.
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_TORVARO_PE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_TORVARO_PE"];
+            var result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+            // Set by the subscriber section. If that section throws, the endpoint answers 400 and
+            // no later section runs.
             Assinante assinanteCriado = null;
             #region Assinante
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
 
@@ -56,9 +63,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                // The exception text goes into an unused local and is not returned. Execution
-                // continues with the next section.
-                var valor = e.ToString();
+                // The exception's message is returned with a 400. No later section runs.
+                return BadRequest(e.Message);
             }
             #endregion
             #region Devoluções
@@ -75,7 +81,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // The token is requested again before every page, so each page call uses the
                     // token from the auth call made just before it.
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     resultado = gerenciadorDados.FinanceiroMotivoDevolucao(result.accessToken, IdInicial).Result;
                     // Every item on the page is added without a duplicate check. Any overlap
                     // between the resume offset and records already stored is saved again.
@@ -96,7 +102,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -106,7 +112,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Unlike the other paged sections, this one authenticates once before the loop.
                 // Every page of financial categories reuses that single token.
-                result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                 var IdInicial = _financeiroCategoria.PegarUltimoValor(assinanteCriado);
                 FinanceiroCategoriaResponse financeiro = null;
 
@@ -129,7 +135,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -140,7 +146,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse resultado = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Payments are requested in pages of 500. The offset still moves by the
                     // returned count, so a shorter page just means more iterations.
                     resultado = gerenciadorDados.PDVPagamento(result.accessToken, IdInicial, 500).Result;
@@ -216,7 +222,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -230,7 +236,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // No page size is passed, unlike payments and sales.
                     resultado = gerenciadorDados.PDVRecebimento(result.accessToken, IdInicial).Result;
                     foreach (var item in resultado.items)
@@ -293,7 +299,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -304,7 +310,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse devolucaoCupom = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Coupon returns are mapped whole. Only the remote id and the owner are set on
                     // top of the mapping.
                     devolucaoCupom = gerenciadorDados.PDVTrocasDevolucaoCupon(result.accessToken, IdInicial).Result;
@@ -320,7 +326,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -332,19 +338,20 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse loja = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     loja = gerenciadorDados.Loja(result.accessToken, IdInicial).Result;
                     foreach (var item in loja.items)
                     {
                         var novaLoja = new Loja();
                         // Each store location id becomes its own LocaisDaLojaId child row.
-                        foreach (var itemId in item.locaisDaLojaId)
-                        {
-                            // The location id is stored in the idLoja field of the child row.
-                            var locaisDaLoja = new LocaisDaLojaId();
-                            locaisDaLoja.idLoja = itemId;
-                            novaLoja.locaisDaLojaId.Add(locaisDaLoja);
-                        }
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemId in item.locaisDaLojaId)
+                            {
+                                // The location id is stored in the idLoja field of the child row.
+                                var locaisDaLoja = new LocaisDaLojaId();
+                                locaisDaLoja.idLoja = itemId;
+                                novaLoja.locaisDaLojaId.Add(locaisDaLoja);
+                            }
                         // Stores are copied field by field. The entity field
                         // atividadeEconomicaEnum is filled from atividadeEconomica in the
                         // response.
@@ -456,7 +463,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
             #region Preco
@@ -467,7 +474,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Prices, product types and costs follow the same pattern: map the item, set
                     // the remote id and the owner, and add.
                     resultado = gerenciadorDados.ProdutoPreco(result.accessToken, IdInicial).Result;
@@ -483,7 +490,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
             #region Genero
@@ -494,7 +501,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     genero = gerenciadorDados.ProdutoGenero(result.accessToken, IdInicial).Result;
                     foreach (var item in genero.items)
                     {
@@ -509,7 +516,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
             #region Custo
@@ -519,7 +526,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse resultado = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     resultado = gerenciadorDados.ProdutoCusto(result.accessToken, IdInicial).Result;
                     foreach (var item in resultado.items)
                     {
@@ -533,7 +540,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -544,7 +551,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse resultado = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Each product page is requested with a fresh token, like the other sections.
                     resultado = gerenciadorDados.ProdutoProduto(result.accessToken, IdInicial).Result;
                     foreach (var item in resultado.items)
@@ -728,7 +735,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
             #region Secao
@@ -738,7 +745,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse secao = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     secao = gerenciadorDados.ProdutoSecao(result.accessToken, IdInicial).Result;
                     foreach (var item in secao.items)
                     {
@@ -772,7 +779,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupoResult = null;
                     do
                     {
-                        result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                         // Groups are requested per section, using that section's remote id as a
                         // string.
                         grupoResult = gerenciadorDados.Grupo(result.accessToken, secaoIn.idVarejoFacil, IdInicialGrupo).Result;
@@ -805,7 +812,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subGrupoResult = null;
                     do
                     {
-                        result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                         // The subgroup request needs both the group id and the group's section id,
                         // each passed as a string.
                         subGrupoResult = gerenciadorDados.SubGrupo(result.accessToken, grupoIn.idVarejoFacil, System.Convert.ToString(grupoIn.secaoId), IdInicialSubGrupo).Result;
@@ -830,7 +837,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // A failure anywhere in this block also skips the remaining groups and subgroups.
                 // Sales still run.
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
             #region Venda
@@ -841,7 +848,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Sales are requested in pages of 250 items.
                     venda = gerenciadorDados.VendaCuponFiscal(result.accessToken, IdInicial, 250).Result;
                     foreach (var item in venda.items)
@@ -889,11 +896,11 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                var valor = e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
-            // The response is 200 OK even when some or all sections failed.
-            return Ok();
+            // The response is 200 OK when every section worked, else 400 with the failures' messages.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

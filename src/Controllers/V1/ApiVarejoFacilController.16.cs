@@ -6,6 +6,7 @@ using APICalsarex.InterfaceConsumoVarejoFacil;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace APICalsarex.Controllers.V1
@@ -23,7 +24,7 @@ namespace APICalsarex.Controllers.V1
        /// categories, payments, receipts, coupon returns, stores, prices, product types, costs,
        /// products, sections with groups and subgroups, then sales. Each feed has its own try
        /// block. An exception ends only that feed's remaining pages, and the rows it already added
-       /// stay added.
+       /// stay added; a subscriber failure ends the whole request with 400.
        /// </summary>
        [HttpGet("api/APIVarejoFacilSHOPPING_FENVITEC_OLINDA_PE")]
         public ActionResult APIVarejoFacilSHOPPING_FENVITEC_OLINDA_PE()
@@ -34,11 +35,15 @@ namespace APICalsarex.Controllers.V1
             IAPIVarejoFacil varejoFacilModeloApiV1 = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"] + "v1");
             // This first token is replaced before every page request. The assignment is kept so
             // the variable is definitely set.
-            var auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_FENVITEC_OLINDA_PE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_FENVITEC_OLINDA_PE"];
+            var auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
             // This stays null until the subscriber block below resolves it. If that block throws,
-            // every later feed receives a null subscriber for its resume position and its new
-            // rows.
+            // the endpoint answers 400 and no later feed runs.
             Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
 
@@ -66,7 +71,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                return BadRequest(ex.Message);
             }
 
             try
@@ -85,7 +90,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is requested for every page, so a long run never sends a token
                     // that has expired between pages.
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     // .Result blocks the request thread until the page arrives. A failed call
                     // surfaces as an exception here and ends this feed.
@@ -108,7 +113,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -121,7 +126,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse retornoFC = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoFC = varejoFacilModeloApiV1.FinanceiroCategoria(auth.accessToken, startindex).Result;
                     foreach (var item in retornoFC.items)
@@ -138,7 +143,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -150,7 +155,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse retornoPagamento = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     // This requests pages of 500, so the position normally grows in steps of 500
                     // until the final short page.
@@ -232,7 +237,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -243,7 +248,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse retornoRecebimento = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoRecebimento = varejoFacilModeloApiV1.PDVRecebimento(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoRecebimento.items)
@@ -306,7 +311,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -318,7 +323,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     // Each coupon return page is mapped whole. Only the remote id and the
                     // subscriber are set by hand.
@@ -337,7 +342,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -349,7 +354,7 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse retornoLoja = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoLoja = varejoFacilModeloApiV1.Loja(auth.accessToken, startIndex).Result;
                     foreach (var item in retornoLoja.items)
@@ -358,12 +363,13 @@ namespace APICalsarex.Controllers.V1
                         // here to be stored.
                         var loja = new Loja();
                         // Each store location id becomes its own child row of the store.
-                        foreach (var itemModelAdd in item.locaisDaLojaId)
-                        {
-                            var lojalocaisId = new LocaisDaLojaId();
-                            lojalocaisId.idLoja = itemModelAdd;
-                            loja.locaisDaLojaId.Add(lojalocaisId);
-                        }
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemModelAdd in item.locaisDaLojaId)
+                            {
+                                var lojalocaisId = new LocaisDaLojaId();
+                                lojalocaisId.idLoja = itemModelAdd;
+                                loja.locaisDaLojaId.Add(lojalocaisId);
+                            }
 
 
                         loja.assinante = assinante;
@@ -477,7 +483,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -489,7 +495,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse retornoPreco = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoPreco = varejoFacilModeloApiV1.ProdutoPreco(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoPreco.items)
@@ -505,7 +511,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -517,7 +523,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse retornoGenero = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoGenero = varejoFacilModeloApiV1.ProdutoGenero(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoGenero.items)
@@ -534,7 +540,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -546,7 +552,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse retornoCusto = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoCusto = varejoFacilModeloApiV1.ProdutoCusto(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoCusto.items)
@@ -562,7 +568,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -573,7 +579,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse retornoProduto = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoProduto = varejoFacilModeloApiV1.ProdutoProduto(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoProduto.items)
@@ -759,7 +765,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -772,7 +778,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse retornoSecao = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     retornoSecao = varejoFacilModeloApiV1.ProdutoSecao(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoSecao.items)
@@ -803,7 +809,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse retornoGrupo = null;
                     do
                     {
-                        auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                        auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
 
                         // Groups are requested one section at a time, using the section's remote
@@ -837,7 +843,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse retornoSubGrupo = null;
                     do
                     {
-                        auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                        auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
 
 
@@ -870,7 +876,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -888,7 +894,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse retornoVenda = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, "USUARIO_API", "SENHA_API");
+                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
 
                     // This requests pages of 250.
                     retornoVenda = varejoFacilModeloApiV1.VendaCuponFiscal(auth.accessToken, startIndex,250).Result;
@@ -941,16 +947,16 @@ namespace APICalsarex.Controllers.V1
             catch (Exception ex)
             {
 
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
 
 
 
-            // This returns 200 whenever the method finishes, because every feed catches its own
-            // exceptions.
-            return Ok();
+            // This returns 200 when every feed worked; otherwise 400 with the messages of the
+            // feeds that failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
 
 

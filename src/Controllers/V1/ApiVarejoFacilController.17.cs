@@ -4,6 +4,7 @@ using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using Microsoft.AspNetCore.Mvc;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using APICalsarex.Contratos.V1;
@@ -16,9 +17,9 @@ namespace APICalsarex.Controllers.V1
     {
         
         /// <summary>
-        /// Pulls every entity for one subscriber in a fixed order and returns 200 OK no matter how
-        /// many blocks failed. Each block has its own try/catch, so an exception in one block ends
-        /// only that block and the next one still runs.
+        /// Pulls every entity for one subscriber in a fixed order and returns 200 OK when no block
+        /// failed, else 400 with the failures' messages. Each block has its own try/catch, so an
+        /// exception in one block ends only that block and the next one still runs.
         /// </summary>
         [HttpGet("api/APIVarejoFacilSHOPPING_LORVALOR_PE")]
         public ActionResult APIVarejoFacilSHOPPING_LORVALOR_PE()
@@ -29,11 +30,16 @@ namespace APICalsarex.Controllers.V1
             var gitHubApiVersion = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"] + "v1");
             // This first token is never used for data. Every paging loop below signs in again
             // before each request.
-            var variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_LORVALOR_PE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_LORVALOR_PE"];
+            var variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
 
-            // Starts as null and stays null if the subscriber block throws. Every later block
-            // passes this value to the repositories and attaches it to new rows.
+            // Starts as null. If the subscriber block throws, the endpoint answers 400 and no later
+            // block runs.
             Assinante assinante = null;
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
@@ -60,7 +66,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                return BadRequest(ex.Message);
             }
 
             try
@@ -79,7 +85,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Signing in again before every page means a long run never sends an expired
                     // token, at the cost of one extra sign-in per page.
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.FinanceiroMotivoDevolucao(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -98,7 +104,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -109,7 +115,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse resultado = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.FinanceiroCategoria(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -125,7 +131,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             try
             {
@@ -137,7 +143,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse resultado = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.PDVPagamento(variosAuth.accessToken, pagina, 500).Result;
                     foreach (var res in resultado.items)
                     {
@@ -218,7 +224,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -229,7 +235,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse resultado = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     // No page size is passed here, so the service decides how many receipts come
                     // back per page.
                     resultado = gitHubApiVersion.PDVRecebimento(variosAuth.accessToken, dataInicio).Result;
@@ -295,7 +301,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -306,7 +312,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse resultado = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.PDVTrocasDevolucaoCupon(variosAuth.accessToken, dataInicio).Result;
                     foreach (var res in resultado.items)
                     {
@@ -325,7 +331,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -336,7 +342,7 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse resultado = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.Loja(variosAuth.accessToken, dataInicio).Result;
                     foreach (var res in resultado.items)
                     {
@@ -344,12 +350,13 @@ namespace APICalsarex.Controllers.V1
 
                         // Each location id on the store becomes its own LocaisDaLojaId row
                         // attached to the store.
-                        foreach (var locaisDaLojaId in res.locaisDaLojaId)
-                        {
-                            var dadosLocaisId = new LocaisDaLojaId();
-                            dadosLocaisId.idLoja = locaisDaLojaId;
-                            dadosLoja.locaisDaLojaId.Add(dadosLocaisId);
-                        }
+                        if (res.locaisDaLojaId != null)
+                            foreach (var locaisDaLojaId in res.locaisDaLojaId)
+                            {
+                                var dadosLocaisId = new LocaisDaLojaId();
+                                dadosLocaisId.idLoja = locaisDaLojaId;
+                                dadosLoja.locaisDaLojaId.Add(dadosLocaisId);
+                            }
 
                         dadosLoja.assinante = assinante;
                         dadosLoja.idVarejoFacil = res.id;
@@ -467,7 +474,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -478,7 +485,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse resultado = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.ProdutoPreco(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -494,7 +501,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -505,7 +512,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.ProdutoGenero(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -521,7 +528,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -532,7 +539,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.ProdutoCusto(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -548,7 +555,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -561,7 +568,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.ProdutoProduto(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -744,7 +751,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             try
@@ -756,7 +763,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.ProdutoSecao(variosAuth.accessToken, pagina).Result;
                     foreach (var res in resultado.items)
                     {
@@ -794,7 +801,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                         resultadoGrupo = gitHubApiVersion.Grupo(variosAuth.accessToken, secao.idVarejoFacil, paginaGrupo).Result;
                         foreach (var res in resultadoGrupo.items)
                         {
@@ -826,7 +833,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                         // A subgroup request needs both the group's remote id and its section id,
                         // the latter converted to a string for the call.
                         resultadoSubGrupo = gitHubApiVersion.SubGrupo(variosAuth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), paginaSubGrupo).Result;
@@ -850,7 +857,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -863,7 +870,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
                     resultado = gitHubApiVersion.VendaCuponFiscal(variosAuth.accessToken, pagina,250).Result;
                     foreach (var res in resultado.items)
                     {
@@ -885,9 +892,9 @@ namespace APICalsarex.Controllers.V1
                         dadosVnda.dataVenda = res.dataVenda;
                         dadosVnda.hora = res.hora;
                         dadosVnda.cancelada = res.cancelada;
-                        // The subscriber's CNPJ string is converted the same way. If the
-                        // subscriber block failed, `assinante` is null here and the first sale
-                        // throws.
+                        // The subscriber's CNPJ string is converted the same way. If
+                        // ObterPorCNPJ found no subscriber, `assinante` is null here and the first
+                        // sale throws.
                         dadosVnda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
                         dadosVnda.assinante = assinante;
 
@@ -917,11 +924,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
-            // Returns 200 OK even when a block was abandoned because of an exception.
-            return Ok();
+            // Returns 200 OK unless a block was abandoned because of an exception; then 400 with
+            // the messages.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

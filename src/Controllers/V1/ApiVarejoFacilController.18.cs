@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
@@ -21,8 +22,13 @@ namespace APICalsarex.Controllers.V1
         {
             var apiVarejoFacilHelper = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"]);
             var apiVarejoFacil = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"] + "v1");
-            var auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+            var usuario = _configuration["VarejoFacilUsuario:TALDEMEX_CAMPINA_GRANDE_PB"];
+            var senha = _configuration["VarejoFacilSenha:TALDEMEX_CAMPINA_GRANDE_PB"];
+            var auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
             Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 var assinanteDto = apiVarejoFacil.Assinante().Result;
@@ -35,7 +41,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
             }
 
             #region Motivos de devolução
@@ -46,7 +52,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoResponse devolucaoCupom;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
 
                     devolucaoCupom = apiVarejoFacil.FinanceiroMotivoDevolucao(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in devolucaoCupom.items)
@@ -62,7 +68,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -75,7 +81,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse financeiroCategoriaResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
 
                     financeiroCategoriaResponse =
                         apiVarejoFacil.FinanceiroCategoria(auth.accessToken, ultimoResultado).Result;
@@ -93,7 +99,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -106,7 +112,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse pdvPagamentoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     pdvPagamentoResponse = apiVarejoFacil.PDVPagamento(auth.accessToken, ultimoResultado, 500).Result;
                     foreach (var item in pdvPagamentoResponse.items)
                     {
@@ -162,7 +168,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -175,7 +181,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse pdvRecebimentoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     pdvRecebimentoResponse = apiVarejoFacil.PDVRecebimento(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in pdvRecebimentoResponse.items)
                     {
@@ -227,7 +233,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -240,7 +246,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse devolucaoCupomResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     devolucaoCupomResponse = apiVarejoFacil.PDVTrocasDevolucaoCupon(auth.accessToken, ultimoResultado)
                         .Result;
                     foreach (var item in devolucaoCupomResponse.items)
@@ -257,7 +263,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -270,18 +276,19 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse lojaResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
 
                     lojaResponse = apiVarejoFacil.Loja(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in lojaResponse.items)
                     {
                         var lojaDto = new Loja();
-                        foreach (var itemLojaId in item.locaisDaLojaId)
-                        {
-                            var obj = new LocaisDaLojaId();
-                            obj.idLoja = itemLojaId;
-                            lojaDto.locaisDaLojaId.Add(obj);
-                        }
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemLojaId in item.locaisDaLojaId)
+                            {
+                                var obj = new LocaisDaLojaId();
+                                obj.idLoja = itemLojaId;
+                                lojaDto.locaisDaLojaId.Add(obj);
+                            }
 
                         lojaDto.assinante = assinante;
                         lojaDto.idVarejoFacil = item.id;
@@ -396,7 +403,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -409,7 +416,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse precoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     precoResponse = apiVarejoFacil.ProdutoPreco(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in precoResponse.items)
                     {
@@ -424,7 +431,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -437,7 +444,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse generoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     generoResponse = apiVarejoFacil.ProdutoGenero(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in generoResponse.items)
                     {
@@ -452,7 +459,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -465,7 +472,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse custoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     custoResponse = apiVarejoFacil.ProdutoCusto(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in custoResponse.items)
                     {
@@ -480,7 +487,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -493,7 +500,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse produtoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     produtoResponse = apiVarejoFacil.ProdutoProduto(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in produtoResponse.items)
                     {
@@ -662,7 +669,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -675,7 +682,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse secaoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     secaoResponse = apiVarejoFacil.ProdutoSecao(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in secaoResponse.items)
                     {
@@ -698,7 +705,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupoResponse;
                     do
                     {
-                        auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                        auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                         grupoResponse = apiVarejoFacil.Grupo(auth.accessToken, itemSecao.idVarejoFacil, ultimoResultadoGrupo)
                             .Result;
                         foreach (var item in grupoResponse.items)
@@ -724,7 +731,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subGrupoResponse;
                     do
                     {
-                        auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                        auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                         subGrupoResponse = apiVarejoFacil.SubGrupo(auth.accessToken, itemGrupo.idVarejoFacil,
                             Convert.ToString(itemGrupo.secaoId), ultimoResultadoSubGrupo).Result;
                         foreach (var item in subGrupoResponse.items)
@@ -743,7 +750,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -756,7 +763,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse vendaResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, "usuario.exemplo", "SENHA_AQUI");
+                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
                     vendaResponse = apiVarejoFacil.VendaCuponFiscal(auth.accessToken, ultimoResultado, 250).Result;
                     foreach (var item in vendaResponse.items)
                     {
@@ -795,13 +802,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
 
-            return
-                Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -4,6 +4,7 @@ using APICalsarex.Dominio.Contratos;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Microsoft.AspNetCore.Http;
@@ -17,7 +18,8 @@ namespace APICalsarex.Controllers.V1
         /// <summary>
         /// Pulls every section for one subscriber in a fixed order and saves what it gets. Each
         /// section has its own try/catch, so a failure stops only that section and the run goes on
-        /// to the next one. The endpoint returns 200 OK even when sections fail.
+        /// to the next one. The endpoint returns 200 OK when no section fails, else 400 with the
+        /// failures' messages.
         /// </summary>
         [HttpGet("api/APIVarejoFacilSYREVEX_SHOPPING_PB")]
         public ActionResult APIVarejoFacilSYREVEX_SHOPPING_PB()
@@ -28,16 +30,21 @@ namespace APICalsarex.Controllers.V1
             var API_VAREJO_FACIL_v1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"] + "v1");
             // This token is never used for a data call, because every page loop signs in again
             // before each request.
-            var responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
-            // Stays null if the subscriber step fails. Every later section then runs with a null
-            // subscriber and attaches null to each record it saves.
+            var usuario = _configuration["VarejoFacilUsuario:SYREVEX_SHOPPING_PB"];
+            var senha = _configuration["VarejoFacilSenha:SYREVEX_SHOPPING_PB"];
+            var responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
+            // Set by the subscriber step. If that step fails, the endpoint answers 400 and no later
+            // section runs.
             Assinante assinante = null;
 
             //Assinante
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks the request thread until the HTTP call finishes. Any failure
-                // comes out as an AggregateException, and the catch below absorbs it.
+                // comes out as an AggregateException, and the catch below answers 400 with it.
                 var aux = API_VAREJO_FACIL_v1.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(aux);
                 // The remote id is copied by hand after mapping, so the stored record keeps the
@@ -58,9 +65,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                // The exception text is built and then thrown away, so nothing is logged or
-                // returned.
-                e1.ToString();
+                // The exception's message is returned with a 400, and no later section runs.
+                return BadRequest(e1.Message);
             }
 
 
@@ -78,7 +84,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Signing in on every page means a long run never reuses a token that may have
                     // expired, at the cost of one extra call per page.
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.FinanceiroMotivoDevolucao(responseAuth.accessToken, inicio_pag).Result;
                     // Records are added one by one with no duplicate check in this section, unlike
                     // the subscriber and the section/group/subgroup steps.
@@ -96,7 +102,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
 
 
@@ -109,7 +115,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse aux2 = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux2 = API_VAREJO_FACIL_v1.FinanceiroCategoria(responseAuth.accessToken, inicio_pag).Result;
                     foreach (var item in aux2.items)
                     {
@@ -123,7 +129,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -136,7 +142,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     // The second argument is the start offset and the third is the page size, in
                     // the order the interface declares them.
                     aux = API_VAREJO_FACIL_v1.PDVPagamento(responseAuth.accessToken,
@@ -215,7 +221,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -227,7 +233,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.PDVRecebimento(responseAuth.accessToken, inicio_pag
                         ).Result;
                     foreach (var item in aux.items)
@@ -285,7 +291,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
 
 
@@ -298,7 +304,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.PDVTrocasDevolucaoCupon(responseAuth.accessToken, inicio_pag).Result;
                     foreach (var item in aux.items)
                     {
@@ -312,7 +318,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
 
@@ -325,21 +331,22 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.Loja(responseAuth.accessToken,
                         inicio_pag).Result;
                     foreach (var item in aux.items)
                     {
                         var auxLoja = new Loja();
-                        // This list is looped over without a null check, unlike the child lists
-                        // elsewhere. A null here throws and ends the whole store section.
-                        foreach (var subitem in item.locaisDaLojaId)
-                        {
-                            var auxLocaisDaLoja = new LocaisDaLojaId();
-                            // Each store-location id is wrapped in its own child entity.
-                            auxLocaisDaLoja.idLoja = subitem;
-                            auxLoja.locaisDaLojaId.Add(auxLocaisDaLoja);
-                        }
+                        // This list is checked for null, like the child lists elsewhere. A store
+                        // without it is stored with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var subitem in item.locaisDaLojaId)
+                            {
+                                var auxLocaisDaLoja = new LocaisDaLojaId();
+                                // Each store-location id is wrapped in its own child entity.
+                                auxLocaisDaLoja.idLoja = subitem;
+                                auxLoja.locaisDaLojaId.Add(auxLocaisDaLoja);
+                            }
                         auxLoja.assinante = assinante;
                         auxLoja.idVarejoFacil = item.id;
                         auxLoja.agenteValidacao = item.agenteValidacao;
@@ -446,7 +453,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -459,7 +466,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.ProdutoPreco(responseAuth.accessToken,
                         inicio_pag).Result;
                     foreach (var item in aux.items)
@@ -474,7 +481,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -486,7 +493,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.ProdutoGenero(responseAuth.accessToken,
                         inicio_pag).Result;
                     foreach (var item in aux.items)
@@ -501,7 +508,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
 
             //Custo
@@ -512,7 +519,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.ProdutoCusto(responseAuth.accessToken,
                         inicio_pag).Result;
                     foreach (var item in aux.items)
@@ -527,7 +534,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -540,7 +547,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.ProdutoProduto(responseAuth.accessToken,
                         inicio_pag).Result;
                     foreach (var item in aux.items)
@@ -718,7 +725,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -731,7 +738,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse aux3 = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux3 = API_VAREJO_FACIL_v1.ProdutoSecao(responseAuth.accessToken,
                         inicio_pag).Result;
                     foreach (var item in aux3.items)
@@ -764,7 +771,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                         // Groups are requested per section, using the section's remote id.
                         aux4 = API_VAREJO_FACIL_v1.Grupo(responseAuth.accessToken,
                             secao.idVarejoFacil, inicio_pag_grupo).Result;
@@ -800,7 +807,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                         // Subgroups need both the group's remote id and its section id, and the
                         // section id is converted to a string for the route.
                         aux5 = API_VAREJO_FACIL_v1.SubGrupo(responseAuth.accessToken,
@@ -824,7 +831,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
             
 
@@ -837,7 +844,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse aux = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
                     aux = API_VAREJO_FACIL_v1.VendaCuponFiscal(responseAuth.accessToken,
                         inicio_pag, 250).Result;
                     foreach (var item in aux.items)
@@ -887,12 +894,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e1)
             {
-                e1.ToString();
+                erros.Add(e1.Message);
             }
 
-            // The response is 200 OK whatever happened above, so callers cannot tell which
-            // sections succeeded.
-            return Ok();
+            // The response is 200 OK only when every section worked; otherwise 400 with the
+            // messages of the sections that failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

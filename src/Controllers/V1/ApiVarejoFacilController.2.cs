@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
@@ -15,8 +16,8 @@ namespace APICalsarex.Controllers.V1
     {
         /// <summary>
         /// Synchronous import endpoint for one subscriber. Each section below runs in its own try
-        /// block, so a failure in one section is swallowed and the next section still runs; the
-        /// response is always 200 OK, whatever was or was not saved.
+        /// block, so a failure in one section ends only that section and the next one still runs;
+        /// the answer is 200 OK when every section worked, else 400 with the failures' messages.
         /// </summary>
         [HttpGet("api/APIVarejoFacilSHOPP_DOCA_BOULEVARD_PA")]
         public ActionResult APIVarejoFacilSHOPP_DOCA_BOULEVARD_PA()
@@ -27,15 +28,20 @@ namespace APICalsarex.Controllers.V1
             var clienteAPIVarejoFacilSemVersao = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"] + "v1");
             // This first token is never read: every paging loop below authenticates again before
             // its own request.
-            var auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPP_DOCA_BOULEVARD_PA"];
+            var senha = _configuration["VarejoFacilSenha:SHOPP_DOCA_BOULEVARD_PA"];
+            var auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
 
-            // Stays null if the subscriber lookup below throws. Every later section then passes
-            // null as the subscriber to the repositories and to the new entities.
+            // Set by the subscriber lookup below. If that lookup throws, the endpoint answers 400
+            // and no later section runs.
             Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks the request thread until the HTTP call finishes; a failed call
-                // surfaces here as an AggregateException, which the catch below absorbs.
+                // surfaces here as an AggregateException, which the catch below answers with 400.
                 var assinanteFromAPI = clienteAPIVarejoFacilSemVersao.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assinanteFromAPI);
                 // The remote id is copied into idVarejoFacil on its own line, apart from the
@@ -52,8 +58,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                // The result is discarded: any exception in this block is swallowed with no log.
-                e.ToString();
+                // Any exception in this block ends the import: the answer is 400 with its message.
+                return BadRequest(e.Message);
             }
 
             try
@@ -70,7 +76,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is fetched before every page, so one token never has to outlive
                     // a single page request.
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     devolucaoPaginada = clienteAPIVarejoFacilSemVersao.FinanceiroMotivoDevolucao(auth.accessToken, skipValue).Result;
 
                     foreach (var item in devolucaoPaginada.items)
@@ -93,7 +99,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception e)
             {
                 // A failure on any page stops this section; the pages added before it stay added.
-                e.ToString();
+                erros.Add(e.Message);
             }
           
 
@@ -105,7 +111,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
 
                     financeiroCategoriaPaginada =
                         clienteAPIVarejoFacilSemVersao.FinanceiroCategoria(auth.accessToken, skipValue).Result;
@@ -122,7 +128,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
 
@@ -133,7 +139,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
 
                     // Payments are requested with an explicit page size of 500; most other
                     // endpoints pass no size.
@@ -217,7 +223,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -227,7 +233,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
 
                     recebimentoPaginada =
                         clienteAPIVarejoFacilSemVersao.PDVRecebimento(auth.accessToken, skipValue).Result;
@@ -291,7 +297,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -303,7 +309,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     devolucaoPaginada = clienteAPIVarejoFacilSemVersao.PDVTrocasDevolucaoCupon(auth.accessToken, skipValue).Result;
 
                     foreach (var item in devolucaoPaginada.items)
@@ -321,7 +327,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -331,22 +337,22 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     lojaPaginada = clienteAPIVarejoFacilSemVersao.Loja(auth.accessToken, skipValue).Result;
 
                     foreach (var item in lojaPaginada.items)
                     {
                         var loja = new Loja();
 
-                        // locaisDaLojaId is iterated with no null check, unlike the lists in the
-                        // other sections. If it is null, the throw ends this whole section,
-                        // including the pages still left.
-                        foreach (var locaisDaLojaId in item.locaisDaLojaId)
-                        {
-                            var idLoja = new LocaisDaLojaId();
-                            idLoja.idLoja = locaisDaLojaId;
-                            loja.locaisDaLojaId.Add(idLoja);
-                        }
+                        // locaisDaLojaId is checked for null, like the lists in the other
+                        // sections; a store without it is stored with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var locaisDaLojaId in item.locaisDaLojaId)
+                            {
+                                var idLoja = new LocaisDaLojaId();
+                                idLoja.idLoja = locaisDaLojaId;
+                                loja.locaisDaLojaId.Add(idLoja);
+                            }
 
                         loja.assinante = assinante;
                         loja.idVarejoFacil = item.id;
@@ -460,7 +466,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
       
@@ -471,7 +477,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     // Same resume-from-offset paging as the sections above.
                     precoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoPreco(auth.accessToken, skipValue).Result;
 
@@ -489,7 +495,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -499,7 +505,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     generoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoGenero(auth.accessToken, skipValue).Result;
 
                     foreach (var item in generoPaginada.items)
@@ -516,7 +522,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
          
@@ -527,7 +533,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     custoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoCusto(auth.accessToken, skipValue).Result;
 
                     foreach (var item in custoPaginada.items)
@@ -544,7 +550,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
           
 
@@ -555,7 +561,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     produtoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoProduto(auth.accessToken, skipValue).Result;
 
                     foreach (var itemProduto in produtoPaginada.items)
@@ -751,7 +757,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
           
 
@@ -764,7 +770,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     secaoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoSecao(auth.accessToken, skipValue).Result;
 
                     foreach (var item in secaoPaginada.items)
@@ -798,7 +804,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                         grupoPaginada = clienteAPIVarejoFacilSemVersao.Grupo(auth.accessToken, secao.idVarejoFacil, skipValueDois).Result;
 
                         foreach (var itenGrupo in grupoPaginada.items)
@@ -829,7 +835,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                         // The subgroup route needs both the group id and its section id; secaoId
                         // is converted to a string to fit the call.
                         subGrupoPaginada = clienteAPIVarejoFacilSemVersao.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), skipValueDois).Result;
@@ -850,7 +856,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -860,7 +866,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
                     // Sales pages are requested 250 at a time.
                     vendaPaginada =
                         clienteAPIVarejoFacilSemVersao.VendaCuponFiscal(auth.accessToken, skipValue, 250).Result;
@@ -883,8 +889,8 @@ namespace APICalsarex.Controllers.V1
                         venda.dataVenda = item.dataVenda;
                         venda.hora = item.hora;
                         venda.cancelada = item.cancelada;
-                        // Reads assinante.cnpj, so when the subscriber lookup failed, assinante is
-                        // null and this throws on the first sale.
+                        // Reads assinante.cnpj, so if ObterPorCNPJ found no subscriber, assinante
+                        // is null and this throws on the first sale.
                         venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
                         venda.assinante = assinante;
 
@@ -912,12 +918,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
-            // Returned even when every section failed, because every exception above was
-            // swallowed.
-            return Ok();
+            // 200 when every section worked; otherwise 400 with the message of each section that
+            // failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

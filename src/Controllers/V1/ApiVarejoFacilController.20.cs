@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilRequests;
 using Microsoft.AspNetCore.Mvc;
@@ -28,15 +29,20 @@ namespace APICalsarex.Controllers.V1
 
             // This token is never used for the subscriber call below. Every feed further down
             // signs in again before each page request and replaces it.
-            var token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+            var usuario = _configuration["VarejoFacilUsuario:NATAL_SHOPPING_RN"];
+            var senha = _configuration["VarejoFacilSenha:NATAL_SHOPPING_RN"];
+            var token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
 
             #region Assinante (FUNCIONADO)
             Assinante assinante = null;
 
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // `.Result` blocks the request thread until the call finishes. A failed call
-                // surfaces as an `AggregateException`, which the catch below absorbs.
+                // surfaces as an `AggregateException`, which the catch below answers with 400.
                 var assinante_response = ClientAPIVarejoFacil2.Assinante().Result;
 
                 assinante = _mapper.Map<Assinante>(assinante_response);
@@ -60,9 +66,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                // The exception is discarded so one failing feed does not stop the rest. The
-                // endpoint still returns 200 in that case.
-                e.ToString();
+                // A failure here ends the endpoint with a 400 carrying the exception's message. No
+                // feed below runs.
+                return BadRequest(e.Message);
             }
             #endregion
 
@@ -83,7 +89,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Each page request signs in again and uses that token, so a long run never
                     // relies on one token lasting across many pages.
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.FinanceiroMotivoDevolucao(token.accessToken, skip_v).Result;
 
                     foreach (var registro in result.items)
@@ -104,7 +110,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -117,7 +123,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.FinanceiroCategoria(token.accessToken, skip_v).Result;
 
                     foreach (var registro in result.items)
@@ -135,7 +141,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -150,7 +156,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     // The third argument is the page size. The offset below still grows by
                     // `result.count`, whatever the server returns.
                     result = ClientAPIVarejoFacil2.PDVPagamento(token.accessToken, skip_v, 500).Result;
@@ -235,7 +241,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -248,7 +254,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.PDVRecebimento(token.accessToken, skip_v).Result;
                     foreach (var registro in result.items)
                     {
@@ -318,7 +324,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -332,7 +338,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.PDVTrocasDevolucaoCupon(token.accessToken, skip_v).Result;
 
                     foreach (var objeto in result.items)
@@ -351,7 +357,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -364,7 +370,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.Loja(token.accessToken, skip_v).Result;
 
                     foreach (var item in result.items)
@@ -372,18 +378,19 @@ namespace APICalsarex.Controllers.V1
                         var item2 = new APICalsarex.Dominio.Entidades.VarejoFacil.Loja();
 
 
-                        // Unlike the other child lists, `locaisDaLojaId` is read without a null
-                        // check, so a store without it ends the Loja feed with an exception.
-                        foreach (var item3 in item.locaisDaLojaId)
-                        {
-                            var locaisDaLojaId = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
+                        // Like the other child lists, `locaisDaLojaId` is checked for null, so a
+                        // store without it is saved with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var item3 in item.locaisDaLojaId)
+                            {
+                                var locaisDaLojaId = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
 
-                            // Each location id from the source is stored in `idLoja` on its own
-                            // row.
-                            locaisDaLojaId.idLoja = item3;
+                                // Each location id from the source is stored in `idLoja` on its own
+                                // row.
+                                locaisDaLojaId.idLoja = item3;
 
-                            item2.locaisDaLojaId.Add(locaisDaLojaId);
-                        }
+                                item2.locaisDaLojaId.Add(locaisDaLojaId);
+                            }
 
                         // All remaining fields are copied one by one. Note that the source
                         // property name differs from the local one on one line.
@@ -495,7 +502,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -508,7 +515,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.ProdutoPreco(token.accessToken, skip_v).Result;
 
                     // The Preco feed, like Genero and Custo below, relies entirely on the mapper
@@ -528,7 +535,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -541,7 +548,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.ProdutoGenero(token.accessToken, skip_v).Result;
 
                     foreach (var registro in result.items)
@@ -558,7 +565,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -571,7 +578,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.ProdutoCusto(token.accessToken, skip_v).Result;
 
                     foreach (var registro in result.items)
@@ -588,7 +595,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -601,7 +608,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.ProdutoProduto(token.accessToken, skip_v).Result;
 
                     foreach (var registro in result.items)
@@ -802,7 +809,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -817,7 +824,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     result = ClientAPIVarejoFacil2.ProdutoSecao(token.accessToken, skip_v).Result;
 
                     foreach (var registro in result.items)
@@ -859,7 +866,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                        token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                         resultado = ClientAPIVarejoFacil2.Grupo(token.accessToken, secao.idVarejoFacil, skip2).Result;
 
                         foreach (var registro in resultado.items)
@@ -895,7 +902,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                        token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                         // The subgroup request needs both the group id and its section id. The
                         // section id is converted to a string for the call.
                         resultado = ClientAPIVarejoFacil2.SubGrupo(token.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), skip).Result;
@@ -923,7 +930,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -937,7 +944,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, "<usuario>", "<senha>");
+                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
                     // The Venda feed asks for pages of 250, smaller than the 500 used for
                     // payments.
                     result = ClientAPIVarejoFacil2.VendaCuponFiscal(token.accessToken, skip_v, 250).Result;
@@ -962,8 +969,8 @@ namespace APICalsarex.Controllers.V1
                         venda.dataVenda = objeto.dataVenda;
                         venda.hora = objeto.hora;
                         venda.cancelada = objeto.cancelada;
-                        // The subscriber's CNPJ is parsed the same way. If the subscriber block
-                        // failed and `assinante` is null, this line throws on the first sale.
+                        // The subscriber's CNPJ is parsed the same way. If `ObterPorCNPJ` found
+                        // nothing and `assinante` is null, this line throws on the first sale.
                         venda.assinanteCNPJ =  Convert.ToInt64(assinante.cnpj);
                         venda.assinante = assinante;
 
@@ -996,14 +1003,14 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
 
-            // The endpoint always returns 200 once every feed has been tried, whether or not any
-            // of them threw.
-            return Ok();
+            // Once every feed has been tried, the endpoint returns 200 if none of them threw, or
+            // else 400 with the messages of those that did.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

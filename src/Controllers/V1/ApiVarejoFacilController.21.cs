@@ -18,8 +18,8 @@ namespace APICalsarex.Controllers.V1
     public partial class ApiVarejoFacilController : Controller
     {
         /// <summary>
-        /// Single GET action that runs every extraction in a fixed order and always answers 200 OK,
-        /// even when some or all steps fail, because every step swallows its own exceptions.
+        /// Single GET action that runs every extraction in a fixed order and answers 200 OK when
+        /// every step worked, else 400 with the messages of the steps that failed.
         /// </summary>
         [HttpGet("api/APIVarejoFacilSHOPPING_RIO_MAR_CE")]
         public ActionResult APIVarejoFacilSHOPPING_RIO_MAR_CE()
@@ -32,19 +32,24 @@ namespace APICalsarex.Controllers.V1
             var apiCall = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"] + "v1");
 
             //EndPoint com auntenticação, evitar chamada em varias ações. 
-            AuthResponse Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RIO_MAR_CE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_RIO_MAR_CE"];
+            AuthResponse Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
 
-            // Stays null if the subscriber lookup fails. Every later step then receives a null
-            // assinante, and whether PegarUltimoValor and the repositories accept that depends on
-            // their own code.
+            // Set by the subscriber lookup below. If that lookup fails, the endpoint answers 400
+            // and no later step runs.
             Assinante assinante = null;
 
             // Subscriber registration must run before the extraction steps, because every saved
             // record is linked to the assinante resolved here.
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks the request thread until the HTTP call finishes. A failure
-                // arrives wrapped in an AggregateException, which the catch below also absorbs.
+                // arrives wrapped in an AggregateException, which the catch below also answers
+                // with 400.
                 AssinanteResponse diretorio = apiCall.Assinante().Result;
 
                 assinante = _mapper.Map<Assinante>(diretorio);
@@ -65,9 +70,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                // The string is built and then discarded, so any failure in this step leaves no
-                // trace.
-                erro.ToString();
+                // Any failure in this step ends the import: the answer is 400 with its message.
+                return BadRequest(erro.Message);
             }
 
             
@@ -89,7 +93,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is requested before every page, which costs one extra round trip
                     // per page but avoids a token expiring during a long run.
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
 
                     devolucao = apiCall.FinanceiroMotivoDevolucao(Autenticacao.accessToken, conteudo).Result;
 
@@ -118,8 +122,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                // The exception is discarded, and execution moves on to the next step.
-                erro.ToString();
+                // The message is kept in erros, and execution moves on to the next step.
+                erros.Add(erro.Message);
             }
 
 
@@ -133,7 +137,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
 
                     a = apiCall.FinanceiroCategoria(Autenticacao.accessToken, i).Result;
 
@@ -158,7 +162,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -174,7 +178,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
 
                     pagamento = apiCall.PDVPagamento(Autenticacao.accessToken, conteudo, 500).Result;
 
@@ -263,7 +267,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -278,7 +282,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
 
                     recebimentoResponse = apiCall.PDVRecebimento(Autenticacao.accessToken, conteudo).Result;
                     
@@ -365,7 +369,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -381,7 +385,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     devolucao = apiCall.PDVTrocasDevolucaoCupon(Autenticacao.accessToken, conteudo).Result;
 
                     foreach (var item in devolucao.items)
@@ -404,7 +408,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -423,24 +427,25 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     loja = apiCall.Loja(Autenticacao.accessToken, conteudo).Result;
 
                     foreach (var item in loja.items)
                     {
                         Loja Lojaitem = new Loja();
 
-                        // locaisDaLojaId has no null check, unlike the nested lists in other
-                        // steps. A null would throw and end the store step.
-                        foreach (var idlojas in item.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId id = new LocaisDaLojaId();
-                            // Each remote location id becomes its own child row linked to the
-                            // store.
-                            id.idLoja = idlojas;
-                            Lojaitem.locaisDaLojaId.Add(id);
+                        // locaisDaLojaId is checked for null, like the nested lists in other
+                        // steps. A store without it is saved with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var idlojas in item.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId id = new LocaisDaLojaId();
+                                // Each remote location id becomes its own child row linked to the
+                                // store.
+                                id.idLoja = idlojas;
+                                Lojaitem.locaisDaLojaId.Add(id);
 
-                        }
+                            }
                         
 
                         Lojaitem.assinante = assinante;
@@ -642,7 +647,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -658,7 +663,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                  
                     loja = apiCall.ProdutoPreco(Autenticacao.accessToken, conteudo).Result;
 
@@ -681,7 +686,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -702,7 +707,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     loja = apiCall.ProdutoGenero(Autenticacao.accessToken, conteudo).Result;
 
                     foreach (var item in loja.items)
@@ -722,7 +727,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -738,7 +743,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     loja = apiCall.ProdutoCusto(Autenticacao.accessToken, conteudo).Result;
 
                     foreach (var item in loja.items)
@@ -758,7 +763,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -776,7 +781,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     produtoResponse = apiCall.ProdutoProduto(Autenticacao.accessToken, conteudo).Result;
 
                     foreach (var item in produtoResponse.items)
@@ -998,7 +1003,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
@@ -1019,7 +1024,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     secao = apiCall.ProdutoSecao(Autenticacao.accessToken, conteudo).Result;
 
                     foreach (var item in secao.items)
@@ -1055,7 +1060,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                         // The section id is passed as a string because idVarejoFacil on Secao is a
                         // string, converted when the section was saved.
                         grupor = apiCall.Grupo(Autenticacao.accessToken, item.idVarejoFacil, grupocont).Result;
@@ -1093,7 +1098,7 @@ namespace APICalsarex.Controllers.V1
 
                     do
                     {
-                        Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                         // secaoId is converted to a string to match the request parameter, and
                         // grupo's idVarejoFacil is already a string.
                         subgrupoR = apiCall.SubGrupo(Autenticacao.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), subgrupocont).Result;
@@ -1122,7 +1127,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Any failure in sections, groups or subgroups ends all three, because they share
                 // this single try block.
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
             //VendaCuponFiscal
@@ -1136,7 +1141,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
                     // Sales use a smaller explicit page size of 250. The offset still advances by
                     // the count the server returns.
                     venda = apiCall.VendaCuponFiscal(Autenticacao.accessToken, conteudo, 250).Result;
@@ -1205,13 +1210,13 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception erro)
             {
-                erro.ToString();
+                erros.Add(erro.Message);
             }
 
 
-            // Returned whatever happened in the steps above, so the caller cannot tell a full sync
-            // from a failed one.
-            return Ok();
+            // 200 when every step above worked; otherwise 400 with the messages of the steps that
+            // failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -25,11 +25,16 @@ namespace APICalsarex.Controllers.V1
             IAPIVarejoFacil varejoFacilUrlApi = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"] + "v1");
             // This token is replaced before every page request below; each later call takes a new
             // token right before it is used.
-            APICalsarex.Contratos.V1.VarejoFacilResponses.AuthResponse auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:OFF_OUTLET_CE"];
+            var senha = _configuration["VarejoFacilSenha:OFF_OUTLET_CE"];
+            APICalsarex.Contratos.V1.VarejoFacilResponses.AuthResponse auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
             APICalsarex.Dominio.Entidades.VarejoFacil.Assinante assinanteSalva = null;
 
             // Every section has its own try block, so an exception ends only the section it
-            // happens in and the next section still runs.
+            // happens in and the next section still runs; a subscriber failure answers 400.
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks this request thread until the call finishes. A failed call
@@ -45,13 +50,12 @@ namespace APICalsarex.Controllers.V1
                     _assinanteRepositorio.Adicionar(assinanteSalva);
                 }
                 // The subscriber is reloaded by CNPJ so every later record points at the stored
-                // entity, whether it was just added or already existed. If this block throws,
-                // assinanteSalva is null or an unsaved mapped object, and every later section
-                // receives that value.
+                // entity, whether it was just added or already existed. If this block throws, the
+                // endpoint answers 400 and no later section runs.
                 assinanteSalva = _assinanteRepositorio.ObterPorCNPJ(assinanteSalva.cnpj);
             }
             catch(Exception e){
-                e.ToString();
+                return BadRequest(e.Message);
             }
 
             // This pagination pattern repeats in every section below. The offset starts at
@@ -70,7 +74,7 @@ namespace APICalsarex.Controllers.V1
                 do{
                         // A new token is taken for every page, so a long paging run never reuses
                         // an old one.
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                         responseAssinatura = varejoFacilUrlApi.FinanceiroMotivoDevolucao(auth.accessToken, contadorOffSetDevolucao).Result;
 
                         foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemDevolucao i in responseAssinatura.items)
@@ -92,7 +96,7 @@ namespace APICalsarex.Controllers.V1
                 while (contadorOffSetDevolucao < responseAssinatura.total);
             }
             catch(Exception e){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -101,7 +105,7 @@ namespace APICalsarex.Controllers.V1
                 APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse responseAssinatura = null;
 
                 do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                         responseAssinatura = varejoFacilUrlApi.FinanceiroCategoria(auth.accessToken, contadorOffSetFinanceiroCategoria).Result;
 
                         foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemFinanceiro i in responseAssinatura.items)
@@ -118,7 +122,7 @@ namespace APICalsarex.Controllers.V1
                 while (contadorOffSetFinanceiroCategoria < responseAssinatura.total);
             }
             catch(Exception e){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             // Payments are mapped field by field. Their nested lists are rebuilt as new local
@@ -128,7 +132,7 @@ namespace APICalsarex.Controllers.V1
                 APICalsarex.Contratos.V1.VarejoFacilResponses.PDVPagamentoResponse responseAssinatura = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     // Payments ask for pages of 500. Most other sections use the client's default
                     // page size.
                     responseAssinatura = varejoFacilUrlApi.PDVPagamento(auth.accessToken, contadorOffSetPagamento, 500).Result;
@@ -203,7 +207,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             // Receipts follow the payment pattern. RecebimentoId is set to null here.
@@ -214,7 +218,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     respostaRecebimento = varejoFacilUrlApi.PDVRecebimento(auth.accessToken, limite).Result;
 
                     foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.RecebimentoItem i in respostaRecebimento.items)
@@ -275,7 +279,7 @@ namespace APICalsarex.Controllers.V1
                 } while (limite < respostaRecebimento.total);
             }
             catch(Exception e){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -284,7 +288,7 @@ namespace APICalsarex.Controllers.V1
                 APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoCupomResponse responseAssinatura = null;
 
                 do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                         responseAssinatura = varejoFacilUrlApi.PDVTrocasDevolucaoCupon(auth.accessToken, contadorOffSetDevolucaoCupom).Result;
 
                         foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemDevolucaoCupom i in responseAssinatura.items)
@@ -302,7 +306,7 @@ namespace APICalsarex.Controllers.V1
                 while (contadorOffSetDevolucaoCupom < responseAssinatura.total);
             }
             catch(Exception e){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             // Stores must be saved before the sales section, because each sale looks up its
@@ -314,23 +318,24 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     respostaLoja = varejoFacilUrlApi.Loja(auth.accessToken, limite).Result;
 
                     foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemLoja i in respostaLoja.items)
                     {
                         APICalsarex.Dominio.Entidades.VarejoFacil.Loja item = new Dominio.Entidades.VarejoFacil.Loja();
 
-                        // This loop reads locaisDaLojaId without a null check, so a store without
-                        // that list throws and ends the rest of the stores section.
-                        foreach (int x in i.locaisDaLojaId)
-                        {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId local = new Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
+                        // This loop reads locaisDaLojaId only when it is not null, so a store
+                        // without that list is stored with no location rows.
+                        if (i.locaisDaLojaId != null)
+                            foreach (int x in i.locaisDaLojaId)
+                            {
+                                APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId local = new Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
 
-                            local.idLoja = x;
+                                local.idLoja = x;
 
-                            item.locaisDaLojaId.Add(local);
-                        }
+                                item.locaisDaLojaId.Add(local);
+                            }
                         
                         // Every store field is copied explicitly. A field added to ItemLoja is not
                         // stored until a matching line is added here.
@@ -443,7 +448,7 @@ namespace APICalsarex.Controllers.V1
                 } while (limite < respostaLoja.total);
             }
             catch (Exception e ){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -452,7 +457,7 @@ namespace APICalsarex.Controllers.V1
                 APICalsarex.Contratos.V1.VarejoFacilResponses.PrecoResponse respostaPreco = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     // Prices, product kinds and costs are mapped with AutoMapper and are linked
                     // only to the subscriber and the remote id.
                     respostaPreco = varejoFacilUrlApi.ProdutoPreco(auth.accessToken, limite).Result;
@@ -473,7 +478,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try{
@@ -482,7 +487,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     respostaGenero = varejoFacilUrlApi.ProdutoGenero(auth.accessToken, limite).Result;
 
                     foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemGenero i in respostaGenero.items)
@@ -500,7 +505,7 @@ namespace APICalsarex.Controllers.V1
 
             }
             catch (Exception e){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try{                
@@ -509,7 +514,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     respostaCusto = varejoFacilUrlApi.ProdutoCusto(auth.accessToken, limite).Result;
 
                     foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemCusto i in respostaCusto.items)
@@ -526,7 +531,7 @@ namespace APICalsarex.Controllers.V1
                 } while (limite < respostaCusto.total);
             }
             catch(Exception e){
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -538,7 +543,7 @@ namespace APICalsarex.Controllers.V1
 
                 do{
 
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     respostaProduto = varejoFacilUrlApi.ProdutoProduto(auth.accessToken, limite).Result;
 
                     foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemProduto i in respostaProduto.items)
@@ -721,7 +726,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             // Sections, groups and subgroups share one try block because each level needs the
@@ -733,7 +738,7 @@ namespace APICalsarex.Controllers.V1
                 APICalsarex.Contratos.V1.VarejoFacilResponses.SecaoResponse respostaSecao = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     respostaSecao = varejoFacilUrlApi.ProdutoSecao(auth.accessToken, limite).Result;
 
                     foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemSecao i in respostaSecao.items)
@@ -771,7 +776,7 @@ namespace APICalsarex.Controllers.V1
                     APICalsarex.Contratos.V1.VarejoFacilResponses.GrupoResponse respostaGrupo = null;
 
                     do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                         respostaGrupo = varejoFacilUrlApi.Grupo(auth.accessToken, i.idVarejoFacil, limiteGrupo).Result;
 
                         
@@ -804,7 +809,7 @@ namespace APICalsarex.Controllers.V1
                     APICalsarex.Contratos.V1.VarejoFacilResponses.SubGrupoResponse respostaSubGrupo = null;
 
                     do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
 
                         // A subgroup request needs both the group id and its section id. secaoId
                         // is converted to a string for the route.
@@ -830,7 +835,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -841,7 +846,7 @@ namespace APICalsarex.Controllers.V1
                 APICalsarex.Contratos.V1.VarejoFacilResponses.VendaResponse respostaVenda = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
                     // Sales ask for pages of 250.
                     respostaVenda = varejoFacilUrlApi.VendaCuponFiscal(auth.accessToken, limite, 250).Result;
 
@@ -866,7 +871,7 @@ namespace APICalsarex.Controllers.V1
                         item.hora = i.hora;
                         item.cancelada = i.cancelada;
                         // This reads the subscriber's CNPJ and throws when assinanteSalva is null,
-                        // so a failed subscriber step stops every sale.
+                        // so a subscriber that ObterPorCNPJ did not find stops every sale.
                         item.assinanteCNPJ = Convert.ToInt64(assinanteSalva.cnpj);
                         item.assinante = assinanteSalva;
 
@@ -894,12 +899,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
-            // Ok is returned even when sections failed, because every exception was caught above.
-            // The response does not show what was synced.
-            return Ok();
+            // Ok is returned only when no section failed; otherwise 400 with the messages of the
+            // exceptions caught above.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -18,8 +18,8 @@ namespace APICalsarex.Controllers.V1
         /// <summary>
         /// Runs every import for one client in a fixed order, one after another on the request
         /// thread. Each step sits in its own try block, so a step that throws ends only that step
-        /// and the next one still runs. The endpoint always answers 200 with an empty body,
-        /// whatever the steps did.
+        /// and the next one still runs. The endpoint answers 200 with an empty body when every
+        /// step worked, else 400 with the messages of the steps that failed.
         /// </summary>
         [HttpGet("api/APIVarejoFacilJOQUEI_CE")]
         public ActionResult APIVarejoFacilJOQUEI_CE()
@@ -31,16 +31,21 @@ namespace APICalsarex.Controllers.V1
 
             // This token is never read before each loop below fetches a fresh one. A failure here,
             // though, is outside any try block and ends the whole request before any import runs.
-            var auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+            var usuario = _configuration["VarejoFacilUsuario:JOQUEI_CE"];
+            var senha = _configuration["VarejoFacilSenha:JOQUEI_CE"];
+            var auth = ApiRoutes.auth(autenticacao, usuario, senha);
 
 
-            // Stays null if the account step below throws. Every later step still runs, passing
-            // and storing this null value.
+            // Set by the account step below. If that step throws, the endpoint answers 400 and no
+            // later step runs.
             Assinante novoAssinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // .Result blocks until the call completes. A failed call surfaces as an exception
-                // that the catch below absorbs.
+                // that the catch below answers with 400.
                 var assinante = chamadaAPI.Assinante().Result;
                 novoAssinante = _mapper.Map<Assinante>(assinante);
                 // The service's own id is kept apart from the local key, and the duplicate check
@@ -59,9 +64,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                // The result is discarded, so the failure leaves no trace. Execution goes on with
-                // the next step.
-                e.ToString();
+                // The request ends here with a 400 carrying the failure's message. No later step
+                // runs.
+                return BadRequest(e.Message);
             }
 
             try
@@ -77,7 +82,7 @@ namespace APICalsarex.Controllers.V1
                 {
                      // A new token is fetched before every page, so a long import never runs with
                      // an expired token. The cost is one extra sign-in call per page.
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      devolucao = chamadaAPI.FinanceiroMotivoDevolucao(auth.accessToken, index).Result;
                     foreach (itemDevolucao item in devolucao.items)
                     {
@@ -97,7 +102,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -105,7 +110,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse finan = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      finan = chamadaAPI.FinanceiroCategoria(auth.accessToken, index).Result;
                     foreach (itemFinanceiro item in finan.items)
                     {
@@ -119,7 +124,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -127,7 +132,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse pagamentos = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      // This call is the only one besides sales that passes a page size, 500 here.
                      // The offset still advances by the count the service reports, not by 500.
                      pagamentos = chamadaAPI.PDVPagamento(auth.accessToken, index, 500).Result;
@@ -197,7 +202,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -205,7 +210,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse recebimentos = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      recebimentos = chamadaAPI.PDVRecebimento(auth.accessToken, index).Result;
                     foreach (RecebimentoItem item in recebimentos.items)
                     {
@@ -263,7 +268,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -271,7 +276,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse troca = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      troca = chamadaAPI.PDVTrocasDevolucaoCupon(auth.accessToken, index).Result;
                     foreach (itemDevolucaoCupom item in troca.items)
                     {
@@ -285,7 +290,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -293,7 +298,7 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse loja = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      loja = chamadaAPI.Loja(auth.accessToken, index).Result;
                     foreach (ItemLoja item in loja.items)
                     {
@@ -301,15 +306,15 @@ namespace APICalsarex.Controllers.V1
                         // Stores are copied field by field instead of through the mapper. Any
                         // field added to the entity needs its own line here.
                         Loja lojas = new Loja();
-                        // This loop has no null check, unlike the nested lists in the other steps.
-                        // If locaisDaLojaId is missing, the exception ends the store import at
-                        // that point.
-                        foreach (int locaisDaLoja in item.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId locais = new LocaisDaLojaId();
-                            locais.idLoja = locaisDaLoja;
-                            lojas.locaisDaLojaId.Add(locais);
-                        }
+                        // This loop has a null check, like the nested lists in the other steps. If
+                        // locaisDaLojaId is missing, the store is saved with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (int locaisDaLoja in item.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId locais = new LocaisDaLojaId();
+                                locais.idLoja = locaisDaLoja;
+                                lojas.locaisDaLojaId.Add(locais);
+                            }
                         lojas.assinante = novoAssinante;
                         lojas.idVarejoFacil = item.id;
                         lojas.agenteValidacao = item.agenteValidacao;
@@ -419,7 +424,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -427,7 +432,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse preco = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      preco = chamadaAPI.ProdutoPreco(auth.accessToken, index).Result;
                     foreach (itemPreco item in preco.items)
                     {
@@ -441,7 +446,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -449,7 +454,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse genero = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      genero = chamadaAPI.ProdutoGenero(auth.accessToken, index).Result;
                     foreach (itemGenero item in genero.items)
                     {
@@ -463,7 +468,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -471,7 +476,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse custo = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      custo = chamadaAPI.ProdutoCusto(auth.accessToken, index).Result;
                     foreach (itemCusto item in custo.items)
                     {
@@ -485,7 +490,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -493,7 +498,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse produto = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      produto = chamadaAPI.ProdutoProduto(auth.accessToken, index).Result;
                     foreach (itemProduto item in produto.items)
                     {
@@ -668,7 +673,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -676,7 +681,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse secao = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      secao = chamadaAPI.ProdutoSecao(auth.accessToken, index).Result;
                     foreach (ItemSecao item in secao.items)
                     {
@@ -708,7 +713,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupo = null;
                     do
                     {
-                         auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                         auth = ApiRoutes.auth(autenticacao, usuario, senha);
                          grupo = chamadaAPI.Grupo(auth.accessToken, secoes.idVarejoFacil, paginacao).Result;
                         foreach (ItemGrupo item in grupo.items)
                         {
@@ -735,7 +740,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subgrupo = null;
                     do
                     {
-                        auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                        auth = ApiRoutes.auth(autenticacao, usuario, senha);
                          // A subgroup is addressed by its group and its section. Both are passed
                          // as strings.
                          subgrupo = chamadaAPI.SubGrupo(auth.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), paginacao).Result;
@@ -761,7 +766,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             try
             {
@@ -769,7 +774,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse venda = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, "<username>", "<password>");
+                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
                      // Sales are requested 250 per page. The offset advances by the count the
                      // service returns.
                      venda = chamadaAPI.VendaCuponFiscal(auth.accessToken, index,250).Result;
@@ -823,9 +828,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
 
     }

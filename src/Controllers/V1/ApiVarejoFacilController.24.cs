@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using APICalsarex.Contratos.V1;
@@ -18,7 +19,8 @@ namespace APICalsarex.Controllers.V1
         /// <summary>
         /// Every import runs in one request, in a fixed order: subscriber first, then each resource
         /// in its own try block. An exception in one block ends only that resource's import for
-        /// this call; the next block still runs, and the response is 200 OK either way.
+        /// this call; the next block still runs. The response is 200 OK when no block failed, else
+        /// 400 with the failures' messages.
         /// </summary>
         [HttpGet("api/APIVarejoFacilIMPERATRIZ_SHOPPING_MA")]
         public ActionResult APIVarejoFacilIMPERATRIZ_SHOPPING_MA()
@@ -30,11 +32,16 @@ namespace APICalsarex.Controllers.V1
 
             // This first token is never used, because every page below requests a fresh one before
             // its own call.
-            AuthResponse request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:IMPERATRIZ_SHOPPING_MA"];
+            var senha = _configuration["VarejoFacilSenha:IMPERATRIZ_SHOPPING_MA"];
+            AuthResponse request = ApiRoutes.auth(api, usuario, senha);
 
-            // This stays null if fetching or saving the subscriber throws. Every later block then
-            // stamps its records with that null.
+            // If fetching or saving the subscriber throws, this stays null and the endpoint
+            // answers 400 before any later block runs.
             Assinante assinante = null;
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
@@ -55,14 +62,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
             }
 
             try
             {
                 // The import resumes from the offset the repository reports for this subscriber.
-                // If the subscriber block above failed, assinante is still null here and that null
-                // is passed on.
                 var skip = _devolucaoRepositorio.PegarUltimoValor(assinante);
 
                 DevolucaoResponse jsonAssinante = null;
@@ -71,7 +76,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Authentication is repeated before every page, so a long paged import never
                     // sends a token older than one request.
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     jsonAssinante = api2.FinanceiroMotivoDevolucao(request.accessToken, skip).Result;
 
                     foreach (itemDevolucao item in jsonAssinante.items)
@@ -91,7 +96,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -102,7 +107,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.FinanceiroCategoria(request.accessToken, skip).Result;
 
                     foreach (itemFinanceiro item in JsonResponse.items)
@@ -119,7 +124,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -130,7 +135,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     // Payments are requested in pages of 500. The loop still advances by the
                     // returned count, so a shorter page does not skip records.
                     JsonResponse = api2.PDVPagamento(request.accessToken, skip, 500).Result;
@@ -211,7 +216,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -222,7 +227,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.PDVRecebimento(request.accessToken, skip).Result;
 
                     foreach (RecebimentoItem item in JsonResponse.items)
@@ -287,7 +292,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -298,7 +303,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     jsonProdutoDevolucaoResponse = api2.PDVTrocasDevolucaoCupon(request.accessToken, skip).Result;
 
                     foreach (itemDevolucaoCupom item in jsonProdutoDevolucaoResponse.items)
@@ -315,7 +320,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -327,21 +332,21 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.Loja(request.accessToken, skip).Result;
 
                     foreach (ItemLoja item in JsonResponse.items)
                     {
                         var loja = new Loja();
-                        // The store's location id list is read without a null check. If the
-                        // service returns null here, this store's page throws and the remaining
-                        // stores are not imported.
-                        foreach (var idLoja in item.locaisDaLojaId)
-                        {
-                            var integridade = new LocaisDaLojaId();
-                            integridade.idLoja = idLoja;
-                            loja.locaisDaLojaId.Add(integridade);
-                        }
+                        // The store's location id list is read only after a null check. If the
+                        // service returns null here, the store is imported with no location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var idLoja in item.locaisDaLojaId)
+                            {
+                                var integridade = new LocaisDaLojaId();
+                                integridade.idLoja = idLoja;
+                                loja.locaisDaLojaId.Add(integridade);
+                            }
 
                         loja.assinante = assinante;
                         loja.idVarejoFacil = item.id;
@@ -456,7 +461,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -467,7 +472,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.ProdutoPreco(request.accessToken, skip).Result;
 
                     foreach (itemPreco item in JsonResponse.items)
@@ -484,7 +489,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -495,7 +500,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.ProdutoGenero(request.accessToken, skip).Result;
 
                     foreach (itemGenero item in JsonResponse.items)
@@ -512,7 +517,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -523,7 +528,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.ProdutoCusto(request.accessToken, skip).Result;
 
                     foreach (itemCusto item in JsonResponse.items)
@@ -540,7 +545,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -551,7 +556,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.ProdutoProduto(request.accessToken, skip).Result;
 
                     foreach (itemProduto item in JsonResponse.items)
@@ -744,7 +749,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -755,7 +760,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     JsonResponse = api2.ProdutoSecao(request.accessToken, skip).Result;
 
                     foreach (ItemSecao item in JsonResponse.items)
@@ -791,7 +796,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse JsonResponseSecao = null;
                     do
                     {
-                        request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                        request = ApiRoutes.auth(api, usuario, senha);
                         // Groups are requested per section using that section's remote id, so this
                         // must run after sections are stored.
                         JsonResponseSecao = api2.Grupo(request.accessToken, secao.idVarejoFacil, skipSecao).Result;
@@ -825,7 +830,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse JsonResponseSubGrupo = null;
                     do
                     {
-                        request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                        request = ApiRoutes.auth(api, usuario, senha);
                         // The subgroup request needs both the group's remote id and its section
                         // id. The section id is passed as a string.
                         JsonResponseSubGrupo = api2.SubGrupo(request.accessToken, grupo.idVarejoFacil,
@@ -853,7 +858,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -864,7 +869,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    request = ApiRoutes.auth(api, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    request = ApiRoutes.auth(api, usuario, senha);
                     // Sales are requested in pages of 250.
                     JsonResponse = api2.VendaCuponFiscal(request.accessToken, skip, 250).Result;
 
@@ -916,11 +921,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
-            // The response carries no result or error detail for each resource.
-            return Ok();
+            // The response is 200 when every resource worked, else 400 with the error message of
+            // each one that failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
@@ -31,13 +32,17 @@ namespace APICalsarex.Controllers.V1
             // This token is used only for the subscriber request. Every paged request below
             // fetches a new token right before it, so a long run does not depend on this one
             // staying valid.
-            var auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:PATIO_NORTE_SAO_LUIS_MA"];
+            var senha = _configuration["VarejoFacilSenha:PATIO_NORTE_SAO_LUIS_MA"];
+            var auth = ApiRoutes.auth(apiBase, usuario, senha);
 
             #region Assinante
-            // Stays null if the subscriber request or the mapping throws. Every later section then
-            // runs with that null value as the subscriber, because their try blocks are separate
-            // from this one.
+            // Stays null if the subscriber request or the mapping throws, and then the endpoint
+            // answers 400 without running any later section.
             APICalsarex.Dominio.Entidades.VarejoFacil.Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 var response = api.Assinante().Result;
@@ -62,7 +67,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                return BadRequest(ex.Message);
             }
             #endregion
 
@@ -85,7 +90,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
                     // A new token is taken before every page request.
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.FinanceiroMotivoDevolucao(auth.accessToken, ultimoValor).Result;
 
@@ -109,7 +114,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -123,7 +128,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.FinanceiroCategoria(auth.accessToken, ultimoValor).Result;
 
@@ -143,7 +148,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -157,7 +162,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.PDVPagamento(auth.accessToken, ultimoValor, 500).Result;
 
@@ -240,7 +245,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -253,7 +258,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.PDVRecebimento(auth.accessToken, ultimoValor).Result;
 
@@ -325,7 +330,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -339,7 +344,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.PDVTrocasDevolucaoCupon(auth.accessToken, ultimoValor).Result;
 
@@ -360,7 +365,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -374,7 +379,7 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.Loja(auth.accessToken, ultimoValor).Result;
 
@@ -382,16 +387,17 @@ namespace APICalsarex.Controllers.V1
                     {
                         Loja loja = new Loja();
 
-                        // Each store location id becomes its own child row. Unlike the other child
-                        // lists, there is no null check here.
-                        foreach (var locaisDaLojaId in item.locaisDaLojaId)
-                        {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId locaisLojaId = new LocaisDaLojaId();
+                        // Each store location id becomes its own child row. Like the other child
+                        // lists, a null list is skipped here.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var locaisDaLojaId in item.locaisDaLojaId)
+                            {
+                                APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId locaisLojaId = new LocaisDaLojaId();
 
-                            locaisLojaId.idLoja = locaisDaLojaId;
+                                locaisLojaId.idLoja = locaisDaLojaId;
 
-                            loja.locaisDaLojaId.Add(locaisLojaId);
-                        }
+                                loja.locaisDaLojaId.Add(locaisLojaId);
+                            }
 
                         loja.assinante = assinante;
 
@@ -507,7 +513,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -520,7 +526,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.ProdutoPreco(auth.accessToken, ultimoValor).Result;
 
@@ -541,7 +547,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -555,7 +561,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.ProdutoGenero(auth.accessToken, ultimoValor).Result;
 
@@ -576,7 +582,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -590,7 +596,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.ProdutoCusto(auth.accessToken, ultimoValor).Result;
 
@@ -611,7 +617,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -627,7 +633,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.ProdutoProduto(auth.accessToken, ultimoValor).Result;
 
@@ -836,7 +842,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -851,7 +857,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.ProdutoSecao(auth.accessToken, ultimoValor).Result;
 
@@ -891,7 +897,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse responseSecao = null;
                     do
                     {
-                        auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                         responseSecao = api.Grupo(auth.accessToken, itemSsecao.idVarejoFacil, ultimoValorSecaoId).Result;
 
@@ -927,7 +933,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse responseIdGrupo = null;
                     do
                     {
-                        auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                         // The subgroup request needs both the group id and its section id, so the
                         // section id is converted to a string to match.
@@ -955,7 +961,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -971,7 +977,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse response = null;
                 do
                 {
-                    auth = ApiRoutes.auth(apiBase, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                     response = api.VendaCuponFiscal(auth.accessToken, ultimoValor, 250).Result;
 
@@ -1030,13 +1036,13 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
-            // Returns 200 whether or not any section failed, because each section's exception is
+            // Returns 200 when no section failed; otherwise 400 with the message of each exception
             // caught inside its own block.
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
@@ -17,8 +18,8 @@ namespace APICalsarex.Controllers.V1
     {
          /// <summary>
          /// Syncs one subscriber by running each section in a fixed order, each inside its own try
-         /// block. An exception ends only the section it happens in, and the endpoint always
-         /// answers 200 OK, whatever succeeded.
+         /// block. An exception ends only the section it happens in, and the endpoint answers 200
+         /// OK when every section succeeded, else 400 with the failures' messages.
          /// </summary>
          [HttpGet, Route("api/APIVarejoFacilSHOPPING_RIO_POTY_PI")]
         public ActionResult APIVarejoFacilSHOPPING_RIO_POTY_PI()
@@ -29,13 +30,18 @@ namespace APICalsarex.Controllers.V1
             var ApiVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_POTY_PI"]);
             var ApiVarejoV1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_POTY_PI"] + "v1");
             
-            var variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RIO_POTY_PI"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_RIO_POTY_PI"];
+            var variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
           
-            // Stays null if the subscriber section fails. Every later section then passes null to
-            // PegarUltimoValor and attaches null as the owner of what it saves.
+            // Set by the subscriber section. If that section fails, the endpoint answers 400 and
+            // no later section runs.
             Assinante assinante = null;
             
             //Assinante
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // Blocking on .Result keeps the request thread occupied until the remote call
@@ -60,9 +66,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                // The string is discarded, so nothing about the failure is kept. Execution
-                // continues with the next section.
-                e.ToString();
+                // The failure's message is returned with a 400, and no later section runs.
+                return BadRequest(e.Message);
             }
          
             //Devolucao
@@ -78,7 +83,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Authenticates again before every page, so each request carries a newly
                     // issued token however long the sync has run.
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest =
                         ApiVarejoV1.FinanceiroMotivoDevolucao(variable.accessToken, devolucao).Result;
                     foreach (var r in returnRest.items)
@@ -101,7 +106,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //CategoriaFinanceiro
@@ -113,7 +118,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.FinanceiroCategoria(variable.accessToken, categoria).Result;
                     foreach (var co in returnRest.items)
                     {
@@ -129,7 +134,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Pagamento
@@ -141,7 +146,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.PDVPagamento(variable.accessToken, pagamento, 500).Result;
                     foreach (var item in returnRest.items)
                     {
@@ -219,7 +224,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Recebimento
@@ -231,7 +236,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.PDVRecebimento(variable.accessToken, recebimento).Result;
                     
                     foreach (var item in returnRest.items)
@@ -294,7 +299,7 @@ namespace APICalsarex.Controllers.V1
                 
             }catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //DevolucaoCupom
@@ -305,7 +310,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest =
                         ApiVarejoV1.PDVTrocasDevolucaoCupon(variable.accessToken, devolucaoCupom).Result;
                     foreach (var r in returnRest.items)
@@ -322,7 +327,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Loja
@@ -334,20 +339,21 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.Loja(variable.accessToken, loja).Result;
                 
                     foreach (var item in returnRest.items)
                     {
                         var lojaN = new Loja();
                         // Each id in locaisDaLojaId is saved as a separate LocaisDaLojaId child
-                        // row. The list is iterated without a null check.
-                        foreach (var locaisIds in item.locaisDaLojaId)
-                        {
-                            var locaisN = new LocaisDaLojaId();
-                            locaisN.idLoja = locaisIds;
-                            lojaN.locaisDaLojaId.Add(locaisN);
-                        }
+                        // row. The list is iterated only when it is not null.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var locaisIds in item.locaisDaLojaId)
+                            {
+                                var locaisN = new LocaisDaLojaId();
+                                locaisN.idLoja = locaisIds;
+                                lojaN.locaisDaLojaId.Add(locaisN);
+                            }
                         lojaN.assinante = assinante;
                         lojaN.idVarejoFacil = item.id;
                         lojaN.agenteValidacao = item.agenteValidacao;
@@ -458,7 +464,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Preco
@@ -470,7 +476,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.ProdutoPreco(variable.accessToken, vPreco).Result;
                     foreach (var re in returnRest.items)
                     {
@@ -487,7 +493,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Genero
@@ -498,7 +504,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.ProdutoGenero(variable.accessToken, genero).Result;
                     foreach (var ge in returnRest.items)
                     {
@@ -515,7 +521,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             //Custo
             try
@@ -525,7 +531,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.ProdutoCusto(variable.accessToken, custo).Result;
                     foreach (var cus in returnRest.items)
                     {
@@ -543,7 +549,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Produto
@@ -556,7 +562,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
                     
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.ProdutoProduto(variable.accessToken, produto).Result;
                     foreach (var pr in returnRest.items)
                     {
@@ -753,7 +759,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             //Secao
@@ -766,7 +772,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
                     
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.ProdutoSecao(variable.accessToken, secao).Result;
                     foreach (var secaoRest in returnRest.items)
                     {
@@ -800,7 +806,7 @@ namespace APICalsarex.Controllers.V1
                     do
                     {
                       
-                        variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                        variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                         // Groups are requested per section, using the section's remote id as
                         // stored.
                         returnRestG = ApiVarejoV1.Grupo(variable.accessToken, item.idVarejoFacil, grupoPagina).Result;
@@ -837,7 +843,7 @@ namespace APICalsarex.Controllers.V1
                     do
                     {
                         
-                        variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                        variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                         // The subgroup request needs both the group's remote id and its section
                         // id, which is passed as a string.
                         returnRestSG = ApiVarejoV1.SubGrupo(variable.accessToken, itemG.idVarejoFacil,
@@ -863,7 +869,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch(Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             //Venda
@@ -874,7 +880,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse returnRest;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, "usuario.exemplo", "SENHA_PLACEHOLDER");
+                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
                     returnRest = ApiVarejoV1.VendaCuponFiscal(variable.accessToken, venda,250).Result;
                     foreach (var item in returnRest.items)
                     {
@@ -927,12 +933,12 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
-            // Returned even when every section failed. The response says nothing about what was
-            // synced.
-            return Ok();
+            // 200 when every section worked; otherwise 400 with the messages of the sections that
+            // failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

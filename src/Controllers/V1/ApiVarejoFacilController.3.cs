@@ -28,9 +28,14 @@ namespace APICalsarex.Controllers.V1
             IAPIVarejoFacil client2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"] + "v1");
 
 
-            AuthResponse x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+            var usuario = _configuration["VarejoFacilUsuario:EXTRA_PARALELA"];
+            var senha = _configuration["VarejoFacilSenha:EXTRA_PARALELA"];
+            AuthResponse x = ApiRoutes.auth(client, usuario, senha);
 
             Assinante assinante = null;
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
@@ -46,7 +51,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
             }
 
             /////DEVOLUÇÕES
@@ -58,7 +63,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     devolucao = client2.FinanceiroMotivoDevolucao(x.accessToken, x1).Result;
                     foreach (var item in devolucao.items)
                     {
@@ -75,7 +80,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -88,7 +93,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     financeiroCategoria = client2.FinanceiroCategoria(x.accessToken, p1).Result;
                     foreach (var itemfin in financeiroCategoria.items)
                     {
@@ -104,7 +109,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -118,7 +123,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     pdvPagamento = client2.PDVPagamento(x.accessToken, p1, 500).Result;
                     foreach (var pdvpag in pdvPagamento.items)
                     {
@@ -185,7 +190,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -197,7 +202,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     pdvRecebimento = client2.PDVRecebimento(x.accessToken, p1).Result;
                     foreach (var pdvrec in pdvRecebimento.items)
                     {
@@ -254,7 +259,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -265,7 +270,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     devolucaoCupom = client2.PDVTrocasDevolucaoCupon(x.accessToken, p1).Result;
                     foreach (var item in devolucaoCupom.items)
                     {
@@ -281,7 +286,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             //LOJA
@@ -293,17 +298,18 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     loja = client2.Loja(x.accessToken, p1).Result;
                     foreach (var item in loja.items)
                     {
                         var lojas = new Loja();
-                        foreach (var itemloj in item.locaisDaLojaId)
-                        {
-                            var locaisloja = new LocaisDaLojaId();
-                            locaisloja.idLoja = itemloj;
-                            lojas.locaisDaLojaId.Add(locaisloja);
-                        }
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemloj in item.locaisDaLojaId)
+                            {
+                                var locaisloja = new LocaisDaLojaId();
+                                locaisloja.idLoja = itemloj;
+                                lojas.locaisDaLojaId.Add(locaisloja);
+                            }
                         lojas.assinante = assinante;
                         lojas.idVarejoFacil = item.id;
                         lojas.agenteValidacao = item.agenteValidacao;
@@ -413,7 +419,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -425,7 +431,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     precoResponse = client2.ProdutoPreco(x.accessToken, p1).Result;
                     foreach (var itempreco in precoResponse.items)
                     {
@@ -441,7 +447,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -455,7 +461,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     generoResponse = client2.ProdutoGenero(x.accessToken, p1).Result;
                     foreach (var itemgenero in generoResponse.items)
                     {
@@ -471,7 +477,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -485,7 +491,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     custoResponse = client2.ProdutoCusto(x.accessToken, p1).Result;
                     foreach (var itemcusto in custoResponse.items)
                     {
@@ -502,7 +508,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -516,7 +522,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     produtoResponse = client2.ProdutoProduto(x.accessToken, p1).Result;
                     foreach (var itemprod in produtoResponse.items)
                     {
@@ -699,7 +705,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -716,7 +722,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     secao = client2.ProdutoSecao(x.accessToken, p1).Result;
                     foreach (var item in secao.items)
                     {
@@ -743,7 +749,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupo = null;
                     do
                     {
-                        x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                        x = ApiRoutes.auth(client, usuario, senha);
                         grupo = client2.Grupo(x.accessToken, item.idVarejoFacil, p2).Result;
 
                         foreach (var grup in grupo.items)
@@ -775,7 +781,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse sub = null;
                     do
                     {
-                        x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                        x = ApiRoutes.auth(client, usuario, senha);
                         sub = client2.SubGrupo(x.accessToken, i.idVarejoFacil, Convert.ToString(i.secaoId), p3).Result;
 
                         foreach (var s in sub.items)
@@ -801,7 +807,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
 
@@ -814,7 +820,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    x = ApiRoutes.auth(client, "usuario.exemplo", "<SENHA>");
+                    x = ApiRoutes.auth(client, usuario, senha);
                     vendaResponse = client2.VendaCuponFiscal(x.accessToken, p1, 250).Result;
                     foreach (var itemvenda in vendaResponse.items)
                     {
@@ -855,11 +861,11 @@ namespace APICalsarex.Controllers.V1
             }
             catch (System.Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
 
             }
 
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     } 
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Contratos;
@@ -20,12 +21,17 @@ namespace APICalsarex.Controllers.V1
         {
             var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"]);
             var api1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"] + "v1");
-            var authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_BELA_VISTA"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_BELA_VISTA"];
+            var authrespons = ApiRoutes.auth(api, usuario, senha);
 
 
 
             Assinante assinante = null;
             #region Assinante
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 var assinanteResult = api1.Assinante().Result;
@@ -41,7 +47,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
                 ;
             }
             #endregion
@@ -52,7 +58,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoResponse devolucaoResponse = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
                     devolucaoResponse = api1.FinanceiroMotivoDevolucao(authrespons.accessToken, PosicaoInicio).Result;
                     foreach (itemDevolucao item in devolucaoResponse.items)
                     {
@@ -74,7 +80,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
                 ;
             }
 
@@ -88,7 +94,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse FinanceiroCategoria = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
                     FinanceiroCategoria = api1.FinanceiroCategoria(authrespons.accessToken, PosicaoInicio1).Result;
                     foreach (itemFinanceiro item in FinanceiroCategoria.items)
                     {
@@ -105,7 +111,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
                 ;
             }
             #endregion
@@ -118,7 +124,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
                     pdvPagamento = api1.PDVPagamento(authrespons.accessToken, PosicaoInicio2, 500).Result;
 
                     foreach (PagamentoItemResponse item in pdvPagamento.items)
@@ -183,7 +189,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception e)
             {
 
-                e.ToString();
+                erros.Add(e.Message);
                 ;
             }
             #endregion
@@ -196,7 +202,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
                     pdvRecebimento = api1.PDVRecebimento(authrespons.accessToken, PosicaoInicio3).Result;
 
                     foreach (RecebimentoItem item in pdvRecebimento.items)
@@ -257,7 +263,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
                 ;
             }
 
@@ -272,7 +278,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
                     devolucaoCupom = api1.PDVTrocasDevolucaoCupon(authrespons.accessToken, PosicaoInicio4).Result;
 
                     foreach (var itemdevolucaoCupom in devolucaoCupom.items)
@@ -292,7 +298,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
                 ;
             }
 
@@ -307,19 +313,20 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
                     loja = api1.Loja(authrespons.accessToken,PosicaoInicio5).Result;
 
                     foreach (ItemLoja itemitem in loja.items)
                     {
                         Loja lojaDoBancoDeDados = new Loja();
 
-                        foreach (var itemlocaisDaLojaId in itemitem.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
-                            locaisDaLojaId.idLoja = itemlocaisDaLojaId;
-                            lojaDoBancoDeDados.locaisDaLojaId.Add(locaisDaLojaId);
-                        }
+                        if (itemitem.locaisDaLojaId != null)
+                            foreach (var itemlocaisDaLojaId in itemitem.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = itemlocaisDaLojaId;
+                                lojaDoBancoDeDados.locaisDaLojaId.Add(locaisDaLojaId);
+                            }
 
                         lojaDoBancoDeDados.assinante = assinante;
                         lojaDoBancoDeDados.idVarejoFacil = itemitem.id;
@@ -431,7 +438,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
                 ;
             }
             #endregion
@@ -442,7 +449,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse preco = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
 
                     preco = api1.ProdutoPreco(authrespons.accessToken, PosicaoInicio6).Result;
                     foreach (itemPreco item in preco.items)
@@ -463,7 +470,7 @@ namespace APICalsarex.Controllers.V1
 
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
 
             }
 
@@ -479,7 +486,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
 
                     genero = api1.ProdutoGenero(authrespons.accessToken, PosicaoInicio7).Result;
                     foreach (itemGenero item in genero.items)
@@ -498,7 +505,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
 
             }
             #endregion
@@ -512,7 +519,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
 
                     custo = api1.ProdutoCusto(authrespons.accessToken, PosicaoInicio8).Result;
                     foreach (itemCusto item in custo.items)
@@ -532,7 +539,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
 
             }
 
@@ -546,7 +553,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
 
                     produto = api1.ProdutoProduto(authrespons.accessToken, PosicaoInicio9).Result;
 
@@ -739,7 +746,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
 
             }
 
@@ -752,7 +759,7 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
 
                     secao = api1.ProdutoSecao(authrespons.accessToken, PosicaoInicio10).Result;
                     foreach (ItemSecao item in secao.items)
@@ -779,7 +786,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupo = null;
                     do
                     {
-                        authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                        authrespons = ApiRoutes.auth(api, usuario, senha);
                         grupo = api1.Grupo(authrespons.accessToken, itemId.idVarejoFacil, PosicaoInicio11).Result;
 
                         foreach (ItemGrupo item in grupo.items)
@@ -810,7 +817,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subGrupo = null;
                     do
                     {
-                        authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                        authrespons = ApiRoutes.auth(api, usuario, senha);
                         subGrupo = api1.SubGrupo(authrespons.accessToken, itemGrupo.idVarejoFacil, Convert.ToString(itemGrupo.secaoId), PosicaoInicio12).Result;
 
                         foreach (ItemSubGrupo item in subGrupo.items)
@@ -838,7 +845,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
 
             }
             #endregion
@@ -850,7 +857,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse vendaCupomfiscal = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, "<USUARIO>", "<SENHA>");
+                    authrespons = ApiRoutes.auth(api, usuario, senha);
 
                     vendaCupomfiscal = api1.VendaCuponFiscal(authrespons.accessToken, PosicaoInicio13,250).Result;
                     foreach (VendaItem item in vendaCupomfiscal.items)
@@ -898,14 +905,14 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
 
             }
 
 
             #endregion
 
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
       
     

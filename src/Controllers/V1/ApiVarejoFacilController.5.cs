@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
@@ -34,15 +35,19 @@ namespace APICalsarex.Controllers.V1
 
             // This first token is never used for a data call. Every page below signs in again
             // before it makes its request.
-            var resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:MELVORIO"];
+            var senha = _configuration["VarejoFacilSenha:MELVORIO"];
+            var resultado = ApiRoutes.auth(api, usuario, senha);
 
             Assinante Varejo = null;
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
                 // `.Result` blocks until the call finishes. Any failure here, in mapping or in the
-                // repository skips straight to the catch, and `Varejo` keeps whatever value it had
-                // at that point.
+                // repository skips straight to the catch, which ends the import with a 400.
                 var resultAssinante = api2.Assinante().Result;
                 Varejo = _mapper.Map<Assinante>(resultAssinante);
                 // The remote id is kept in `idVarejoFacil`, separate from the local key.
@@ -61,10 +66,10 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                // The exception is discarded and execution continues with the next section. Every
-                // section below follows the same rule, so one failing section does not stop the
-                // ones after it.
-                e.ToString();
+                // The import ends here with a 400 carrying the exception's message. Every section
+                // below instead records its failure in `erros`, so one failing section does not
+                // stop the ones after it.
+                return BadRequest(e.Message);
             }
 
             #region Devolução
@@ -80,7 +85,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Signs in again before every page, so each request carries a token obtained
                     // just before it.
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoDevolucao2 = api2.FinanceiroMotivoDevolucao(resultado.accessToken, setDevolucao).Result;
                     foreach (var item in resultadoDevolucao2.items)
                     {
@@ -96,7 +101,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -109,7 +114,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse resultadoFinanceiroCategoria2;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoFinanceiroCategoria2 = api2.FinanceiroCategoria(resultado.accessToken, setFinanceiroCategoria).Result;
                     foreach (var item in resultadoFinanceiroCategoria2.items)
                     {
@@ -123,7 +128,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -136,7 +141,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse resultadoPDVPagamento = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     // The third argument is the page size. The offset still moves by the returned
                     // `count`, so a shorter final page is handled.
                     resultadoPDVPagamento = api2.PDVPagamento(resultado.accessToken, setPagamento,500).Result;
@@ -205,7 +210,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -217,7 +222,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse resultadoPDVRecebimento = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoPDVRecebimento = api2.PDVRecebimento(resultado.accessToken, setRecebimento).Result;
                     foreach (var item in resultadoPDVRecebimento.items)
                     {
@@ -277,7 +282,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -289,7 +294,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse resultadoDevolucaoCupom = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoDevolucaoCupom = api2.PDVTrocasDevolucaoCupon(resultado.accessToken, setDevolucaoCupom).Result;
 
                     foreach (var item in resultadoDevolucaoCupom.items)
@@ -304,7 +309,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -316,20 +321,21 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse resultadoLoja = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoLoja = api2.Loja(resultado.accessToken, setLoja).Result;
 
                     foreach (var item in resultadoLoja.items)
                     {
                         Loja loja = new Loja();
-                        // `locaisDaLojaId` is iterated without a null check. A null list throws,
-                        // and the rest of the store section is abandoned through the catch.
-                        foreach (var ar in item.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId lojaId = new LocaisDaLojaId();
-                            lojaId.idLoja = ar;
-                            loja.locaisDaLojaId.Add(lojaId);
-                        }
+                        // `locaisDaLojaId` is iterated only when present. A store with a null list
+                        // is stored without location rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var ar in item.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId lojaId = new LocaisDaLojaId();
+                                lojaId.idLoja = ar;
+                                loja.locaisDaLojaId.Add(lojaId);
+                            }
                         // Built by hand, field by field. A new store field must be added here to
                         // be stored.
                         loja.assinante = Varejo;
@@ -440,7 +446,7 @@ namespace APICalsarex.Controllers.V1
             catch (Exception e)
             {
 
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
@@ -454,7 +460,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse resultadoPreco = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoPreco = api2.ProdutoPreco(resultado.accessToken, setPreco).Result;
 
                     foreach (var item in resultadoPreco.items)
@@ -469,7 +475,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -481,7 +487,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse resultadoGenero = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoGenero = api2.ProdutoGenero(resultado.accessToken, setGenero).Result;
 
                     foreach (var item in resultadoGenero.items)
@@ -496,7 +502,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -508,7 +514,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse resultadoCusto = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoCusto = api2.ProdutoCusto(resultado.accessToken, setCusto).Result;
 
                     foreach (var item in resultadoCusto.items)
@@ -523,7 +529,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -535,7 +541,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse resultadoProduto = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoProduto = api2.ProdutoProduto(resultado.accessToken, setProduto).Result;
 
                     foreach (var item in resultadoProduto.items)
@@ -718,7 +724,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -732,7 +738,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse resultadoSecao = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoSecao = api2.ProdutoSecao(resultado.accessToken, setSecao).Result;
 
                     foreach (var item in resultadoSecao.items)
@@ -766,7 +772,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse resultadoGrupo = null;
                     do
                     {
-                        resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                        resultado = ApiRoutes.auth(api, usuario, senha);
                         // Groups are requested per section, using the section's remote id.
                         resultadoGrupo = api2.Grupo(resultado.accessToken, secao.idVarejoFacil, setGrupo).Result;
                         foreach (var item in resultadoGrupo.items)
@@ -800,7 +806,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse resultadoSubGrupo = null;
                     do
                     {
-                        resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                        resultado = ApiRoutes.auth(api, usuario, senha);
                         // A subgroup request needs both the group's remote id and its section id.
                         // The section id is sent as a string.
                         resultadoSubGrupo = api2.SubGrupo(resultado.accessToken, grupo.idVarejoFacil,Convert.ToString(grupo.secaoId), subgrupo).Result;
@@ -822,7 +828,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             #endregion
 
@@ -835,7 +841,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse resultadoProduto = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, "admin", "SENHA_PLACEHOLDER");
+                    resultado = ApiRoutes.auth(api, usuario, senha);
                     resultadoProduto = api2.VendaCuponFiscal(resultado.accessToken, setVenda, 250).Result;
 
                     foreach (var item in resultadoProduto.items)
@@ -890,13 +896,13 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             #endregion
-            // Always returns 200, even when sections failed, because every exception was caught
-            // and discarded above.
-            return Ok();
+            // Returns 200 when every section worked; otherwise 400 with the messages of the
+            // sections that failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

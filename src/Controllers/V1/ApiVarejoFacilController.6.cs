@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Contratos;
@@ -20,11 +21,16 @@ namespace APICalsarex.Controllers.V1
             {
                 var apiClient = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"]);
                 var apiClient2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"] + "v1");
-                var para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                var usuario = _configuration["VarejoFacilUsuario:SHOPPING_PARALELA"];
+                var senha = _configuration["VarejoFacilSenha:SHOPPING_PARALELA"];
+                var para = ApiRoutes.auth(apiClient, usuario, senha);
 
                
                 Assinante retorno = null;
                 #region Assinante 
+                // The message of each step below that fails; the answer reports them.
+                var erros = new List<string>();
+
                 try
                 {
                     var assinante = apiClient2.Assinante().Result;
@@ -36,7 +42,7 @@ namespace APICalsarex.Controllers.V1
                     retorno = _assinanteRepositorio.ObterPorCNPJ(retorno.cnpj);
                 }catch(Exception ex)
                 {
-                    ex.ToString();
+                    return BadRequest(ex.Message);
                 }
                 #endregion
 
@@ -49,7 +55,7 @@ namespace APICalsarex.Controllers.V1
                     do
                     {
                         
-                        para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                        para = ApiRoutes.auth(apiClient, usuario, senha);
                         pagamento = apiClient2.FinanceiroMotivoDevolucao(para.accessToken, UltimoIDCOnsulta).Result;
 
                         foreach (var pagame in pagamento.items)
@@ -66,7 +72,7 @@ namespace APICalsarex.Controllers.V1
                 }
                 catch(Exception ex)
                 {
-                    ex.ToString();
+                    erros.Add(ex.Message);
                 }
                 
             #endregion
@@ -80,7 +86,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     pagamento = apiClient2.FinanceiroCategoria(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var pagame in pagamento.items)
@@ -101,7 +107,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
 
@@ -114,7 +120,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     pagamento = apiClient2.PDVPagamento(para.accessToken, UltimoIDCOnsulta,500).Result;
 
                     foreach (var pagame in pagamento.items)
@@ -178,7 +184,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -192,7 +198,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     recebimentoResponse = apiClient2.PDVRecebimento(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var Receb in recebimentoResponse.items)
@@ -248,7 +254,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -262,7 +268,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     devolutiva = apiClient2.PDVTrocasDevolucaoCupon(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var devolut in devolutiva.items)
@@ -282,7 +288,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -296,18 +302,19 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     loja = apiClient2.Loja(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var item in loja.items)
                     {
                         Loja lo = new Loja();
-                        foreach (var itemlocal in item.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId localdaloja = new LocaisDaLojaId();
-                            localdaloja.idLoja = itemlocal;
-                            lo.locaisDaLojaId.Add(localdaloja);
-                        }
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemlocal in item.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId localdaloja = new LocaisDaLojaId();
+                                localdaloja.idLoja = itemlocal;
+                                lo.locaisDaLojaId.Add(localdaloja);
+                            }
                         
                         
                                  
@@ -423,7 +430,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -437,7 +444,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     preco = apiClient2.ProdutoPreco(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var pre in preco.items)
@@ -456,7 +463,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -470,7 +477,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     preco = apiClient2.ProdutoGenero(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var pre in preco.items)
@@ -488,7 +495,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -502,7 +509,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     custo = apiClient2.ProdutoCusto(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var cust in custo.items)
@@ -520,7 +527,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -534,7 +541,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     produto = apiClient2.ProdutoProduto(para.accessToken, UltimoExterno).Result;
 
                     foreach (var itemproduto in produto.items)
@@ -724,7 +731,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -738,7 +745,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     secao = apiClient2.ProdutoSecao(para.accessToken, UltimoIDCOnsulta).Result;
 
                     foreach (var se in secao.items)
@@ -765,7 +772,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupo = null;
                     do
                     {
-                        para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                        para = ApiRoutes.auth(apiClient, usuario, senha);
                         grupo = apiClient2.Grupo(para.accessToken, item.idVarejoFacil, UltimoIDCOnsultaGrupo).Result;
 
                         foreach (var se in grupo.items)
@@ -792,7 +799,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse grupo = null;
                     do
                     {
-                        para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                        para = ApiRoutes.auth(apiClient, usuario, senha);
                         grupo = apiClient2.SubGrupo(para.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), UltimoIDCOnsultaSubGrupo).Result;
 
                         foreach (var se in grupo.items)
@@ -813,7 +820,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             #endregion
@@ -828,7 +835,7 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, "<usuario>", "<senha>");
+                    para = ApiRoutes.auth(apiClient, usuario, senha);
                     venda = apiClient2.VendaCuponFiscal(para.accessToken, UltimoIDCOnsulta,250).Result;
 
                     foreach(var venf in venda.items)
@@ -872,10 +879,10 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
             #endregion
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
             }
         
     }

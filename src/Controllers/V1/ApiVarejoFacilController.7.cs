@@ -31,10 +31,15 @@ namespace APICalsarex.Controllers.V1
             var consumoLogin = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_CENTER_LAPA"]);
             
 
-            var login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_CENTER_LAPA"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_CENTER_LAPA"];
+            var login = ApiRoutes.auth(consumoLogin,usuario,senha);
 
             
             Assinante assinante = null; 
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
@@ -51,7 +56,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                return BadRequest(e.Message);
             }
             
             
@@ -65,7 +70,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoResponse devolucaoResponse = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     devolucaoResponse = consumo.FinanceiroMotivoDevolucao(login.accessToken, vlUltimo).Result;   
                     foreach(itemDevolucao item in devolucaoResponse.items)
                     {
@@ -84,7 +89,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             ////////////////////////////////////////////////////////////////////////////////
             //// :: Financeiro Categoria :: ///////////////////////////////////////////////
@@ -97,7 +102,7 @@ namespace APICalsarex.Controllers.V1
                 {
 
                 
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     financeiroResponse = consumo.FinanceiroCategoria(login.accessToken, vlUltimo).Result;   
                     foreach(itemFinanceiro item in financeiroResponse.items)
                     {
@@ -117,7 +122,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             
@@ -131,7 +136,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse pdvp = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     pdvp = consumo.PDVPagamento(login.accessToken, vlUltimo, 500).Result;   
                     foreach (PagamentoItemResponse item in pdvp.items)
                     {
@@ -196,7 +201,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             ///
@@ -208,7 +213,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse pdvp = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     pdvp = consumo.PDVRecebimento(login.accessToken, vlUltimo).Result;   
                     foreach (RecebimentoItem item in pdvp.items)
                     {
@@ -263,7 +268,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
 
             try
@@ -273,7 +278,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse dv = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     dv = consumo.PDVTrocasDevolucaoCupon(login.accessToken, vlUltimo).Result;   
                     foreach(itemDevolucaoCupom item in dv.items)
                     {
@@ -291,7 +296,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             ////////////////////////////////////////////////////////////////////////////////
             //// :: LOJA :: ///////////////////////////////////////////////////////////////
@@ -302,18 +307,19 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse vendas = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     vendas = consumo.Loja(login.accessToken, vlUltimo).Result;   
                     foreach(ItemLoja item in vendas.items)
                     {
                         Loja loja = new Loja();
-                        foreach (int i in item.locaisDaLojaId)
-                        {
-                            LocaisDaLojaId teste = new LocaisDaLojaId();
-                            teste.idLoja = i;
+                        if (item.locaisDaLojaId != null)
+                            foreach (int i in item.locaisDaLojaId)
+                            {
+                                LocaisDaLojaId teste = new LocaisDaLojaId();
+                                teste.idLoja = i;
                             
-                            loja.locaisDaLojaId.Add(teste);
-                        }
+                                loja.locaisDaLojaId.Add(teste);
+                            }
                         
                         loja.assinante = assinante;
                         loja.idVarejoFacil = item.id;
@@ -422,7 +428,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
 
@@ -436,7 +442,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse preco = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     preco = consumo.ProdutoPreco(login.accessToken, vlUltimo).Result;
                     foreach (itemPreco item in preco.items)
                     {
@@ -453,7 +459,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             
@@ -467,7 +473,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse genero = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     genero = consumo.ProdutoGenero(login.accessToken, vlUltimo).Result;
                     foreach (itemGenero item in genero.items)
                     {
@@ -489,7 +495,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             
@@ -504,7 +510,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse custo = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     custo = consumo.ProdutoCusto(login.accessToken, vlUltimo).Result;
                     foreach (itemCusto item in custo.items)
                     {
@@ -523,7 +529,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             
@@ -536,7 +542,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse prod = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     prod = consumo.ProdutoProduto(login.accessToken, vlUltimo).Result;
                     foreach (itemProduto item in prod.items)
                     {
@@ -715,7 +721,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             
@@ -728,7 +734,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse sec = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     sec = consumo.ProdutoSecao(login.accessToken, vlUltimo).Result;
                     foreach (ItemSecao item in sec.items)
                     {
@@ -753,7 +759,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse grupoSecaoResponse = null;
                     do
                     {
-                        login = ApiRoutes.auth(consumoLogin, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        login = ApiRoutes.auth(consumoLogin, usuario, senha);
                         grupoSecaoResponse =
                             consumo.Grupo(login.accessToken, item.idVarejoFacil, vlUltimoGrupo).Result;
                         foreach (ItemGrupo grupo in grupoSecaoResponse.items)
@@ -782,7 +788,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subGrupoResponse = null;
                     do
                     {
-                        login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                        login = ApiRoutes.auth(consumoLogin,usuario,senha);
                         subGrupoResponse = consumo.SubGrupo(login.accessToken, item.idVarejoFacil, 
                                                 Convert.ToString(item.secaoId), vlUltimoSubgrupoResponse).Result;
                         foreach (ItemSubGrupo itemSubGrupoResponse in subGrupoResponse.items)
@@ -807,7 +813,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
             
             
@@ -822,7 +828,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse vendas = null;
                 do
                 {
-                    login = ApiRoutes.auth(consumoLogin,"USUARIO_PLACEHOLDER","SENHA_PLACEHOLDER");
+                    login = ApiRoutes.auth(consumoLogin,usuario,senha);
                     vendas = consumo.VendaCuponFiscal(login.accessToken, vlUltimo, 250).Result;   
                     foreach(VendaItem item in vendas.items)
                     {
@@ -864,9 +870,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception e)
             {
-                e.ToString();
+                erros.Add(e.Message);
             }
-            return Ok();
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
 
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
@@ -17,9 +18,9 @@ namespace APICalsarex.Controllers.V1
     {
          
 		/// <summary>
-		/// Runs every sync section in a fixed order and returns 200 OK whatever happens inside.
-		/// Each section has its own try/catch, so a failure in one section does not stop the ones
-		/// after it.
+		/// Runs every sync section in a fixed order and returns 200 OK when all of them worked, else
+		/// 400 with the failures' messages. Each section has its own try/catch, so a failure in one
+		/// section does not stop the ones after it.
 		/// </summary>
 		[HttpGet("api/APIVarejoFacilDORTEZA_JD_SE")]
 		public ActionResult APIVarejoFacilDORTEZA_JD_SE()
@@ -32,10 +33,15 @@ namespace APICalsarex.Controllers.V1
 
 			// This first token is replaced before every request below, so it only matters if no
 			// section runs.
-			var authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+			var usuario = _configuration["VarejoFacilUsuario:DORTEZA_JD_SE"];
+			var senha = _configuration["VarejoFacilSenha:DORTEZA_JD_SE"];
+			var authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 
 			//Assinantes
 			Assinante assinante = null;
+
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
 
             try
             {
@@ -57,9 +63,9 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                // If this block throws, assinante stays as it was when the exception happened, and
-                // every section below still runs with that value.
-                ex.ToString();
+                // If this block throws, the import ends here with a 400 carrying the exception's
+                // message, and no section below runs.
+                return BadRequest(ex.Message);
 
             }
 
@@ -76,7 +82,7 @@ namespace APICalsarex.Controllers.V1
 				{
 					// A new token is fetched before every page, so a long run never sends a token
 					// obtained many pages earlier. The same pattern repeats in every section.
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.FinanceiroMotivoDevolucao(authResponse.accessToken, primeiroIdDevolucao).Result;
 
 				    foreach (var item in resposta.items)
@@ -101,7 +107,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//Categorias Financeiras
@@ -113,7 +119,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.FinanceiroCategoria(authResponse.accessToken, primeiroIdCategoriaFinanceira).Result;
 
 					foreach (var item in resposta.items)
@@ -130,7 +136,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//PDV Pagamento
@@ -144,7 +150,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					// Payments are requested 500 at a time. Offset growth still follows
 					// resposta.count, so a shorter page just means a smaller step.
 					resposta = varejoApiMes.PDVPagamento(authResponse.accessToken, primeiroIdPagamento, 500).Result;
@@ -226,7 +232,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-                ex.ToString();
+                erros.Add(ex.Message);
 			}
 
             //PDV Recebimento
@@ -238,7 +244,7 @@ namespace APICalsarex.Controllers.V1
                 //atribue ao primeiro id
                 do
                 {
-                    authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+                    authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
                     resposta = varejoApiMes.PDVRecebimento(authResponse.accessToken, primeiroIdRecebimento).Result;
 
                     foreach (var item in resposta.items)
@@ -303,7 +309,7 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                erros.Add(ex.Message);
             }
 
             //Devolução Cupom
@@ -315,7 +321,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.PDVTrocasDevolucaoCupon(authResponse.accessToken, primeiroIdDevolucaoCupom).Result;
 
 				    foreach (var item in resposta.items)
@@ -333,7 +339,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-                ex.ToString();
+                erros.Add(ex.Message);
 			}
 
 			//Loja
@@ -347,7 +353,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.Loja(authResponse.accessToken, primeiroIdLoja).Result;
 
                     foreach (var item in resposta.items)
@@ -356,15 +362,16 @@ namespace APICalsarex.Controllers.V1
                         
 						// Each id in locaisDaLojaId is saved as a separate LocaisDaLojaId child
 						// row of the store.
-						foreach (var local in item.locaisDaLojaId)
-						{  
-							var locaisDaLojaId = new LocaisDaLojaId
-							{
-								idLoja = local
-							};
+						if (item.locaisDaLojaId != null)
+							foreach (var local in item.locaisDaLojaId)
+							{  
+								var locaisDaLojaId = new LocaisDaLojaId
+								{
+									idLoja = local
+								};
 
-							loja.locaisDaLojaId.Add(locaisDaLojaId);
-						}
+								loja.locaisDaLojaId.Add(locaisDaLojaId);
+							}
 
                         loja.assinante = assinante;
 						loja.idVarejoFacil = item.id;
@@ -476,7 +483,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//Produto Preço
@@ -488,7 +495,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.ProdutoPreco(authResponse.accessToken, primeiroIdPreco).Result;
 
 				    foreach (var item in resposta.items)
@@ -505,7 +512,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//Produto Genero
@@ -517,7 +524,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.ProdutoGenero(authResponse.accessToken, primeiroIdGenero).Result;
 
 				    foreach (var item in resposta.items)
@@ -534,7 +541,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//Produto Custo
@@ -546,7 +553,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.ProdutoCusto(authResponse.accessToken, primeiroIdCusto).Result;
 
 				    foreach (var item in resposta.items)
@@ -563,7 +570,7 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//Produto 
@@ -575,7 +582,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.ProdutoProduto(authResponse.accessToken, primeiroIdProduto).Result;
 
 					foreach (var item in resposta.items)
@@ -771,7 +778,7 @@ namespace APICalsarex.Controllers.V1
 			}
             catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
 			//Produto Secão
@@ -783,7 +790,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					resposta = varejoApiMes.ProdutoSecao(authResponse.accessToken, primeiroIdSecao).Result;
 
 					foreach (var item in resposta.items)
@@ -816,7 +823,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse response;
                     do
                     {
-                        authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+                        authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
                         response = varejoApiMes.Grupo(authResponse.accessToken, secao.idVarejoFacil, primeiroIdGrupo).Result;
                         foreach (var item in response.items)
                         {
@@ -842,7 +849,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse response;
                     do
                     {
-                        authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+                        authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
                         // secaoId is turned back into a string here because the subgroup call
                         // takes it in that form.
                         response = varejoApiMes.SubGrupo(authResponse.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), primeiroIdSubGrupo).Result;
@@ -863,7 +870,7 @@ namespace APICalsarex.Controllers.V1
             }
 			catch (Exception ex)
 			{
-				ex.ToString();
+				erros.Add(ex.Message);
 			}
 
             //Venda Cupom Fiscal
@@ -875,7 +882,7 @@ namespace APICalsarex.Controllers.V1
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, "USUARIO_VAREJO_FACIL", "SENHA_VAREJO_FACIL");
+					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
 					// Sales are requested 250 at a time. As in the other sections, the offset
 					// still advances by the returned count.
 					resposta = varejoApiMes.VendaCuponFiscal(authResponse.accessToken, primeiroIdVenda, 250).Result;
@@ -931,12 +938,12 @@ namespace APICalsarex.Controllers.V1
 			}
 			catch (Exception ex)
 			{ 
-                ex.ToString();
+                erros.Add(ex.Message);
 			}
 
-            // Always returns 200 with no body, even if every section failed, so the response alone
-            // does not tell whether data was saved.
-            return Ok();
+            // Returns 200 with no body when every section worked; otherwise 400 with the messages
+            // of the sections that failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     }
 }

@@ -25,18 +25,23 @@ namespace APICalsarex.Controllers.V1
             var b = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"] + "v1");
             // This first token is only used implicitly. The subscriber call takes no token, and
             // every paged block below authenticates again before each request.
-            AuthResponse authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+            var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RIO_MAR_SE"];
+            var senha = _configuration["VarejoFacilSenha:SHOPPING_RIO_MAR_SE"];
+            AuthResponse authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
 
             #region ASSINANTE
-            // This stays null if the subscriber block throws. Every later block then stamps
-            // records with whatever this holds. The same instance is reused as the owner of all
-            // records below, so they all point at one tracked subscriber.
+            // This is set by the subscriber block; if that block throws, no later block runs. The
+            // same instance is reused as the owner of all records below, so they all point at one
+            // tracked subscriber.
             Assinante assinante = null;
+            // The message of each step below that fails; the answer reports them.
+            var erros = new List<string>();
+
             try
             {
                 // Result blocks the request thread until the call completes. If the call fails,
                 // the exception is wrapped in an AggregateException, which the catch below
-                // absorbs.
+                // answers with 400.
                 AssinanteResponse assi = b.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assi);
                 assinante.idVarejoFacil = assi.id ;
@@ -52,9 +57,9 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
                 
-                // The string is built and discarded, so a failure here ends this block silently.
-                // The method moves on to the next section.
-                Ex.ToString();
+                // A failure here ends the whole import with a 400 carrying the exception's
+                // message. No later section runs.
+                return BadRequest(Ex.Message);
             }
             #endregion
 
@@ -74,7 +79,7 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is fetched before every page, so a long run never reuses a token
                     // across requests.
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     itemdevolucao = b.FinanceiroMotivoDevolucao(authentication.accessToken, first).Result;
                     foreach (var item in itemdevolucao.items)
                     {
@@ -95,7 +100,7 @@ namespace APICalsarex.Controllers.V1
 
                 // Items added from pages before the failure stay added. The next run resumes from
                 // PegarUltimoValor.
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
 
@@ -108,7 +113,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse itemfinanceiro = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     itemfinanceiro = b.FinanceiroCategoria(authentication.accessToken, first).Result;
                     foreach (var item in itemfinanceiro.items)
                     {
@@ -126,7 +131,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -138,7 +143,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse itempagamento = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     // Payments are requested 500 at a time. The other sections pass no size and
                     // rely on the call's default.
                     itempagamento = b.PDVPagamento(authentication.accessToken, first, 500).Result;
@@ -221,7 +226,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -233,7 +238,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse itempagamento = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     itempagamento = b.PDVRecebimento(authentication.accessToken, first).Result;
                     foreach (var item in itempagamento.items)
                     {
@@ -297,7 +302,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -309,7 +314,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse itemdevolucao = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     // Each page is requested with a fresh token and the current offset.
                     itemdevolucao = b.PDVTrocasDevolucaoCupon(authentication.accessToken, first).Result;
                     foreach (var item in itemdevolucao.items)
@@ -325,7 +330,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
 
@@ -337,22 +342,23 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse lojaResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     lojaResponse = b.Loja(authentication.accessToken, first).Result;
                     foreach (ItemLoja item in lojaResponse.items)
                     {
                         Loja a1 = new Loja();
 
-                        // There is no null check here, unlike the id lists in the payment and
-                        // product blocks. A store whose list is null throws. That ends this block
-                        // for the rest of the page and for all later pages.
-                        foreach (var locaisDaLoja in item.locaisDaLojaId)
-                        {
-                            // Each local id becomes a separate child row owned by the store.
-                            LocaisDaLojaId l1 = new LocaisDaLojaId();
-                            l1.idLoja = locaisDaLoja;
-                            a1.locaisDaLojaId.Add(l1);
-                        }
+                        // The list is checked for null here, like the id lists in the payment and
+                        // product blocks. A store whose list is null is stored without location
+                        // rows.
+                        if (item.locaisDaLojaId != null)
+                            foreach (var locaisDaLoja in item.locaisDaLojaId)
+                            {
+                                // Each local id becomes a separate child row owned by the store.
+                                LocaisDaLojaId l1 = new LocaisDaLojaId();
+                                l1.idLoja = locaisDaLoja;
+                                a1.locaisDaLojaId.Add(l1);
+                            }
                         a1.assinante = assinante;
                         a1.idVarejoFacil = item.id;
                         a1.agenteValidacao = item.agenteValidacao;
@@ -463,7 +469,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
 
@@ -475,7 +481,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse precoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     precoResponse = b.ProdutoPreco(authentication.accessToken, first).Result;
 
                     foreach (var item in precoResponse.items)
@@ -493,7 +499,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -505,7 +511,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse generoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     generoResponse = b.ProdutoGenero(authentication.accessToken, first).Result;
                     foreach (var item in generoResponse.items)
                     {
@@ -520,7 +526,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -532,7 +538,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse custoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     custoResponse = b.ProdutoCusto(authentication.accessToken, first).Result;
                     foreach (var item in custoResponse.items)
                     {
@@ -547,7 +553,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -559,7 +565,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse produto = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     produto = b.ProdutoProduto(authentication.accessToken, first).Result;
                     foreach (var item in produto.items)
                     {
@@ -738,7 +744,7 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
             
@@ -752,7 +758,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse itemSecaoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     itemSecaoResponse = b.ProdutoSecao(authentication.accessToken, first).Result;
                     foreach (var item in itemSecaoResponse.items)
                     {
@@ -785,7 +791,7 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse itemgrupoResponse = null;
                     do
                     {
-                        authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                         itemgrupoResponse = b.Grupo(authentication.accessToken, item.idVarejoFacil, firstS).Result;
                         foreach (var itemG in itemgrupoResponse.items)
                         {
@@ -812,7 +818,7 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse subGrupoResponse = null;
                     do
                     {
-                        authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                        authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                         // A subgroup is addressed by both its group id and its section id. The
                         // section id is converted to text for the route.
                         subGrupoResponse = b.SubGrupo(authentication.accessToken, itemG.idVarejoFacil, Convert.ToString(itemG.secaoId), firstG).Result;
@@ -841,7 +847,7 @@ namespace APICalsarex.Controllers.V1
 
                 // A failure anywhere in the section, group or subgroup passes ends all three for
                 // this run. Rows already added stay.
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
 
             #endregion
@@ -854,7 +860,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse vendaResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, "USUARIO_PLACEHOLDER", "SENHA_PLACEHOLDER");
+                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
                     // Sales are requested 250 at a time.
                     vendaResponse = b.VendaCuponFiscal(authentication.accessToken, first, 250).Result;
                     foreach (var item in vendaResponse.items)
@@ -904,13 +910,13 @@ namespace APICalsarex.Controllers.V1
             catch (System.Exception Ex)
             {
 
-                Ex.ToString();
+                erros.Add(Ex.Message);
             }
             #endregion
 
-            // Ok is returned even when some or all sections failed, because each section absorbs
-            // its own exceptions.
-            return Ok();
+            // Ok is returned only when every section worked; otherwise 400 carries the messages of
+            // the sections that failed.
+            return erros.Count == 0 ? Ok() : BadRequest(erros);
         }
     
     }

@@ -111,10 +111,8 @@ namespace APICalsarex.Controllers.V1
             }
             catch (Exception m)
             {
-                m.ToString();
+                return BadRequest(m.Message);
             }
-
-            return Ok();
         }
 
     }

@@ -19,7 +19,8 @@ namespace APICalsarex.Tests.Apoio
 {
     /// <summary>
     /// The program as Program.cs builds it, with a database of its own and every remote address
-    /// pointed at the given stand-ins (stores named in lojas at theirs, the others at varejoFacil).
+    /// pointed at the given stand-ins (stores named in lojas at theirs, the others at varejoFacil),
+    /// and the settings of ajustes.
     /// </summary>
     public class Programa : WebApplicationFactory<Program>
     {
@@ -27,12 +28,14 @@ namespace APICalsarex.Tests.Apoio
         private readonly string _varejoFacil;
         private readonly string _chefWeb;
         private readonly IDictionary<string, string> _lojas;
+        private readonly IDictionary<string, string> _ajustes;
 
-        public Programa(string varejoFacil, string chefWeb = null, IDictionary<string, string> lojas = null)
+        public Programa(string varejoFacil, string chefWeb = null, IDictionary<string, string> lojas = null, IDictionary<string, string> ajustes = null)
         {
             _varejoFacil = varejoFacil;
             _chefWeb = chefWeb ?? varejoFacil;
             _lojas = lojas ?? new Dictionary<string, string>();
+            _ajustes = ajustes ?? new Dictionary<string, string>();
         }
 
         protected override void ConfigureWebHost(IWebHostBuilder builder)
@@ -46,6 +49,8 @@ namespace APICalsarex.Tests.Apoio
                 };
                 foreach (var loja in configuracao.Build().GetSection("VarejoFacil").GetChildren())
                     ajustes[loja.Path] = (_lojas.TryGetValue(loja.Key, out var url) ? url : _varejoFacil) + "api/";
+                foreach (var ajuste in _ajustes)
+                    ajustes[ajuste.Key] = ajuste.Value;
                 configuracao.AddInMemoryCollection(ajustes);
             });
         }
