@@ -37,10 +37,10 @@ namespace APICalsarex.Controllers.V1
             // Set by the subscriber section. If that section throws, the endpoint answers 400 and
             // no later section runs.
             Assinante assinanteCriado = null;
-            #region Assinante
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
 
+            #region Assinante
             try
             {
 

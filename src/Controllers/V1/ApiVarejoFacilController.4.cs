@@ -28,10 +28,10 @@ namespace APICalsarex.Controllers.V1
 
 
             Assinante assinante = null;
-            #region Assinante
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
 
+            #region Assinante
             try
             {
                 var assinanteResult = api1.Assinante().Result;

@@ -27,10 +27,10 @@ namespace APICalsarex.Controllers.V1
 
                
                 Assinante retorno = null;
-                #region Assinante 
                 // The message of each step below that fails; the answer reports them.
                 var erros = new List<string>();
 
+                #region Assinante 
                 try
                 {
                     var assinante = apiClient2.Assinante().Result;
