@@ -46,7 +46,7 @@ namespace APICalsarex.Controllers.V1Mapper
             CreateMap<CofinsChefWebResponse, CofinsChefWeb>();
             CreateMap<PisChefWebResponse, PisChefWeb>();
             CreateMap<ProdutoChefWebResponse, ProdutoChefWeb>();
-            CreateMap<ItensFechamentoRespopnse, ItensFechamento>();
+            CreateMap<ItensFechamentoResponse, ItensFechamento>();
         }
     }
 }

@@ -53,7 +53,7 @@ namespace APICalsarex.Contratos.V1.ChefWebResponse
         /// timestamps.
         /// </summary>
         public DateTime DataCaixa { get; set; }
-        public virtual ICollection<ItensFechamentoRespopnse> Itens { get; set; }
+        public virtual ICollection<ItensFechamentoResponse> Itens { get; set; }
         public string Filial { get; set; }
         /// <summary>
         /// Success flag and errors are per closing, so one entry may fail while others in the same
@@ -65,7 +65,7 @@ namespace APICalsarex.Contratos.V1.ChefWebResponse
     /// <summary>
     /// Total for one payment method inside a closing, linked by NrFechamentoBordero.
     /// </summary>
-    public class ItensFechamentoRespopnse
+    public class ItensFechamentoResponse
     {
         public int IdFormaPagamento { get; set; }
         public string DescricaoFormaPagamento { get; set; }

@@ -1,9 +1,6 @@
 using APICalsarex.Dominio.Enumerados;
-using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
-using System.ComponentModel.DataAnnotations.Schema;
 
 namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 {
