@@ -20,7 +20,7 @@ namespace APICalsarex.Dominio.Enumerados
     public enum ModeloFiscalChefEnum { }
     public enum MotivoDesoneracaoICMSEnum { }
     public enum PerfilFiscalEnum { }
-    public enum PesoVariavelENum { }
+    public enum PesoVariavelEnum { }
     public enum ProducaoEnum { }
     public enum SituacaoEnum { }
     public enum StatusNotaNFCeChefEnum { }

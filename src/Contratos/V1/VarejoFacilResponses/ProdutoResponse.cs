@@ -282,10 +282,7 @@ namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 
         public bool pagaComissao { get; set; }
 
-        /// <summary>
-        /// PesoVariavelENum keeps its own casing and must be referenced exactly as written.
-        /// </summary>
-        public PesoVariavelENum pesoVariavel { get; set; }
+        public PesoVariavelEnum pesoVariavel { get; set; }
 
         public int generoId { get; set; }
 

@@ -87,7 +87,7 @@ namespace APICalsarex.Dominio.Entidades.VarejoFacil
         public double comissaoProducao { get; set; }
         public double comissaoVenda { get; set; }
         public bool pagaComissao { get; set; }
-        public PesoVariavelENum pesoVariavel { get; set; }
+        public PesoVariavelEnum pesoVariavel { get; set; }
         public int generoId { get; set; }
         public int marcaId { get; set; }
         public int situacaoFiscalId { get; set; }
