@@ -13,19 +13,19 @@ namespace APICalsarex.Controllers.V1
     [ApiController]
     public class ApiChefWebController : Controller
     {
-        private readonly IVendaChefWebRepositorio _vendachefwebRepositorio;
-        private readonly IFechamentoChefWebRepositorio _fechamentochefwebRepositorio;
+        private readonly IVendaChefWebRepositorio _vendaChefWebRepositorio;
+        private readonly IFechamentoChefWebRepositorio _fechamentoChefWebRepositorio;
         private readonly IMapper _mapper;
 
         /// <summary>
         /// All three dependencies come from DI for each request and are stored in the fields above.
         /// </summary>
-        public ApiChefWebController(IVendaChefWebRepositorio vendachefwebRepositorio
-                                   ,IFechamentoChefWebRepositorio fechamentochefwebRepositorio
+        public ApiChefWebController(IVendaChefWebRepositorio vendaChefWebRepositorio
+                                   ,IFechamentoChefWebRepositorio fechamentoChefWebRepositorio
                                    ,IMapper mapper)
         {
-            _vendachefwebRepositorio = vendachefwebRepositorio;
-		    _fechamentochefwebRepositorio = fechamentochefwebRepositorio;
+            _vendaChefWebRepositorio = vendaChefWebRepositorio;
+            _fechamentoChefWebRepositorio = fechamentoChefWebRepositorio;
             _mapper = mapper;
         }
     }//ApiChefWebController

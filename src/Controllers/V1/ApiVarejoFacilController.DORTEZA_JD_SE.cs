@@ -113,7 +113,7 @@ namespace APICalsarex.Controllers.V1
 			//Categorias Financeiras
 			try
 			{
-                int primeiroIdCategoriaFinanceira = _financeiroCategoria.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+                int primeiroIdCategoriaFinanceira = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				FinanceiroCategoriaResponse resposta;
 
 				//atribue ao primeiro id
@@ -128,7 +128,7 @@ namespace APICalsarex.Controllers.V1
 						categoriaFiananceira.assinante = assinante;
 						categoriaFiananceira.idVarejoFacil = item.id;
 
-						_financeiroCategoria.Adicionar(categoriaFiananceira);
+						_categoriaFinanceiraRepositorio.Adicionar(categoriaFiananceira);
 					}
 
 					primeiroIdCategoriaFinanceira += resposta.count;

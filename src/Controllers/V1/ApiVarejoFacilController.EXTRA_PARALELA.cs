@@ -88,7 +88,7 @@ namespace APICalsarex.Controllers.V1
             //CATEGORIA FINANCEIRO
             try
             {
-                int p1 = _financeiroCategoria.PegarUltimoValor(assinante);
+                int p1 = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse financeiroCategoria = null;
 
                 do
@@ -100,7 +100,7 @@ namespace APICalsarex.Controllers.V1
                         VarejoFacil.CategoriaFinanceira categoriaFinanceira = _mapper.Map<VarejoFacil.CategoriaFinanceira>(itemfin);
                         categoriaFinanceira.assinante = assinante;
                         categoriaFinanceira.idVarejoFacil = itemfin.id;
-                        _financeiroCategoria.Adicionar(categoriaFinanceira);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
                     p1 = p1 + financeiroCategoria.count;

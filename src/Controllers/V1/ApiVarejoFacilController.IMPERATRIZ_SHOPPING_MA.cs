@@ -101,7 +101,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                var skip = _financeiroCategoria.PegarUltimoValor(assinante);
+                var skip = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
                 FinanceiroCategoriaResponse JsonResponse = null;
 
@@ -116,7 +116,7 @@ namespace APICalsarex.Controllers.V1
                         infor.assinante = assinante;
                         infor.idVarejoFacil = item.id;
 
-                        _financeiroCategoria.Adicionar(infor);
+                        _categoriaFinanceiraRepositorio.Adicionar(infor);
                     }
 
                     skip += JsonResponse.count;

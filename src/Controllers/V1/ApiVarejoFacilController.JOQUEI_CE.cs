@@ -106,7 +106,7 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var index = _financeiroCategoria.PegarUltimoValor(novoAssinante);
+                var index = _categoriaFinanceiraRepositorio.PegarUltimoValor(novoAssinante);
                 FinanceiroCategoriaResponse finan = null;
                 do
                 {
@@ -117,7 +117,7 @@ namespace APICalsarex.Controllers.V1
                         CategoriaFinanceira financeiro = _mapper.Map<CategoriaFinanceira>(item);
                         financeiro.assinante = novoAssinante;
                         financeiro.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(financeiro);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiro);
                     }
                     index += finan.count;
                 } while (index < finan.total);

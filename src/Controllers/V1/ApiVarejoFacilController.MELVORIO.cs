@@ -110,7 +110,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Same paging and resume rule as the returns section above.
-                int setFinanceiroCategoria = _financeiroCategoria.PegarUltimoValor(Varejo);
+                int setFinanceiroCategoria = _categoriaFinanceiraRepositorio.PegarUltimoValor(Varejo);
                 FinanceiroCategoriaResponse resultadoFinanceiroCategoria2;
                 do
                 {
@@ -121,7 +121,7 @@ namespace APICalsarex.Controllers.V1
                         CategoriaFinanceira categoriafinanceira = _mapper.Map<CategoriaFinanceira>(item);
                         categoriafinanceira.assinante = Varejo;
                         categoriafinanceira.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(categoriafinanceira);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriafinanceira);
                     }
                     setFinanceiroCategoria = setFinanceiroCategoria + resultadoFinanceiroCategoria2.count;
                 } while (setFinanceiroCategoria < resultadoFinanceiroCategoria2.total);

@@ -117,7 +117,7 @@ namespace APICalsarex.Controllers.V1
             #region Financeiro Categoria (FUNCIONADO)
             try
             {
-                int skip_v = _financeiroCategoria.PegarUltimoValor(assinante);
+                int skip_v = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
                 APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse result;
 
@@ -132,7 +132,7 @@ namespace APICalsarex.Controllers.V1
                         objeto.assinante = assinante;
                         objeto.idVarejoFacil = registro.id;
 
-                        _financeiroCategoria.Adicionar(objeto);
+                        _categoriaFinanceiraRepositorio.Adicionar(objeto);
                     }
 
                     skip_v = skip_v + result.count;

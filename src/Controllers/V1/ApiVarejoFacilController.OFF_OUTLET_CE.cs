@@ -101,7 +101,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int contadorOffSetFinanceiroCategoria = this._financeiroCategoria.PegarUltimoValor(assinanteSalva);
+                int contadorOffSetFinanceiroCategoria = this._categoriaFinanceiraRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse responseAssinatura = null;
 
                 do{
@@ -114,7 +114,7 @@ namespace APICalsarex.Controllers.V1
                             item.assinante = assinanteSalva;
                             item.idVarejoFacil = i.id;
 
-                            _financeiroCategoria.Adicionar(item);
+                            _categoriaFinanceiraRepositorio.Adicionar(item);
                         }
                     
                     contadorOffSetFinanceiroCategoria += responseAssinatura.count;

@@ -102,7 +102,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same resume-and-page pattern as the return reasons, keyed on this subscriber's
                 // stored finance categories.
-                var ultimaBusca = _financeiroCategoria.PegarUltimoValor(assinante);
+                var ultimaBusca = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse txResquest = null;
                 do
                 {
@@ -113,7 +113,7 @@ namespace APICalsarex.Controllers.V1
                         var Categoria = _mapper.Map<CategoriaFinanceira>(t);
                         Categoria.assinante = assinante;
                         Categoria.idVarejoFacil = t.id;
-                        _financeiroCategoria.Adicionar(Categoria);
+                        _categoriaFinanceiraRepositorio.Adicionar(Categoria);
                     }
 
                     ultimaBusca += txResquest.count;

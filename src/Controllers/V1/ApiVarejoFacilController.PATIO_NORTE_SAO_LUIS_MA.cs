@@ -123,7 +123,7 @@ namespace APICalsarex.Controllers.V1
             // page, and stop when the offset reaches the total.
             try
             {
-                var ultimoValor = _financeiroCategoria.PegarUltimoValor(assinante);
+                var ultimoValor = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
                 FinanceiroCategoriaResponse response = null;
                 do
@@ -139,7 +139,7 @@ namespace APICalsarex.Controllers.V1
                         financeiroCategoria.assinante = assinante;
                         financeiroCategoria.idVarejoFacil = item.id;
 
-                        _financeiroCategoria.Adicionar(financeiroCategoria);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiroCategoria);
                     }
 
                     ultimoValor += response.count;

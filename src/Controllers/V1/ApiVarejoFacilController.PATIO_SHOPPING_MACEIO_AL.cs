@@ -95,7 +95,7 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _financeiroCategoria.PegarUltimoValor(assinante1);
+                var contador = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante1);
                 FinanceiroCategoriaResponse retorno_finannceiro;
                 do
                 {
@@ -106,7 +106,7 @@ namespace APICalsarex.Controllers.V1
                         var financeiro_categoria = _mapper.Map<CategoriaFinanceira>(item);
                         financeiro_categoria.assinante = assinante1;
                         financeiro_categoria.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(financeiro_categoria);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiro_categoria);
                     }
                     contador += retorno_finannceiro.count;
                 } while (contador < retorno_finannceiro.total);

@@ -90,7 +90,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio1 = _financeiroCategoria.PegarUltimoValor(assinante);
+                int PosicaoInicio1 = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse FinanceiroCategoria = null;
                 do
                 {
@@ -101,7 +101,7 @@ namespace APICalsarex.Controllers.V1
                         CategoriaFinanceira financeiroCategoria = _mapper.Map<CategoriaFinanceira>(item);
                         financeiroCategoria.assinante = assinante;
                         financeiroCategoria.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(financeiroCategoria);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiroCategoria);
                     }
 
                     PosicaoInicio1 = (PosicaoInicio1 + FinanceiroCategoria.count);

@@ -96,7 +96,7 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _financeiroCategoria.PegarUltimoValor(assinante);
+                int vlUltimo = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse financeiroResponse = null;
                 do
                 {
@@ -110,7 +110,7 @@ namespace APICalsarex.Controllers.V1
                         CategoriaFinanceira financeiro = _mapper.Map<CategoriaFinanceira>(item);
                         financeiro.idVarejoFacil = item.id;
                         financeiro.assinante = assinante;
-                        _financeiroCategoria.Adicionar(financeiro);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiro);
                         
                     }
                     

@@ -120,7 +120,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // This is resumed per subscriber in the same way as the return reasons above.
-                var startindex = _financeiroCategoria.PegarUltimoValor(assinante);
+                var startindex = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
 
                 FinanceiroCategoriaResponse retornoFC = null;
@@ -134,7 +134,7 @@ namespace APICalsarex.Controllers.V1
                         var itemModelAdd = _mapper.Map<CategoriaFinanceira>(item);
                         itemModelAdd.assinante = assinante;
                         itemModelAdd.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(itemModelAdd);
+                        _categoriaFinanceiraRepositorio.Adicionar(itemModelAdd);
                     }
 
                     startindex += retornoFC.count;

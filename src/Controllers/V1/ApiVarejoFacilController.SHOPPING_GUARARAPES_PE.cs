@@ -105,7 +105,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same resume-and-page pattern as return reasons: a stored offset, a token per
                 // page, and the offset advanced by "count" until it reaches "total".
-                var ultimoRegistro_FinanceiroCategoria = _financeiroCategoria.PegarUltimoValor(assinante);
+                var ultimoRegistro_FinanceiroCategoria = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse resultado = null;
                 do
                 {
@@ -118,7 +118,7 @@ namespace APICalsarex.Controllers.V1
                         var categoriaFinanceira = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira>(item);
                         categoriaFinanceira.assinante = assinante;
                         categoriaFinanceira.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(categoriaFinanceira);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
                     // The loop condition relies on "count" and "total" from the same response
                     // being consistent.

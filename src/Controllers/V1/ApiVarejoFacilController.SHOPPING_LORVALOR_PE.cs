@@ -111,7 +111,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same incremental paging as the return reasons block, with the start taken from
                 // the stored finance categories of this subscriber.
-                var pagina = _financeiroCategoria.PegarUltimoValor(assinante);
+                var pagina = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse resultado = null;
                 do
                 {
@@ -122,7 +122,7 @@ namespace APICalsarex.Controllers.V1
                         var dados = _mapper.Map<CategoriaFinanceira>(res);
                         dados.assinante = assinante;
                         dados.idVarejoFacil = res.id;
-                        _financeiroCategoria.Adicionar(dados);
+                        _categoriaFinanceiraRepositorio.Adicionar(dados);
                     }
 
                     pagina = pagina + resultado.count;

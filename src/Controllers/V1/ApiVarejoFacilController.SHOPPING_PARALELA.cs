@@ -80,7 +80,7 @@ namespace APICalsarex.Controllers.V1
             #region CategoriaFinanceira
             try
             {
-                int UltimoIDCOnsulta = _financeiroCategoria.PegarUltimoValor(retorno);
+                int UltimoIDCOnsulta = _categoriaFinanceiraRepositorio.PegarUltimoValor(retorno);
                 FinanceiroCategoriaResponse pagamento = null;
 
                 do
@@ -95,7 +95,7 @@ namespace APICalsarex.Controllers.V1
                         dev.assinante = retorno;
                         dev.idVarejoFacil = pagame.id;
 
-                            _financeiroCategoria.Adicionar(dev);
+                            _categoriaFinanceiraRepositorio.Adicionar(dev);
                         
 
                     }

@@ -87,7 +87,7 @@ namespace APICalsarex.Controllers.V1
             //FinanceiroCategoria
             try
             {
-                int skip = _financeiroCategoria.PegarUltimoValor(assinanteJaInserido);
+                int skip = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinanteJaInserido);
 
                 FinanceiroCategoriaResponse financeiroCategoria = null;
 
@@ -106,7 +106,7 @@ namespace APICalsarex.Controllers.V1
 
                         financeiroCategoriaValue.idVarejoFacil = item.id;
 
-                        _financeiroCategoria.Adicionar(financeiroCategoriaValue);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiroCategoriaValue);
                     }
 
                     skip += financeiroCategoria.count;

@@ -95,7 +95,7 @@ namespace APICalsarex.Controllers.V1
             #region FinanceiroCategoria
             try
             {
-                var x = _financeiroCategoria.PegarUltimoValor(assinante);
+                var x = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 var response = new FinanceiroCategoriaResponse();
                 do
                 {
@@ -107,7 +107,7 @@ namespace APICalsarex.Controllers.V1
                         var verify = _mapper.Map<CategoriaFinanceira>(item);
                         verify.assinante = assinante;
                         verify.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(verify);
+                        _categoriaFinanceiraRepositorio.Adicionar(verify);
                     }
 
                     x = x + response.count;

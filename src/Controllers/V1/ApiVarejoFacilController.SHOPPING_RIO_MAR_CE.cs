@@ -131,7 +131,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same offset-based paging as the return-reason step, here applied to finance
                 // categories.
-                int i = _financeiroCategoria.PegarUltimoValor(assinante);
+                int i = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
                 FinanceiroCategoriaResponse a = null;
 
@@ -150,7 +150,7 @@ namespace APICalsarex.Controllers.V1
 
                         dev.idVarejoFacil = item.id;
 
-                        _financeiroCategoria.Adicionar(dev);
+                        _categoriaFinanceiraRepositorio.Adicionar(dev);
                     }
 
                     i += a.count;

@@ -109,7 +109,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Finance categories resume from their own stored offset, independent of the other
                 // sections.
-                int first = _financeiroCategoria.PegarUltimoValor(assinante);
+                int first = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse itemfinanceiro = null;
                 do
                 {
@@ -120,7 +120,7 @@ namespace APICalsarex.Controllers.V1
                         CategoriaFinanceira a1 = _mapper.Map<CategoriaFinanceira>(item);
                         a1.assinante = assinante;
                         a1.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(a1);
+                        _categoriaFinanceiraRepositorio.Adicionar(a1);
 
                     }
                     // The offset advances by the page's reported count, the same way as in the

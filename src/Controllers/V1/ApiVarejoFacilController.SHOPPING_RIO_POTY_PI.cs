@@ -114,7 +114,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same resume-and-page pattern as the returns section, keyed on this subscriber's
                 // stored categories.
-                var categoria = _financeiroCategoria.PegarUltimoValor(assinante);
+                var categoria = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse returnRest;
                 do
                 {
@@ -125,7 +125,7 @@ namespace APICalsarex.Controllers.V1
                         var cat = _mapper.Map<CategoriaFinanceira>(co);
                         cat.assinante = assinante;
                         cat.idVarejoFacil = co.id;
-                        _financeiroCategoria.Adicionar(cat);
+                        _categoriaFinanceiraRepositorio.Adicionar(cat);
                     }
 
                     categoria += returnRest.count;

@@ -113,7 +113,7 @@ namespace APICalsarex.Controllers.V1
                 // Unlike the other paged sections, this one authenticates once before the loop.
                 // Every page of financial categories reuses that single token.
                 result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                var IdInicial = _financeiroCategoria.PegarUltimoValor(assinanteCriado);
+                var IdInicial = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinanteCriado);
                 FinanceiroCategoriaResponse financeiro = null;
 
                 do
@@ -126,7 +126,7 @@ namespace APICalsarex.Controllers.V1
                         var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
                         categoriaFinanceira.assinante = assinanteCriado;
                         categoriaFinanceira.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(categoriaFinanceira);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
                     // The loop condition uses the total from the latest page, so a total that
                     // changes between pages is followed as it changes.

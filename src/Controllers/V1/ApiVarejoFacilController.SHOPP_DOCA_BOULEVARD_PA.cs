@@ -106,7 +106,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Same resume-from-offset paging as the section above.
-                int skipValue = _financeiroCategoria.PegarUltimoValor(assinante);
+                int skipValue = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse financeiroCategoriaPaginada = null;
 
                 do
@@ -120,7 +120,7 @@ namespace APICalsarex.Controllers.V1
                         var finCat = _mapper.Map<CategoriaFinanceira>(item);
                         finCat.assinante = assinante;
                         finCat.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(finCat);
+                        _categoriaFinanceiraRepositorio.Adicionar(finCat);
                     }
 
                     skipValue += financeiroCategoriaPaginada.count;

@@ -111,7 +111,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // The financial categories use the same offset-resume scheme as the return
                 // reasons, with a repository held in a field named without "Repositorio".
-                var inicio_pag = _financeiroCategoria.PegarUltimoValor(assinante);
+                var inicio_pag = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse aux2 = null;
                 do
                 {
@@ -122,7 +122,7 @@ namespace APICalsarex.Controllers.V1
                         var auxCategoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
                         auxCategoriaFinanceira.assinante = assinante;
                         auxCategoriaFinanceira.idVarejoFacil = item.id;
-                        _financeiroCategoria.Adicionar(auxCategoriaFinanceira);
+                        _categoriaFinanceiraRepositorio.Adicionar(auxCategoriaFinanceira);
                     }
                     inicio_pag += aux2.count;
                 } while (inicio_pag < aux2.total);

@@ -77,7 +77,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                var ultimoResultado = _financeiroCategoria.PegarUltimoValor(assinante);
+                var ultimoResultado = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse financeiroCategoriaResponse;
                 do
                 {
@@ -91,7 +91,7 @@ namespace APICalsarex.Controllers.V1
                         financeiroCategoriaDto.assinante = assinante;
                         financeiroCategoriaDto.idVarejoFacil = item.id;
 
-                        _financeiroCategoria.Adicionar(financeiroCategoriaDto);
+                        _categoriaFinanceiraRepositorio.Adicionar(financeiroCategoriaDto);
                     }
 
                     ultimoResultado = ultimoResultado + financeiroCategoriaResponse.count;

@@ -26,10 +26,10 @@ namespace APICalsarex.Controllers.V1
         /// store's last date.
         /// </summary>
         [HttpGet("api/CapaVenda/ListPorDataIntegracaoChefWeb/IGUATEMI")]
-        public ActionResult VendaIguatemi()
+        public ActionResult VendaIGUATEMI()
         {
             // Valor de Data Inicial
-            var _DataInicial = _vendachefwebRepositorio.BuscarUltimaData("SAL E BRASA IGUATEMI");
+            var _DataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA IGUATEMI");
 
             // Valor de Data Final
             var _DataAtual = _DataInicial;
@@ -177,13 +177,13 @@ namespace APICalsarex.Controllers.V1
                         // ChaveSefaz and ProtocoloAutorizacaoSefaz together decide whether the
                         // sale is new. Re-reading the last saved day, or calling the endpoint
                         // twice, relies on this check to avoid duplicate rows.
-                        if (_vendachefwebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
                             // Saving happens per sale, inside the loop. There is no single
                             // transaction for a day, so a failure mid-day leaves that day partly
                             // imported. The next run starts again from the last saved date and
                             // fills in the rest.
-                            _vendachefwebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
                         }
                     }
                     // Incremento de data
@@ -225,7 +225,7 @@ namespace APICalsarex.Controllers.V1
                 };
 
                 // Valor de Data Inicial
-                var _DataInicialRequest = _vendachefwebRepositorio.BuscarUltimaData("SB GRILL FSA");
+                var _DataInicialRequest = _vendaChefWebRepositorio.BuscarUltimaData("SB GRILL FSA");
 
                 // Valor de Data Final
                 var _DataInicial = _DataInicialRequest;
@@ -347,9 +347,9 @@ namespace APICalsarex.Controllers.V1
                         }
 
                         // Only sales whose SEFAZ key and protocol are not yet stored get added.
-                        if (_vendachefwebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendachefwebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
                         }
                     }
                     // Incremento de data
@@ -386,7 +386,7 @@ namespace APICalsarex.Controllers.V1
                 };
 
                 // Valor de Data Inicial
-                var _DataInicialRequest = _vendachefwebRepositorio.BuscarUltimaData("SB GRILL SSA SHOP");
+                var _DataInicialRequest = _vendaChefWebRepositorio.BuscarUltimaData("SB GRILL SSA SHOP");
 
                 // Valor de Data Inicial
                 var _DataInicial = _DataInicialRequest;
@@ -507,9 +507,9 @@ namespace APICalsarex.Controllers.V1
 
                         // The SEFAZ key and authorization protocol decide whether the sale is
                         // already stored.
-                        if (_vendachefwebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendachefwebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
                         }
                     }
                     // Incremento de data
@@ -546,7 +546,7 @@ namespace APICalsarex.Controllers.V1
                 };
 
                 // Valor de Data Inicial
-                var _DataInicialRequest = _vendachefwebRepositorio.BuscarUltimaData("SAL E BRASA NORTE SS");
+                var _DataInicialRequest = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA NORTE SS");
 
                 // Valor de Data Inicial
                 var _DataInicial = _DataInicialRequest;
@@ -668,9 +668,9 @@ namespace APICalsarex.Controllers.V1
 
                         // Skips sales whose SEFAZ key and protocol are already stored, so repeated
                         // runs do not duplicate them.
-                        if (_vendachefwebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendachefwebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
                         }
                     }
                     // Incremento de data

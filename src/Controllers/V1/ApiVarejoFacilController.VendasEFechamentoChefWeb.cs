@@ -20,7 +20,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
-                DateTime diae = _vendachefwebRepositorio.BuscarUltimaData("SAL E BRASA HORTO BELA VISTA");
+                DateTime diae = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA HORTO BELA VISTA");
                 DateTime datainicial = diae;
                 DateTime datafinal = datainicial.AddDays(1);
                 do
@@ -98,9 +98,9 @@ namespace APICalsarex.Controllers.V1
                                 vendas.Itens.Add(itensChefWeb);
                             }
                         }
-                        if (_vendachefwebRepositorio.ValidarId(vendas.ChaveSefaz, vendas.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendas.ChaveSefaz, vendas.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendachefwebRepositorio.Adicionar(vendas);
+                            _vendaChefWebRepositorio.Adicionar(vendas);
                         }
                     }
                     datainicial = datainicial.AddDays(1);
@@ -120,7 +120,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
-                DateTime diae = _vendachefwebRepositorio.BuscarUltimaData("SAL E BRASA MANAIRA");
+                DateTime diae = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA MANAIRA");
                 DateTime datainicial = diae;
                 DateTime datafinal = datainicial.AddDays(1);
                 do
@@ -198,9 +198,9 @@ namespace APICalsarex.Controllers.V1
                                 vendas.Itens.Add(itensChefWeb);
                             }
                         }
-                        if (_vendachefwebRepositorio.ValidarId(vendas.ChaveSefaz, vendas.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendas.ChaveSefaz, vendas.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendachefwebRepositorio.Adicionar(vendas);
+                            _vendaChefWebRepositorio.Adicionar(vendas);
                         }
                     }
                     datainicial = datainicial.AddDays(1);
@@ -220,7 +220,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
-                DateTime dataeFechamento = _fechamentochefwebRepositorio.BuscarUltimaData();
+                DateTime dataeFechamento = _fechamentoChefWebRepositorio.BuscarUltimaData();
                 DateTime datainicial = dataeFechamento;
                 DateTime datafinal = datainicial.AddDays(30);
 
@@ -270,9 +270,9 @@ namespace APICalsarex.Controllers.V1
                                 ofchef.Itens.Add(itensFechamento);
                             }
                         }
-                        if (_fechamentochefwebRepositorio.ValidarId(ofchef.CNPJ, ofchef.DataCriacao, ofchef.DataAbertura, ofchef.DataFechamento, ofchef.ValorTotalBordero))
+                        if (_fechamentoChefWebRepositorio.ValidarId(ofchef.CNPJ, ofchef.DataCriacao, ofchef.DataAbertura, ofchef.DataFechamento, ofchef.ValorTotalBordero))
                         {
-                            _fechamentochefwebRepositorio.Adicionar(ofchef);
+                            _fechamentoChefWebRepositorio.Adicionar(ofchef);
                         }
                     }
                     datainicial = datainicial.AddDays(30);

@@ -12,7 +12,7 @@ namespace APICalsarex.Controllers.V1
         private readonly IMapper _mapper;
         private readonly IVendaRepositorio _vendaRepositorio;
         private readonly IDevolucaoRepositorio _devolucaoRepositorio;
-        private readonly ICategoriaFinanceiraRepositorio _financeiroCategoria;
+        private readonly ICategoriaFinanceiraRepositorio _categoriaFinanceiraRepositorio;
         private readonly IAssinanteRepositorio _assinanteRepositorio;
         private readonly IRecebimentoRepositorio _recebimentoRepositorio;
         private readonly IPagamentoRepositorio _pagamentoRepositorio;
@@ -26,10 +26,10 @@ namespace APICalsarex.Controllers.V1
         private readonly IGrupoRepositorio _grupoRepositorio;
         private readonly ISubGrupoRepositorio _subGrupoRepositorio;
         private readonly ISetorRepositorio _setorRepositorio;
-        private readonly IVendaChefWebRepositorio _vendachefwebRepositorio;
-        private readonly IFechamentoChefWebRepositorio _fechamentochefwebRepositorio;
+        private readonly IVendaChefWebRepositorio _vendaChefWebRepositorio;
+        private readonly IFechamentoChefWebRepositorio _fechamentoChefWebRepositorio;
         private readonly IConfiguration _configuration;
-        public ApiVarejoFacilController(IVendaChefWebRepositorio vendachefwebRepositorio, IFechamentoChefWebRepositorio fechamentochefwebRepositorio, IVendaRepositorio vendaRepositorio,
+        public ApiVarejoFacilController(IVendaChefWebRepositorio vendaChefWebRepositorio, IFechamentoChefWebRepositorio fechamentoChefWebRepositorio, IVendaRepositorio vendaRepositorio,
                                         ISetorRepositorio setorRepositorio,
                                          ISubGrupoRepositorio subGrupoRepositorio,
                                          IGrupoRepositorio grupoRepositorio,
@@ -43,14 +43,14 @@ namespace APICalsarex.Controllers.V1
                                          IPagamentoRepositorio pagamentoRepositorio,
                                          IDevolucaoCupomRepositorio devolucaoCupomRepositorio,
                                          IDevolucaoRepositorio devolucaoRepositorio,
-                                         ICategoriaFinanceiraRepositorio financeiroCategoria,
+                                         ICategoriaFinanceiraRepositorio categoriaFinanceiraRepositorio,
                                          IAssinanteRepositorio assinanteRepositorio,
                                          IMapper mapper,
                                          IConfiguration configuration)
         {
-            _vendachefwebRepositorio = vendachefwebRepositorio;
-            _fechamentochefwebRepositorio = fechamentochefwebRepositorio;
-            _financeiroCategoria = financeiroCategoria;
+            _vendaChefWebRepositorio = vendaChefWebRepositorio;
+            _fechamentoChefWebRepositorio = fechamentoChefWebRepositorio;
+            _categoriaFinanceiraRepositorio = categoriaFinanceiraRepositorio;
             _devolucaoRepositorio = devolucaoRepositorio;
             _assinanteRepositorio = assinanteRepositorio;
             _devolucaoCupomRepositorio = devolucaoCupomRepositorio;
@@ -100,7 +100,7 @@ namespace APICalsarex.Controllers.V1
                     APIVarejoFacilSHOPP_DOCA_BOULEVARD_PA();
                     APIVarejoFacilSHOPPING_RIO_POTY_PI();
                     APIVarejoFacilEXTRA_PARALELA();
-                    VendaIguatemi();
+                    VendaIGUATEMI();
                     VendaBELAVISTA();
                     VendaFSA();
                     VendaMANAIRA();
