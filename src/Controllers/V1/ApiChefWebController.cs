@@ -1,11 +1,5 @@
 using AutoMapper;
-using APICalsarex.Helpers;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.EntityFrameworkCore;
-using System.Net.Http;
-using System.Security.Cryptography;
-using APICalsarex.Dominio;
 using APICalsarex.Dominio.Contratos;
 
 namespace APICalsarex.Controllers.V1

@@ -1,13 +1,6 @@
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.Options;
-using APICalsarex.Contratos.V1;
-using APICalsarex.Contratos.V1.Requests;
-using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Dominio.Contratos;
-using APICalsarex.Dominio.Entidades;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -19,12 +12,12 @@ namespace APICalsarex.Controllers.V1
         private const string ASSINANTECNPJ = "ASSINANTECNPJ";
 
         private readonly IDevolucaoRepositorio _devolucaoRepositorio;
-        private readonly ICategoriaFinanceiraRepositorio _financeiroCategoria;
+        private readonly ICategoriaFinanceiraRepositorio _categoriaFinanceiraRepositorio;
         private readonly IAssinanteRepositorio _assinanteRepositorio;
         private readonly IMapper _mapper;
-        public FinanceiroVarejoFacilController(IDevolucaoRepositorio devolucaoRepositorio, IMapper mapper, ICategoriaFinanceiraRepositorio financeiroCategoria, IAssinanteRepositorio assinanteRepositorio)
+        public FinanceiroVarejoFacilController(IDevolucaoRepositorio devolucaoRepositorio, IMapper mapper, ICategoriaFinanceiraRepositorio categoriaFinanceiraRepositorio, IAssinanteRepositorio assinanteRepositorio)
         {
-            _financeiroCategoria = financeiroCategoria;
+            _categoriaFinanceiraRepositorio = categoriaFinanceiraRepositorio;
             _devolucaoRepositorio = devolucaoRepositorio;
             _assinanteRepositorio = assinanteRepositorio;
             _mapper = mapper;

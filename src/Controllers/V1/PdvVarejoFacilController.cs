@@ -1,13 +1,6 @@
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.Options;
-using APICalsarex.Contratos.V1;
-using APICalsarex.Contratos.V1.Requests;
-using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Dominio.Contratos;
-using APICalsarex.Dominio.Entidades;
 
 namespace APICalsarex.Controllers.V1
 {
