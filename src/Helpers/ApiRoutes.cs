@@ -43,17 +43,17 @@ namespace APICalsarex.Helpers
             public const string Login = "apiToken/GerarToken";
 
             /// <summary>
-            /// Each VendaN route differs only in the final segment, which names the outlet group
+            /// Each Venda route differs only in the final segment, which names the outlet group
             /// whose sales are listed. Adding an outlet means adding another constant here.
             /// </summary>
-            public const string Venda1 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/FRANQUIAS";
-            public const string Venda2 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/IGUATEMI";
-            public const string Venda3 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/FSA";
-            public const string Venda4 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/SSA";
-            public const string Venda5 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/NORTE";
-            public const string Venda6 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/BELAVISTA";
+            public const string VendaFRANQUIAS =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/FRANQUIAS";
+            public const string VendaIGUATEMI =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/IGUATEMI";
+            public const string VendaFSA =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/FSA";
+            public const string VendaSSA =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/SSA";
+            public const string VendaNORTE =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/NORTE";
+            public const string VendaBELAVISTA =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/BELAVISTA";
 
-            public const string Venda20 =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/MANAIRA";
+            public const string VendaMANAIRA =BaseChefWeb+ "/CapaVenda/ListPorDataIntegracaoChefWeb/MANAIRA";
 
             //Fechamento
             public const string Fechamento = BaseChefWeb + "/FechamentoCaixa/ObterFechamentoCaixa";

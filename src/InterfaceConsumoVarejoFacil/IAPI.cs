@@ -1,5 +1,3 @@
-using APICalsarex.Contratos.V1.ChefWebRequests;
-using APICalsarex.Contratos.V1.ChefWebResponse;
 using APICalsarex.Contratos.V1.VarejoFacilRequests;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using Refit;
@@ -186,31 +184,5 @@ namespace APICalsarex.InterfaceConsumoVarejoFacil
         [Get("/VendaCupomFiscal")]
         Task<VendaResponse> VendaCuponFiscal([Header("Authorization")] string Authorization, int start, int count);
 
-    }
-}
-
-namespace APICalsarex.InterfaceConsumoChefWeb
-{
-    /// <summary>
-    /// None of these methods takes an Authorization parameter, so no per-call header is added by
-    /// this interface.
-    /// </summary>
-    public interface IAPI
-    {
-        /// <summary>
-        /// The body is the serialized UsuarioChefWeb object.
-        /// </summary>
-        [Post("/Auth")]
-        Task<AuthResponseLoginChefWeb> Auth(UsuarioChefWeb user);
-
-        /// <summary>
-        /// The closing data is sent as a JSON body, and the server's reply is deserialized into
-        /// FechamentoChefWebResponse.
-        /// </summary>
-        [Post("/Fechamento")]
-        Task<FechamentoChefWebResponse> Fechamento(FechamentoChefWebRequests fechamento);
-
-        [Post("/Venda")]
-        Task<VendaChefWebResponse> Venda(VendaChefWebRequest venda);
     }
 }
