@@ -1,16 +1,8 @@
-using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.ChefWebRequests;
-using APICalsarex.Contratos.V1.ChefWebResponse;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.ChefWeb;
 using APICalsarex.Dominio.ObjetoDeValor.ConfigurationChefWeb;
 using APICalsarex.InterfaceConsumoChefWeb;
-using AutoMapper;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Primitives;
 using Refit;
 using System;
 
@@ -29,18 +21,18 @@ namespace APICalsarex.Controllers.V1
         public ActionResult VendaIGUATEMI()
         {
             // Valor de Data Inicial
-            var _DataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA IGUATEMI");
+            var dataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA IGUATEMI");
 
             // Valor de Data Final
-            var _DataAtual = _DataInicial;
+            var dataAtual = dataInicial;
             // The window is [start, start + 1 day). If the last saved date is 10 Mar 00:00, the
             // first request asks for 10 Mar to 11 Mar. The last saved day is fetched again on
             // purpose, and ValidarId below keeps its sales from being stored twice.
-            var _DataFinal = _DataAtual.AddDays(1);
+            var dataFinal = dataAtual.AddDays(1);
             try
             {
                 // Consumindo API ChefWeb
-                var _congifurationChefWeb = new CongifurationChefWeb
+                var configuracaoChefWeb = new CongifurationChefWeb
                 {
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
@@ -57,70 +49,70 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
                     // Consumindo API ChefWeb - Auth
-                    var _restService = RestService.For<IAPIChefWeb>(_congifurationChefWeb.UrlBase);
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
 
                     // A new token is requested for every day window, so each request to Venda
                     // carries a fresh login. .Result blocks until the call completes. A failed
                     // login or HTTP error surfaces as an exception, usually wrapped in an
                     // AggregateException, and ends the whole run in the catch below.
-                    var _responseisLogged = _restService.Auth(new UsuarioChefWeb
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb
                     {
-                        Usuario = _congifurationChefWeb.Usuario,
-                        Senha = _congifurationChefWeb.Senha,
-                        Chave = _congifurationChefWeb.Chave,
-                        NumeroSerialLoja = _congifurationChefWeb.NumeroSerialLoja,
+                        Usuario = configuracaoChefWeb.Usuario,
+                        Senha = configuracaoChefWeb.Senha,
+                        Chave = configuracaoChefWeb.Chave,
+                        NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja,
                     }).Result;
 
                     // Consumindo API ChefWeb - Venda
-                    var _resultVendas = _restService.Venda(new VendaChefWebRequest
+                    var vendas = clienteChefWeb.Venda(new VendaChefWebRequest
                     {
-                        Token = _responseisLogged.Token,
+                        Token = login.Token,
                         CodigoLoja = "2",
-                        DataInicialIntegracaoChefWeb = _DataAtual,
-                        DataFinalIntegracaoChefWeb = _DataFinal
+                        DataInicialIntegracaoChefWeb = dataAtual,
+                        DataFinalIntegracaoChefWeb = dataFinal
                     }).Result;
 
                     // Vendas must not be null. An empty list simply moves on to the next day. Each
                     // sale is mapped and saved on its own, so sales from earlier days and earlier
                     // items stay stored if a later one throws.
-                    foreach (var item in _resultVendas.Vendas)
+                    foreach (var item in vendas.Vendas)
                     {
                         // Vendas Capas
-                        VendaChefWeb _vendaChefWeb = new VendaChefWeb();
-                        _vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
-                        _vendaChefWeb.DataMovimento = item.DataMovimento;
-                        _vendaChefWeb.DataRecebimento = item.DataRecebimento;
-                        _vendaChefWeb.id = item.id;
-                        _vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
-                        _vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
-                        _vendaChefWeb.NumeroCupom = item.NumeroCupom;
-                        _vendaChefWeb.NumeroNota = item.NumeroNota;
-                        _vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
-                        _vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
-                        _vendaChefWeb.SerieECF = item.SerieECF;
-                        _vendaChefWeb.SerieNota = item.SerieNota;
-                        _vendaChefWeb.SerieSAT = item.SerieSAT;
-                        _vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
-                        _vendaChefWeb.StatusVenda = item.StatusVenda;
-                        _vendaChefWeb.SubSerieNota = item.SubSerieNota;
-                        _vendaChefWeb.Sucesso = item.Sucesso;
+                        VendaChefWeb vendaChefWeb = new VendaChefWeb();
+                        vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
+                        vendaChefWeb.DataMovimento = item.DataMovimento;
+                        vendaChefWeb.DataRecebimento = item.DataRecebimento;
+                        vendaChefWeb.id = item.id;
+                        vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
+                        vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
+                        vendaChefWeb.NumeroCupom = item.NumeroCupom;
+                        vendaChefWeb.NumeroNota = item.NumeroNota;
+                        vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
+                        vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
+                        vendaChefWeb.SerieECF = item.SerieECF;
+                        vendaChefWeb.SerieNota = item.SerieNota;
+                        vendaChefWeb.SerieSAT = item.SerieSAT;
+                        vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
+                        vendaChefWeb.StatusVenda = item.StatusVenda;
+                        vendaChefWeb.SubSerieNota = item.SubSerieNota;
+                        vendaChefWeb.Sucesso = item.Sucesso;
 
                         // Caixa Venda
-                        CaixaChefWebVenda _caixaChefWebVenda = new CaixaChefWebVenda();
+                        CaixaChefWebVenda caixaChefWebVenda = new CaixaChefWebVenda();
                         // Caixa is read without a null check. A sale arriving without it throws
                         // here and stops the run for all remaining days. Loja and TotalizadorVenda
                         // are passed to AutoMapper as they are.
-                        _caixaChefWebVenda.Data = item.Caixa.Data;
-                        _caixaChefWebVenda.Numero = item.Caixa.Numero;
-                        _caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
-                        _caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
-                        _vendaChefWeb.Caixa = _caixaChefWebVenda;
+                        caixaChefWebVenda.Data = item.Caixa.Data;
+                        caixaChefWebVenda.Numero = item.Caixa.Numero;
+                        caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
+                        caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
+                        vendaChefWeb.Caixa = caixaChefWebVenda;
 
                         // Loja
-                        _vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
+                        vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
 
                         // Totalizador Venda
-                        _vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
+                        vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
 
                         // Comissoes
                         if (item.Comissoes != null)
@@ -128,70 +120,70 @@ namespace APICalsarex.Controllers.V1
                             // Comissoes, Pagamentos and Itens are optional in the response. A null
                             // list adds nothing, and the entity's own collections must already be
                             // created, since the code adds to them without creating them.
-                            foreach (var a in item.Comissoes)
+                            foreach (var comissao in item.Comissoes)
                             {
-                                ComissoesChefWebVenda _comissoesChefWebVenda = new ComissoesChefWebVenda();
-                                _comissoesChefWebVenda.Tipo = a.Tipo;
-                                _comissoesChefWebVenda.Valor = a.Valor;                               
-                                _comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(a.Funcionario);
-                                _vendaChefWeb.Comissoes.Add(_comissoesChefWebVenda);
+                                ComissoesChefWebVenda comissoesChefWebVenda = new ComissoesChefWebVenda();
+                                comissoesChefWebVenda.Tipo = comissao.Tipo;
+                                comissoesChefWebVenda.Valor = comissao.Valor;                               
+                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(comissao.Funcionario);
+                                vendaChefWeb.Comissoes.Add(comissoesChefWebVenda);
                             }
                         }
 
                         // Pagamentos
                         if (item.Pagamentos != null)
                         {
-                            foreach (var p in item.Pagamentos)
+                            foreach (var pagamento in item.Pagamentos)
                             {
-                                PagamentosChefWeb _pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(p);
-                                _vendaChefWeb.Pagamentos.Add(_pagamentoChefWeb);
+                                PagamentosChefWeb pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(pagamento);
+                                vendaChefWeb.Pagamentos.Add(pagamentoChefWeb);
                             }
                         }
 
                         // Itens
                         if (item.Itens != null)
                         {
-                            foreach (var i in item.Itens)
+                            foreach (var itemVenda in item.Itens)
                             {
-                                ItensChefWeb _itensChefWeb = new ItensChefWeb();
-                                _itensChefWeb.CEST = i.CEST;
-                                _itensChefWeb.Cfop = i.Cfop;
-                                _itensChefWeb.Csosn = i.Csosn;
-                                _itensChefWeb.Cst = i.Cst;
-                                _itensChefWeb.quantidade = i.quantidade;
-                                _itensChefWeb.Status = i.Status;
-                                _itensChefWeb.Tributo = i.Tributo;
-                                _itensChefWeb.ValorAcrescimo = i.ValorAcrescimo;
-                                _itensChefWeb.ValorDesconto = i.ValorDesconto;
-                                _itensChefWeb.ValorTotal = i.ValorTotal;
-                                _itensChefWeb.ValorUnitario = i.ValorUnitario;
-                                _itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(i.Icms);
-                                _itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(i.PCofinsis);
-                                _itensChefWeb.Pis = _mapper.Map<PisChefWeb>(i.Pis);
-                                _itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(i.produto);
+                                ItensChefWeb itensChefWeb = new ItensChefWeb();
+                                itensChefWeb.CEST = itemVenda.CEST;
+                                itensChefWeb.Cfop = itemVenda.Cfop;
+                                itensChefWeb.Csosn = itemVenda.Csosn;
+                                itensChefWeb.Cst = itemVenda.Cst;
+                                itensChefWeb.quantidade = itemVenda.quantidade;
+                                itensChefWeb.Status = itemVenda.Status;
+                                itensChefWeb.Tributo = itemVenda.Tributo;
+                                itensChefWeb.ValorAcrescimo = itemVenda.ValorAcrescimo;
+                                itensChefWeb.ValorDesconto = itemVenda.ValorDesconto;
+                                itensChefWeb.ValorTotal = itemVenda.ValorTotal;
+                                itensChefWeb.ValorUnitario = itemVenda.ValorUnitario;
+                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itemVenda.Icms);
+                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itemVenda.PCofinsis);
+                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itemVenda.Pis);
+                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itemVenda.produto);
                                 
-                                _vendaChefWeb.Itens.Add(_itensChefWeb);
+                                vendaChefWeb.Itens.Add(itensChefWeb);
                             }
                         }
 
                         // ChaveSefaz and ProtocoloAutorizacaoSefaz together decide whether the
                         // sale is new. Re-reading the last saved day, or calling the endpoint
                         // twice, relies on this check to avoid duplicate rows.
-                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendaChefWeb.ChaveSefaz, vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
                             // Saving happens per sale, inside the loop. There is no single
                             // transaction for a day, so a failure mid-day leaves that day partly
                             // imported. The next run starts again from the last saved date and
                             // fills in the rest.
-                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(vendaChefWeb);
                         }
                     }
                     // Incremento de data
-                    _DataAtual = _DataAtual.AddDays(1);
+                    dataAtual = dataAtual.AddDays(1);
                     // Both ends move together, so every window stays exactly one day wide. The
                     // check against DateTime.Now uses the server's local clock.
-                    _DataFinal = _DataFinal.AddDays(1);
-                } while (_DataFinal <= DateTime.Now);
+                    dataFinal = dataFinal.AddDays(1);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {
@@ -215,7 +207,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Consumindo API ChefWeb
-                var _congifurationChefWeb = new CongifurationChefWeb
+                var configuracaoChefWeb = new CongifurationChefWeb
                 {
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
@@ -225,138 +217,138 @@ namespace APICalsarex.Controllers.V1
                 };
 
                 // Valor de Data Inicial
-                var _DataInicialRequest = _vendaChefWebRepositorio.BuscarUltimaData("SB GRILL FSA");
+                var dataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SB GRILL FSA");
 
                 // Valor de Data Final
-                var _DataInicial = _DataInicialRequest;
+                var dataAtual = dataInicial;
                 // One-day window starting at the last saved date. That day is re-fetched and
                 // deduplicated by ValidarId.
-                var _DataFinal = _DataInicial.AddDays(1);
+                var dataFinal = dataAtual.AddDays(1);
 
                 // Runs at least once. It stops when the next window's end passes DateTime.Now, so
                 // the current partial day is left for a later call.
                 do
                 {
                     // Consumindo API ChefWeb - Auth
-                    var _restService = RestService.For<IAPIChefWeb>(_congifurationChefWeb.UrlBase);
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
 
                     // A fresh login for each day. A failed Task throws through .Result into the
                     // catch.
-                    var _responseisLogged = _restService.Auth(new UsuarioChefWeb
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb
                     {
-                        Usuario = _congifurationChefWeb.Usuario,
-                        Senha = _congifurationChefWeb.Senha,
-                        Chave = _congifurationChefWeb.Chave,
-                        NumeroSerialLoja = _congifurationChefWeb.NumeroSerialLoja,
+                        Usuario = configuracaoChefWeb.Usuario,
+                        Senha = configuracaoChefWeb.Senha,
+                        Chave = configuracaoChefWeb.Chave,
+                        NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja,
                     }).Result;
 
                     // Consumindo API ChefWeb - Venda
-                    var _resultVendas = _restService.Venda(new VendaChefWebRequest
+                    var vendas = clienteChefWeb.Venda(new VendaChefWebRequest
                     {
-                        Token = _responseisLogged.Token,
+                        Token = login.Token,
                         CodigoLoja = "3",
-                        DataInicialIntegracaoChefWeb = _DataInicial,
-                        DataFinalIntegracaoChefWeb = _DataFinal
+                        DataInicialIntegracaoChefWeb = dataAtual,
+                        DataFinalIntegracaoChefWeb = dataFinal
                     }).Result;
 
                     // Vendas must not be null. Each sale is converted and saved on its own.
-                    foreach (var item in _resultVendas.Vendas)
+                    foreach (var item in vendas.Vendas)
                     {
                         // Vendas Capas
-                        VendaChefWeb _vendaChefWeb = new VendaChefWeb();
-                        _vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
-                        _vendaChefWeb.DataMovimento = item.DataMovimento;
-                        _vendaChefWeb.DataRecebimento = item.DataRecebimento;
-                        _vendaChefWeb.id = item.id;
-                        _vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
-                        _vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
-                        _vendaChefWeb.NumeroCupom = item.NumeroCupom;
-                        _vendaChefWeb.NumeroNota = item.NumeroNota;
-                        _vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
-                        _vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
-                        _vendaChefWeb.SerieECF = item.SerieECF;
-                        _vendaChefWeb.SerieNota = item.SerieNota;
-                        _vendaChefWeb.SerieSAT = item.SerieSAT;
-                        _vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
-                        _vendaChefWeb.StatusVenda = item.StatusVenda;
-                        _vendaChefWeb.SubSerieNota = item.SubSerieNota;
-                        _vendaChefWeb.Sucesso = item.Sucesso;
+                        VendaChefWeb vendaChefWeb = new VendaChefWeb();
+                        vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
+                        vendaChefWeb.DataMovimento = item.DataMovimento;
+                        vendaChefWeb.DataRecebimento = item.DataRecebimento;
+                        vendaChefWeb.id = item.id;
+                        vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
+                        vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
+                        vendaChefWeb.NumeroCupom = item.NumeroCupom;
+                        vendaChefWeb.NumeroNota = item.NumeroNota;
+                        vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
+                        vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
+                        vendaChefWeb.SerieECF = item.SerieECF;
+                        vendaChefWeb.SerieNota = item.SerieNota;
+                        vendaChefWeb.SerieSAT = item.SerieSAT;
+                        vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
+                        vendaChefWeb.StatusVenda = item.StatusVenda;
+                        vendaChefWeb.SubSerieNota = item.SubSerieNota;
+                        vendaChefWeb.Sucesso = item.Sucesso;
 
                         // Caixa Venda
-                        CaixaChefWebVenda _caixaChefWebVenda = new CaixaChefWebVenda();
+                        CaixaChefWebVenda caixaChefWebVenda = new CaixaChefWebVenda();
                         // Caixa is required here. A sale without it throws and ends the run.
-                        _caixaChefWebVenda.Data = item.Caixa.Data;
-                        _caixaChefWebVenda.Numero = item.Caixa.Numero;
-                        _caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
-                        _caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
-                        _vendaChefWeb.Caixa = _caixaChefWebVenda;
+                        caixaChefWebVenda.Data = item.Caixa.Data;
+                        caixaChefWebVenda.Numero = item.Caixa.Numero;
+                        caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
+                        caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
+                        vendaChefWeb.Caixa = caixaChefWebVenda;
 
                         // Loja
-                        _vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
+                        vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
 
                         // Totalizador Venda
-                        _vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
+                        vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
 
                         // Comissoes
                         if (item.Comissoes != null)
                         {
-                            foreach (var a in item.Comissoes)
+                            foreach (var comissao in item.Comissoes)
                             {
-                                ComissoesChefWebVenda _comissoesChefWebVenda = new ComissoesChefWebVenda();
-                                _comissoesChefWebVenda.Tipo = a.Tipo;
-                                _comissoesChefWebVenda.Valor = a.Valor;
-                                _comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(a.Funcionario);
-                                _vendaChefWeb.Comissoes.Add(_comissoesChefWebVenda);
+                                ComissoesChefWebVenda comissoesChefWebVenda = new ComissoesChefWebVenda();
+                                comissoesChefWebVenda.Tipo = comissao.Tipo;
+                                comissoesChefWebVenda.Valor = comissao.Valor;
+                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(comissao.Funcionario);
+                                vendaChefWeb.Comissoes.Add(comissoesChefWebVenda);
                             }
                         }
 
                         // Pagamentos
                         if (item.Pagamentos != null)
                         {
-                            foreach (var p in item.Pagamentos)
+                            foreach (var pagamento in item.Pagamentos)
                             {
-                                PagamentosChefWeb _pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(p);
-                                _vendaChefWeb.Pagamentos.Add(_pagamentoChefWeb);
+                                PagamentosChefWeb pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(pagamento);
+                                vendaChefWeb.Pagamentos.Add(pagamentoChefWeb);
                             }
                         }
 
                         // Itens
                         if (item.Itens != null)
                         {
-                            foreach (var i in item.Itens)
+                            foreach (var itemVenda in item.Itens)
                             {
-                                ItensChefWeb _itensChefWeb = new ItensChefWeb();
-                                _itensChefWeb.CEST = i.CEST;
-                                _itensChefWeb.Cfop = i.Cfop;
-                                _itensChefWeb.Csosn = i.Csosn;
-                                _itensChefWeb.Cst = i.Cst;
-                                _itensChefWeb.quantidade = i.quantidade;
-                                _itensChefWeb.Status = i.Status;
-                                _itensChefWeb.Tributo = i.Tributo;
-                                _itensChefWeb.ValorAcrescimo = i.ValorAcrescimo;
-                                _itensChefWeb.ValorDesconto = i.ValorDesconto;
-                                _itensChefWeb.ValorTotal = i.ValorTotal;
-                                _itensChefWeb.ValorUnitario = i.ValorUnitario;
-                                _itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(i.Icms);
-                                _itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(i.PCofinsis);
-                                _itensChefWeb.Pis = _mapper.Map<PisChefWeb>(i.Pis);
-                                _itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(i.produto);
+                                ItensChefWeb itensChefWeb = new ItensChefWeb();
+                                itensChefWeb.CEST = itemVenda.CEST;
+                                itensChefWeb.Cfop = itemVenda.Cfop;
+                                itensChefWeb.Csosn = itemVenda.Csosn;
+                                itensChefWeb.Cst = itemVenda.Cst;
+                                itensChefWeb.quantidade = itemVenda.quantidade;
+                                itensChefWeb.Status = itemVenda.Status;
+                                itensChefWeb.Tributo = itemVenda.Tributo;
+                                itensChefWeb.ValorAcrescimo = itemVenda.ValorAcrescimo;
+                                itensChefWeb.ValorDesconto = itemVenda.ValorDesconto;
+                                itensChefWeb.ValorTotal = itemVenda.ValorTotal;
+                                itensChefWeb.ValorUnitario = itemVenda.ValorUnitario;
+                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itemVenda.Icms);
+                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itemVenda.PCofinsis);
+                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itemVenda.Pis);
+                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itemVenda.produto);
 
-                                _vendaChefWeb.Itens.Add(_itensChefWeb);
+                                vendaChefWeb.Itens.Add(itensChefWeb);
                             }
                         }
 
                         // Only sales whose SEFAZ key and protocol are not yet stored get added.
-                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendaChefWeb.ChaveSefaz, vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(vendaChefWeb);
                         }
                     }
                     // Incremento de data
-                    _DataInicial = _DataInicial.AddDays(1);
+                    dataAtual = dataAtual.AddDays(1);
                     // Both ends advance together, keeping the window one day wide.
-                    _DataFinal = _DataFinal.AddDays(1);
-                } while (_DataFinal <= DateTime.Now);
+                    dataFinal = dataFinal.AddDays(1);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {
@@ -376,7 +368,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Consumindo API ChefWeb
-                var _congifurationChefWeb = new CongifurationChefWeb
+                var configuracaoChefWeb = new CongifurationChefWeb
                 {
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
@@ -386,137 +378,137 @@ namespace APICalsarex.Controllers.V1
                 };
 
                 // Valor de Data Inicial
-                var _DataInicialRequest = _vendaChefWebRepositorio.BuscarUltimaData("SB GRILL SSA SHOP");
+                var dataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SB GRILL SSA SHOP");
 
                 // Valor de Data Inicial
-                var _DataInicial = _DataInicialRequest;
+                var dataAtual = dataInicial;
                 // One-day window starting at the last saved date, which is fetched again and
                 // deduplicated.
-                var _DataFinal = _DataInicial.AddDays(1);
+                var dataFinal = dataAtual.AddDays(1);
      
                 // Executes at least once and stops once the next end date is past DateTime.Now.
                 do
                 {
                     // Consumindo API ChefWeb - Auth
-                    var _restService = RestService.For<IAPIChefWeb>(_congifurationChefWeb.UrlBase);
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
 
                     // A new token per day. Errors raised through .Result are handled by the catch.
-                    var _responseisLogged = _restService.Auth(new UsuarioChefWeb
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb
                     {
-                        Usuario = _congifurationChefWeb.Usuario,
-                        Senha = _congifurationChefWeb.Senha,
-                        Chave = _congifurationChefWeb.Chave,
-                        NumeroSerialLoja = _congifurationChefWeb.NumeroSerialLoja,
+                        Usuario = configuracaoChefWeb.Usuario,
+                        Senha = configuracaoChefWeb.Senha,
+                        Chave = configuracaoChefWeb.Chave,
+                        NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja,
                     }).Result;
 
                     // Consumindo API ChefWeb - Venda
-                    var _resultVendas = _restService.Venda(new VendaChefWebRequest
+                    var vendas = clienteChefWeb.Venda(new VendaChefWebRequest
                     {
-                        Token = _responseisLogged.Token,
+                        Token = login.Token,
                         CodigoLoja = "4",
-                        DataInicialIntegracaoChefWeb = _DataInicial,
-                        DataFinalIntegracaoChefWeb = _DataFinal
+                        DataInicialIntegracaoChefWeb = dataAtual,
+                        DataFinalIntegracaoChefWeb = dataFinal
                     }).Result;
 
                     // A null Vendas throws. An empty one just advances to the next day.
-                    foreach (var item in _resultVendas.Vendas)
+                    foreach (var item in vendas.Vendas)
                     {
                         // Vendas Capas
-                        VendaChefWeb _vendaChefWeb = new VendaChefWeb();
-                        _vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
-                        _vendaChefWeb.DataMovimento = item.DataMovimento;
-                        _vendaChefWeb.DataRecebimento = item.DataRecebimento;
-                        _vendaChefWeb.id = item.id;
-                        _vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
-                        _vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
-                        _vendaChefWeb.NumeroCupom = item.NumeroCupom;
-                        _vendaChefWeb.NumeroNota = item.NumeroNota;
-                        _vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
-                        _vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
-                        _vendaChefWeb.SerieECF = item.SerieECF;
-                        _vendaChefWeb.SerieNota = item.SerieNota;
-                        _vendaChefWeb.SerieSAT = item.SerieSAT;
-                        _vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
-                        _vendaChefWeb.StatusVenda = item.StatusVenda;
-                        _vendaChefWeb.SubSerieNota = item.SubSerieNota;
-                        _vendaChefWeb.Sucesso = item.Sucesso;
+                        VendaChefWeb vendaChefWeb = new VendaChefWeb();
+                        vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
+                        vendaChefWeb.DataMovimento = item.DataMovimento;
+                        vendaChefWeb.DataRecebimento = item.DataRecebimento;
+                        vendaChefWeb.id = item.id;
+                        vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
+                        vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
+                        vendaChefWeb.NumeroCupom = item.NumeroCupom;
+                        vendaChefWeb.NumeroNota = item.NumeroNota;
+                        vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
+                        vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
+                        vendaChefWeb.SerieECF = item.SerieECF;
+                        vendaChefWeb.SerieNota = item.SerieNota;
+                        vendaChefWeb.SerieSAT = item.SerieSAT;
+                        vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
+                        vendaChefWeb.StatusVenda = item.StatusVenda;
+                        vendaChefWeb.SubSerieNota = item.SubSerieNota;
+                        vendaChefWeb.Sucesso = item.Sucesso;
 
                         // Caixa Venda
-                        CaixaChefWebVenda _caixaChefWebVenda = new CaixaChefWebVenda();
+                        CaixaChefWebVenda caixaChefWebVenda = new CaixaChefWebVenda();
                         // Caixa must be present on every sale, or the run stops here.
-                        _caixaChefWebVenda.Data = item.Caixa.Data;
-                        _caixaChefWebVenda.Numero = item.Caixa.Numero;
-                        _caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
-                        _caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
-                        _vendaChefWeb.Caixa = _caixaChefWebVenda;
+                        caixaChefWebVenda.Data = item.Caixa.Data;
+                        caixaChefWebVenda.Numero = item.Caixa.Numero;
+                        caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
+                        caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
+                        vendaChefWeb.Caixa = caixaChefWebVenda;
 
                         // Loja
-                        _vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
+                        vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
 
                         // Totalizador Venda
-                        _vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
+                        vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
 
                         // Comissoes
                         if (item.Comissoes != null)
                         {
-                            foreach (var a in item.Comissoes)
+                            foreach (var comissao in item.Comissoes)
                             {
-                                ComissoesChefWebVenda _comissoesChefWebVenda = new ComissoesChefWebVenda();
-                                _comissoesChefWebVenda.Tipo = a.Tipo;
-                                _comissoesChefWebVenda.Valor = a.Valor;
-                                _comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(a.Funcionario);
-                                _vendaChefWeb.Comissoes.Add(_comissoesChefWebVenda);
+                                ComissoesChefWebVenda comissoesChefWebVenda = new ComissoesChefWebVenda();
+                                comissoesChefWebVenda.Tipo = comissao.Tipo;
+                                comissoesChefWebVenda.Valor = comissao.Valor;
+                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(comissao.Funcionario);
+                                vendaChefWeb.Comissoes.Add(comissoesChefWebVenda);
                             }
                         }
 
                         // Pagamentos
                         if (item.Pagamentos != null)
                         {
-                            foreach (var p in item.Pagamentos)
+                            foreach (var pagamento in item.Pagamentos)
                             {
-                                PagamentosChefWeb _pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(p);
-                                _vendaChefWeb.Pagamentos.Add(_pagamentoChefWeb);
+                                PagamentosChefWeb pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(pagamento);
+                                vendaChefWeb.Pagamentos.Add(pagamentoChefWeb);
                             }
                         }
 
                         // Itens
                         if (item.Itens != null)
                         {
-                            foreach (var i in item.Itens)
+                            foreach (var itemVenda in item.Itens)
                             {
-                                ItensChefWeb _itensChefWeb = new ItensChefWeb();
-                                _itensChefWeb.CEST = i.CEST;
-                                _itensChefWeb.Cfop = i.Cfop;
-                                _itensChefWeb.Csosn = i.Csosn;
-                                _itensChefWeb.Cst = i.Cst;
-                                _itensChefWeb.quantidade = i.quantidade;
-                                _itensChefWeb.Status = i.Status;
-                                _itensChefWeb.Tributo = i.Tributo;
-                                _itensChefWeb.ValorAcrescimo = i.ValorAcrescimo;
-                                _itensChefWeb.ValorDesconto = i.ValorDesconto;
-                                _itensChefWeb.ValorTotal = i.ValorTotal;
-                                _itensChefWeb.ValorUnitario = i.ValorUnitario;
-                                _itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(i.Icms);
-                                _itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(i.PCofinsis);
-                                _itensChefWeb.Pis = _mapper.Map<PisChefWeb>(i.Pis);
-                                _itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(i.produto);
+                                ItensChefWeb itensChefWeb = new ItensChefWeb();
+                                itensChefWeb.CEST = itemVenda.CEST;
+                                itensChefWeb.Cfop = itemVenda.Cfop;
+                                itensChefWeb.Csosn = itemVenda.Csosn;
+                                itensChefWeb.Cst = itemVenda.Cst;
+                                itensChefWeb.quantidade = itemVenda.quantidade;
+                                itensChefWeb.Status = itemVenda.Status;
+                                itensChefWeb.Tributo = itemVenda.Tributo;
+                                itensChefWeb.ValorAcrescimo = itemVenda.ValorAcrescimo;
+                                itensChefWeb.ValorDesconto = itemVenda.ValorDesconto;
+                                itensChefWeb.ValorTotal = itemVenda.ValorTotal;
+                                itensChefWeb.ValorUnitario = itemVenda.ValorUnitario;
+                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itemVenda.Icms);
+                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itemVenda.PCofinsis);
+                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itemVenda.Pis);
+                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itemVenda.produto);
 
-                                _vendaChefWeb.Itens.Add(_itensChefWeb);
+                                vendaChefWeb.Itens.Add(itensChefWeb);
                             }
                         }
 
                         // The SEFAZ key and authorization protocol decide whether the sale is
                         // already stored.
-                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendaChefWeb.ChaveSefaz, vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(vendaChefWeb);
                         }
                     }
                     // Incremento de data
-                    _DataInicial = _DataInicial.AddDays(1);
+                    dataAtual = dataAtual.AddDays(1);
                     // Both ends move by one day, so windows never overlap or leave gaps.
-                    _DataFinal = _DataFinal.AddDays(1);
-                } while (_DataFinal <= DateTime.Now);
+                    dataFinal = dataFinal.AddDays(1);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {
@@ -536,7 +528,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Consumindo API ChefWeb
-                var _congifurationChefWeb = new CongifurationChefWeb
+                var configuracaoChefWeb = new CongifurationChefWeb
                 {
                     Chave = "Chave",
                     NumeroSerialLoja = "NUMERO_SERIAL_LOJA",
@@ -546,138 +538,138 @@ namespace APICalsarex.Controllers.V1
                 };
 
                 // Valor de Data Inicial
-                var _DataInicialRequest = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA NORTE SS");
+                var dataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA NORTE SS");
 
                 // Valor de Data Inicial
-                var _DataInicial = _DataInicialRequest;
+                var dataAtual = dataInicial;
                 // One-day window starting at the last saved date. That day is fetched again and
                 // filtered by ValidarId.
-                var _DataFinal = _DataInicial.AddDays(1);
+                var dataFinal = dataAtual.AddDays(1);
 
                 // Always fetches at least one window, then stops when the next end would be after
                 // DateTime.Now.
                 do
                 {
                     // Consumindo API ChefWeb - Auth
-                    var _restService = RestService.For<IAPIChefWeb>(_congifurationChefWeb.UrlBase);
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
 
                     // Each day logs in again. A failed login throws via .Result and ends the run.
-                    var _responseisLogged = _restService.Auth(new UsuarioChefWeb
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb
                     {
-                        Usuario = _congifurationChefWeb.Usuario,
-                        Senha = _congifurationChefWeb.Senha,
-                        Chave = _congifurationChefWeb.Chave,
-                        NumeroSerialLoja = _congifurationChefWeb.NumeroSerialLoja,
+                        Usuario = configuracaoChefWeb.Usuario,
+                        Senha = configuracaoChefWeb.Senha,
+                        Chave = configuracaoChefWeb.Chave,
+                        NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja,
                     }).Result;
 
                     // Consumindo API ChefWeb - Venda
-                    var _resultVendas = _restService.Venda(new VendaChefWebRequest
+                    var vendas = clienteChefWeb.Venda(new VendaChefWebRequest
                     {
-                        Token = _responseisLogged.Token,
+                        Token = login.Token,
                         CodigoLoja = "5",
-                        DataInicialIntegracaoChefWeb = _DataInicial,
-                        DataFinalIntegracaoChefWeb = _DataFinal
+                        DataInicialIntegracaoChefWeb = dataAtual,
+                        DataFinalIntegracaoChefWeb = dataFinal
                     }).Result;
 
                     // Vendas must not be null. Each sale is saved independently of the others.
-                    foreach (var item in _resultVendas.Vendas)
+                    foreach (var item in vendas.Vendas)
                     {
                         // Vendas Capas
-                        VendaChefWeb _vendaChefWeb = new VendaChefWeb();
-                        _vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
-                        _vendaChefWeb.DataMovimento = item.DataMovimento;
-                        _vendaChefWeb.DataRecebimento = item.DataRecebimento;
-                        _vendaChefWeb.id = item.id;
-                        _vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
-                        _vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
-                        _vendaChefWeb.NumeroCupom = item.NumeroCupom;
-                        _vendaChefWeb.NumeroNota = item.NumeroNota;
-                        _vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
-                        _vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
-                        _vendaChefWeb.SerieECF = item.SerieECF;
-                        _vendaChefWeb.SerieNota = item.SerieNota;
-                        _vendaChefWeb.SerieSAT = item.SerieSAT;
-                        _vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
-                        _vendaChefWeb.StatusVenda = item.StatusVenda;
-                        _vendaChefWeb.SubSerieNota = item.SubSerieNota;
-                        _vendaChefWeb.Sucesso = item.Sucesso;
+                        VendaChefWeb vendaChefWeb = new VendaChefWeb();
+                        vendaChefWeb.ChaveSefaz = item.ChaveSefaz;
+                        vendaChefWeb.DataMovimento = item.DataMovimento;
+                        vendaChefWeb.DataRecebimento = item.DataRecebimento;
+                        vendaChefWeb.id = item.id;
+                        vendaChefWeb.IDSetorVenda = item.IDSetorVenda;
+                        vendaChefWeb.ModeloFiscal = item.ModeloFiscal;
+                        vendaChefWeb.NumeroCupom = item.NumeroCupom;
+                        vendaChefWeb.NumeroNota = item.NumeroNota;
+                        vendaChefWeb.ProtocoloAutorizacaoSefaz = item.ProtocoloAutorizacaoSefaz;
+                        vendaChefWeb.QuantidadePessoas = item.QuantidadePessoas;
+                        vendaChefWeb.SerieECF = item.SerieECF;
+                        vendaChefWeb.SerieNota = item.SerieNota;
+                        vendaChefWeb.SerieSAT = item.SerieSAT;
+                        vendaChefWeb.statusNotaNFCe = item.statusNotaNFCe;
+                        vendaChefWeb.StatusVenda = item.StatusVenda;
+                        vendaChefWeb.SubSerieNota = item.SubSerieNota;
+                        vendaChefWeb.Sucesso = item.Sucesso;
 
                         // Caixa Venda
-                        CaixaChefWebVenda _caixaChefWebVenda = new CaixaChefWebVenda();
+                        CaixaChefWebVenda caixaChefWebVenda = new CaixaChefWebVenda();
                         // Caixa is read without a check. A missing one aborts the remaining days.
-                        _caixaChefWebVenda.Data = item.Caixa.Data;
-                        _caixaChefWebVenda.Numero = item.Caixa.Numero;
-                        _caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
-                        _caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
-                        _vendaChefWeb.Caixa = _caixaChefWebVenda;
+                        caixaChefWebVenda.Data = item.Caixa.Data;
+                        caixaChefWebVenda.Numero = item.Caixa.Numero;
+                        caixaChefWebVenda.NumeroFechamento = item.Caixa.NumeroFechamento;
+                        caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(item.Caixa.Operador);
+                        vendaChefWeb.Caixa = caixaChefWebVenda;
 
                         // Loja
-                        _vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
+                        vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(item.Loja);
 
                         // Totalizador Venda
-                        _vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
+                        vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(item.TotalizadorVenda);
 
                         // Comissoes
                         if (item.Comissoes != null)
                         {
-                            foreach (var a in item.Comissoes)
+                            foreach (var comissao in item.Comissoes)
                             {
-                                ComissoesChefWebVenda _comissoesChefWebVenda = new ComissoesChefWebVenda();
-                                _comissoesChefWebVenda.Tipo = a.Tipo;
-                                _comissoesChefWebVenda.Valor = a.Valor;
-                                _comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(a.Funcionario);
-                                _vendaChefWeb.Comissoes.Add(_comissoesChefWebVenda);
+                                ComissoesChefWebVenda comissoesChefWebVenda = new ComissoesChefWebVenda();
+                                comissoesChefWebVenda.Tipo = comissao.Tipo;
+                                comissoesChefWebVenda.Valor = comissao.Valor;
+                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(comissao.Funcionario);
+                                vendaChefWeb.Comissoes.Add(comissoesChefWebVenda);
                             }
                         }
 
                         // Pagamentos
                         if (item.Pagamentos != null)
                         {
-                            foreach (var p in item.Pagamentos)
+                            foreach (var pagamento in item.Pagamentos)
                             {
-                                PagamentosChefWeb _pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(p);
-                                _vendaChefWeb.Pagamentos.Add(_pagamentoChefWeb);
+                                PagamentosChefWeb pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(pagamento);
+                                vendaChefWeb.Pagamentos.Add(pagamentoChefWeb);
                             }
                         }
 
                         // Itens
                         if (item.Itens != null)
                         {
-                            foreach (var i in item.Itens)
+                            foreach (var itemVenda in item.Itens)
                             {
-                                ItensChefWeb _itensChefWeb = new ItensChefWeb();
-                                _itensChefWeb.CEST = i.CEST;
-                                _itensChefWeb.Cfop = i.Cfop;
-                                _itensChefWeb.Csosn = i.Csosn;
-                                _itensChefWeb.Cst = i.Cst;
-                                _itensChefWeb.quantidade = i.quantidade;
-                                _itensChefWeb.Status = i.Status;
-                                _itensChefWeb.Tributo = i.Tributo;
-                                _itensChefWeb.ValorAcrescimo = i.ValorAcrescimo;
-                                _itensChefWeb.ValorDesconto = i.ValorDesconto;
-                                _itensChefWeb.ValorTotal = i.ValorTotal;
-                                _itensChefWeb.ValorUnitario = i.ValorUnitario;
-                                _itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(i.Icms);
-                                _itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(i.PCofinsis);
-                                _itensChefWeb.Pis = _mapper.Map<PisChefWeb>(i.Pis);
-                                _itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(i.produto);
+                                ItensChefWeb itensChefWeb = new ItensChefWeb();
+                                itensChefWeb.CEST = itemVenda.CEST;
+                                itensChefWeb.Cfop = itemVenda.Cfop;
+                                itensChefWeb.Csosn = itemVenda.Csosn;
+                                itensChefWeb.Cst = itemVenda.Cst;
+                                itensChefWeb.quantidade = itemVenda.quantidade;
+                                itensChefWeb.Status = itemVenda.Status;
+                                itensChefWeb.Tributo = itemVenda.Tributo;
+                                itensChefWeb.ValorAcrescimo = itemVenda.ValorAcrescimo;
+                                itensChefWeb.ValorDesconto = itemVenda.ValorDesconto;
+                                itensChefWeb.ValorTotal = itemVenda.ValorTotal;
+                                itensChefWeb.ValorUnitario = itemVenda.ValorUnitario;
+                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itemVenda.Icms);
+                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itemVenda.PCofinsis);
+                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itemVenda.Pis);
+                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itemVenda.produto);
 
-                                _vendaChefWeb.Itens.Add(_itensChefWeb);
+                                vendaChefWeb.Itens.Add(itensChefWeb);
                             }
                         }
 
                         // Skips sales whose SEFAZ key and protocol are already stored, so repeated
                         // runs do not duplicate them.
-                        if (_vendaChefWebRepositorio.ValidarId(_vendaChefWeb.ChaveSefaz, _vendaChefWeb.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendaChefWeb.ChaveSefaz, vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendaChefWebRepositorio.Adicionar(_vendaChefWeb);
+                            _vendaChefWebRepositorio.Adicionar(vendaChefWeb);
                         }
                     }
                     // Incremento de data
-                    _DataInicial = _DataInicial.AddDays(1);
+                    dataAtual = dataAtual.AddDays(1);
                     // Advancing both ends keeps every request exactly one day long.
-                    _DataFinal = _DataFinal.AddDays(1);
-                } while (_DataFinal <= DateTime.Now);
+                    dataFinal = dataFinal.AddDays(1);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {

@@ -1,13 +1,9 @@
 using System;
-using APICalsarex.Dominio.Contratos;
-using APICalsarex.Dominio.Entidades;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 using APICalsarex.Contratos.V1.ChefWebRequests;
 using APICalsarex.Dominio.Entidades.ChefWeb;
 using APICalsarex.InterfaceConsumoChefWeb;
-using APICalsarex.Contratos.V1.ChefWebResponse;
 using APICalsarex.Dominio.ObjetoDeValor.ConfigurationChefWeb;
 
 namespace APICalsarex.Controllers.V1
@@ -19,93 +15,93 @@ namespace APICalsarex.Controllers.V1
         {
             try
             {
-                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
-                DateTime diae = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA HORTO BELA VISTA");
-                DateTime datainicial = diae;
-                DateTime datafinal = datainicial.AddDays(1);
+                var configuracaoChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
+                DateTime dataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA HORTO BELA VISTA");
+                DateTime dataAtual = dataInicial;
+                DateTime dataFinal = dataAtual.AddDays(1);
                 do
                 {
-                    var _ApiChefWeb = RestService.For<IAPIChefWeb>(CongifurationChefWeb.UrlBase);
-                    var AuthResponseLoginChefWeb = _ApiChefWeb.Auth(new UsuarioChefWeb { Usuario = CongifurationChefWeb.Usuario, Senha = CongifurationChefWeb.Senha, Chave = CongifurationChefWeb.Chave, NumeroSerialLoja = CongifurationChefWeb.NumeroSerialLoja }).Result;
-                    var ResultLojas = _ApiChefWeb.Venda(new VendaChefWebRequest { Token = AuthResponseLoginChefWeb.Token, CodigoLoja = "6", DataInicialIntegracaoChefWeb = datainicial, DataFinalIntegracaoChefWeb = datafinal }).Result;
-                    foreach (var venda in ResultLojas.Vendas)
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb { Usuario = configuracaoChefWeb.Usuario, Senha = configuracaoChefWeb.Senha, Chave = configuracaoChefWeb.Chave, NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja }).Result;
+                    var vendas = clienteChefWeb.Venda(new VendaChefWebRequest { Token = login.Token, CodigoLoja = "6", DataInicialIntegracaoChefWeb = dataAtual, DataFinalIntegracaoChefWeb = dataFinal }).Result;
+                    foreach (var venda in vendas.Vendas)
                     {
-                        VendaChefWeb vendas = new VendaChefWeb();
-                        vendas.ChaveSefaz = venda.ChaveSefaz;
-                        vendas.DataMovimento = venda.DataMovimento;
-                        vendas.DataRecebimento = venda.DataRecebimento;
-                        vendas.id = venda.id;
-                        vendas.IDSetorVenda = venda.IDSetorVenda;
-                        vendas.ModeloFiscal = venda.ModeloFiscal;
-                        vendas.NumeroCupom = venda.NumeroCupom;
-                        vendas.NumeroNota = venda.NumeroNota;
-                        vendas.ProtocoloAutorizacaoSefaz = venda.ProtocoloAutorizacaoSefaz;
-                        vendas.QuantidadePessoas = venda.QuantidadePessoas;
-                        vendas.SerieECF = venda.SerieECF;
-                        vendas.SerieNota = venda.SerieNota;
-                        vendas.SerieSAT = venda.SerieSAT;
-                        vendas.statusNotaNFCe = venda.statusNotaNFCe;
-                        vendas.StatusVenda = venda.StatusVenda;
-                        vendas.SubSerieNota = venda.SubSerieNota;
-                        vendas.Sucesso = venda.Sucesso;
+                        VendaChefWeb vendaChefWeb = new VendaChefWeb();
+                        vendaChefWeb.ChaveSefaz = venda.ChaveSefaz;
+                        vendaChefWeb.DataMovimento = venda.DataMovimento;
+                        vendaChefWeb.DataRecebimento = venda.DataRecebimento;
+                        vendaChefWeb.id = venda.id;
+                        vendaChefWeb.IDSetorVenda = venda.IDSetorVenda;
+                        vendaChefWeb.ModeloFiscal = venda.ModeloFiscal;
+                        vendaChefWeb.NumeroCupom = venda.NumeroCupom;
+                        vendaChefWeb.NumeroNota = venda.NumeroNota;
+                        vendaChefWeb.ProtocoloAutorizacaoSefaz = venda.ProtocoloAutorizacaoSefaz;
+                        vendaChefWeb.QuantidadePessoas = venda.QuantidadePessoas;
+                        vendaChefWeb.SerieECF = venda.SerieECF;
+                        vendaChefWeb.SerieNota = venda.SerieNota;
+                        vendaChefWeb.SerieSAT = venda.SerieSAT;
+                        vendaChefWeb.statusNotaNFCe = venda.statusNotaNFCe;
+                        vendaChefWeb.StatusVenda = venda.StatusVenda;
+                        vendaChefWeb.SubSerieNota = venda.SubSerieNota;
+                        vendaChefWeb.Sucesso = venda.Sucesso;
                         CaixaChefWebVenda caixaChefWebVenda = new CaixaChefWebVenda();
                         caixaChefWebVenda.Data = venda.Caixa.Data;
                         caixaChefWebVenda.Numero = venda.Caixa.Numero;
                         caixaChefWebVenda.NumeroFechamento = venda.Caixa.NumeroFechamento;
                         caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(venda.Caixa.Operador);
-                        vendas.Caixa = caixaChefWebVenda;
-                        vendas.Loja = _mapper.Map<LojaChefWeb>(venda.Loja);
-                        vendas.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(venda.TotalizadorVenda);
+                        vendaChefWeb.Caixa = caixaChefWebVenda;
+                        vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(venda.Loja);
+                        vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(venda.TotalizadorVenda);
                         if (venda.Comissoes != null)
                         {
-                            foreach (var Comissoes in venda.Comissoes)
+                            foreach (var comissao in venda.Comissoes)
                             {
                                 ComissoesChefWebVenda comissoesChefWebVenda = new ComissoesChefWebVenda();
-                                comissoesChefWebVenda.Tipo = Comissoes.Tipo;
-                                comissoesChefWebVenda.Valor = Comissoes.Valor;
-                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(Comissoes.Funcionario);
-                                vendas.Comissoes.Add(comissoesChefWebVenda);
+                                comissoesChefWebVenda.Tipo = comissao.Tipo;
+                                comissoesChefWebVenda.Valor = comissao.Valor;
+                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(comissao.Funcionario);
+                                vendaChefWeb.Comissoes.Add(comissoesChefWebVenda);
                             }
                         }
                         if (venda.Pagamentos != null)
                         {
-                            foreach (var pagamentos in venda.Pagamentos)
+                            foreach (var pagamento in venda.Pagamentos)
                             {
-                                var pag = _mapper.Map<PagamentosChefWeb>(pagamentos);
-                                vendas.Pagamentos.Add(pag);
+                                var pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(pagamento);
+                                vendaChefWeb.Pagamentos.Add(pagamentoChefWeb);
                             }
                         }
                         if (venda.Itens != null)
                         {
-                            foreach (var itens in venda.Itens)
+                            foreach (var itemVenda in venda.Itens)
                             {
                                 ItensChefWeb itensChefWeb = new ItensChefWeb();
-                                itensChefWeb.CEST = itens.CEST;
-                                itensChefWeb.Cfop = itens.Cfop;
-                                itensChefWeb.Csosn = itens.Csosn;
-                                itensChefWeb.Cst = itens.Cst;
-                                itensChefWeb.quantidade = itens.quantidade;
-                                itensChefWeb.Status = itens.Status;
-                                itensChefWeb.Tributo = itens.Tributo;
-                                itensChefWeb.ValorAcrescimo = itens.ValorAcrescimo;
-                                itensChefWeb.ValorDesconto = itens.ValorDesconto;
-                                itensChefWeb.ValorTotal = itens.ValorTotal;
-                                itensChefWeb.ValorUnitario = itens.ValorUnitario;
-                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itens.Icms);
-                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itens.PCofinsis);
-                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itens.Pis);
-                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itens.produto);
-                                vendas.Itens.Add(itensChefWeb);
+                                itensChefWeb.CEST = itemVenda.CEST;
+                                itensChefWeb.Cfop = itemVenda.Cfop;
+                                itensChefWeb.Csosn = itemVenda.Csosn;
+                                itensChefWeb.Cst = itemVenda.Cst;
+                                itensChefWeb.quantidade = itemVenda.quantidade;
+                                itensChefWeb.Status = itemVenda.Status;
+                                itensChefWeb.Tributo = itemVenda.Tributo;
+                                itensChefWeb.ValorAcrescimo = itemVenda.ValorAcrescimo;
+                                itensChefWeb.ValorDesconto = itemVenda.ValorDesconto;
+                                itensChefWeb.ValorTotal = itemVenda.ValorTotal;
+                                itensChefWeb.ValorUnitario = itemVenda.ValorUnitario;
+                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itemVenda.Icms);
+                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itemVenda.PCofinsis);
+                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itemVenda.Pis);
+                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itemVenda.produto);
+                                vendaChefWeb.Itens.Add(itensChefWeb);
                             }
                         }
-                        if (_vendaChefWebRepositorio.ValidarId(vendas.ChaveSefaz, vendas.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendaChefWeb.ChaveSefaz, vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendaChefWebRepositorio.Adicionar(vendas);
+                            _vendaChefWebRepositorio.Adicionar(vendaChefWeb);
                         }
                     }
-                    datainicial = datainicial.AddDays(1);
-                    datafinal = datafinal.AddDays(1);
-                } while (datafinal <= DateTime.Now);
+                    dataAtual = dataAtual.AddDays(1);
+                    dataFinal = dataFinal.AddDays(1);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {
@@ -119,93 +115,93 @@ namespace APICalsarex.Controllers.V1
         {
             try
             {
-                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
-                DateTime diae = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA MANAIRA");
-                DateTime datainicial = diae;
-                DateTime datafinal = datainicial.AddDays(1);
+                var configuracaoChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
+                DateTime dataInicial = _vendaChefWebRepositorio.BuscarUltimaData("SAL E BRASA MANAIRA");
+                DateTime dataAtual = dataInicial;
+                DateTime dataFinal = dataAtual.AddDays(1);
                 do
                 {
-                    var _ApiChefWeb = RestService.For<IAPIChefWeb>(CongifurationChefWeb.UrlBase);
-                    var AuthResponseLoginChefWeb = _ApiChefWeb.Auth(new UsuarioChefWeb { Usuario = CongifurationChefWeb.Usuario, Senha = CongifurationChefWeb.Senha, Chave = CongifurationChefWeb.Chave, NumeroSerialLoja = CongifurationChefWeb.NumeroSerialLoja }).Result;
-                    var ResultLojas = _ApiChefWeb.Venda(new VendaChefWebRequest { Token = AuthResponseLoginChefWeb.Token, CodigoLoja = "20", DataInicialIntegracaoChefWeb = datainicial, DataFinalIntegracaoChefWeb = datafinal }).Result;
-                    foreach (var venda in ResultLojas.Vendas)
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb { Usuario = configuracaoChefWeb.Usuario, Senha = configuracaoChefWeb.Senha, Chave = configuracaoChefWeb.Chave, NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja }).Result;
+                    var vendas = clienteChefWeb.Venda(new VendaChefWebRequest { Token = login.Token, CodigoLoja = "20", DataInicialIntegracaoChefWeb = dataAtual, DataFinalIntegracaoChefWeb = dataFinal }).Result;
+                    foreach (var venda in vendas.Vendas)
                     {
-                        VendaChefWeb vendas = new VendaChefWeb();
-                        vendas.ChaveSefaz = venda.ChaveSefaz;
-                        vendas.DataMovimento = venda.DataMovimento;
-                        vendas.DataRecebimento = venda.DataRecebimento;
-                        vendas.id = venda.id;
-                        vendas.IDSetorVenda = venda.IDSetorVenda;
-                        vendas.ModeloFiscal = venda.ModeloFiscal;
-                        vendas.NumeroCupom = venda.NumeroCupom;
-                        vendas.NumeroNota = venda.NumeroNota;
-                        vendas.ProtocoloAutorizacaoSefaz = venda.ProtocoloAutorizacaoSefaz;
-                        vendas.QuantidadePessoas = venda.QuantidadePessoas;
-                        vendas.SerieECF = venda.SerieECF;
-                        vendas.SerieNota = venda.SerieNota;
-                        vendas.SerieSAT = venda.SerieSAT;
-                        vendas.statusNotaNFCe = venda.statusNotaNFCe;
-                        vendas.StatusVenda = venda.StatusVenda;
-                        vendas.SubSerieNota = venda.SubSerieNota;
-                        vendas.Sucesso = venda.Sucesso;
+                        VendaChefWeb vendaChefWeb = new VendaChefWeb();
+                        vendaChefWeb.ChaveSefaz = venda.ChaveSefaz;
+                        vendaChefWeb.DataMovimento = venda.DataMovimento;
+                        vendaChefWeb.DataRecebimento = venda.DataRecebimento;
+                        vendaChefWeb.id = venda.id;
+                        vendaChefWeb.IDSetorVenda = venda.IDSetorVenda;
+                        vendaChefWeb.ModeloFiscal = venda.ModeloFiscal;
+                        vendaChefWeb.NumeroCupom = venda.NumeroCupom;
+                        vendaChefWeb.NumeroNota = venda.NumeroNota;
+                        vendaChefWeb.ProtocoloAutorizacaoSefaz = venda.ProtocoloAutorizacaoSefaz;
+                        vendaChefWeb.QuantidadePessoas = venda.QuantidadePessoas;
+                        vendaChefWeb.SerieECF = venda.SerieECF;
+                        vendaChefWeb.SerieNota = venda.SerieNota;
+                        vendaChefWeb.SerieSAT = venda.SerieSAT;
+                        vendaChefWeb.statusNotaNFCe = venda.statusNotaNFCe;
+                        vendaChefWeb.StatusVenda = venda.StatusVenda;
+                        vendaChefWeb.SubSerieNota = venda.SubSerieNota;
+                        vendaChefWeb.Sucesso = venda.Sucesso;
                         CaixaChefWebVenda caixaChefWebVenda = new CaixaChefWebVenda();
                         caixaChefWebVenda.Data = venda.Caixa.Data;
                         caixaChefWebVenda.Numero = venda.Caixa.Numero;
                         caixaChefWebVenda.NumeroFechamento = venda.Caixa.NumeroFechamento;
                         caixaChefWebVenda.Operador = _mapper.Map<OperadorChefWeb>(venda.Caixa.Operador);
-                        vendas.Caixa = caixaChefWebVenda;
-                        vendas.Loja = _mapper.Map<LojaChefWeb>(venda.Loja);
-                        vendas.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(venda.TotalizadorVenda);
+                        vendaChefWeb.Caixa = caixaChefWebVenda;
+                        vendaChefWeb.Loja = _mapper.Map<LojaChefWeb>(venda.Loja);
+                        vendaChefWeb.TotalizadorVenda = _mapper.Map<TotalizadorVendaChefWeb>(venda.TotalizadorVenda);
                         if (venda.Comissoes != null)
                         {
-                            foreach (var Comissoes in venda.Comissoes)
+                            foreach (var comissao in venda.Comissoes)
                             {
                                 ComissoesChefWebVenda comissoesChefWebVenda = new ComissoesChefWebVenda();
-                                comissoesChefWebVenda.Tipo = Comissoes.Tipo;
-                                comissoesChefWebVenda.Valor = Comissoes.Valor;
-                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(Comissoes.Funcionario);
-                                vendas.Comissoes.Add(comissoesChefWebVenda);
+                                comissoesChefWebVenda.Tipo = comissao.Tipo;
+                                comissoesChefWebVenda.Valor = comissao.Valor;
+                                comissoesChefWebVenda.Funcionario = _mapper.Map<Funcionario>(comissao.Funcionario);
+                                vendaChefWeb.Comissoes.Add(comissoesChefWebVenda);
                             }
                         }
                         if (venda.Pagamentos != null)
                         {
-                            foreach (var pagamentos in venda.Pagamentos)
+                            foreach (var pagamento in venda.Pagamentos)
                             {
-                                var pag = _mapper.Map<PagamentosChefWeb>(pagamentos);
-                                vendas.Pagamentos.Add(pag);
+                                var pagamentoChefWeb = _mapper.Map<PagamentosChefWeb>(pagamento);
+                                vendaChefWeb.Pagamentos.Add(pagamentoChefWeb);
                             }
                         }
                         if (venda.Itens != null)
                         {
-                            foreach (var itens in venda.Itens)
+                            foreach (var itemVenda in venda.Itens)
                             {
                                 ItensChefWeb itensChefWeb = new ItensChefWeb();
-                                itensChefWeb.CEST = itens.CEST;
-                                itensChefWeb.Cfop = itens.Cfop;
-                                itensChefWeb.Csosn = itens.Csosn;
-                                itensChefWeb.Cst = itens.Cst;
-                                itensChefWeb.quantidade = itens.quantidade;
-                                itensChefWeb.Status = itens.Status;
-                                itensChefWeb.Tributo = itens.Tributo;
-                                itensChefWeb.ValorAcrescimo = itens.ValorAcrescimo;
-                                itensChefWeb.ValorDesconto = itens.ValorDesconto;
-                                itensChefWeb.ValorTotal = itens.ValorTotal;
-                                itensChefWeb.ValorUnitario = itens.ValorUnitario;
-                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itens.Icms);
-                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itens.PCofinsis);
-                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itens.Pis);
-                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itens.produto);
-                                vendas.Itens.Add(itensChefWeb);
+                                itensChefWeb.CEST = itemVenda.CEST;
+                                itensChefWeb.Cfop = itemVenda.Cfop;
+                                itensChefWeb.Csosn = itemVenda.Csosn;
+                                itensChefWeb.Cst = itemVenda.Cst;
+                                itensChefWeb.quantidade = itemVenda.quantidade;
+                                itensChefWeb.Status = itemVenda.Status;
+                                itensChefWeb.Tributo = itemVenda.Tributo;
+                                itensChefWeb.ValorAcrescimo = itemVenda.ValorAcrescimo;
+                                itensChefWeb.ValorDesconto = itemVenda.ValorDesconto;
+                                itensChefWeb.ValorTotal = itemVenda.ValorTotal;
+                                itensChefWeb.ValorUnitario = itemVenda.ValorUnitario;
+                                itensChefWeb.Icms = _mapper.Map<IcmsChefWeb>(itemVenda.Icms);
+                                itensChefWeb.PCofinsis = _mapper.Map<CofinsChefWeb>(itemVenda.PCofinsis);
+                                itensChefWeb.Pis = _mapper.Map<PisChefWeb>(itemVenda.Pis);
+                                itensChefWeb.produto = _mapper.Map<ProdutoChefWeb>(itemVenda.produto);
+                                vendaChefWeb.Itens.Add(itensChefWeb);
                             }
                         }
-                        if (_vendaChefWebRepositorio.ValidarId(vendas.ChaveSefaz, vendas.ProtocoloAutorizacaoSefaz))
+                        if (_vendaChefWebRepositorio.ValidarId(vendaChefWeb.ChaveSefaz, vendaChefWeb.ProtocoloAutorizacaoSefaz))
                         {
-                            _vendaChefWebRepositorio.Adicionar(vendas);
+                            _vendaChefWebRepositorio.Adicionar(vendaChefWeb);
                         }
                     }
-                    datainicial = datainicial.AddDays(1);
-                    datafinal = datafinal.AddDays(1);
-                } while (datafinal <= DateTime.Now);
+                    dataAtual = dataAtual.AddDays(1);
+                    dataFinal = dataFinal.AddDays(1);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {
@@ -219,65 +215,65 @@ namespace APICalsarex.Controllers.V1
         {
             try
             {
-                var CongifurationChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
-                DateTime dataeFechamento = _fechamentoChefWebRepositorio.BuscarUltimaData();
-                DateTime datainicial = dataeFechamento;
-                DateTime datafinal = datainicial.AddDays(30);
+                var configuracaoChefWeb = new CongifurationChefWeb { Chave = "Chave", NumeroSerialLoja = "<NUMERO_SERIAL_LOJA>", Senha = "<SENHA>", UrlBase = _configuration["ChefWeb:UrlBase"], Usuario = "integrador" };
+                DateTime dataInicial = _fechamentoChefWebRepositorio.BuscarUltimaData();
+                DateTime dataAtual = dataInicial;
+                DateTime dataFinal = dataAtual.AddDays(30);
 
                 do
                 {
-                    var _ApiChefWeb = RestService.For<IAPIChefWeb>(CongifurationChefWeb.UrlBase);
-                    var AuthResponseLoginChefWeb = _ApiChefWeb.Auth(new UsuarioChefWeb { Usuario = CongifurationChefWeb.Usuario, Senha = CongifurationChefWeb.Senha, Chave = CongifurationChefWeb.Chave, NumeroSerialLoja = CongifurationChefWeb.NumeroSerialLoja }).Result;
-                    var ResultLojas = _ApiChefWeb.Fechamento(new FechamentoChefWebRequests { Lojas = new int[] { 1, 2, 3, 4, 5, 6, 20 }, Token = AuthResponseLoginChefWeb.Token, DataFinal = datafinal, DataInicial = datainicial }).Result;
+                    var clienteChefWeb = RestService.For<IAPIChefWeb>(configuracaoChefWeb.UrlBase);
+                    var login = clienteChefWeb.Auth(new UsuarioChefWeb { Usuario = configuracaoChefWeb.Usuario, Senha = configuracaoChefWeb.Senha, Chave = configuracaoChefWeb.Chave, NumeroSerialLoja = configuracaoChefWeb.NumeroSerialLoja }).Result;
+                    var fechamentos = clienteChefWeb.Fechamento(new FechamentoChefWebRequests { Lojas = new int[] { 1, 2, 3, 4, 5, 6, 20 }, Token = login.Token, DataFinal = dataFinal, DataInicial = dataAtual }).Result;
 
-                    foreach (var Fechamentos in ResultLojas.Fechamentos)
+                    foreach (var fechamento in fechamentos.Fechamentos)
                     {
-                        FechamentoChefWeb ofchef = new FechamentoChefWeb();
-                        ofchef.Caixa = Fechamentos.Caixa;
-                        ofchef.CNPJ = Fechamentos.CNPJ;
-                        ofchef.DataAbertura = Fechamentos.DataAbertura;
-                        ofchef.DataCaixa = Fechamentos.DataCaixa;
-                        ofchef.DataCriacao = Fechamentos.DataCriacao;
-                        ofchef.DataFechamento = Fechamentos.DataFechamento;
-                        ofchef.DescricaoLoja = Fechamentos.DescricaoLoja;
-                        ofchef.Filial = Fechamentos.Filial;
-                        ofchef.IdLoja = Fechamentos.IdLoja;
-                        ofchef.IdOperadorCaixa = Fechamentos.IdOperadorCaixa;
-                        ofchef.IdOperadorCaixaFechamento = Fechamentos.IdOperadorCaixaFechamento;
-                        ofchef.IdUsuarioConferencia = Fechamentos.IdUsuarioConferencia;
-                        ofchef.NrFechamentoBordero = Fechamentos.NrFechamentoBordero;
-                        ofchef.NumeroCaixaMapping = Fechamentos.NumeroCaixaMapping;
-                        ofchef.OperadorCaixa = Fechamentos.OperadorCaixa;
-                        ofchef.OperadorCaixaFechamento = Fechamentos.OperadorCaixaFechamento;
-                        ofchef.PeriodoMovimento = Fechamentos.PeriodoMovimento;
-                        ofchef.Sucesso = Fechamentos.Sucesso;
-                        ofchef.TipoUsuarioConferencia = Fechamentos.TipoUsuarioConferencia;
-                        ofchef.UsuarioConferencia = Fechamentos.UsuarioConferencia;
-                        ofchef.ValorDiferencaChequeBordero = Fechamentos.ValorDiferencaChequeBordero;
-                        ofchef.ValorDiferencaChequeRecebido = Fechamentos.ValorDiferencaChequeRecebido;
-                        ofchef.ValorDiferencaDinheiroBordero = Fechamentos.ValorDiferencaDinheiroBordero;
-                        ofchef.ValorDiferencaDinheiroRecebido = Fechamentos.ValorDiferencaDinheiroRecebido;
-                        ofchef.ValorTotalBordero = Fechamentos.ValorTotalBordero;
-                        ofchef.ValorTotalCheque = Fechamentos.ValorTotalCheque;
-                        ofchef.ValorTotalDinheiro = Fechamentos.ValorTotalDinheiro;
-                        ofchef.ValorTotalRecebido = Fechamentos.ValorTotalRecebido;
-                        ofchef.ValorTotalSistema = Fechamentos.ValorTotalSistema;
-                        if (Fechamentos.Itens != null)
+                        FechamentoChefWeb fechamentoChefWeb = new FechamentoChefWeb();
+                        fechamentoChefWeb.Caixa = fechamento.Caixa;
+                        fechamentoChefWeb.CNPJ = fechamento.CNPJ;
+                        fechamentoChefWeb.DataAbertura = fechamento.DataAbertura;
+                        fechamentoChefWeb.DataCaixa = fechamento.DataCaixa;
+                        fechamentoChefWeb.DataCriacao = fechamento.DataCriacao;
+                        fechamentoChefWeb.DataFechamento = fechamento.DataFechamento;
+                        fechamentoChefWeb.DescricaoLoja = fechamento.DescricaoLoja;
+                        fechamentoChefWeb.Filial = fechamento.Filial;
+                        fechamentoChefWeb.IdLoja = fechamento.IdLoja;
+                        fechamentoChefWeb.IdOperadorCaixa = fechamento.IdOperadorCaixa;
+                        fechamentoChefWeb.IdOperadorCaixaFechamento = fechamento.IdOperadorCaixaFechamento;
+                        fechamentoChefWeb.IdUsuarioConferencia = fechamento.IdUsuarioConferencia;
+                        fechamentoChefWeb.NrFechamentoBordero = fechamento.NrFechamentoBordero;
+                        fechamentoChefWeb.NumeroCaixaMapping = fechamento.NumeroCaixaMapping;
+                        fechamentoChefWeb.OperadorCaixa = fechamento.OperadorCaixa;
+                        fechamentoChefWeb.OperadorCaixaFechamento = fechamento.OperadorCaixaFechamento;
+                        fechamentoChefWeb.PeriodoMovimento = fechamento.PeriodoMovimento;
+                        fechamentoChefWeb.Sucesso = fechamento.Sucesso;
+                        fechamentoChefWeb.TipoUsuarioConferencia = fechamento.TipoUsuarioConferencia;
+                        fechamentoChefWeb.UsuarioConferencia = fechamento.UsuarioConferencia;
+                        fechamentoChefWeb.ValorDiferencaChequeBordero = fechamento.ValorDiferencaChequeBordero;
+                        fechamentoChefWeb.ValorDiferencaChequeRecebido = fechamento.ValorDiferencaChequeRecebido;
+                        fechamentoChefWeb.ValorDiferencaDinheiroBordero = fechamento.ValorDiferencaDinheiroBordero;
+                        fechamentoChefWeb.ValorDiferencaDinheiroRecebido = fechamento.ValorDiferencaDinheiroRecebido;
+                        fechamentoChefWeb.ValorTotalBordero = fechamento.ValorTotalBordero;
+                        fechamentoChefWeb.ValorTotalCheque = fechamento.ValorTotalCheque;
+                        fechamentoChefWeb.ValorTotalDinheiro = fechamento.ValorTotalDinheiro;
+                        fechamentoChefWeb.ValorTotalRecebido = fechamento.ValorTotalRecebido;
+                        fechamentoChefWeb.ValorTotalSistema = fechamento.ValorTotalSistema;
+                        if (fechamento.Itens != null)
                         {
-                            foreach (var itens in Fechamentos.Itens)
+                            foreach (var itemFechamento in fechamento.Itens)
                             {
-                                ItensFechamento itensFechamento = _mapper.Map<ItensFechamento>(itens);
-                                ofchef.Itens.Add(itensFechamento);
+                                ItensFechamento itensFechamento = _mapper.Map<ItensFechamento>(itemFechamento);
+                                fechamentoChefWeb.Itens.Add(itensFechamento);
                             }
                         }
-                        if (_fechamentoChefWebRepositorio.ValidarId(ofchef.CNPJ, ofchef.DataCriacao, ofchef.DataAbertura, ofchef.DataFechamento, ofchef.ValorTotalBordero))
+                        if (_fechamentoChefWebRepositorio.ValidarId(fechamentoChefWeb.CNPJ, fechamentoChefWeb.DataCriacao, fechamentoChefWeb.DataAbertura, fechamentoChefWeb.DataFechamento, fechamentoChefWeb.ValorTotalBordero))
                         {
-                            _fechamentoChefWebRepositorio.Adicionar(ofchef);
+                            _fechamentoChefWebRepositorio.Adicionar(fechamentoChefWeb);
                         }
                     }
-                    datainicial = datainicial.AddDays(30);
-                    datafinal = datafinal.AddDays(30);
-                } while (datafinal <= DateTime.Now);
+                    dataAtual = dataAtual.AddDays(30);
+                    dataFinal = dataFinal.AddDays(30);
+                } while (dataFinal <= DateTime.Now);
             }
             catch (Exception ex)
             {
