@@ -4,13 +4,9 @@ using System.Linq;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Repositorio.Repositorios.VarejoFacil; 
 using Microsoft.AspNetCore.Mvc;
 using Refit; 
-using APICalsarex.Dominio.Contratos;
-using AutoMapper;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -27,15 +23,15 @@ namespace APICalsarex.Controllers.V1
 		{
 			// This client uses the base address and is used only to sign in. All data requests go
 			// through the v1 client below.
-			var varejoApi = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:DORTEZA_JD_SE"]);
+			var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:DORTEZA_JD_SE"]);
 
-			var varejoApiMes = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:DORTEZA_JD_SE"] + "v1");
+			var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:DORTEZA_JD_SE"] + "v1");
 
 			// This first token is replaced before every request below, so it only matters if no
 			// section runs.
 			var usuario = _configuration["VarejoFacilUsuario:DORTEZA_JD_SE"];
 			var senha = _configuration["VarejoFacilSenha:DORTEZA_JD_SE"];
-			var authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
+			var authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
 			//Assinantes
 			Assinante assinante = null;
@@ -47,7 +43,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks this request thread until the HTTP call finishes. Every call in
                 // this method is made one after another this way.
-                var assinanteResposta = varejoApiMes.Assinante().Result;
+                var assinanteResposta = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assinanteResposta);
                 // The remote id goes into idVarejoFacil, separate from the local key, so the
                 // subscriber can be looked up by it later.
@@ -75,15 +71,15 @@ namespace APICalsarex.Controllers.V1
 				// The paging offset starts from the repository's last value for this subscriber
 				// instead of zero, so each run resumes where the last one stopped. For example,
 				// with 300 stored returns the first request asks from offset 300.
-				int primeiroIdDevolucao = _devolucaoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
                 DevolucaoResponse resposta;
                 //atribue ao primeiro id
                 do
 				{
 					// A new token is fetched before every page, so a long run never sends a token
 					// obtained many pages earlier. The same pattern repeats in every section.
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.FinanceiroMotivoDevolucao(authResponse.accessToken, primeiroIdDevolucao).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.FinanceiroMotivoDevolucao(authResponse.accessToken, inicio).Result;
 
 				    foreach (var item in resposta.items)
 				    {
@@ -102,8 +98,8 @@ namespace APICalsarex.Controllers.V1
 				    // requests 0, 500 and 1000, then stops at 1500. Because it is a do-while, one
 				    // request is always made, even when the stored offset already equals the
 				    // total.
-				    primeiroIdDevolucao += resposta.count;
-				} while (primeiroIdDevolucao < resposta.total);
+				    inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -113,26 +109,26 @@ namespace APICalsarex.Controllers.V1
 			//Categorias Financeiras
 			try
 			{
-                int primeiroIdCategoriaFinanceira = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				FinanceiroCategoriaResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.FinanceiroCategoria(authResponse.accessToken, primeiroIdCategoriaFinanceira).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.FinanceiroCategoria(authResponse.accessToken, inicio).Result;
 
 					foreach (var item in resposta.items)
 					{
-						var categoriaFiananceira = _mapper.Map<CategoriaFinanceira>(item);
-						categoriaFiananceira.assinante = assinante;
-						categoriaFiananceira.idVarejoFacil = item.id;
+						var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+						categoriaFinanceira.assinante = assinante;
+						categoriaFinanceira.idVarejoFacil = item.id;
 
-						_categoriaFinanceiraRepositorio.Adicionar(categoriaFiananceira);
+						_categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
 					}
 
-					primeiroIdCategoriaFinanceira += resposta.count;
-				} while (primeiroIdCategoriaFinanceira < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -144,16 +140,16 @@ namespace APICalsarex.Controllers.V1
 			{
 				// Same resume rule as the returns section: the offset comes from the last stored
 				// payment for this subscriber.
-				int primeiroIdPagamento = _pagamentoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				PDVPagamentoResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 					// Payments are requested 500 at a time. Offset growth still follows
 					// resposta.count, so a shorter page just means a smaller step.
-					resposta = varejoApiMes.PDVPagamento(authResponse.accessToken, primeiroIdPagamento, 500).Result;
+					resposta = clienteDados.PDVPagamento(authResponse.accessToken, inicio, 500).Result;
 
 				    foreach (var item in resposta.items)
 				    {
@@ -186,12 +182,12 @@ namespace APICalsarex.Controllers.V1
 				        {
 				            foreach (var DevCupomId in item.devolucoesDeCupomIds)
 				            {
-				                var dev = new DevolucaoPagamento()
+				                var devolucaoPagamento = new DevolucaoPagamento()
 				                {
 				                    IdDevolucao = DevCupomId
 				            };
 
-                                pagamento.devolucoesDeCupomIds.Add(dev);
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
 				            } 
 				        }
                         
@@ -214,21 +210,21 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var itemPagamento in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
                                 // Unlike the finalizations above, the mapped item keeps whatever
                                 // id AutoMapper copied over.
-                                var itemPagamentoT = _mapper.Map<ItemPagamento>(itemPagamento); 
+                                var itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse); 
 
-                                pagamento.itensPagamento.Add(itemPagamentoT);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 						//adiciona
 						_pagamentoRepositorio.Adicionar(pagamento);
 					}
 
-					primeiroIdPagamento += resposta.count;
-				} while (primeiroIdPagamento < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -238,14 +234,14 @@ namespace APICalsarex.Controllers.V1
             //PDV Recebimento
             try
             {
-                int primeiroIdRecebimento = _recebimentoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
                 PDVRecebimentoResponse resposta;
 
                 //atribue ao primeiro id
                 do
                 {
-                    authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-                    resposta = varejoApiMes.PDVRecebimento(authResponse.accessToken, primeiroIdRecebimento).Result;
+                    authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resposta = clienteDados.PDVRecebimento(authResponse.accessToken, inicio).Result;
 
                     foreach (var item in resposta.items)
                     {
@@ -288,15 +284,15 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var itemRecebimento in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                var itemRecebimentoF = _mapper.Map<ItemRecebimento>(itemRecebimento);
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // The remote item id is kept in ItemRecebimentoId, and id is set
                                 // to 0 for the same reason as above.
-                                itemRecebimentoF.ItemRecebimentoId = itemRecebimento.id;
-                                itemRecebimentoF.id = 0;
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
 
-                                recebimento.itensRecebimento.Add(itemRecebimentoF);
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
@@ -304,8 +300,8 @@ namespace APICalsarex.Controllers.V1
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    primeiroIdRecebimento += resposta.count;
-                } while (primeiroIdRecebimento < resposta.total);
+                    inicio += resposta.count;
+                } while (inicio < resposta.total);
             }
             catch (Exception ex)
             {
@@ -315,14 +311,14 @@ namespace APICalsarex.Controllers.V1
             //Devolução Cupom
             try
 			{
-				int primeiroIdDevolucaoCupom = _devolucaoCupomRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				DevolucaoCupomResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.PDVTrocasDevolucaoCupon(authResponse.accessToken, primeiroIdDevolucaoCupom).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.PDVTrocasDevolucaoCupon(authResponse.accessToken, inicio).Result;
 
 				    foreach (var item in resposta.items)
 				    {
@@ -334,8 +330,8 @@ namespace APICalsarex.Controllers.V1
 				        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
 				    }
 
-				    primeiroIdDevolucaoCupom += resposta.count;
-				} while (primeiroIdDevolucaoCupom < resposta.total);
+				    inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -347,14 +343,14 @@ namespace APICalsarex.Controllers.V1
 			{
 				// Stores are synced before sales on purpose. The sales section reads each sale's
 				// store CNPJ from the stores saved here.
-				int primeiroIdLoja = _lojaRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _lojaRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				LojaResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.Loja(authResponse.accessToken, primeiroIdLoja).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.Loja(authResponse.accessToken, inicio).Result;
 
                     foreach (var item in resposta.items)
 					{ 
@@ -478,8 +474,8 @@ namespace APICalsarex.Controllers.V1
 						_lojaRepositorio.Adicionar(loja);
 					}
 
-					primeiroIdLoja += resposta.count;
-				} while (primeiroIdLoja < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -489,14 +485,14 @@ namespace APICalsarex.Controllers.V1
 			//Produto Preço
 			try
 			{
-				int primeiroIdPreco = _precoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _precoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				PrecoResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.ProdutoPreco(authResponse.accessToken, primeiroIdPreco).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.ProdutoPreco(authResponse.accessToken, inicio).Result;
 
 				    foreach (var item in resposta.items)
 				    {
@@ -507,8 +503,8 @@ namespace APICalsarex.Controllers.V1
 
 				        _precoRepositorio.Adicionar(preco);
 				    }
-					primeiroIdPreco += resposta.count;
-				} while (primeiroIdPreco < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -518,14 +514,14 @@ namespace APICalsarex.Controllers.V1
 			//Produto Genero
 			try
 			{
-				int primeiroIdGenero = _generoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _generoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				GeneroResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.ProdutoGenero(authResponse.accessToken, primeiroIdGenero).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.ProdutoGenero(authResponse.accessToken, inicio).Result;
 
 				    foreach (var item in resposta.items)
 				    {
@@ -536,8 +532,8 @@ namespace APICalsarex.Controllers.V1
 
 				        _generoRepositorio.Adicionar(genero);
 				    }
-					primeiroIdGenero += resposta.count;
-				} while (primeiroIdGenero < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -547,14 +543,14 @@ namespace APICalsarex.Controllers.V1
 			//Produto Custo
 			try
 			{
-				int primeiroIdCusto = _custoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _custoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				CustoResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.ProdutoCusto(authResponse.accessToken, primeiroIdCusto).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.ProdutoCusto(authResponse.accessToken, inicio).Result;
 
 				    foreach (var item in resposta.items)
 				    {
@@ -565,8 +561,8 @@ namespace APICalsarex.Controllers.V1
 				        _custoRepositorio.Adicionar(custo);
 				    }
 
-					primeiroIdCusto += resposta.count;
-				} while (primeiroIdCusto < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{
@@ -576,14 +572,14 @@ namespace APICalsarex.Controllers.V1
 			//Produto 
 			try
 			{
-				int primeiroIdProduto = _produtoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _produtoRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				ProdutoResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.ProdutoProduto(authResponse.accessToken, primeiroIdProduto).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.ProdutoProduto(authResponse.accessToken, inicio).Result;
 
 					foreach (var item in resposta.items)
 					{
@@ -687,24 +683,24 @@ namespace APICalsarex.Controllers.V1
 					    // without that data is saved with an empty collection.
 					    if (item.aplicacoesIds != null)
 					    {
-					        foreach (var aplicacoesIds in item.aplicacoesIds)
+					        foreach (var aplicacaoId in item.aplicacoesIds)
 					        {
-					            var aplicacaoIdsF = new AplicacoesIds()
+					            var aplicacoesIds = new AplicacoesIds()
 					            {
-					                aplicacoesIds = aplicacoesIds
+					                aplicacoesIds = aplicacaoId
 					        };
 
-					            produto.AplicacoesIds.Add(aplicacaoIdsF);
+					            produto.AplicacoesIds.Add(aplicacoesIds);
 					        }
 					    }
 
 					    if (item.caracteristicasIds != null)
 					    {
-					        foreach (var caracteristicas in item.caracteristicasIds)
+					        foreach (var caracteristicaId in item.caracteristicasIds)
 					        {
 					            var caracteristicasIds = new CaracteristicasIds()
 					            {
-					                caracteristicasIds = caracteristicas
+					                caracteristicasIds = caracteristicaId
 					        };
 					            produto.caracteristicasIds.Add(caracteristicasIds);
 					        }
@@ -714,24 +710,24 @@ namespace APICalsarex.Controllers.V1
 					    {
 					        foreach (var componenteProduto in item.componentes)
 					        {
-					            var componenteProdutoF = _mapper.Map<Componente>(componenteProduto);
-					            componenteProdutoF.ComponenteId = componenteProduto.id;
+					            var componente = _mapper.Map<Componente>(componenteProduto);
+					            componente.ComponenteId = componenteProduto.id;
 					            // The remote component id is kept in ComponenteId, and id is set
 					            // to null so Entity Framework generates the key on insert.
-					            componenteProdutoF.id = null;
+					            componente.id = null;
 
-					            produto.Componentes.Add(componenteProdutoF);
+					            produto.Componentes.Add(componente);
 					        }
 					    }
 
 					    if (item.regimesDoProduto != null)
 					    {
-					        foreach (var regimesdoproduto in item.regimesDoProduto)
+					        foreach (var regimeDoProduto in item.regimesDoProduto)
 					        {
 					            // Regimes, price lists and stock entries keep whatever id
 					            // AutoMapper copied; only components and federal tax items have
 					            // theirs moved to a separate field.
-					            var regime = _mapper.Map<RegimeEstadualProduto>(regimesdoproduto);
+					            var regime = _mapper.Map<RegimeEstadualProduto>(regimeDoProduto);
 
 					            produto.RegimeEstadualProduto.Add(regime);
 					        }
@@ -773,8 +769,8 @@ namespace APICalsarex.Controllers.V1
 
 					    _produtoRepositorio.Adicionar(produto);
 					}
-					primeiroIdProduto += resposta.count;
-				} while (primeiroIdProduto < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
             catch (Exception ex)
 			{
@@ -784,14 +780,14 @@ namespace APICalsarex.Controllers.V1
 			//Produto Secão
 			try
 			{
-				int primeiroIdSecao = _secaoRepositorio.PegarUltimoValor(assinante);//obtem o ultimo id do assinante na tabela
+				int inicio = _secaoRepositorio.PegarUltimoValor(assinante);//obtem o ultimo id do assinante na tabela
 				SecaoResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-					resposta = varejoApiMes.ProdutoSecao(authResponse.accessToken, primeiroIdSecao).Result;
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+					resposta = clienteDados.ProdutoSecao(authResponse.accessToken, inicio).Result;
 
 					foreach (var item in resposta.items)
 					{
@@ -807,24 +803,24 @@ namespace APICalsarex.Controllers.V1
                         // instead of inserting them again.
                         if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante)) _secaoRepositorio.Adicionar(secao);
 					}
-					primeiroIdSecao += resposta.count;
-				} while (primeiroIdSecao < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 
                 // All sections are loaded and then filtered in memory down to this subscriber.
                 // This includes sections stored in earlier runs, not just the ones added above.
-                var secoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
                 foreach (var secao in secoes)
                 {
                     // Groups are always paged from zero for each section, unlike the top-level
                     // sections, which resume from the stored offset. Duplicates are left to
                     // ValidarId to filter out.
-                    var primeiroIdGrupo = 0;
+                    var inicioGrupo = 0;
                     GrupoResponse response;
                     do
                     {
-                        authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
-                        response = varejoApiMes.Grupo(authResponse.accessToken, secao.idVarejoFacil, primeiroIdGrupo).Result;
+                        authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        response = clienteDados.Grupo(authResponse.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
                         foreach (var item in response.items)
                         {
                             var grupo = _mapper.Map<Grupo>(item);
@@ -836,23 +832,23 @@ namespace APICalsarex.Controllers.V1
                             // be stored once under each section.
                             if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId)) _grupoRepositorio.Adicionar(grupo);
                         }
-                        primeiroIdGrupo += response.count;
-                    } while (primeiroIdGrupo < response.total);
+                        inicioGrupo += response.count;
+                    } while (inicioGrupo < response.total);
                 }
 
                 // Subgroups are requested per stored group and need both the group id and its
                 // section id. That means groups must be saved before this loop runs.
-                var grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
                 foreach (var grupo in grupos.ToList())
                 {
-                    var primeiroIdSubGrupo = 0;
+                    var inicioSubGrupo = 0;
                     SubGrupoResponse response;
                     do
                     {
-                        authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
+                        authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // secaoId is turned back into a string here because the subgroup call
                         // takes it in that form.
-                        response = varejoApiMes.SubGrupo(authResponse.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), primeiroIdSubGrupo).Result;
+                        response = clienteDados.SubGrupo(authResponse.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
                         foreach (var item in response.items)
                         {
                             var subgrupo = _mapper.Map<SubGrupo>(item);
@@ -864,8 +860,8 @@ namespace APICalsarex.Controllers.V1
                             if (_subGrupoRepositorio.ValidarId(subgrupo.idVarejoFacil, subgrupo.assinante, subgrupo.secaoId)) _subGrupoRepositorio.Adicionar(subgrupo);
                         }
 
-                        primeiroIdSubGrupo += response.count;
-                    } while (primeiroIdSubGrupo < response.total);
+                        inicioSubGrupo += response.count;
+                    } while (inicioSubGrupo < response.total);
                 }
             }
 			catch (Exception ex)
@@ -876,16 +872,16 @@ namespace APICalsarex.Controllers.V1
             //Venda Cupom Fiscal
             try
 			{
-				int primeiroIdVenda = _vendaRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
+				int inicio = _vendaRepositorio.PegarUltimoValor(assinante); //obtem o ultimo id do assinante na tabela
 				VendaResponse resposta;
 
 				//atribue ao primeiro id
 				do
 				{
-					authResponse = ApiRoutes.auth(varejoApi, usuario, senha);
+					authResponse = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 					// Sales are requested 250 at a time. As in the other sections, the offset
 					// still advances by the returned count.
-					resposta = varejoApiMes.VendaCuponFiscal(authResponse.accessToken, primeiroIdVenda, 250).Result;
+					resposta = clienteDados.VendaCuponFiscal(authResponse.accessToken, inicio, 250).Result;
 
 					foreach (var item in resposta.items)
 					{
@@ -915,16 +911,16 @@ namespace APICalsarex.Controllers.V1
 					    
 					    if (item.itensVenda != null)
 					    {
-					        foreach (var itemVenda in item.itensVenda)
+					        foreach (var itemVendaResponse in item.itensVenda)
 					        {
-					            var itemVendaF = _mapper.Map<ItemVenda>(itemVenda);
-					            itemVendaF.ItemVendaId = itemVenda.id;
+					            var itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+					            itemVenda.ItemVendaId = itemVendaResponse.id;
 					            // Each item carries the remote sale id as well as its own remote
 					            // id. Its local id is set to 0 so the database assigns it.
-					            itemVendaF.idVarejoFacilVenda = venda.idVarejoFacil;
-					            itemVendaF.id = 0;
+					            itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+					            itemVenda.id = 0;
 
-                                venda.itensVenda.Add(itemVendaF);
+                                venda.itensVenda.Add(itemVenda);
 					        }
 					    }
                         
@@ -933,8 +929,8 @@ namespace APICalsarex.Controllers.V1
                         _vendaRepositorio.Adicionar(venda);
                     }
 
-					primeiroIdVenda += resposta.count;
-				} while (primeiroIdVenda < resposta.total);
+					inicio += resposta.count;
+				} while (inicio < resposta.total);
 			}
 			catch (Exception ex)
 			{ 

@@ -2,17 +2,11 @@ using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Repositorio;
-using AutoMapper;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
 using Refit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VarejoFacil = APICalsarex.Dominio.Entidades.VarejoFacil;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -24,13 +18,13 @@ namespace APICalsarex.Controllers.V1
         public ActionResult APIVarejoFacilEXTRA_PARALELA()
         {
 
-            IAPIVarejoFacil client = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"]);
-            IAPIVarejoFacil client2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"] + "v1");
+            IAPIVarejoFacil clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"]);
+            IAPIVarejoFacil clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:EXTRA_PARALELA"] + "v1");
 
 
             var usuario = _configuration["VarejoFacilUsuario:EXTRA_PARALELA"];
             var senha = _configuration["VarejoFacilSenha:EXTRA_PARALELA"];
-            AuthResponse x = ApiRoutes.auth(client, usuario, senha);
+            AuthResponse auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             Assinante assinante = null;
 
@@ -39,10 +33,10 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                Contratos.V1.VarejoFacilResponses.AssinanteResponse assinanteResponse = client2.Assinante().Result;
+                AssinanteResponse assinanteResponse = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assinanteResponse);
                 assinante.idVarejoFacil = assinanteResponse.id;
-                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante) == true)
+                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante))
                 {
                     _assinanteRepositorio.Adicionar(assinante);
                 }
@@ -58,27 +52,27 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int x1 = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse devolucao = null;
+                int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                DevolucaoResponse devolucaoPagina = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    devolucao = client2.FinanceiroMotivoDevolucao(x.accessToken, x1).Result;
-                    foreach (var item in devolucao.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        VarejoFacil.Devolucao devolucao1 = _mapper.Map<VarejoFacil.Devolucao>(item);
-                        devolucao1.idVarejoFacil = item.id;
-                        devolucao1.assinante = assinante;
+                        Devolucao devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = assinante;
 
-                        _devolucaoRepositorio.Adicionar(devolucao1);
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
 
-                    x1 = x1 + devolucao.count;
+                    inicio = inicio + devolucaoPagina.count;
 
-                } while (x1 < devolucao.total);
+                } while (inicio < devolucaoPagina.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -88,26 +82,26 @@ namespace APICalsarex.Controllers.V1
             //CATEGORIA FINANCEIRO
             try
             {
-                int p1 = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse financeiroCategoria = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    financeiroCategoria = client2.FinanceiroCategoria(x.accessToken, p1).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    financeiroCategoria = clienteDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
                     foreach (var itemfin in financeiroCategoria.items)
                     {
-                        VarejoFacil.CategoriaFinanceira categoriaFinanceira = _mapper.Map<VarejoFacil.CategoriaFinanceira>(itemfin);
+                        CategoriaFinanceira categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(itemfin);
                         categoriaFinanceira.assinante = assinante;
                         categoriaFinanceira.idVarejoFacil = itemfin.id;
                         _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    p1 = p1 + financeiroCategoria.count;
+                    inicio = inicio + financeiroCategoria.count;
 
-                } while (p1 < financeiroCategoria.total);
+                } while (inicio < financeiroCategoria.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -118,16 +112,16 @@ namespace APICalsarex.Controllers.V1
             //PDV PAGAMENTO
             try
             {
-                int p1 = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
                 PDVPagamentoResponse pdvPagamento = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    pdvPagamento = client2.PDVPagamento(x.accessToken, p1, 500).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    pdvPagamento = clienteDados.PDVPagamento(auth.accessToken, inicio, 500).Result;
                     foreach (var pdvpag in pdvPagamento.items)
                     {
-                        var pagamento = new VarejoFacil.Pagamento();
+                        var pagamento = new Pagamento();
                         pagamento.idVarejoFacil = pdvpag.id;
                         pagamento.assinante = assinante;
                         pagamento.autorizadorId = pdvpag.autorizadorId;
@@ -177,18 +171,18 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var item in pdvpag.itensPagamento)
                             {
-                                var itenspag = _mapper.Map<ItemPagamento>(item);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(item);
 
-                                pagamento.itensPagamento.Add(itenspag);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
-                    p1 = p1 + pdvPagamento.count;
+                    inicio = inicio + pdvPagamento.count;
 
-                } while (p1 < pdvPagamento.total);
+                } while (inicio < pdvPagamento.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -197,16 +191,16 @@ namespace APICalsarex.Controllers.V1
             //PDV RECEBIMENTO
             try
             {
-                int p1 = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
                 PDVRecebimentoResponse pdvRecebimento = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    pdvRecebimento = client2.PDVRecebimento(x.accessToken, p1).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    pdvRecebimento = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
                     foreach (var pdvrec in pdvRecebimento.items)
                     {
-                        var recebimento = new VarejoFacil.Recebimento();
+                        var recebimento = new Recebimento();
                         recebimento.assinante = assinante;
                         recebimento.RecebimentoId = null;
                         recebimento.idVarejoFacil = pdvrec.id;
@@ -244,20 +238,20 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var item in pdvrec.itensRecebimento)
                             {
-                                var itensrec = _mapper.Map<ItemRecebimento>(item);
-                                itensrec.ItemRecebimentoId = item.id;
-                                itensrec.id = 0;
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(item);
+                                itemRecebimento.ItemRecebimentoId = item.id;
+                                itemRecebimento.id = 0;
 
-                                recebimento.itensRecebimento.Add(itensrec);
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
-                    p1 = p1 + pdvRecebimento.count;
+                    inicio = inicio + pdvRecebimento.count;
 
-                } while (p1 < pdvRecebimento.total);
+                } while (inicio < pdvRecebimento.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -265,26 +259,26 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int p1 = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse devolucaoCupom = null;
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    devolucaoCupom = client2.PDVTrocasDevolucaoCupon(x.accessToken, p1).Result;
-                    foreach (var item in devolucaoCupom.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        VarejoFacil.DevolucaoCupom devolucaocupom = _mapper.Map<VarejoFacil.DevolucaoCupom>(item);
-                        devolucaocupom.idVarejoFacil = item.id;
-                        devolucaocupom.assinante = assinante;
-                        _devolucaoCupomRepositorio.Adicionar(devolucaocupom);
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    p1 = p1 + devolucaoCupom.count;
+                    inicio = inicio + devolucaoCupomPagina.count;
 
-                } while (p1 < devolucaoCupom.total);
+                } while (inicio < devolucaoCupomPagina.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -293,131 +287,131 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int p1 = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse loja = null;
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    loja = client2.Loja(x.accessToken, p1).Result;
-                    foreach (var item in loja.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(auth.accessToken, inicio).Result;
+                    foreach (var item in lojaPagina.items)
                     {
-                        var lojas = new Loja();
+                        var loja = new Loja();
                         if (item.locaisDaLojaId != null)
-                            foreach (var itemloj in item.locaisDaLojaId)
+                            foreach (var localDaLojaId in item.locaisDaLojaId)
                             {
                                 var locaisloja = new LocaisDaLojaId();
-                                locaisloja.idLoja = itemloj;
-                                lojas.locaisDaLojaId.Add(locaisloja);
+                                locaisloja.idLoja = localDaLojaId;
+                                loja.locaisDaLojaId.Add(locaisloja);
                             }
-                        lojas.assinante = assinante;
-                        lojas.idVarejoFacil = item.id;
-                        lojas.agenteValidacao = item.agenteValidacao;
-                        lojas.aliquotaTotal = item.aliquotaTotal;
-                        lojas.atividadeEconomicaEnum = item.atividadeEconomica;
-                        lojas.ativo = item.ativo;
-                        lojas.bairro = item.bairro;
-                        lojas.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        lojas.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojas.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        lojas.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        lojas.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        lojas.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        lojas.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojas.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        lojas.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        lojas.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        lojas.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        lojas.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        lojas.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        lojas.cei = item.cei;
-                        lojas.cep = item.cep;
-                        lojas.chaveDoServer = item.chaveDoServer;
-                        lojas.codigoIbge = item.codigoIbge;
-                        lojas.codigoPais = item.codigoPais;
-                        lojas.codReceitaCOFINS = item.codReceitaCOFINS;
-                        lojas.codReceitaICMS = item.codReceitaICMS;
-                        lojas.codReceitaICMSST = item.codReceitaICMSST;
-                        lojas.codReceitaPIS = item.codReceitaPIS;
-                        lojas.codRecolherICMSST = item.codRecolherICMSST;
-                        lojas.cofins = item.cofins;
-                        lojas.complemento = item.complemento;
-                        lojas.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        lojas.conciliadora = item.conciliadora;
-                        lojas.contaDeEmailId = item.contaDeEmailId;
-                        lojas.controlaCartao = item.controlaCartao;
-                        lojas.controlaValidade = item.controlaValidade;
-                        lojas.cpp = item.cpp;
-                        lojas.crt = item.crt;
-                        lojas.csll = item.csll;
-                        lojas.descricaoMunicipio = item.descricaoMunicipio;
-                        lojas.ecommerce = item.ecommerce;
-                        lojas.email = item.email;
-                        lojas.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        lojas.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        lojas.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        lojas.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        lojas.faixaFinal = item.faixaFinal;
-                        lojas.faixaInicial = item.faixaInicial;
-                        lojas.fantasia = item.fantasia;
-                        lojas.faturamedoInicial = item.faturamedoInicial;
-                        lojas.fax = item.fax;
-                        lojas.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        lojas.holdingId = item.holdingId;
-                        lojas.homePage = item.homePage;
-                        lojas.icms = item.icms;
-                        lojas.idExterno = item.idExterno;
-                        lojas.inscricaoMunicipal = item.inscricaoMunicipal;
-                        lojas.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        lojas.ip = item.ip;
-                        lojas.ipi = item.ipi;
-                        lojas.irpj = item.irpj;
-                        lojas.iss = item.iss;
-                        lojas.logradouro = item.logradouro;
-                        lojas.matriz = item.matriz;
-                        lojas.meses = item.meses;
-                        lojas.metroQuadrado = item.metroQuadrado;
-                        lojas.mix = item.mix;
-                        lojas.nome = item.nome;
-                        lojas.numero = item.numero;
-                        lojas.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        lojas.numeroDoDocumento = item.numeroDoDocumento;
-                        lojas.orgaoExpedidor = item.orgaoExpedidor;
-                        lojas.perfilFiscal = item.perfilFiscal;
-                        lojas.pis = item.pis;
-                        lojas.pontoReferencia = item.pontoReferencia;
-                        lojas.porta = item.porta;
-                        lojas.precoAplicado = item.precoAplicado;
-                        lojas.ramoAtuacaoId = item.ramoAtuacaoId;
-                        lojas.redeSocial = item.redeSocial;
-                        lojas.regimeEstadual = item.regimeEstadual;
-                        lojas.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        lojas.regimeFederal = item.regimeFederal;
-                        lojas.regimeMunicipal = item.regimeMunicipal;
-                        lojas.sigla = item.sigla;
-                        lojas.suframa = item.suframa;
-                        lojas.telefone1 = item.telefone1;
-                        lojas.telefone2 = item.telefone2;
-                        lojas.tipo = item.tipo;
-                        lojas.tipoContribuinte = item.tipoContribuinte;
-                        lojas.tokenBRWS = item.tokenBRWS;
-                        lojas.tokenNetpoints = item.tokenNetpoints;
-                        lojas.twitter = item.twitter;
-                        lojas.uf = item.uf;
-                        lojas.validarIcms = item.validarIcms;
-                        lojas.validarPisCofins = item.validarPisCofins;
-                        lojas.versaoDoPDV = item.versaoDoPDV;
-                        lojas.versaoDoServer = item.versaoDoServer;
-                        lojas.versaoNFe = item.versaoNFe;
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
 
-                        _lojaRepositorio.Adicionar(lojas);
+                        _lojaRepositorio.Adicionar(loja);
                     }
 
-                    p1 = p1 + loja.count;
+                    inicio = inicio + lojaPagina.count;
 
-                } while (p1 < loja.total);
+                } while (inicio < lojaPagina.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -426,26 +420,26 @@ namespace APICalsarex.Controllers.V1
             //PREÇO
             try
             {
-                int p1 = _precoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
                 PrecoResponse precoResponse = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    precoResponse = client2.ProdutoPreco(x.accessToken, p1).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoResponse = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
                     foreach (var itempreco in precoResponse.items)
                     {
-                        VarejoFacil.Preco preco = _mapper.Map<VarejoFacil.Preco>(itempreco);
+                        Preco preco = _mapper.Map<Preco>(itempreco);
                         preco.assinante = assinante;
                         preco.idVarejoFacil = itempreco.id;
                         _precoRepositorio.Adicionar(preco);
                     }
 
-                    p1 = p1 + precoResponse.count;
+                    inicio = inicio + precoResponse.count;
 
-                } while (p1 < precoResponse.total);
+                } while (inicio < precoResponse.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -456,26 +450,26 @@ namespace APICalsarex.Controllers.V1
             //GENERO
             try
             {
-                int p1 = _generoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
                 GeneroResponse generoResponse = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    generoResponse = client2.ProdutoGenero(x.accessToken, p1).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoResponse = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
                     foreach (var itemgenero in generoResponse.items)
                     {
-                        VarejoFacil.Genero genero = _mapper.Map<VarejoFacil.Genero>(itemgenero);
+                        Genero genero = _mapper.Map<Genero>(itemgenero);
                         genero.idVarejoFacil = itemgenero.id;
                         genero.assinante = assinante;
                         _generoRepositorio.Adicionar(genero);
                     }
 
-                    p1 = p1 + generoResponse.count;
+                    inicio = inicio + generoResponse.count;
 
-                } while (p1 < generoResponse.total);
+                } while (inicio < generoResponse.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -486,27 +480,27 @@ namespace APICalsarex.Controllers.V1
             //CUSTO
             try
             {
-                int p1 = _custoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
                 CustoResponse custoResponse = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    custoResponse = client2.ProdutoCusto(x.accessToken, p1).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoResponse = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
                     foreach (var itemcusto in custoResponse.items)
                     {
-                        VarejoFacil.Custo custo = _mapper.Map<VarejoFacil.Custo>(itemcusto);
+                        Custo custo = _mapper.Map<Custo>(itemcusto);
                         custo.idVarejoFacil = itemcusto.id;
                         custo.assinante = assinante;
 
                         _custoRepositorio.Adicionar(custo);
                     }
 
-                    p1 = p1 + custoResponse.count;
+                    inicio = inicio + custoResponse.count;
 
-                } while (p1 < custoResponse.total);
+                } while (inicio < custoResponse.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -517,16 +511,16 @@ namespace APICalsarex.Controllers.V1
             //PRODUTO
             try
             {
-                int p1 = _produtoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
                 ProdutoResponse produtoResponse = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    produtoResponse = client2.ProdutoProduto(x.accessToken, p1).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoResponse = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
                     foreach (var itemprod in produtoResponse.items)
                     {
-                        VarejoFacil.Produto produtoVF = new VarejoFacil.Produto();
+                        Produto produtoVF = new Produto();
                         produtoVF.assinante = assinante;
                         produtoVF.idVarejoFacil = itemprod.id;
                         produtoVF.altura = itemprod.altura;
@@ -691,19 +685,19 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var item in itemprod.itensImpostosFederais)
                             {
-                                var itensFederais = _mapper.Map<ItemImpostoFederal>(item);
-                                itensFederais.ItemImpostoFederalId = item.id;
-                                itensFederais.id = null;
-                                produtoVF.ItemImpostoFederal.Add(itensFederais);
+                                var itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(item);
+                                itemImpostoFederal.ItemImpostoFederalId = item.id;
+                                itemImpostoFederal.id = null;
+                                produtoVF.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
                         _produtoRepositorio.Adicionar(produtoVF);
                     }
-                    p1 = p1 + produtoResponse.count;
+                    inicio = inicio + produtoResponse.count;
 
-                } while (p1 < produtoResponse.total);
+                } while (inicio < produtoResponse.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -717,95 +711,95 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int p1 = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse secao = null;
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    secao = client2.ProdutoSecao(x.accessToken, p1).Result;
-                    foreach (var item in secao.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
+                    foreach (var item in secaoPagina.items)
                     {
-                        VarejoFacil.Secao secao1 = _mapper.Map<VarejoFacil.Secao>(item);
-                        secao1.assinante = assinante;
-                        secao1.idVarejoFacil = Convert.ToString(item.id);
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
+                        secao.idVarejoFacil = Convert.ToString(item.id);
 
-                        if (_secaoRepositorio.ValidarId(secao1.idVarejoFacil, secao1.assinante) == true)
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(secao1);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
 
-                    p1 = p1 + secao.count;
+                    inicio = inicio + secaoPagina.count;
 
-                } while (p1 < secao.total);
+                } while (inicio < secaoPagina.total);
 
 
-                List<VarejoFacil.Secao> sec = _secaoRepositorio.ObterTodos().Result.Where(s => s.assinante == assinante).ToList();
+                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
-                foreach (var item in sec)
+                foreach (var item in secoes)
                 {
-                    int p2 = 0;
-                    GrupoResponse grupo = null;
+                    int inicioGrupo = 0;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                        x = ApiRoutes.auth(client, usuario, senha);
-                        grupo = client2.Grupo(x.accessToken, item.idVarejoFacil, p2).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPagina = clienteDados.Grupo(auth.accessToken, item.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (var grup in grupo.items)
+                        foreach (var itemGrupo in grupoPagina.items)
                         {
 
-                            VarejoFacil.Grupo grupo1 = _mapper.Map<VarejoFacil.Grupo>(grup);
+                            Grupo grupo = _mapper.Map<Grupo>(itemGrupo);
 
-                            grupo1.assinante = assinante;
-                            grupo1.idVarejoFacil = Convert.ToString(grup.id);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
 
-                            if (_grupoRepositorio.ValidarId(grupo1.idVarejoFacil, grupo1.assinante, grupo1.secaoId) == true)
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
 
-                                _grupoRepositorio.Adicionar(grupo1);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
 
                         }
-                        p2 = p2 + grupo.count;
+                        inicioGrupo = inicioGrupo + grupoPagina.count;
 
-                    } while (p2 < grupo.total);
+                    } while (inicioGrupo < grupoPagina.total);
                 }
 
 
-                List<VarejoFacil.Grupo> group = _grupoRepositorio.ObterTodos().Result.Where(g => g.assinante == assinante).ToList();
+                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
 
-                foreach (var i in group)
+                foreach (var grupo in grupos)
                 {
-                    int p3 = 0;
-                    SubGrupoResponse sub = null;
+                    int inicioSubGrupo = 0;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
-                        x = ApiRoutes.auth(client, usuario, senha);
-                        sub = client2.SubGrupo(x.accessToken, i.idVarejoFacil, Convert.ToString(i.secaoId), p3).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
 
-                        foreach (var s in sub.items)
+                        foreach (var itemSubGrupo in subGrupoPagina.items)
                         {
 
-                            VarejoFacil.SubGrupo sub1 = _mapper.Map<VarejoFacil.SubGrupo>(s);
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
 
-                            sub1.assinante = assinante;
-                            sub1.idVarejoFacil = Convert.ToString(s.id);
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
 
-                            if (_subGrupoRepositorio.ValidarId(sub1.idVarejoFacil, sub1.assinante, sub1.secaoId) == true)
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
 
-                                _subGrupoRepositorio.Adicionar(sub1);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
 
                         }
-                        p3 = p3 + sub.count;
+                        inicioSubGrupo = inicioSubGrupo + subGrupoPagina.count;
 
-                    } while (p3 < sub.total);
+                    } while (inicioSubGrupo < subGrupoPagina.total);
                 }
 
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
             }
@@ -815,16 +809,16 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int p1 = _vendaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
                 VendaResponse vendaResponse = null;
 
                 do
                 {
-                    x = ApiRoutes.auth(client, usuario, senha);
-                    vendaResponse = client2.VendaCuponFiscal(x.accessToken, p1, 250).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    vendaResponse = clienteDados.VendaCuponFiscal(auth.accessToken, inicio, 250).Result;
                     foreach (var itemvenda in vendaResponse.items)
                     {
-                        VarejoFacil.Venda venda = new VarejoFacil.Venda();
+                        Venda venda = new Venda();
                         venda.assinante = assinante;
                         venda.idVarejoFacil = itemvenda.id;
                         venda.data = itemvenda.data;
@@ -845,21 +839,21 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var item in itemvenda.itensVenda)
                             {
-                                var itensVenda = _mapper.Map<ItemVenda>(item);
-                                itensVenda.ItemVendaId = item.id;
-                                itensVenda.idVarejoFacilVenda = venda.idVarejoFacil;
-                                itensVenda.id = 0;
+                                var itemVenda = _mapper.Map<ItemVenda>(item);
+                                itemVenda.ItemVendaId = item.id;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.id = 0;
 
-                                venda.itensVenda.Add(itensVenda);
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
                         _vendaRepositorio.Adicionar(venda);
                     }
-                    p1 = p1 + vendaResponse.count;
+                    inicio = inicio + vendaResponse.count;
 
-                } while (p1 < vendaResponse.total);
+                } while (inicio < vendaResponse.total);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 erros.Add(ex.Message);
 

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Repositorio.RepositorioPadrao;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 
@@ -25,16 +21,16 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilIMPERATRIZ_SHOPPING_MA")]
         public ActionResult APIVarejoFacilIMPERATRIZ_SHOPPING_MA()
         {
-            IAPIVarejoFacil api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:IMPERATRIZ_SHOPPING_MA"]);
+            IAPIVarejoFacil clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:IMPERATRIZ_SHOPPING_MA"]);
 
-            IAPIVarejoFacil api2 =
+            IAPIVarejoFacil clienteDados =
                 RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:IMPERATRIZ_SHOPPING_MA"] + "v1");
 
             // This first token is never used, because every page below requests a fresh one before
             // its own call.
             var usuario = _configuration["VarejoFacilUsuario:IMPERATRIZ_SHOPPING_MA"];
             var senha = _configuration["VarejoFacilSenha:IMPERATRIZ_SHOPPING_MA"];
-            AuthResponse request = ApiRoutes.auth(api, usuario, senha);
+            AuthResponse auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             // If fetching or saving the subscriber throws, this stays null and the endpoint
             // answers 400 before any later block runs.
@@ -45,7 +41,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                AssinanteResponse jsonAssinante = api2.Assinante().Result;
+                AssinanteResponse jsonAssinante = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(jsonAssinante);
                 assinante.idVarejoFacil = jsonAssinante.id;
                 // The subscriber is added only when ValidarId allows it. Either way it is then
@@ -70,16 +66,16 @@ namespace APICalsarex.Controllers.V1
                 // The import resumes from the offset the repository reports for this subscriber.
                 var skip = _devolucaoRepositorio.PegarUltimoValor(assinante);
 
-                DevolucaoResponse jsonAssinante = null;
+                DevolucaoResponse devolucaoPagina = null;
 
                 do
                 {
                     // Authentication is repeated before every page, so a long paged import never
                     // sends a token older than one request.
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    jsonAssinante = api2.FinanceiroMotivoDevolucao(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, skip).Result;
 
-                    foreach (itemDevolucao item in jsonAssinante.items)
+                    foreach (itemDevolucao item in devolucaoPagina.items)
                     {
                         var devolucao = _mapper.Map<Devolucao>(item);
                         devolucao.idVarejoFacil = item.id;
@@ -91,8 +87,8 @@ namespace APICalsarex.Controllers.V1
                     // Paging advances by the number of items the service says it returned, not by
                     // a fixed page size. If count is 0 while skip is still below total, the same
                     // page is requested again and the loop does not end.
-                    skip += jsonAssinante.count;
-                } while (skip < jsonAssinante.total);
+                    skip += devolucaoPagina.count;
+                } while (skip < devolucaoPagina.total);
             }
             catch (Exception e)
             {
@@ -103,24 +99,24 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
-                FinanceiroCategoriaResponse JsonResponse = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.FinanceiroCategoria(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, skip).Result;
 
-                    foreach (itemFinanceiro item in JsonResponse.items)
+                    foreach (itemFinanceiro item in categoriaFinanceiraPagina.items)
                     {
-                        var infor = _mapper.Map<CategoriaFinanceira>(item);
-                        infor.assinante = assinante;
-                        infor.idVarejoFacil = item.id;
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
 
-                        _categoriaFinanceiraRepositorio.Adicionar(infor);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += categoriaFinanceiraPagina.count;
+                } while (skip < categoriaFinanceiraPagina.total);
             }
             catch (Exception e)
             {
@@ -131,16 +127,16 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _pagamentoRepositorio.PegarUltimoValor(assinante);
 
-                PDVPagamentoResponse JsonResponse = null;
+                PDVPagamentoResponse pagamentoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Payments are requested in pages of 500. The loop still advances by the
                     // returned count, so a shorter page does not skip records.
-                    JsonResponse = api2.PDVPagamento(request.accessToken, skip, 500).Result;
+                    pagamentoPagina = clienteDados.PDVPagamento(auth.accessToken, skip, 500).Result;
 
-                    foreach (PagamentoItemResponse item in JsonResponse.items)
+                    foreach (PagamentoItemResponse item in pagamentoPagina.items)
                     {
                         var pagamento = new Pagamento();
 
@@ -197,10 +193,10 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var ItemPagamento in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
                                 var itemPagamento =
-                                    _mapper.Map<ItemPagamento>(ItemPagamento);
+                                    _mapper.Map<ItemPagamento>(itemPagamentoResponse);
                                 // Payment items are mapped as they come, without the id handling
                                 // used for finalizations.
                                 pagamento.itensPagamento.Add(itemPagamento);
@@ -211,8 +207,8 @@ namespace APICalsarex.Controllers.V1
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += pagamentoPagina.count;
+                } while (skip < pagamentoPagina.total);
             }
             catch (Exception e)
             {
@@ -223,14 +219,14 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _recebimentoRepositorio.PegarUltimoValor(assinante);
 
-                PDVRecebimentoResponse JsonResponse = null;
+                PDVRecebimentoResponse recebimentoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.PDVRecebimento(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoPagina = clienteDados.PDVRecebimento(auth.accessToken, skip).Result;
 
-                    foreach (RecebimentoItem item in JsonResponse.items)
+                    foreach (RecebimentoItem item in recebimentoPagina.items)
                     {
                         var recebimento = new Recebimento();
                         recebimento.assinante = assinante;
@@ -272,13 +268,13 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var ItemRecebimento in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
                                 var itemRecebimento =
-                                    _mapper.Map<ItemRecebimento>(ItemRecebimento);
+                                    _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // The remote item id is saved in ItemRecebimentoId, and the key is
                                 // reset so the database generates it.
-                                itemRecebimento.ItemRecebimentoId = ItemRecebimento.id;
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
                                 itemRecebimento.id = 0;
                                 recebimento.itensRecebimento.Add(itemRecebimento);
                             }
@@ -287,8 +283,8 @@ namespace APICalsarex.Controllers.V1
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += recebimentoPagina.count;
+                } while (skip < recebimentoPagina.total);
             }
             catch (Exception e)
             {
@@ -299,24 +295,24 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
 
-                DevolucaoCupomResponse jsonProdutoDevolucaoResponse = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    jsonProdutoDevolucaoResponse = api2.PDVTrocasDevolucaoCupon(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, skip).Result;
 
-                    foreach (itemDevolucaoCupom item in jsonProdutoDevolucaoResponse.items)
+                    foreach (itemDevolucaoCupom item in devolucaoCupomPagina.items)
                     {
-                        var itemDevolucao = _mapper.Map<DevolucaoCupom>(item);
-                        itemDevolucao.idVarejoFacil = item.id;
-                        itemDevolucao.assinante = assinante;
+                        var devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
 
-                        _devolucaoCupomRepositorio.Adicionar(itemDevolucao);
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    skip += jsonProdutoDevolucaoResponse.count;
-                } while (skip < jsonProdutoDevolucaoResponse.total);
+                    skip += devolucaoCupomPagina.count;
+                } while (skip < devolucaoCupomPagina.total);
             }
             catch (Exception ex)
             {
@@ -328,14 +324,14 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _lojaRepositorio.PegarUltimoValor(assinante);
 
-                LojaResponse JsonResponse = null;
+                LojaResponse lojaPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.Loja(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(auth.accessToken, skip).Result;
 
-                    foreach (ItemLoja item in JsonResponse.items)
+                    foreach (ItemLoja item in lojaPagina.items)
                     {
                         var loja = new Loja();
                         // The store's location id list is read only after a null check. If the
@@ -343,9 +339,9 @@ namespace APICalsarex.Controllers.V1
                         if (item.locaisDaLojaId != null)
                             foreach (var idLoja in item.locaisDaLojaId)
                             {
-                                var integridade = new LocaisDaLojaId();
-                                integridade.idLoja = idLoja;
-                                loja.locaisDaLojaId.Add(integridade);
+                                var locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = idLoja;
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
 
                         loja.assinante = assinante;
@@ -456,8 +452,8 @@ namespace APICalsarex.Controllers.V1
                         _lojaRepositorio.Adicionar(loja);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += lojaPagina.count;
+                } while (skip < lojaPagina.total);
             }
             catch (Exception e)
             {
@@ -468,14 +464,14 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _precoRepositorio.PegarUltimoValor(assinante);
 
-                PrecoResponse JsonResponse = null;
+                PrecoResponse precoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.ProdutoPreco(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoPagina = clienteDados.ProdutoPreco(auth.accessToken, skip).Result;
 
-                    foreach (itemPreco item in JsonResponse.items)
+                    foreach (itemPreco item in precoPagina.items)
                     {
                         var preco = _mapper.Map<Preco>(item);
                         preco.assinante = assinante;
@@ -484,8 +480,8 @@ namespace APICalsarex.Controllers.V1
                         _precoRepositorio.Adicionar(preco);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += precoPagina.count;
+                } while (skip < precoPagina.total);
             }
             catch (Exception e)
             {
@@ -496,14 +492,14 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _generoRepositorio.PegarUltimoValor(assinante);
 
-                GeneroResponse JsonResponse = null;
+                GeneroResponse generoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.ProdutoGenero(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(auth.accessToken, skip).Result;
 
-                    foreach (itemGenero item in JsonResponse.items)
+                    foreach (itemGenero item in generoPagina.items)
                     {
                         var genero = _mapper.Map<Genero>(item);
                         genero.idVarejoFacil = item.id;
@@ -512,8 +508,8 @@ namespace APICalsarex.Controllers.V1
                         _generoRepositorio.Adicionar(genero);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += generoPagina.count;
+                } while (skip < generoPagina.total);
             }
             catch (Exception e)
             {
@@ -524,14 +520,14 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _custoRepositorio.PegarUltimoValor(assinante);
 
-                CustoResponse JsonResponse = null;
+                CustoResponse custoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.ProdutoCusto(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(auth.accessToken, skip).Result;
 
-                    foreach (itemCusto item in JsonResponse.items)
+                    foreach (itemCusto item in custoPagina.items)
                     {
                         var custo = _mapper.Map<Custo>(item);
                         custo.idVarejoFacil = item.id;
@@ -540,8 +536,8 @@ namespace APICalsarex.Controllers.V1
                         _custoRepositorio.Adicionar(custo);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += custoPagina.count;
+                } while (skip < custoPagina.total);
             }
             catch (Exception e)
             {
@@ -552,14 +548,14 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _produtoRepositorio.PegarUltimoValor(assinante);
 
-                ProdutoResponse JsonResponse = null;
+                ProdutoResponse produtoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.ProdutoProduto(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, skip).Result;
 
-                    foreach (itemProduto item in JsonResponse.items)
+                    foreach (itemProduto item in produtoPagina.items)
                     {
                         var produto = new Produto();
                         produto.assinante = assinante;
@@ -744,8 +740,8 @@ namespace APICalsarex.Controllers.V1
                         _produtoRepositorio.Adicionar(produto);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += produtoPagina.count;
+                } while (skip < produtoPagina.total);
             }
             catch (Exception e)
             {
@@ -756,52 +752,52 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _secaoRepositorio.PegarUltimoValor(assinante);
 
-                SecaoResponse JsonResponse = null;
+                SecaoResponse secaoPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
-                    JsonResponse = api2.ProdutoSecao(request.accessToken, skip).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, skip).Result;
 
-                    foreach (ItemSecao item in JsonResponse.items)
+                    foreach (ItemSecao item in secaoPagina.items)
                     {
-                        var grupo = _mapper.Map<Secao>(item);
-                        grupo.assinante = assinante;
+                        var secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
                         // Section ids are stored as strings, so this value is compared as text by
                         // ValidarId and passed as text to the group request.
-                        grupo.idVarejoFacil = Convert.ToString(item.id);
+                        secao.idVarejoFacil = Convert.ToString(item.id);
 
                         // Sections are inserted only when ValidarId allows it for this subscriber.
                         // The resume offset can therefore cover pages that were partly saved
                         // before.
-                        if (_secaoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(grupo);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += secaoPagina.count;
+                } while (skip < secaoPagina.total);
 
                 // Groups are fetched for every stored section of this subscriber, not only the
                 // ones added in this run. Each section's group paging starts again at 0.
-                var Secaos = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
-                foreach (var secao in Secaos)
+                foreach (var secao in secoes)
                 {
                     // The offset is per section and starts from zero. Groups are never resumed
                     // from a stored offset.
-                    int skipSecao = 0;
+                    int inicioGrupo = 0;
 
-                    GrupoResponse JsonResponseSecao = null;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                        request = ApiRoutes.auth(api, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // Groups are requested per section using that section's remote id, so this
                         // must run after sections are stored.
-                        JsonResponseSecao = api2.Grupo(request.accessToken, secao.idVarejoFacil, skipSecao).Result;
+                        grupoPagina = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (ItemGrupo item in JsonResponseSecao.items)
+                        foreach (ItemGrupo item in grupoPagina.items)
                         {
                             var grupo = _mapper.Map<Grupo>(item);
                             grupo.assinante = assinante;
@@ -815,28 +811,28 @@ namespace APICalsarex.Controllers.V1
                             }
                         }
 
-                        skipSecao += JsonResponseSecao.count;
-                    } while (skipSecao < JsonResponseSecao.total);
+                        inicioGrupo += grupoPagina.count;
+                    } while (inicioGrupo < grupoPagina.total);
                 }
 
                 // Subgroups depend on the groups stored above, both old and new, so this loop has
                 // to follow the group import.
-                var grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
 
                 foreach (var grupo in grupos)
                 {
                     int skipSubGrupo = 0;
 
-                    SubGrupoResponse JsonResponseSubGrupo = null;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
-                        request = ApiRoutes.auth(api, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // The subgroup request needs both the group's remote id and its section
                         // id. The section id is passed as a string.
-                        JsonResponseSubGrupo = api2.SubGrupo(request.accessToken, grupo.idVarejoFacil,
-                            System.Convert.ToString(grupo.secaoId), skipSubGrupo).Result;
+                        subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil,
+                            Convert.ToString(grupo.secaoId), skipSubGrupo).Result;
 
-                        foreach (ItemSubGrupo itemSubGrupo in JsonResponseSubGrupo.items)
+                        foreach (ItemSubGrupo itemSubGrupo in subGrupoPagina.items)
                         {
                             var subgrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
                             subgrupo.assinante = assinante;
@@ -852,8 +848,8 @@ namespace APICalsarex.Controllers.V1
                             }
                         }
 
-                        skipSubGrupo += JsonResponseSubGrupo.count;
-                    } while (skipSubGrupo < JsonResponseSubGrupo.total);
+                        skipSubGrupo += subGrupoPagina.count;
+                    } while (skipSubGrupo < subGrupoPagina.total);
                 }
             }
             catch (Exception e)
@@ -865,15 +861,15 @@ namespace APICalsarex.Controllers.V1
             {
                 var skip = _vendaRepositorio.PegarUltimoValor(assinante);
 
-                VendaResponse JsonResponse = null;
+                VendaResponse vendaPagina = null;
 
                 do
                 {
-                    request = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Sales are requested in pages of 250.
-                    JsonResponse = api2.VendaCuponFiscal(request.accessToken, skip, 250).Result;
+                    vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, skip, 250).Result;
 
-                    foreach (VendaItem item in JsonResponse.items)
+                    foreach (VendaItem item in vendaPagina.items)
                     {
                         var venda = new Venda();
                         venda.assinante = assinante;
@@ -883,7 +879,7 @@ namespace APICalsarex.Controllers.V1
                         // The store CNPJ is looked up from stores stored locally, so sales depend
                         // on the store import above. Convert.ToInt64 turns a null lookup into 0
                         // and throws on a non-numeric value, which ends the sales import.
-                        venda.lojaCNPJ = System.Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
                         venda.valor = item.valor;
                         venda.acrescimo = item.acrescimo;
                         venda.desconto = item.desconto;
@@ -894,7 +890,7 @@ namespace APICalsarex.Controllers.V1
                         venda.cancelada = item.cancelada;
                         // The subscriber CNPJ is converted to a number in the same way. A CNPJ
                         // with formatting characters throws here.
-                        venda.assinanteCNPJ = System.Convert.ToInt64(assinante.cnpj);
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
                         venda.assinante = assinante;
 
                         if (item.itensVenda != null)
@@ -916,8 +912,8 @@ namespace APICalsarex.Controllers.V1
                         _vendaRepositorio.Adicionar(venda);
                     }
 
-                    skip += JsonResponse.count;
-                } while (skip < JsonResponse.total);
+                    skip += vendaPagina.count;
+                } while (skip < vendaPagina.total);
             }
             catch (Exception e)
             {

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
 using Refit;
 
 namespace APICalsarex.Controllers.V1
@@ -26,14 +23,14 @@ namespace APICalsarex.Controllers.V1
         {
             // The sign-in client and the data client use different base paths. Token requests go
             // through the first one and every data request through the second.
-            IAPIVarejoFacil autenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:JOQUEI_CE"]);
-            IAPIVarejoFacil chamadaAPI = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:JOQUEI_CE"] + "v1");
+            IAPIVarejoFacil clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:JOQUEI_CE"]);
+            IAPIVarejoFacil clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:JOQUEI_CE"] + "v1");
 
             // This token is never read before each loop below fetches a fresh one. A failure here,
             // though, is outside any try block and ends the whole request before any import runs.
             var usuario = _configuration["VarejoFacilUsuario:JOQUEI_CE"];
             var senha = _configuration["VarejoFacilSenha:JOQUEI_CE"];
-            var auth = ApiRoutes.auth(autenticacao, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
 
             // Set by the account step below. If that step throws, the endpoint answers 400 and no
@@ -46,11 +43,11 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks until the call completes. A failed call surfaces as an exception
                 // that the catch below answers with 400.
-                var assinante = chamadaAPI.Assinante().Result;
-                novoAssinante = _mapper.Map<Assinante>(assinante);
+                var assinanteResponse = clienteDados.Assinante().Result;
+                novoAssinante = _mapper.Map<Assinante>(assinanteResponse);
                 // The service's own id is kept apart from the local key, and the duplicate check
                 // uses it.
-                novoAssinante.idVarejoFacil = assinante.id;
+                novoAssinante.idVarejoFacil = assinanteResponse.id;
                 // The account is added only when ValidarId returns true for this service id. On a
                 // repeat run nothing is inserted, and the stored row is loaded below.
                 if (_assinanteRepositorio.ValidarId(novoAssinante.idVarejoFacil, novoAssinante))
@@ -62,11 +59,11 @@ namespace APICalsarex.Controllers.V1
                 // whatever the repository returns for a miss.
                 novoAssinante = _assinanteRepositorio.ObterPorCNPJ(novoAssinante.cnpj);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
                 // The request ends here with a 400 carrying the failure's message. No later step
                 // runs.
-                return BadRequest(e.Message);
+                return BadRequest(erro.Message);
             }
 
             try
@@ -75,56 +72,56 @@ namespace APICalsarex.Controllers.V1
                 // code treats it as the number of rows already taken, so only newer records are
                 // requested. The same pattern repeats in every step below.
                 var index = _devolucaoRepositorio.PegarUltimoValor(novoAssinante);
-                DevolucaoResponse devolucao = null;
+                DevolucaoResponse devolucaoPagina = null;
                 // do/while makes at least one request even when the offset has already reached the
                 // total.
                 do
                 {
                      // A new token is fetched before every page, so a long import never runs with
                      // an expired token. The cost is one extra sign-in call per page.
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     devolucao = chamadaAPI.FinanceiroMotivoDevolucao(auth.accessToken, index).Result;
-                    foreach (itemDevolucao item in devolucao.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, index).Result;
+                    foreach (itemDevolucao item in devolucaoPagina.items)
                     {
-                        Devolucao devolve = _mapper.Map<Devolucao>(item);
-                        devolve.idVarejoFacil = item.id;
-                        devolve.assinante = novoAssinante;
+                        Devolucao devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = novoAssinante;
                         // Items are added with no duplicate check here. Only the starting offset
                         // keeps records that are already stored from being added again.
-                        _devolucaoRepositorio.Adicionar(devolve);
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
                     // Advances by the number of items the service reports for this page. With 0
                     // already stored and pages of 100 out of 250 in total, the offsets run 0, 100,
                     // 200, 300, and the loop stops after the third page. If a page reports a count
                     // of 0 while the offset is below the total, the loop never ends.
-                    index += devolucao.count;
-                } while (index < devolucao.total);
+                    index += devolucaoPagina.count;
+                } while (index < devolucaoPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _categoriaFinanceiraRepositorio.PegarUltimoValor(novoAssinante);
-                FinanceiroCategoriaResponse finan = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     finan = chamadaAPI.FinanceiroCategoria(auth.accessToken, index).Result;
-                    foreach (itemFinanceiro item in finan.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, index).Result;
+                    foreach (itemFinanceiro item in categoriaFinanceiraPagina.items)
                     {
                         CategoriaFinanceira financeiro = _mapper.Map<CategoriaFinanceira>(item);
                         financeiro.assinante = novoAssinante;
                         financeiro.idVarejoFacil = item.id;
                         _categoriaFinanceiraRepositorio.Adicionar(financeiro);
                     }
-                    index += finan.count;
-                } while (index < finan.total);
+                    index += categoriaFinanceiraPagina.count;
+                } while (index < categoriaFinanceiraPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
@@ -132,10 +129,10 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse pagamentos = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                      // This call is the only one besides sales that passes a page size, 500 here.
                      // The offset still advances by the count the service reports, not by 500.
-                     pagamentos = chamadaAPI.PDVPagamento(auth.accessToken, index, 500).Result;
+                     pagamentos = clienteDados.PDVPagamento(auth.accessToken, index, 500).Result;
                     foreach (PagamentoItemResponse item in pagamentos.items)
                     {
                         Pagamento pagamento = new Pagamento();
@@ -162,25 +159,25 @@ namespace APICalsarex.Controllers.V1
                         // for null before it is walked.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var devolucao in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
                                 // Each returned coupon id becomes its own child row attached to
                                 // the payment. The rows are saved with the payment when it is
                                 // added.
-                                DevolucaoPagamento devolve = new DevolucaoPagamento();
-                                devolve.IdDevolucao = devolucao;
-                                pagamento.devolucoesDeCupomIds.Add(devolve);
+                                DevolucaoPagamento devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = idDevolucao;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
                         if (item.finalizacoes != null)
                         {
-                            foreach (var finaliza in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(finaliza);
+                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(finalizacaoResponse);
                                 // The service's id goes into a separate column. The key is reset
                                 // to 0 so the database assigns a new one rather than taking the
                                 // external id.
-                                finalizacao.FinalizacaoPagamentoId = finaliza.id;
+                                finalizacao.FinalizacaoPagamentoId = finalizacaoResponse.id;
                                 // Setting the key to 0 keeps the same external finalization from
                                 // clashing with a row already stored under another payment.
                                 finalizacao.id = 0;
@@ -189,9 +186,9 @@ namespace APICalsarex.Controllers.V1
                         }
                         if (item.itensPagamento != null)
                         {
-                            foreach (var item1 in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
-                                ItemPagamento itempagamento = _mapper.Map<ItemPagamento>(item1);
+                                ItemPagamento itempagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
                                 pagamento.itensPagamento.Add(itempagamento);
                             }
                         }
@@ -200,9 +197,9 @@ namespace APICalsarex.Controllers.V1
                     index += pagamentos.count;
                 } while (index < pagamentos.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
@@ -210,8 +207,8 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse recebimentos = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     recebimentos = chamadaAPI.PDVRecebimento(auth.accessToken, index).Result;
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     recebimentos = clienteDados.PDVRecebimento(auth.accessToken, index).Result;
                     foreach (RecebimentoItem item in recebimentos.items)
                     {
                         Recebimento recebimento = new Recebimento();
@@ -238,25 +235,25 @@ namespace APICalsarex.Controllers.V1
                         recebimento.valor = item.valor;
                         if (item.finalizacoes != null)
                         {
-                            foreach (var finaliza in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(finaliza);
+                                FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(finalizacaoResponse);
                                 // The service's id is copied into FinalizacaoRecebimentoId, and the local
                                 // key is cleared to 0 so the database generates it.
-                                finalizacao.FinalizacaoRecebimentoId = finaliza.id;
+                                finalizacao.FinalizacaoRecebimentoId = finalizacaoResponse.id;
                                 finalizacao.id = 0;
                                 recebimento.finalizacoes.Add(finalizacao);
                             }
                         }
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var finaliza in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                ItemRecebimento itemrecebimento = _mapper.Map<ItemRecebimento>(finaliza);
+                                ItemRecebimento itemrecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // As with finalizations, the external id goes into
                                 // ItemRecebimentoId and the local key is cleared so the insert
                                 // creates a new row.
-                                itemrecebimento.ItemRecebimentoId = finaliza.id;
+                                itemrecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
                                 itemrecebimento.id = 0;
                                 recebimento.itensRecebimento.Add(itemrecebimento);
                             }
@@ -266,368 +263,368 @@ namespace APICalsarex.Controllers.V1
                     index += recebimentos.count;
                 } while (index < recebimentos.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _devolucaoCupomRepositorio.PegarUltimoValor(novoAssinante);
-                DevolucaoCupomResponse troca = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     troca = chamadaAPI.PDVTrocasDevolucaoCupon(auth.accessToken, index).Result;
-                    foreach (itemDevolucaoCupom item in troca.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, index).Result;
+                    foreach (itemDevolucaoCupom item in devolucaoCupomPagina.items)
                     {
-                        DevolucaoCupom trocas = _mapper.Map<DevolucaoCupom>(item);
-                        trocas.idVarejoFacil = item.id;
-                        trocas.assinante = novoAssinante;
-                        _devolucaoCupomRepositorio.Adicionar(trocas);
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = novoAssinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
-                    index += troca.count;
-                } while (index < troca.total);
+                    index += devolucaoCupomPagina.count;
+                } while (index < devolucaoCupomPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _lojaRepositorio.PegarUltimoValor(novoAssinante);
-                LojaResponse loja = null;
+                LojaResponse lojaPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     loja = chamadaAPI.Loja(auth.accessToken, index).Result;
-                    foreach (ItemLoja item in loja.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     lojaPagina = clienteDados.Loja(auth.accessToken, index).Result;
+                    foreach (ItemLoja item in lojaPagina.items)
                     {
 
                         // Stores are copied field by field instead of through the mapper. Any
                         // field added to the entity needs its own line here.
-                        Loja lojas = new Loja();
+                        Loja loja = new Loja();
                         // This loop has a null check, like the nested lists in the other steps. If
                         // locaisDaLojaId is missing, the store is saved with no location rows.
                         if (item.locaisDaLojaId != null)
-                            foreach (int locaisDaLoja in item.locaisDaLojaId)
+                            foreach (int idLocal in item.locaisDaLojaId)
                             {
                                 LocaisDaLojaId locais = new LocaisDaLojaId();
-                                locais.idLoja = locaisDaLoja;
-                                lojas.locaisDaLojaId.Add(locais);
+                                locais.idLoja = idLocal;
+                                loja.locaisDaLojaId.Add(locais);
                             }
-                        lojas.assinante = novoAssinante;
-                        lojas.idVarejoFacil = item.id;
-                        lojas.agenteValidacao = item.agenteValidacao;
-                        lojas.aliquotaTotal = item.aliquotaTotal;
-                        lojas.atividadeEconomicaEnum = item.atividadeEconomica;
-                        lojas.ativo = item.ativo;
-                        lojas.bairro = item.bairro;
-                        lojas.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        lojas.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojas.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        lojas.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        lojas.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        lojas.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        lojas.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojas.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        lojas.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        lojas.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        lojas.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        lojas.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        lojas.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        lojas.cei = item.cei;
-                        lojas.cep = item.cep;
-                        lojas.chaveDoServer = item.chaveDoServer;
-                        lojas.codigoIbge = item.codigoIbge;
-                        lojas.codigoPais = item.codigoPais;
-                        lojas.codReceitaCOFINS = item.codReceitaCOFINS;
-                        lojas.codReceitaICMS = item.codReceitaICMS;
-                        lojas.codReceitaICMSST = item.codReceitaICMSST;
-                        lojas.codReceitaPIS = item.codReceitaPIS;
-                        lojas.codRecolherICMSST = item.codRecolherICMSST;
-                        lojas.cofins = item.cofins;
-                        lojas.complemento = item.complemento;
-                        lojas.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        lojas.conciliadora = item.conciliadora;
-                        lojas.contaDeEmailId = item.contaDeEmailId;
-                        lojas.controlaCartao = item.controlaCartao;
-                        lojas.controlaValidade = item.controlaValidade;
-                        lojas.cpp = item.cpp;
-                        lojas.crt = item.crt;
-                        lojas.csll = item.csll;
-                        lojas.descricaoMunicipio = item.descricaoMunicipio;
-                        lojas.ecommerce = item.ecommerce;
-                        lojas.email = item.email;
-                        lojas.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        lojas.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        lojas.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        lojas.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        lojas.faixaFinal = item.faixaFinal;
-                        lojas.faixaInicial = item.faixaInicial;
-                        lojas.fantasia = item.fantasia;
-                        lojas.faturamedoInicial = item.faturamedoInicial;
-                        lojas.fax = item.fax;
-                        lojas.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        lojas.holdingId = item.holdingId;
-                        lojas.homePage = item.homePage;
-                        lojas.icms = item.icms;
-                        lojas.idExterno = item.idExterno;
-                        lojas.inscricaoMunicipal = item.inscricaoMunicipal;
-                        lojas.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        lojas.ip = item.ip;
-                        lojas.ipi = item.ipi;
-                        lojas.irpj = item.irpj;
-                        lojas.iss = item.iss;
-                        lojas.logradouro = item.logradouro;
-                        lojas.matriz = item.matriz;
-                        lojas.meses = item.meses;
-                        lojas.metroQuadrado = item.metroQuadrado;
-                        lojas.mix = item.mix;
-                        lojas.nome = item.nome;
-                        lojas.numero = item.numero;
-                        lojas.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        lojas.numeroDoDocumento = item.numeroDoDocumento;
-                        lojas.orgaoExpedidor = item.orgaoExpedidor;
-                        lojas.perfilFiscal = item.perfilFiscal;
-                        lojas.pis = item.pis;
-                        lojas.pontoReferencia = item.pontoReferencia;
-                        lojas.porta = item.porta;
-                        lojas.precoAplicado = item.precoAplicado;
-                        lojas.ramoAtuacaoId = item.ramoAtuacaoId;
-                        lojas.redeSocial = item.redeSocial;
-                        lojas.regimeEstadual = item.regimeEstadual;
-                        lojas.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        lojas.regimeFederal = item.regimeFederal;
-                        lojas.regimeMunicipal = item.regimeMunicipal;
-                        lojas.sigla = item.sigla;
-                        lojas.suframa = item.suframa;
-                        lojas.telefone1 = item.telefone1;
-                        lojas.telefone2 = item.telefone2;
-                        lojas.tipo = item.tipo;
-                        lojas.tipoContribuinte = item.tipoContribuinte;
-                        lojas.tokenBRWS = item.tokenBRWS;
-                        lojas.tokenNetpoints = item.tokenNetpoints;
-                        lojas.twitter = item.twitter;
-                        lojas.uf = item.uf;
-                        lojas.validarIcms = item.validarIcms;
-                        lojas.validarPisCofins = item.validarPisCofins;
-                        lojas.versaoDoPDV = item.versaoDoPDV;
-                        lojas.versaoDoServer = item.versaoDoServer;
-                        lojas.versaoNFe = item.versaoNFe;
+                        loja.assinante = novoAssinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
                         // Stores are not checked for duplicates, because the starting offset alone
                         // limits what is fetched. The sales step later looks up a store's CNPJ
                         // among these rows.
-                        _lojaRepositorio.Adicionar(lojas);
+                        _lojaRepositorio.Adicionar(loja);
                     }
-                    index += loja.count;
-                } while (index < loja.total);
+                    index += lojaPagina.count;
+                } while (index < lojaPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _precoRepositorio.PegarUltimoValor(novoAssinante);
-                PrecoResponse preco = null;
+                PrecoResponse precoPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     preco = chamadaAPI.ProdutoPreco(auth.accessToken, index).Result;
-                    foreach (itemPreco item in preco.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     precoPagina = clienteDados.ProdutoPreco(auth.accessToken, index).Result;
+                    foreach (itemPreco item in precoPagina.items)
                     {
-                        Preco precos = _mapper.Map<Preco>(item);
-                        precos.assinante = novoAssinante;
-                        precos.idVarejoFacil = item.id;
-                        _precoRepositorio.Adicionar(precos);
+                        Preco preco = _mapper.Map<Preco>(item);
+                        preco.assinante = novoAssinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
-                    index += preco.count;
-                } while (index < preco.total);
+                    index += precoPagina.count;
+                } while (index < precoPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _generoRepositorio.PegarUltimoValor(novoAssinante);
-                GeneroResponse genero = null;
+                GeneroResponse generoPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     genero = chamadaAPI.ProdutoGenero(auth.accessToken, index).Result;
-                    foreach (itemGenero item in genero.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     generoPagina = clienteDados.ProdutoGenero(auth.accessToken, index).Result;
+                    foreach (itemGenero item in generoPagina.items)
                     {
-                        Genero generos = _mapper.Map<Genero>(item);
-                        generos.idVarejoFacil = item.id;
-                        generos.assinante = novoAssinante;
-                        _generoRepositorio.Adicionar(generos);
+                        Genero genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = novoAssinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
-                    index += genero.count;
-                } while (index < genero.total);
+                    index += generoPagina.count;
+                } while (index < generoPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _custoRepositorio.PegarUltimoValor(novoAssinante);
-                CustoResponse custo = null;
+                CustoResponse custoPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     custo = chamadaAPI.ProdutoCusto(auth.accessToken, index).Result;
-                    foreach (itemCusto item in custo.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     custoPagina = clienteDados.ProdutoCusto(auth.accessToken, index).Result;
+                    foreach (itemCusto item in custoPagina.items)
                     {
-                        Custo custos = _mapper.Map<Custo>(item);
-                        custos.idVarejoFacil = item.id;
-                        custos.assinante = novoAssinante;
-                        _custoRepositorio.Adicionar(custos);
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = novoAssinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
-                    index += custo.count;
-                } while (index < custo.total);
+                    index += custoPagina.count;
+                } while (index < custoPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _produtoRepositorio.PegarUltimoValor(novoAssinante);
-                ProdutoResponse produto = null;
+                ProdutoResponse produtoPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     produto = chamadaAPI.ProdutoProduto(auth.accessToken, index).Result;
-                    foreach (itemProduto item in produto.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, index).Result;
+                    foreach (itemProduto item in produtoPagina.items)
                     {
                         // Products are also copied by hand. Fields not listed here are not stored
                         // even when the service sends them.
-                        Produto produtos = new Produto();
-                        produtos.assinante = novoAssinante;
-                        produtos.idVarejoFacil = item.id;
-                        produtos.altura = item.altura;
-                        produtos.ativoNoEcommerce = item.ativoNoEcommerce;
-                        produtos.atualizaFamilia = item.atualizaFamilia;
-                        produtos.baixaNaVendaComposto = item.baixaNaVendaComposto;
-                        produtos.cest = item.cest;
-                        produtos.codigoANP = item.codigoANP;
-                        produtos.codigoInterno = item.codigoInterno;
-                        produtos.comissaoCapitacao = item.comissaoCapitacao;
-                        produtos.comissaoProducao = item.comissaoProducao;
-                        produtos.comissaoVenda = item.comissaoVenda;
-                        produtos.compoeTotalDaNota = item.compoeTotalDaNota;
-                        produtos.composicao = item.composicao;
-                        produtos.comprimento = item.comprimento;
-                        produtos.controlaEstoque = item.controlaEstoque;
-                        produtos.controlaNumeroSerie = item.controlaNumeroSerie;
-                        produtos.controlaValidade = item.controlaValidade;
-                        produtos.custoMedio = item.custoMedio;
-                        produtos.dataAlteracao = item.dataAlteracao;
-                        produtos.dataInclusao = item.dataInclusao;
-                        produtos.dataSaida = item.dataSaida;
-                        produtos.descontoMaximo1 = item.descontoMaximo1;
-                        produtos.descontoMaximo2 = item.descontoMaximo2;
-                        produtos.descontoMaximo3 = item.descontoMaximo3;
-                        produtos.descricao = item.descricao;
-                        produtos.descricaoReduzida = item.descricaoReduzida;
-                        produtos.descricaoVariavel = item.descricaoVariavel;
-                        produtos.diasDeSeguranca = item.diasDeSeguranca;
-                        produtos.endereco = item.endereco;
-                        produtos.enviaBalanca = item.enviaBalanca;
-                        produtos.fatorBonificacao = item.fatorBonificacao;
-                        produtos.fatorRendimentoCusto = item.fatorRendimentoCusto;
-                        produtos.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
-                        produtos.finalidadeProduto = item.finalidadeProduto;
-                        produtos.foraDeLinha = item.foraDeLinha;
-                        produtos.fornecedorId = item.fornecedorId;
-                        produtos.frenteLoja = item.frenteLoja;
-                        produtos.funcionarioId = item.funcionarioId;
-                        produtos.generoId = item.generoId;
-                        produtos.grupoId = item.grupoId;
-                        produtos.identificadorDeOrigem = item.identificadorDeOrigem;
-                        produtos.idExterno = item.idExterno;
-                        produtos.imagem = item.imagem;
-                        produtos.incentivoZonaFranca = item.incentivoZonaFranca;
-                        produtos.incidenciaIPI = item.incidenciaIPI;
-                        produtos.indiceAT = item.indiceAT;
-                        produtos.ipi = item.ipi;
-                        produtos.itensEmbalagem = item.itensEmbalagem;
-                        produtos.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
-                        produtos.itensEmbalagemVenda = item.itensEmbalagemVenda;
-                        produtos.largura = item.largura;
-                        produtos.localDeImpressaoId = item.localDeImpressaoId;
-                        produtos.marcaId = item.marcaId;
-                        produtos.medidaReferencial = item.medidaReferencial;
-                        produtos.mix = item.mix;
-                        produtos.modelo = item.modelo;
-                        produtos.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
-                        produtos.naturezaId = item.naturezaId;
-                        produtos.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
-                        produtos.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
-                        produtos.pagaComissao = item.pagaComissao;
-                        produtos.percentualPerda = item.percentualPerda;
-                        produtos.permiteDesconto = item.permiteDesconto;
-                        produtos.pesoBruto = item.pesoBruto;
-                        produtos.pesoLiquido = item.pesoLiquido;
-                        produtos.pesoVariavel = item.pesoVariavel;
-                        produtos.precoVariavel = item.precoVariavel;
-                        produtos.producao = item.producao;
-                        produtos.produtoDestinoId = item.produtoDestinoId;
-                        produtos.qtdMaximaVenda = item.qtdMaximaVenda;
-                        produtos.quantidadeComposto = item.quantidadeComposto;
-                        produtos.quantidadeEtiqueta = item.quantidadeEtiqueta;
-                        produtos.secaoId = item.secaoId;
-                        produtos.situacaoFiscalId = item.situacaoFiscalId;
-                        produtos.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
-                        produtos.subgrupoId = item.subgrupoId;
-                        produtos.tabelaA = item.tabelaA;
-                        produtos.textoDaReceita = item.textoDaReceita;
-                        produtos.tipoAgregacao = item.tipoAgregacao;
-                        produtos.tipoBonificacao = item.tipoBonificacao;
-                        produtos.tipoFatorKit = item.tipoFatorKit;
-                        produtos.tipoIPI = item.tipoIPI;
-                        produtos.tributacaoId = item.tributacaoId;
-                        produtos.unidadeDeCompra = item.unidadeDeCompra;
-                        produtos.unidadeDeReferencia = item.unidadeDeReferencia;
-                        produtos.unidadeDeTransferencia = item.unidadeDeTransferencia;
-                        produtos.unidadeDeVenda = item.unidadeDeVenda;
-                        produtos.validade = item.validade;
-                        produtos.validadeMinima = item.validadeMinima;
-                        produtos.valorAgregacao = item.valorAgregacao;
-                        produtos.associacao = item.associacao;
+                        Produto produto = new Produto();
+                        produto.assinante = novoAssinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
                         if (item.aplicacoesIds != null)
                         {
                             // Each plain integer id is wrapped in its own child entity, because
                             // the list is saved as rows.
-                            foreach (int some in item.aplicacoesIds)
+                            foreach (int aplicacaoId in item.aplicacoesIds)
                             {
-                                AplicacoesIds iddd = new AplicacoesIds();
-                                iddd.aplicacoesIds = some;
-                                produtos.AplicacoesIds.Add(iddd);
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = aplicacaoId;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
                         }
                         if (item.caracteristicasIds != null)
                         {
-                            foreach (int some in item.caracteristicasIds)
+                            foreach (int caracteristicaId in item.caracteristicasIds)
                             {
-                                CaracteristicasIds iddd = new CaracteristicasIds();
-                                iddd.caracteristicasIds = some;
-                                produtos.caracteristicasIds.Add(iddd);
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
                         if (item.componentes != null)
                         {
-                            foreach (ComponenteProdutoResponse componente in item.componentes)
+                            foreach (ComponenteProdutoResponse componenteResponse in item.componentes)
                             {
-                                Componente componentes = _mapper.Map<Componente>(componente);
+                                Componente componente = _mapper.Map<Componente>(componenteResponse);
                                 // Components, and federal tax items below, keep the external id in
                                 // a separate property. The key is set to null so the database
                                 // assigns it.
-                                componentes.ComponenteId = componente.id;
-                                componentes.id = null;
-                                produtos.Componentes.Add(componentes);
+                                componente.ComponenteId = componenteResponse.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
                             }
                         }
                         if (item.regimesDoProduto != null)
@@ -636,8 +633,8 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // State regimes, price lists and stock lines keep whatever key the
                                 // mapper gives them. Unlike components, they do not clear the id.
-                                RegimeEstadualProduto some = _mapper.Map<RegimeEstadualProduto>(regime);
-                                produtos.RegimeEstadualProduto.Add(some);
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regime);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
                         if (item.pautasDoProduto != null)
@@ -645,7 +642,7 @@ namespace APICalsarex.Controllers.V1
                             foreach (PautaDoProdutoResponse pauta in item.pautasDoProduto)
                             {
                                 PautaDoProduto pautaproduto = _mapper.Map<PautaDoProduto>(pauta);
-                                produtos.PautaDoProduto.Add(pautaproduto);
+                                produto.PautaDoProduto.Add(pautaproduto);
                             }
                         }
                         if (item.estoqueDoProduto != null)
@@ -653,7 +650,7 @@ namespace APICalsarex.Controllers.V1
                             foreach (EstoqueDoProdutoResponse estoque in item.estoqueDoProduto)
                             {
                                 EstoqueDoProduto produtoestoque = _mapper.Map<EstoqueDoProduto>(estoque);
-                                produtos.EstoqueDoProduto.Add(produtoestoque);
+                                produto.EstoqueDoProduto.Add(produtoestoque);
                             }
                         }
                         if (item.itensImpostosFederais != null)
@@ -663,145 +660,145 @@ namespace APICalsarex.Controllers.V1
                                 ItemImpostoFederal impostofederal = _mapper.Map<ItemImpostoFederal>(imposto);
                                 impostofederal.ItemImpostoFederalId = imposto.id;
                                 impostofederal.id = null;
-                                produtos.ItemImpostoFederal.Add(impostofederal);
+                                produto.ItemImpostoFederal.Add(impostofederal);
                             }
                         }
-                        _produtoRepositorio.Adicionar(produtos);
+                        _produtoRepositorio.Adicionar(produto);
                     }
-                    index += produto.count;
-                } while (index < produto.total);
+                    index += produtoPagina.count;
+                } while (index < produtoPagina.total);
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _secaoRepositorio.PegarUltimoValor(novoAssinante);
-                SecaoResponse secao = null;
+                SecaoResponse secaoPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                     secao = chamadaAPI.ProdutoSecao(auth.accessToken, index).Result;
-                    foreach (ItemSecao item in secao.items)
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                     secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, index).Result;
+                    foreach (ItemSecao item in secaoPagina.items)
                     {
-                        Secao secoes = _mapper.Map<Secao>(item);
-                        secoes.assinante = novoAssinante;
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = novoAssinante;
                         // Sections store the service id as a string. The group and subgroup
                         // requests below send that string back to the service.
-                        secoes.idVarejoFacil = Convert.ToString(item.id);
+                        secao.idVarejoFacil = Convert.ToString(item.id);
                         // Sections, groups and subgroups are checked before insert, unlike the
                         // other entities. Running the step again therefore skips rows that are
                         // already stored.
-                        if (_secaoRepositorio.ValidarId(secoes.idVarejoFacil, secoes.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(secoes);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
-                    index += secao.count;
-                } while (index < secao.total);
+                    index += secaoPagina.count;
+                } while (index < secaoPagina.total);
 
                 // Loads every stored section for this client, including ones from earlier runs,
                 // not only the ones added above. Groups are then requested for each of them, from
                 // offset 0 every time.
-                List<Secao> secoes1 = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == novoAssinante).ToList();
-                foreach (Secao secoes in secoes1)
+                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(secaoSalva => secaoSalva.assinante == novoAssinante).ToList();
+                foreach (Secao secao in secoes)
                 {
                     // Group and subgroup paging always starts at 0. The duplicate check is what
                     // stops records that are already stored from being added again.
                     int paginacao = 0;
-                    GrupoResponse grupo = null;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                         auth = ApiRoutes.auth(autenticacao, usuario, senha);
-                         grupo = chamadaAPI.Grupo(auth.accessToken, secoes.idVarejoFacil, paginacao).Result;
-                        foreach (ItemGrupo item in grupo.items)
+                         auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                         grupoPagina = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, paginacao).Result;
+                        foreach (ItemGrupo item in grupoPagina.items)
                         {
-                            Grupo grupos = _mapper.Map<Grupo>(item);
-                            grupos.assinante = novoAssinante;
-                            grupos.idVarejoFacil = Convert.ToString(item.id);
+                            Grupo grupo = _mapper.Map<Grupo>(item);
+                            grupo.assinante = novoAssinante;
+                            grupo.idVarejoFacil = Convert.ToString(item.id);
                             // The section id is part of the duplicate key. The same group id under
                             // two sections is stored twice.
-                            if (_grupoRepositorio.ValidarId(grupos.idVarejoFacil, grupos.assinante, grupos.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(grupos);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
-                        paginacao += grupo.count;
-                    } while (paginacao < grupo.total);
+                        paginacao += grupoPagina.count;
+                    } while (paginacao < grupoPagina.total);
                 }
 
                 // Groups are loaded after the whole section loop has finished, so groups inserted
                 // just above are included.
-                List<Grupo> grupos1 = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == novoAssinante).ToList();
-                foreach (Grupo item in grupos1)
+                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(grupoSalvo => grupoSalvo.assinante == novoAssinante).ToList();
+                foreach (Grupo item in grupos)
                 {
                     int paginacao = 0;
-                    SubGrupoResponse subgrupo = null;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
-                        auth = ApiRoutes.auth(autenticacao, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                          // A subgroup is addressed by its group and its section. Both are passed
                          // as strings.
-                         subgrupo = chamadaAPI.SubGrupo(auth.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), paginacao).Result;
+                         subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), paginacao).Result;
 
-                        foreach (ItemSubGrupo subitem in subgrupo.items)
+                        foreach (ItemSubGrupo subitem in subGrupoPagina.items)
                         {
-                            SubGrupo subgrupos = _mapper.Map<SubGrupo>(subitem);
-                            subgrupos.assinante = novoAssinante;
-                            subgrupos.idVarejoFacil = Convert.ToString(subitem.id);
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(subitem);
+                            subGrupo.assinante = novoAssinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(subitem.id);
                             // Subgroup duplicates are checked against service id, client and
                             // section, not against the group.
-                            if (_subGrupoRepositorio.ValidarId(subgrupos.idVarejoFacil, subgrupos.assinante, subgrupos.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(subgrupos);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
-                        paginacao += subgrupo.count;
-                    } while (paginacao < subgrupo.total);
+                        paginacao += subGrupoPagina.count;
+                    } while (paginacao < subGrupoPagina.total);
                 }
 
 
 
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             try
             {
                 var index = _vendaRepositorio.PegarUltimoValor(novoAssinante);
-                VendaResponse venda = null;
+                VendaResponse vendaPagina = null;
                 do
                 {
-                     auth = ApiRoutes.auth(autenticacao, usuario, senha);
+                     auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                      // Sales are requested 250 per page. The offset advances by the count the
                      // service returns.
-                     venda = chamadaAPI.VendaCuponFiscal(auth.accessToken, index,250).Result;
-                    foreach (VendaItem item in venda.items)
+                     vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, index,250).Result;
+                    foreach (VendaItem item in vendaPagina.items)
                     {
-                        Venda vendas = new Venda();
-                        vendas.assinante = novoAssinante;
-                        vendas.idVarejoFacil = item.id;
-                        vendas.data = item.data;
-                        vendas.lojaId = item.lojaId;
+                        Venda venda = new Venda();
+                        venda.assinante = novoAssinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
                         // Looks up the store's CNPJ among the stores of this client saved by the
                         // store step. Convert.ToInt64 fails on a value that is not numeric, and
                         // the exception ends the sales import at that point.
-                        vendas.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, novoAssinante));
-                        vendas.valor = item.valor;
-                        vendas.acrescimo = item.acrescimo;
-                        vendas.desconto = item.desconto;
-                        vendas.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
-                        vendas.valorItensCancelados = item.valorItensCancelados;
-                        vendas.dataVenda = item.dataVenda;
-                        vendas.hora = item.hora;
-                        vendas.cancelada = item.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, novoAssinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
                         // The client's CNPJ is copied onto every sale as a number. For a null
                         // account this line throws, and the sales import stops before its first
                         // insert.
-                        vendas.assinanteCNPJ = Convert.ToInt64(novoAssinante.cnpj);
-                        vendas.assinante = novoAssinante;
+                        venda.assinanteCNPJ = Convert.ToInt64(novoAssinante.cnpj);
+                        venda.assinante = novoAssinante;
                         if (item.itensVenda != null)
                         {
                             foreach (ItemVendaResponse itemVendaResponse in item.itensVenda)
@@ -810,25 +807,25 @@ namespace APICalsarex.Controllers.V1
                                 itemvenda.ItemVendaId = itemVendaResponse.id;
                                 // Each item keeps the sale's service id, so items can be matched
                                 // to their sale without the local key.
-                                itemvenda.idVarejoFacilVenda = vendas.idVarejoFacil;
+                                itemvenda.idVarejoFacilVenda = venda.idVarejoFacil;
                                 // Clearing the key lets the database number items on its own. The
                                 // external item id stays in ItemVendaId.
                                 itemvenda.id = 0;
-                                vendas.itensVenda.Add(itemvenda);
+                                venda.itensVenda.Add(itemvenda);
                             }
                         }
 
                         // Each sale is added with its items in one call. Duplicates are held back
                         // only by the starting offset.
-                        _vendaRepositorio.Adicionar(vendas);
+                        _vendaRepositorio.Adicionar(venda);
                     }
-                    index += venda.count;
-                } while (index < venda.total);
+                    index += vendaPagina.count;
+                } while (index < vendaPagina.total);
 
             }
-            catch (Exception e)
+            catch (Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
             return erros.Count == 0 ? Ok() : BadRequest(erros);
         }

@@ -1,18 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Repositorio;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Options;
 using Refit;
 
 namespace APICalsarex.Controllers.V1
@@ -28,18 +21,18 @@ namespace APICalsarex.Controllers.V1
         public ActionResult APIVarejoFacilMELVORIO()
         {
             
-            // Two clients on the same host. `api` is used only for sign-in and `api2` for every
+            // Two clients on the same host. `clienteAutenticacao` is used only for sign-in and `clienteDados` for every
             // data call, because their base paths differ.
-            var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"]);
-            var api2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"] + "v1");
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"]);
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"] + "v1");
 
             // This first token is never used for a data call. Every page below signs in again
             // before it makes its request.
             var usuario = _configuration["VarejoFacilUsuario:MELVORIO"];
             var senha = _configuration["VarejoFacilSenha:MELVORIO"];
-            var resultado = ApiRoutes.auth(api, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-            Assinante Varejo = null;
+            Assinante assinante = null;
 
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
@@ -48,21 +41,21 @@ namespace APICalsarex.Controllers.V1
             {
                 // `.Result` blocks until the call finishes. Any failure here, in mapping or in the
                 // repository skips straight to the catch, which ends the import with a 400.
-                var resultAssinante = api2.Assinante().Result;
-                Varejo = _mapper.Map<Assinante>(resultAssinante);
+                var resultAssinante = clienteDados.Assinante().Result;
+                assinante = _mapper.Map<Assinante>(resultAssinante);
                 // The remote id is kept in `idVarejoFacil`, separate from the local key.
-                Varejo.idVarejoFacil = resultAssinante.id;
+                assinante.idVarejoFacil = resultAssinante.id;
 
                 // The subscriber is added only when `ValidarId` returns true for its remote id.
                 // Otherwise the row that is already stored is used.
-                if (_assinanteRepositorio.ValidarId(Varejo.idVarejoFacil,Varejo))
+                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil,assinante))
                 {
-                    _assinanteRepositorio.Adicionar(Varejo);
+                    _assinanteRepositorio.Adicionar(assinante);
                 }
-                // Reloaded by CNPJ so that `Varejo` is the stored instance. Every entity below
+                // Reloaded by CNPJ so that `assinante` is the stored instance. Every entity below
                 // points its `assinante` at this instance, and the sales section also reads
-                // `Varejo.cnpj` from it.
-                Varejo = _assinanteRepositorio.ObterPorCNPJ(Varejo.cnpj);
+                // `assinante.cnpj` from it.
+                assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
             }
             catch (Exception e)
             {
@@ -79,25 +72,25 @@ namespace APICalsarex.Controllers.V1
                 // repository reports for this subscriber and grows by each page's `count` until it
                 // reaches the server's `total`. Example: start 0, pages of 500, total 1200 gives
                 // requests at 0, 500 and 1000, and the loop ends at 1200.
-                int setDevolucao = _devolucaoRepositorio.PegarUltimoValor(Varejo);
-                DevolucaoResponse resultadoDevolucao2 = null;
+                int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                DevolucaoResponse devolucaoPagina = null;
                 do
                 {
                     // Signs in again before every page, so each request carries a token obtained
                     // just before it.
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoDevolucao2 = api2.FinanceiroMotivoDevolucao(resultado.accessToken, setDevolucao).Result;
-                    foreach (var item in resultadoDevolucao2.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoPagina.items)
                     {
                         Devolucao devolucao = _mapper.Map<Devolucao>(item);
                         devolucao.idVarejoFacil =item.id;
-                        devolucao.assinante = Varejo;
+                        devolucao.assinante = assinante;
                         _devolucaoRepositorio.Adicionar(devolucao);
                     }
                     // The offset moves by the number of items the server actually returned, not by
                     // a fixed page size.
-                    setDevolucao = setDevolucao+resultadoDevolucao2.count;
-                } while (setDevolucao < resultadoDevolucao2.total);
+                    inicio = inicio+devolucaoPagina.count;
+                } while (inicio < devolucaoPagina.total);
             }
             catch (Exception e)
             {
@@ -110,21 +103,21 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Same paging and resume rule as the returns section above.
-                int setFinanceiroCategoria = _categoriaFinanceiraRepositorio.PegarUltimoValor(Varejo);
-                FinanceiroCategoriaResponse resultadoFinanceiroCategoria2;
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoFinanceiroCategoria2 = api2.FinanceiroCategoria(resultado.accessToken, setFinanceiroCategoria).Result;
-                    foreach (var item in resultadoFinanceiroCategoria2.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
                         CategoriaFinanceira categoriafinanceira = _mapper.Map<CategoriaFinanceira>(item);
-                        categoriafinanceira.assinante = Varejo;
+                        categoriafinanceira.assinante = assinante;
                         categoriafinanceira.idVarejoFacil = item.id;
                         _categoriaFinanceiraRepositorio.Adicionar(categoriafinanceira);
                     }
-                    setFinanceiroCategoria = setFinanceiroCategoria + resultadoFinanceiroCategoria2.count;
-                } while (setFinanceiroCategoria < resultadoFinanceiroCategoria2.total);
+                    inicio = inicio + categoriaFinanceiraPagina.count;
+                } while (inicio < categoriaFinanceiraPagina.total);
             }
             catch (Exception e)
             {
@@ -137,21 +130,21 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same paging and resume rule, with an explicit page size of 500 passed to the
                 // call.
-                int setPagamento = _pagamentoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
                 PDVPagamentoResponse resultadoPDVPagamento = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // The third argument is the page size. The offset still moves by the returned
                     // `count`, so a shorter final page is handled.
-                    resultadoPDVPagamento = api2.PDVPagamento(resultado.accessToken, setPagamento,500).Result;
+                    resultadoPDVPagamento = clienteDados.PDVPagamento(auth.accessToken, inicio,500).Result;
                     foreach (var item in resultadoPDVPagamento.items)
                     {
                         // Built by hand instead of through AutoMapper. A field added to
                         // `Pagamento` must be copied here, or it stays at its default.
                         Pagamento PagamentoPDV = new Pagamento();
                         PagamentoPDV.idVarejoFacil  =item.id;
-                        PagamentoPDV.assinante      = Varejo;
+                        PagamentoPDV.assinante      = assinante;
                         PagamentoPDV.autorizadorId  = item.autorizadorId;
                         PagamentoPDV.codigoImpressora = item.codigoImpressora;
                         PagamentoPDV.contadorDocumento = item.contadorDocumento;
@@ -174,22 +167,22 @@ namespace APICalsarex.Controllers.V1
                         // collection stays as it was created.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var ar in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
                                 DevolucaoPagamento devolucao = new DevolucaoPagamento();
-                                devolucao.IdDevolucao = ar;
+                                devolucao.IdDevolucao = idDevolucao;
                                 PagamentoPDV.devolucoesDeCupomIds.Add(devolucao);
                             }
                         }
                         if (item.finalizacoes != null)
                         {
-                            foreach (var ar in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(ar);
+                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(finalizacaoResponse);
                                 // The remote id of the finalization is kept in
                                 // `FinalizacaoPagamentoId`, and `id` is zeroed so the local key is
                                 // not taken from the remote one.
-                                finalizacao.FinalizacaoPagamentoId = ar.id;
+                                finalizacao.FinalizacaoPagamentoId = finalizacaoResponse.id;
                                 finalizacao.id = 0;
                                 PagamentoPDV.finalizacoes.Add(finalizacao);
                             }
@@ -197,16 +190,16 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var ar in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
-                                ItemPagamento itenPagamento = _mapper.Map<ItemPagamento>(ar);
-                                PagamentoPDV.itensPagamento.Add(itenPagamento);
+                                ItemPagamento itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
+                                PagamentoPDV.itensPagamento.Add(itemPagamento);
                             }
                         }
                         _pagamentoRepositorio.Adicionar(PagamentoPDV);
                     }
-                    setPagamento = setPagamento + resultadoPDVPagamento.count;
-                } while (setPagamento < resultadoPDVPagamento.total);
+                    inicio = inicio + resultadoPDVPagamento.count;
+                } while (inicio < resultadoPDVPagamento.total);
             }
             catch (Exception e)
             {
@@ -218,67 +211,67 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Same paging and resume rule as the sections above.
-                int setRecebimento = _recebimentoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
                 PDVRecebimentoResponse resultadoPDVRecebimento = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoPDVRecebimento = api2.PDVRecebimento(resultado.accessToken, setRecebimento).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoPDVRecebimento = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
                     foreach (var item in resultadoPDVRecebimento.items)
                     {
                         // Built by hand. New fields on `Recebimento` must be copied explicitly.
-                        Recebimento Recebimento = new Recebimento();
-                        Recebimento.assinante = Varejo;
+                        Recebimento recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // Cleared so this receipt's local key does not carry any value over.
-                        Recebimento.RecebimentoId = null;
-                        Recebimento.idVarejoFacil = item.id;
-                        Recebimento.idExterno = item.idExterno;
-                        Recebimento.sequencial = item.sequencial;
-                        Recebimento.numeroCaixa = item.numeroCaixa;
-                        Recebimento.data = item.data;
-                        Recebimento.lojaId = item.lojaId;
-                        Recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
-                        Recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
-                        Recebimento.funcionarioId = item.funcionarioId;
-                        Recebimento.autorizadorId = item.autorizadorId;
-                        Recebimento.codigoImpressora = item.codigoImpressora;
-                        Recebimento.contadorDocumento = item.contadorDocumento;
-                        Recebimento.coo = item.coo;
-                        Recebimento.numeroEquipamento = item.numeroEquipamento;
-                        Recebimento.sequencialOperador = item.sequencialOperador;
-                        Recebimento.serieEquipamento = item.serieEquipamento;
-                        Recebimento.valor = item.valor;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
                        
                         if (item.finalizacoes != null)
                         {
-                            foreach (var ar in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(ar);
+                                FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(finalizacaoResponse);
                                 // The remote finalization id goes into `FinalizacaoRecebimentoId`, and the
                                 // local `id` is reset to zero.
-                                finalizacao.FinalizacaoRecebimentoId = ar.id;
+                                finalizacao.FinalizacaoRecebimentoId = finalizacaoResponse.id;
                                 finalizacao.id = 0;
-                                Recebimento.finalizacoes.Add(finalizacao);
+                                recebimento.finalizacoes.Add(finalizacao);
                             }
                         }
 
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var ar in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                ItemRecebimento itenRecebimento = _mapper.Map<ItemRecebimento>(ar);
+                                ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // The remote item id is kept in `ItemRecebimentoId`, and `id` is
                                 // reset so the remote value does not become the local key.
-                                itenRecebimento.ItemRecebimentoId = ar.id;
-                                itenRecebimento.id = 0;
-                                Recebimento.itensRecebimento.Add(itenRecebimento);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
-                        _recebimentoRepositorio.Adicionar(Recebimento);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
-                    setRecebimento = setRecebimento + resultadoPDVRecebimento.count;
-                } while (setRecebimento < resultadoPDVRecebimento.total);
+                    inicio = inicio + resultadoPDVRecebimento.count;
+                } while (inicio < resultadoPDVRecebimento.total);
             }
             catch (Exception e)
             {
@@ -290,22 +283,22 @@ namespace APICalsarex.Controllers.V1
             try 
             { 
                 // Same paging and resume rule as the sections above.
-                int setDevolucaoCupom = _devolucaoCupomRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
                 DevolucaoCupomResponse resultadoDevolucaoCupom = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoDevolucaoCupom = api2.PDVTrocasDevolucaoCupon(resultado.accessToken, setDevolucaoCupom).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoDevolucaoCupom = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoDevolucaoCupom.items)
                     {
                         DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
                         devolucaoCupom.idVarejoFacil = item.id;
-                        devolucaoCupom.assinante = Varejo;
+                        devolucaoCupom.assinante = assinante;
                         _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
-                    setDevolucaoCupom = setDevolucaoCupom + resultadoDevolucaoCupom.count;
-                } while (setDevolucaoCupom < resultadoDevolucaoCupom.total);
+                    inicio = inicio + resultadoDevolucaoCupom.count;
+                } while (inicio < resultadoDevolucaoCupom.total);
             }
             catch (Exception e)
             {
@@ -317,12 +310,12 @@ namespace APICalsarex.Controllers.V1
             try 
             { 
                 // Same paging and resume rule as the sections above.
-                int setLoja = _lojaRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
                 LojaResponse resultadoLoja = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoLoja = api2.Loja(resultado.accessToken, setLoja).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoLoja = clienteDados.Loja(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoLoja.items)
                     {
@@ -330,15 +323,15 @@ namespace APICalsarex.Controllers.V1
                         // `locaisDaLojaId` is iterated only when present. A store with a null list
                         // is stored without location rows.
                         if (item.locaisDaLojaId != null)
-                            foreach (var ar in item.locaisDaLojaId)
+                            foreach (var localDaLojaId in item.locaisDaLojaId)
                             {
                                 LocaisDaLojaId lojaId = new LocaisDaLojaId();
-                                lojaId.idLoja = ar;
+                                lojaId.idLoja = localDaLojaId;
                                 loja.locaisDaLojaId.Add(lojaId);
                             }
                         // Built by hand, field by field. A new store field must be added here to
                         // be stored.
-                        loja.assinante = Varejo;
+                        loja.assinante = assinante;
                         loja.idVarejoFacil = item.id;
                         loja.agenteValidacao = item.agenteValidacao;
                         loja.aliquotaTotal = item.aliquotaTotal;
@@ -440,8 +433,8 @@ namespace APICalsarex.Controllers.V1
 
                         _lojaRepositorio.Adicionar(loja);
                     }
-                    setLoja = setLoja + resultadoLoja.count;
-                } while (setLoja < resultadoLoja.total);
+                    inicio = inicio + resultadoLoja.count;
+                } while (inicio < resultadoLoja.total);
             }
             catch (Exception e)
             {
@@ -456,22 +449,22 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Same paging and resume rule as the sections above.
-                int setPreco = _precoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
                 PrecoResponse resultadoPreco = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoPreco = api2.ProdutoPreco(resultado.accessToken, setPreco).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoPreco = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoPreco.items)
                     {
                         Preco preco = _mapper.Map<Preco>(item);
-                        preco.assinante = Varejo;
+                        preco.assinante = assinante;
                         preco.idVarejoFacil = item.id;
                         _precoRepositorio.Adicionar(preco);
                     }
-                    setPreco = setPreco + resultadoPreco.count;
-                } while (setPreco < resultadoPreco.total);
+                    inicio = inicio + resultadoPreco.count;
+                } while (inicio < resultadoPreco.total);
             }
             catch (Exception e)
             {
@@ -483,22 +476,22 @@ namespace APICalsarex.Controllers.V1
             try 
             { 
                 // Same paging and resume rule as the sections above.
-                int setGenero = _generoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
                 GeneroResponse resultadoGenero = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoGenero = api2.ProdutoGenero(resultado.accessToken, setGenero).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoGenero = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoGenero.items)
                     {
-                        Genero generos = _mapper.Map<Genero>(item);
-                        generos.idVarejoFacil = item.id;
-                        generos.assinante = Varejo;
-                        _generoRepositorio.Adicionar(generos);
+                        Genero genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
-                    setGenero = setGenero + resultadoGenero.count;
-                } while (setGenero < resultadoGenero.total);
+                    inicio = inicio + resultadoGenero.count;
+                } while (inicio < resultadoGenero.total);
             }
             catch (Exception e)
             {
@@ -510,22 +503,22 @@ namespace APICalsarex.Controllers.V1
             try 
             { 
                 // Same paging and resume rule as the sections above.
-                int setCusto = _custoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
                 CustoResponse resultadoCusto = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoCusto = api2.ProdutoCusto(resultado.accessToken, setCusto).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoCusto = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoCusto.items)
                     {
                         Custo custo = _mapper.Map<Custo>(item);
                         custo.idVarejoFacil = item.id;
-                        custo.assinante = Varejo;
+                        custo.assinante = assinante;
                         _custoRepositorio.Adicionar(custo);
                     }
-                    setCusto = setCusto + resultadoCusto.count;
-                } while (setCusto < resultadoCusto.total);
+                    inicio = inicio + resultadoCusto.count;
+                } while (inicio < resultadoCusto.total);
             }
             catch (Exception e)
             {
@@ -537,19 +530,19 @@ namespace APICalsarex.Controllers.V1
             try 
             { 
                 // Same paging and resume rule as the sections above.
-                int setProduto = _produtoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
                 ProdutoResponse resultadoProduto = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoProduto = api2.ProdutoProduto(resultado.accessToken, setProduto).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoProduto = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoProduto.items)
                     {
                         // Built by hand. Every scalar field of `Produto` that should be stored
                         // needs its own line here.
                         Produto produto = new Produto();
-                        produto.assinante = Varejo;
+                        produto.assinante = assinante;
                         produto.idVarejoFacil = item.id;
                         produto.altura = item.altura;
                         produto.ativoNoEcommerce = item.ativoNoEcommerce;
@@ -646,71 +639,71 @@ namespace APICalsarex.Controllers.V1
                         // on `produto` untouched.
                         if (item.aplicacoesIds != null)
                         {
-                            foreach (var item2 in item.aplicacoesIds)
+                            foreach (var aplicacaoId in item.aplicacoesIds)
                             {
                                 AplicacoesIds aplicacoes = new AplicacoesIds();
-                                aplicacoes.aplicacoesIds = item2;
+                                aplicacoes.aplicacoesIds = aplicacaoId;
                                 produto.AplicacoesIds.Add(aplicacoes);
                             }
                         }
 
                         if (item.caracteristicasIds != null)
                         {
-                            foreach (var item3 in item.caracteristicasIds)
+                            foreach (var caracteristicaId in item.caracteristicasIds)
                             {
                                 CaracteristicasIds caracteristicas = new CaracteristicasIds();
-                                caracteristicas.caracteristicasIds = item3;
+                                caracteristicas.caracteristicasIds = caracteristicaId;
                                 produto.caracteristicasIds.Add(caracteristicas);
                             }
                         }
 
                         if (item.componentes != null)
                         {
-                            foreach (var item4 in item.componentes)
+                            foreach (var componenteResponse in item.componentes)
                             {
-                                Componente componente = _mapper.Map<Componente>(item4);
+                                Componente componente = _mapper.Map<Componente>(componenteResponse);
                                 // The remote component id moves to `ComponenteId`, and `id` is set
                                 // to null so the remote value does not become the local key.
-                                componente.ComponenteId =item4.id;
+                                componente.ComponenteId =componenteResponse.id;
                                 componente.id = null;
                                 produto.Componentes.Add(componente);
                             }
                         }
                         if (item.regimesDoProduto != null)
                         {
-                            foreach (var item5 in item.regimesDoProduto)
+                            foreach (var regimeEstadualProdutoResponse in item.regimesDoProduto)
                             {
-                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(item5);      
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regimeEstadualProdutoResponse);      
                                 produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
 
                         if (item.pautasDoProduto != null)
                         {
-                            foreach (var item6 in item.pautasDoProduto)
+                            foreach (var pautaDoProdutoResponse in item.pautasDoProduto)
                             {
-                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(item6);
+                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(pautaDoProdutoResponse);
                                 produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
 
                         if (item.estoqueDoProduto != null)
                         {
-                            foreach (var item7 in item.estoqueDoProduto)
+                            foreach (var estoqueDoProdutoResponse in item.estoqueDoProduto)
                             {
-                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(item7);
+                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoqueDoProdutoResponse);
                                 produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
 
                         if (item.itensImpostosFederais != null)
                         {
-                            foreach (var item8 in item.itensImpostosFederais)
+                            foreach (var itemImpostoFederalResponse in item.itensImpostosFederais)
                             {
-                                ItemImpostoFederal ItemImposto = _mapper.Map<ItemImpostoFederal>(item8);
+                                ItemImpostoFederal ItemImposto = _mapper.Map<ItemImpostoFederal>(itemImpostoFederalResponse);
                                 // Same pattern as components: the remote id is kept in
                                 // `ItemImpostoFederalId`, and `id` is cleared.
-                                ItemImposto.ItemImpostoFederalId = item8.id;
+                                ItemImposto.ItemImpostoFederalId = itemImpostoFederalResponse.id;
                                 ItemImposto.id = null;
                                 produto.ItemImpostoFederal.Add(ItemImposto);
                             }
@@ -719,8 +712,8 @@ namespace APICalsarex.Controllers.V1
 
                         _produtoRepositorio.Adicionar(produto);
                     }
-                    setProduto = setProduto + resultadoProduto.count;
-                } while (setProduto < resultadoProduto.total);
+                    inicio = inicio + resultadoProduto.count;
+                } while (inicio < resultadoProduto.total);
             }
             catch (Exception e)
             {
@@ -734,17 +727,17 @@ namespace APICalsarex.Controllers.V1
                 // Sections, groups and subgroups share one try block. A failure in sections skips
                 // groups and subgroups too, because they are read from what the sections step
                 // stored.
-                int setSecao = _secaoRepositorio.PegarUltimoValor(Varejo);
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
                 SecaoResponse resultadoSecao = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoSecao = api2.ProdutoSecao(resultado.accessToken, setSecao).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    resultadoSecao = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
 
                     foreach (var item in resultadoSecao.items)
                     {
                         Secao secao = _mapper.Map<Secao>(item);
-                        secao.assinante = Varejo;
+                        secao.assinante = assinante;
                         // The remote id is stored as a string here, unlike the numeric ids in the
                         // other sections. Grupo and SubGrupo use the same form.
                         secao.idVarejoFacil = Convert.ToString(item.id);
@@ -755,30 +748,30 @@ namespace APICalsarex.Controllers.V1
                             _secaoRepositorio.Adicionar(secao);
                         }
                     }
-                    setSecao = setSecao + resultadoSecao.count;
-                } while (setSecao < resultadoSecao.total);
+                    inicio = inicio + resultadoSecao.count;
+                } while (inicio < resultadoSecao.total);
 
             #region Grupo
                 // Must run after the section loop, because it iterates every stored section of
                 // this subscriber, including those added just above.
                 var ResultadoListaSecao = _secaoRepositorio.ObterTodos().Result
-                                         .Where(x => x.assinante == Varejo).ToList();
+                                         .Where(secao => secao.assinante == assinante).ToList();
                 foreach (Secao secao in ResultadoListaSecao)
                 {
                     // Groups are always fetched from offset 0 for every section. There is no
                     // stored resume point, so reruns depend on `ValidarId` to avoid adding
                     // duplicates.
-                    int setGrupo = 0;
+                    int inicioGrupo = 0;
                     GrupoResponse resultadoGrupo = null;
                     do
                     {
-                        resultado = ApiRoutes.auth(api, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // Groups are requested per section, using the section's remote id.
-                        resultadoGrupo = api2.Grupo(resultado.accessToken, secao.idVarejoFacil, setGrupo).Result;
+                        resultadoGrupo = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
                         foreach (var item in resultadoGrupo.items)
                         {
                             Grupo grupo = _mapper.Map<Grupo>(item);
-                            grupo.assinante = Varejo;
+                            grupo.assinante = assinante;
                             grupo.idVarejoFacil = Convert.ToString(item.id);
                             // The duplicate check covers the remote id, the subscriber and the
                             // section.
@@ -787,8 +780,8 @@ namespace APICalsarex.Controllers.V1
                                 _grupoRepositorio.Adicionar(grupo);
                             }
                         }
-                        setGrupo = setGrupo = setGrupo + resultadoGrupo.count;
-                    } while (setGrupo < resultadoGrupo.total);
+                        inicioGrupo = inicioGrupo = inicioGrupo + resultadoGrupo.count;
+                    } while (inicioGrupo < resultadoGrupo.total);
                 }
             #endregion
 
@@ -797,31 +790,31 @@ namespace APICalsarex.Controllers.V1
                 // Runs after all groups are stored, because subgroups are requested per stored
                 // group.
                 var ResultadoListaGrupo = _grupoRepositorio.ObterTodos().Result
-                                         .Where(x => x.assinante == Varejo).ToList();
+                                         .Where(grupo => grupo.assinante == assinante).ToList();
                 foreach (Grupo grupo in ResultadoListaGrupo)
                 {
                     // Like groups, subgroups always start at offset 0. Repeats are filtered by
                     // `ValidarId` on the remote id, the subscriber and the section.
-                    int subgrupo = 0;
+                    int inicioSubGrupo = 0;
                     SubGrupoResponse resultadoSubGrupo = null;
                     do
                     {
-                        resultado = ApiRoutes.auth(api, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // A subgroup request needs both the group's remote id and its section id.
                         // The section id is sent as a string.
-                        resultadoSubGrupo = api2.SubGrupo(resultado.accessToken, grupo.idVarejoFacil,Convert.ToString(grupo.secaoId), subgrupo).Result;
+                        resultadoSubGrupo = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil,Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
                         foreach (var item in resultadoSubGrupo.items)
                         {
                             SubGrupo subGrupo = _mapper.Map<SubGrupo>(item);
-                            subGrupo.assinante = Varejo;
+                            subGrupo.assinante = assinante;
                             subGrupo.idVarejoFacil = Convert.ToString(item.id);
                             if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
                                 _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
-                        subgrupo = subgrupo + resultadoSubGrupo.count;
-                    } while (subgrupo < resultadoSubGrupo.total);
+                        inicioSubGrupo = inicioSubGrupo + resultadoSubGrupo.count;
+                    } while (inicioSubGrupo < resultadoSubGrupo.total);
                 }
 
                 #endregion
@@ -837,26 +830,26 @@ namespace APICalsarex.Controllers.V1
             { 
                 // Same paging and resume rule, with pages of 250. This section must stay after the
                 // store section, because it reads stored stores to find each sale's CNPJ.
-                int setVenda = _vendaRepositorio.PegarUltimoValor(Varejo);
-                VendaResponse resultadoProduto = null;
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
+                VendaResponse vendaPagina = null;
                 do
                 {
-                    resultado = ApiRoutes.auth(api, usuario, senha);
-                    resultadoProduto = api2.VendaCuponFiscal(resultado.accessToken, setVenda, 250).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, inicio, 250).Result;
 
-                    foreach (var item in resultadoProduto.items)
+                    foreach (var item in vendaPagina.items)
                     {
                         // Built by hand. The item lines are mapped, and each one is tied back to
                         // the sale through its remote id.
                         Venda venda = new Venda();
-                        venda.assinante = Varejo;
+                        venda.assinante = assinante;
                         venda.idVarejoFacil = item.id;
                         venda.data = item.data;
                         venda.lojaId = item.lojaId;
                         // The store CNPJ comes from the stores already stored for this subscriber.
                         // If the text returned cannot be parsed as a 64-bit integer, the
                         // conversion throws and the rest of the sales import stops at the catch.
-                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, Varejo));
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
                         venda.valor = item.valor;
                         venda.acrescimo = item.acrescimo;
                         venda.desconto = item.desconto;
@@ -868,21 +861,21 @@ namespace APICalsarex.Controllers.V1
                         // The subscriber's CNPJ string is parsed to a number, and the same parse
                         // rule applies: if it is not numeric, the conversion throws and the rest
                         // of the sales import stops at the catch.
-                        venda.assinanteCNPJ = Convert.ToInt64(Varejo.cnpj);
-                        venda.assinante = Varejo;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
 
                         if (item.itensVenda != null)
                         {
-                            foreach (var item1 in item.itensVenda)
+                            foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                ItemVenda ItemVenda = _mapper.Map<ItemVenda>(item1);
+                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
                                 // The remote item id goes to `ItemVendaId`, and the parent sale's
                                 // remote id is copied to `idVarejoFacilVenda`. The local `id` is
                                 // reset to zero.
-                                ItemVenda.ItemVendaId = item1.id;
-                                ItemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
-                                ItemVenda.id = 0;
-                                venda.itensVenda.Add(ItemVenda);
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.id = 0;
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
 
@@ -891,8 +884,8 @@ namespace APICalsarex.Controllers.V1
 
 
                     }
-                    setVenda = setVenda + resultadoProduto.count;
-                } while (setVenda < resultadoProduto.total);
+                    inicio = inicio + vendaPagina.count;
+                } while (inicio < vendaPagina.total);
             }
             catch (Exception e)
             {

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos.V1.VarejoFacilRequests;
 using Microsoft.AspNetCore.Mvc;
-using APICalsarex.Dominio.Contratos;
-using AutoMapper;
-using APICalsarex.Dominio.Entidades;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using Refit;
-using APICalsarex.Contratos.V1;
 using APICalsarex.Helpers;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 
@@ -22,16 +17,16 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients share one host. This one, at the API root, is used only for
             // authentication; the second adds the "v1" segment and serves every data feed.
-            var ClientAPIVarejoFacil = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:NATAL_SHOPPING_RN"]);
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:NATAL_SHOPPING_RN"]);
 
-            var ClientAPIVarejoFacil2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:NATAL_SHOPPING_RN"] + "v1");
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:NATAL_SHOPPING_RN"] + "v1");
 
 
             // This token is never used for the subscriber call below. Every feed further down
             // signs in again before each page request and replaces it.
             var usuario = _configuration["VarejoFacilUsuario:NATAL_SHOPPING_RN"];
             var senha = _configuration["VarejoFacilSenha:NATAL_SHOPPING_RN"];
-            var token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             #region Assinante (FUNCIONADO)
             Assinante assinante = null;
@@ -43,7 +38,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // `.Result` blocks the request thread until the call finishes. A failed call
                 // surfaces as an `AggregateException`, which the catch below answers with 400.
-                var assinante_response = ClientAPIVarejoFacil2.Assinante().Result;
+                var assinante_response = clienteDados.Assinante().Result;
 
                 assinante = _mapper.Map<Assinante>(assinante_response);
 
@@ -77,9 +72,9 @@ namespace APICalsarex.Controllers.V1
             {
                 // The starting offset comes from the repository for this subscriber, so a run
                 // continues from where earlier runs stopped rather than from zero.
-                int skip_v = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoResponse devolucaoPagina;
 
                 // This paging shape repeats in every feed. The loop always runs at least once,
                 // even when the offset already equals the total, and it ends only when the offset
@@ -89,24 +84,24 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Each page request signs in again and uses that token, so a long run never
                     // relies on one token lasting across many pages.
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.FinanceiroMotivoDevolucao(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
 
-                    foreach (var registro in result.items)
+                    foreach (var registro in devolucaoPagina.items)
                     {
-                        var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao>(registro);
-                        objeto.idVarejoFacil = registro.id;
+                        var devolucao = _mapper.Map<Devolucao>(registro);
+                        devolucao.idVarejoFacil = registro.id;
 
-                        objeto.assinante = assinante;
+                        devolucao.assinante = assinante;
 
-                        _devolucaoRepositorio.Adicionar(objeto);
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
 
                     // The offset advances by the number of items actually returned, not by the
                     // requested page size, so a short page still lines up with the next request.
-                    skip_v = skip_v + result.count;
+                    inicio = inicio + devolucaoPagina.count;
 
-                } while (skip_v < result.total);
+                } while (inicio < devolucaoPagina.total);
             }
             catch (Exception e)
             {
@@ -117,27 +112,27 @@ namespace APICalsarex.Controllers.V1
             #region Financeiro Categoria (FUNCIONADO)
             try
             {
-                int skip_v = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse categoriaFinanceiraPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.FinanceiroCategoria(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
 
-                    foreach (var registro in result.items)
+                    foreach (var registro in categoriaFinanceiraPagina.items)
                     {
-                        var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira>(registro);
-                        objeto.assinante = assinante;
-                        objeto.idVarejoFacil = registro.id;
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(registro);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = registro.id;
 
-                        _categoriaFinanceiraRepositorio.Adicionar(objeto);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    skip_v = skip_v + result.count;
+                    inicio = inicio + categoriaFinanceiraPagina.count;
 
-                } while (skip_v < result.total);
+                } while (inicio < categoriaFinanceiraPagina.total);
             }
             catch (Exception e)
             {
@@ -149,56 +144,56 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // The Pagamento feed resumes from the stored offset and asks for pages of 500.
-                int skip_v = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.PDVPagamentoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.PDVPagamentoResponse pagamentoPagina;
 
                 do
                 {
 
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // The third argument is the page size. The offset below still grows by
-                    // `result.count`, whatever the server returns.
-                    result = ClientAPIVarejoFacil2.PDVPagamento(token.accessToken, skip_v, 500).Result;
-                    foreach (var registro in result.items)
+                    // `pagamentoPagina.count`, whatever the server returns.
+                    pagamentoPagina = clienteDados.PDVPagamento(auth.accessToken, inicio, 500).Result;
+                    foreach (var registro in pagamentoPagina.items)
                     {
                         // This entity is filled field by field instead of through the mapper. Its
                         // child collections are built in the steps below.
-                        var objeto = new APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento();
-                        objeto.idVarejoFacil = registro.id;
-                        objeto.assinante = assinante;
-                        objeto.autorizadorId = registro.autorizadorId;
-                        objeto.codigoImpressora = registro.codigoImpressora;
-                        objeto.contadorDocumento = registro.contadorDocumento;
-                        objeto.coo = registro.coo;
-                        objeto.data = registro.data;
-                        objeto.dataHoraAberturaPagamento = registro.dataHoraAberturaPagamento;
-                        objeto.dataHoraFechamentoPagamento = registro.dataHoraFechamentoPagamento;
-                        objeto.funcionarioId = registro.funcionarioId;
-                        objeto.hora = registro.hora;
-                        objeto.idExterno = registro.idExterno;
-                        objeto.lojaId = registro.lojaId;
-                        objeto.numeroCaixa = registro.numeroCaixa;
-                        objeto.numeroEquipamento = registro.numeroEquipamento;
-                        objeto.sequencial = registro.sequencial;
-                        objeto.sequencialOperador = registro.sequencialOperador;
-                        objeto.serieEquipamento = registro.serieEquipamento;
-                        objeto.valor = registro.valor;
+                        var pagamento = new Pagamento();
+                        pagamento.idVarejoFacil = registro.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = registro.autorizadorId;
+                        pagamento.codigoImpressora = registro.codigoImpressora;
+                        pagamento.contadorDocumento = registro.contadorDocumento;
+                        pagamento.coo = registro.coo;
+                        pagamento.data = registro.data;
+                        pagamento.dataHoraAberturaPagamento = registro.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = registro.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = registro.funcionarioId;
+                        pagamento.hora = registro.hora;
+                        pagamento.idExterno = registro.idExterno;
+                        pagamento.lojaId = registro.lojaId;
+                        pagamento.numeroCaixa = registro.numeroCaixa;
+                        pagamento.numeroEquipamento = registro.numeroEquipamento;
+                        pagamento.sequencial = registro.sequencial;
+                        pagamento.sequencialOperador = registro.sequencialOperador;
+                        pagamento.serieEquipamento = registro.serieEquipamento;
+                        pagamento.valor = registro.valor;
 
                         // The collection may be absent in the response. Each coupon refund id is
                         // wrapped in its own child row.
                         if (registro.devolucoesDeCupomIds != null)
                         {
-                            foreach (var devolucaointegererro in registro.devolucoesDeCupomIds)
+                            foreach (var devolucaoCupomId in registro.devolucoesDeCupomIds)
                             {
-                                var devolucaoPagamento = new APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoPagamento();
+                                var devolucaoPagamento = new DevolucaoPagamento();
 
-                                devolucaoPagamento.IdDevolucao = devolucaointegererro;
+                                devolucaoPagamento.IdDevolucao = devolucaoCupomId;
 
                                 // `devolucoesDeCupomIds` must already be initialised by
                                 // `Pagamento`. Otherwise `Add` throws and this whole feed stops at
                                 // this record.
-                                objeto.devolucoesDeCupomIds.Add(devolucaoPagamento);
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
 
@@ -206,18 +201,18 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var finalizacao in registro.finalizacoes)
                             {
-                                var item2 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento>(finalizacao);
+                                var finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacao);
 
                                 // The remote finalisation id is kept in `FinalizacaoPagamentoId`
                                 // before the key is cleared.
-                                item2.FinalizacaoPagamentoId = finalizacao.id;
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacao.id;
 
                                 // The key is reset to 0 so Entity Framework treats the row as new
                                 // and the store assigns the key. Without this, the remote id would
                                 // be sent as the local key.
-                                item2.id = 0;
+                                finalizacaoPagamento.id = 0;
 
-                                objeto.finalizacoes.Add(item2);
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                             }
                         }
 
@@ -227,17 +222,17 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // Items are mapped as they come. No id is moved or cleared here,
                                 // unlike the finalisations above.
-                                var item2 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento>(item);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(item);
 
-                                objeto.itensPagamento.Add(item2);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 
-                        _pagamentoRepositorio.Adicionar(objeto);
+                        _pagamentoRepositorio.Adicionar(pagamento);
                     }
 
-                    skip_v = skip_v + result.count;
-                } while (skip_v < result.total);
+                    inicio = inicio + pagamentoPagina.count;
+                } while (inicio < pagamentoPagina.total);
             }
             catch (Exception e)
             {
@@ -248,54 +243,54 @@ namespace APICalsarex.Controllers.V1
             #region Recebimento (FUNCIONADO)
             try
             {
-                int skip_v = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.PDVRecebimentoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.PDVRecebimentoResponse recebimentoPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.PDVRecebimento(token.accessToken, skip_v).Result;
-                    foreach (var registro in result.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoPagina = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
+                    foreach (var registro in recebimentoPagina.items)
                     {
-                        var objeto = new APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento();
-                        objeto.assinante = assinante;
+                        var recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // `RecebimentoId` is set to null explicitly on each new receipt before the
                         // other fields are copied.
-                        objeto.RecebimentoId = null;
-                        objeto.idVarejoFacil = registro.id;
-                        objeto.idExterno = registro.idExterno;
-                        objeto.sequencial = registro.sequencial;
-                        objeto.numeroCaixa = registro.numeroCaixa;
-                        objeto.data = registro.data;
-                        objeto.lojaId = registro.lojaId;
-                        objeto.dataHoraAberturaRecebimento = registro.dataHoraAberturaRecebimento;
-                        objeto.dataHoraFechamentoRecebimento = registro.dataHoraFechamentoRecebimento;
-                        objeto.funcionarioId = registro.funcionarioId;
-                        objeto.autorizadorId = registro.autorizadorId;
-                        objeto.codigoImpressora = registro.codigoImpressora;
-                        objeto.contadorDocumento = registro.contadorDocumento;
-                        objeto.coo = registro.coo;
-                        objeto.numeroEquipamento = registro.numeroEquipamento;
-                        objeto.sequencialOperador = registro.sequencialOperador;
-                        objeto.serieEquipamento = registro.serieEquipamento;
-                        objeto.valor = registro.valor;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = registro.id;
+                        recebimento.idExterno = registro.idExterno;
+                        recebimento.sequencial = registro.sequencial;
+                        recebimento.numeroCaixa = registro.numeroCaixa;
+                        recebimento.data = registro.data;
+                        recebimento.lojaId = registro.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = registro.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = registro.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = registro.funcionarioId;
+                        recebimento.autorizadorId = registro.autorizadorId;
+                        recebimento.codigoImpressora = registro.codigoImpressora;
+                        recebimento.contadorDocumento = registro.contadorDocumento;
+                        recebimento.coo = registro.coo;
+                        recebimento.numeroEquipamento = registro.numeroEquipamento;
+                        recebimento.sequencialOperador = registro.sequencialOperador;
+                        recebimento.serieEquipamento = registro.serieEquipamento;
+                        recebimento.valor = registro.valor;
 
                         if (registro.finalizacoes != null)
                         {
-                            foreach (var finalziacoes in registro.finalizacoes)
+                            foreach (var finalizacaoResponse in registro.finalizacoes)
                             {
-                                var finalizacao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(finalziacoes);
+                                var finalizacao = _mapper.Map<FinalizacaoRecebimento>(finalizacaoResponse);
 
                                 // The remote id lands in `FinalizacaoRecebimentoId` here. The Pagamento feed
                                 // uses `FinalizacaoPagamentoId` for the same purpose.
-                                finalizacao.FinalizacaoRecebimentoId = finalziacoes.id;
+                                finalizacao.FinalizacaoRecebimentoId = finalizacaoResponse.id;
 
                                 // Clearing the key lets the store generate it, as in the payment
                                 // finalisations.
                                 finalizacao.id = 0;
 
-                                objeto.finalizacoes.Add(finalizacao);
+                                recebimento.finalizacoes.Add(finalizacao);
                             }
                         }
 
@@ -303,7 +298,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var item in registro.itensRecebimento)
                             {
-                                var itemRecebimento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento>(item);
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(item);
 
                                 itemRecebimento.ItemRecebimentoId = item.id;
 
@@ -311,16 +306,16 @@ namespace APICalsarex.Controllers.V1
                                 // `ItemRecebimentoId` and the local key is left for the store.
                                 itemRecebimento.id = 0;
 
-                                objeto.itensRecebimento.Add(itemRecebimento);
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
-                        _recebimentoRepositorio.Adicionar(objeto);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    skip_v = skip_v + result.count;
+                    inicio = inicio + recebimentoPagina.count;
 
-                } while (skip_v < result.total);
+                } while (inicio < recebimentoPagina.total);
             }
             catch (Exception e)
             {
@@ -332,28 +327,28 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // The coupon refunds feed resumes from the stored offset for this subscriber.
-                int skip_v = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoCupomResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoCupomResponse devolucaoCupomPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.PDVTrocasDevolucaoCupon(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
 
-                    foreach (var objeto in result.items)
+                    foreach (var registro in devolucaoCupomPagina.items)
                     {
-                        var item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom>(objeto);
+                        var devolucaoCupom = _mapper.Map<DevolucaoCupom>(registro);
 
-                        item.idVarejoFacil = objeto.id;
+                        devolucaoCupom.idVarejoFacil = registro.id;
 
-                        item.assinante = assinante;
+                        devolucaoCupom.assinante = assinante;
 
-                        _devolucaoCupomRepositorio.Adicionar(item);
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    skip_v = skip_v + result.count;
-                } while (skip_v < result.total);
+                    inicio = inicio + devolucaoCupomPagina.count;
+                } while (inicio < devolucaoCupomPagina.total);
             }
             catch (Exception e)
             {
@@ -364,141 +359,141 @@ namespace APICalsarex.Controllers.V1
             #region Loja (FUNCIONADO)
             try
             {
-                int skip_v = _lojaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.LojaResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.LojaResponse lojaPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.Loja(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(auth.accessToken, inicio).Result;
 
-                    foreach (var item in result.items)
+                    foreach (var item in lojaPagina.items)
                     {
-                        var item2 = new APICalsarex.Dominio.Entidades.VarejoFacil.Loja();
+                        var loja = new Loja();
 
 
                         // Like the other child lists, `locaisDaLojaId` is checked for null, so a
                         // store without it is saved with no location rows.
                         if (item.locaisDaLojaId != null)
-                            foreach (var item3 in item.locaisDaLojaId)
+                            foreach (var idLocal in item.locaisDaLojaId)
                             {
-                                var locaisDaLojaId = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
+                                var locaisDaLojaId = new LocaisDaLojaId();
 
                                 // Each location id from the source is stored in `idLoja` on its own
                                 // row.
-                                locaisDaLojaId.idLoja = item3;
+                                locaisDaLojaId.idLoja = idLocal;
 
-                                item2.locaisDaLojaId.Add(locaisDaLojaId);
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
 
                         // All remaining fields are copied one by one. Note that the source
                         // property name differs from the local one on one line.
-                        item2.assinante = assinante;
-                        item2.idVarejoFacil = item.id;
-                        item2.agenteValidacao = item.agenteValidacao;
-                        item2.aliquotaTotal = item.aliquotaTotal;
-                        item2.atividadeEconomicaEnum = item.atividadeEconomica;
-                        item2.ativo = item.ativo;
-                        item2.bairro = item.bairro;
-                        item2.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        item2.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        item2.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        item2.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        item2.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        item2.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        item2.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        item2.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        item2.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        item2.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        item2.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        item2.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        item2.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        item2.cei = item.cei;
-                        item2.cep = item.cep;
-                        item2.chaveDoServer = item.chaveDoServer;
-                        item2.codigoIbge = item.codigoIbge;
-                        item2.codigoPais = item.codigoPais;
-                        item2.codReceitaCOFINS = item.codReceitaCOFINS;
-                        item2.codReceitaICMS = item.codReceitaICMS;
-                        item2.codReceitaICMSST = item.codReceitaICMSST;
-                        item2.codReceitaPIS = item.codReceitaPIS;
-                        item2.codRecolherICMSST = item.codRecolherICMSST;
-                        item2.cofins = item.cofins;
-                        item2.complemento = item.complemento;
-                        item2.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        item2.conciliadora = item.conciliadora;
-                        item2.contaDeEmailId = item.contaDeEmailId;
-                        item2.controlaCartao = item.controlaCartao;
-                        item2.controlaValidade = item.controlaValidade;
-                        item2.cpp = item.cpp;
-                        item2.crt = item.crt;
-                        item2.csll = item.csll;
-                        item2.descricaoMunicipio = item.descricaoMunicipio;
-                        item2.ecommerce = item.ecommerce;
-                        item2.email = item.email;
-                        item2.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        item2.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        item2.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        item2.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        item2.faixaFinal = item.faixaFinal;
-                        item2.faixaInicial = item.faixaInicial;
-                        item2.fantasia = item.fantasia;
-                        item2.faturamedoInicial = item.faturamedoInicial;
-                        item2.fax = item.fax;
-                        item2.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        item2.holdingId = item.holdingId;
-                        item2.homePage = item.homePage;
-                        item2.icms = item.icms;
-                        item2.idExterno = item.idExterno;
-                        item2.inscricaoMunicipal = item.inscricaoMunicipal;
-                        item2.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        item2.ip = item.ip;
-                        item2.ipi = item.ipi;
-                        item2.irpj = item.irpj;
-                        item2.iss = item.iss;
-                        item2.logradouro = item.logradouro;
-                        item2.matriz = item.matriz;
-                        item2.meses = item.meses;
-                        item2.metroQuadrado = item.metroQuadrado;
-                        item2.mix = item.mix;
-                        item2.nome = item.nome;
-                        item2.numero = item.numero;
-                        item2.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        item2.numeroDoDocumento = item.numeroDoDocumento;
-                        item2.orgaoExpedidor = item.orgaoExpedidor;
-                        item2.perfilFiscal = item.perfilFiscal;
-                        item2.pis = item.pis;
-                        item2.pontoReferencia = item.pontoReferencia;
-                        item2.porta = item.porta;
-                        item2.precoAplicado = item.precoAplicado;
-                        item2.ramoAtuacaoId = item.ramoAtuacaoId;
-                        item2.redeSocial = item.redeSocial;
-                        item2.regimeEstadual = item.regimeEstadual;
-                        item2.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        item2.regimeFederal = item.regimeFederal;
-                        item2.regimeMunicipal = item.regimeMunicipal;
-                        item2.sigla = item.sigla;
-                        item2.suframa = item.suframa;
-                        item2.telefone1 = item.telefone1;
-                        item2.telefone2 = item.telefone2;
-                        item2.tipo = item.tipo;
-                        item2.tipoContribuinte = item.tipoContribuinte;
-                        item2.tokenBRWS = item.tokenBRWS;
-                        item2.tokenNetpoints = item.tokenNetpoints;
-                        item2.twitter = item.twitter;
-                        item2.uf = item.uf;
-                        item2.validarIcms = item.validarIcms;
-                        item2.validarPisCofins = item.validarPisCofins;
-                        item2.versaoDoPDV = item.versaoDoPDV;
-                        item2.versaoDoServer = item.versaoDoServer;
-                        item2.versaoNFe = item.versaoNFe;
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
 
-                        _lojaRepositorio.Adicionar(item2);
+                        _lojaRepositorio.Adicionar(loja);
                     }
 
-                    skip_v = skip_v + result.count;
-                } while (skip_v < result.total);
+                    inicio = inicio + lojaPagina.count;
+                } while (inicio < lojaPagina.total);
             }
             catch (Exception e)
             {
@@ -509,29 +504,29 @@ namespace APICalsarex.Controllers.V1
             #region Preco (FUNCIONADO)
             try
             {
-                int skip_v = _precoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.PrecoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.PrecoResponse precoPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.ProdutoPreco(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoPagina = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
 
                     // The Preco feed, like Genero and Custo below, relies entirely on the mapper
                     // and only sets the subscriber and remote id afterwards.
-                    foreach (var registro in result.items)
+                    foreach (var registro in precoPagina.items)
                     {
-                        var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Preco>(registro);
-                        objeto.assinante = assinante;
-                        objeto.idVarejoFacil = registro.id;
+                        var preco = _mapper.Map<Preco>(registro);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = registro.id;
 
-                        _precoRepositorio.Adicionar(objeto);
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    skip_v = skip_v + result.count;
+                    inicio = inicio + precoPagina.count;
 
-                } while (skip_v < result.total);
+                } while (inicio < precoPagina.total);
             }
             catch (Exception e)
             {
@@ -542,26 +537,26 @@ namespace APICalsarex.Controllers.V1
             #region Genero(FUNCIONADO)
             try
             {
-                int skip_v = _generoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.GeneroResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.GeneroResponse generoPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.ProdutoGenero(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
 
-                    foreach (var registro in result.items)
+                    foreach (var registro in generoPagina.items)
                     {
-                        var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Genero>(registro);
-                        objeto.idVarejoFacil = registro.id;
-                        objeto.assinante = assinante;
+                        var genero = _mapper.Map<Genero>(registro);
+                        genero.idVarejoFacil = registro.id;
+                        genero.assinante = assinante;
 
-                        _generoRepositorio.Adicionar(objeto);
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    skip_v = skip_v + result.count;
-                } while (skip_v < result.total);
+                    inicio = inicio + generoPagina.count;
+                } while (inicio < generoPagina.total);
             }
             catch (Exception e)
             {
@@ -572,26 +567,26 @@ namespace APICalsarex.Controllers.V1
             #region Custo (FUNCIONADO)
             try
             {
-                int skip_v = _custoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.CustoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.CustoResponse custoPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.ProdutoCusto(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
 
-                    foreach (var registro in result.items)
+                    foreach (var registro in custoPagina.items)
                     {
-                        var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Custo>(registro);
-                        objeto.idVarejoFacil = registro.id;
-                        objeto.assinante = assinante;
+                        var custo = _mapper.Map<Custo>(registro);
+                        custo.idVarejoFacil = registro.id;
+                        custo.assinante = assinante;
 
-                        _custoRepositorio.Adicionar(objeto);
+                        _custoRepositorio.Adicionar(custo);
                     }
 
-                    skip_v = skip_v + result.count;
-                } while (skip_v < result.total);
+                    inicio = inicio + custoPagina.count;
+                } while (inicio < custoPagina.total);
             }
             catch (Exception e)
             {
@@ -602,123 +597,123 @@ namespace APICalsarex.Controllers.V1
             #region Produto(FUNCIONADO)
             try
             {
-                int skip_v = _produtoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.ProdutoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.ProdutoResponse produtoPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.ProdutoProduto(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
 
-                    foreach (var registro in result.items)
+                    foreach (var registro in produtoPagina.items)
                     {
                         // Produto is filled by hand. Its child collections follow, each guarded
                         // against a null list in the response.
-                        var objeto = new APICalsarex.Dominio.Entidades.VarejoFacil.Produto();
+                        var produto = new Produto();
 
-                        objeto.assinante = assinante;
-                        objeto.idVarejoFacil = registro.id;
-                        objeto.altura = registro.altura;
-                        objeto.ativoNoEcommerce = registro.ativoNoEcommerce;
-                        objeto.atualizaFamilia = registro.atualizaFamilia;
-                        objeto.baixaNaVendaComposto = registro.baixaNaVendaComposto;
-                        objeto.cest = registro.cest;
-                        objeto.codigoANP = registro.codigoANP;
-                        objeto.codigoInterno = registro.codigoInterno;
-                        objeto.comissaoCapitacao = registro.comissaoCapitacao;
-                        objeto.comissaoProducao = registro.comissaoProducao;
-                        objeto.comissaoVenda = registro.comissaoVenda;
-                        objeto.compoeTotalDaNota = registro.compoeTotalDaNota;
-                        objeto.composicao = registro.composicao;
-                        objeto.comprimento = registro.comprimento;
-                        objeto.controlaEstoque = registro.controlaEstoque;
-                        objeto.controlaNumeroSerie = registro.controlaNumeroSerie;
-                        objeto.controlaValidade = registro.controlaValidade;
-                        objeto.custoMedio = registro.custoMedio;
-                        objeto.dataAlteracao = registro.dataAlteracao;
-                        objeto.dataInclusao = registro.dataInclusao;
-                        objeto.dataSaida = registro.dataSaida;
-                        objeto.descontoMaximo1 = registro.descontoMaximo1;
-                        objeto.descontoMaximo2 = registro.descontoMaximo2;
-                        objeto.descontoMaximo3 = registro.descontoMaximo3;
-                        objeto.descricao = registro.descricao;
-                        objeto.descricaoReduzida = registro.descricaoReduzida;
-                        objeto.descricaoVariavel = registro.descricaoVariavel;
-                        objeto.diasDeSeguranca = registro.diasDeSeguranca;
-                        objeto.endereco = registro.endereco;
-                        objeto.enviaBalanca = registro.enviaBalanca;
-                        objeto.fatorBonificacao = registro.fatorBonificacao;
-                        objeto.fatorRendimentoCusto = registro.fatorRendimentoCusto;
-                        objeto.fatorRendimentoUnidade = registro.fatorRendimentoUnidade;
-                        objeto.finalidadeProduto = registro.finalidadeProduto;
-                        objeto.foraDeLinha = registro.foraDeLinha;
-                        objeto.fornecedorId = registro.fornecedorId;
-                        objeto.frenteLoja = registro.frenteLoja;
-                        objeto.funcionarioId = registro.funcionarioId;
-                        objeto.generoId = registro.generoId;
-                        objeto.grupoId = registro.grupoId;
-                        objeto.identificadorDeOrigem = registro.identificadorDeOrigem;
-                        objeto.idExterno = registro.idExterno;
-                        objeto.imagem = registro.imagem;
-                        objeto.incentivoZonaFranca = registro.incentivoZonaFranca;
-                        objeto.incidenciaIPI = registro.incidenciaIPI;
-                        objeto.indiceAT = registro.indiceAT;
-                        objeto.ipi = registro.ipi;
-                        objeto.itensEmbalagem = registro.itensEmbalagem;
-                        objeto.itensEmbalagemTransferencia = registro.itensEmbalagemTransferencia;
-                        objeto.itensEmbalagemVenda = registro.itensEmbalagemVenda;
-                        objeto.largura = registro.largura;
-                        objeto.localDeImpressaoId = registro.localDeImpressaoId;
-                        objeto.marcaId = registro.marcaId;
-                        objeto.medidaReferencial = registro.medidaReferencial;
-                        objeto.mix = registro.mix;
-                        objeto.modelo = registro.modelo;
-                        objeto.naturezaDeImpostoFederalId = registro.naturezaDeImpostoFederalId;
-                        objeto.naturezaId = registro.naturezaId;
-                        objeto.nomeclaturaMercosulExcecaoId = registro.nomeclaturaMercosulExcecaoId;
-                        objeto.nomeclaturaMercosulId = registro.nomeclaturaMercosulId;
-                        objeto.pagaComissao = registro.pagaComissao;
-                        objeto.percentualPerda = registro.percentualPerda;
-                        objeto.permiteDesconto = registro.permiteDesconto;
-                        objeto.pesoBruto = registro.pesoBruto;
-                        objeto.pesoLiquido = registro.pesoLiquido;
-                        objeto.pesoVariavel = registro.pesoVariavel;
-                        objeto.precoVariavel = registro.precoVariavel;
-                        objeto.producao = registro.producao;
-                        objeto.produtoDestinoId = registro.produtoDestinoId;
-                        objeto.qtdMaximaVenda = registro.qtdMaximaVenda;
-                        objeto.quantidadeComposto = registro.quantidadeComposto;
-                        objeto.quantidadeEtiqueta = registro.quantidadeEtiqueta;
-                        objeto.secaoId = registro.secaoId;
-                        objeto.situacaoFiscalId = registro.situacaoFiscalId;
-                        objeto.situacaoFiscalSaidaId = registro.situacaoFiscalSaidaId;
-                        objeto.subgrupoId = registro.subgrupoId;
-                        objeto.tabelaA = registro.tabelaA;
-                        objeto.textoDaReceita = registro.textoDaReceita;
-                        objeto.tipoAgregacao = registro.tipoAgregacao;
-                        objeto.tipoBonificacao = registro.tipoBonificacao;
-                        objeto.tipoFatorKit = registro.tipoFatorKit;
-                        objeto.tipoIPI = registro.tipoIPI;
-                        objeto.tributacaoId = registro.tributacaoId;
-                        objeto.unidadeDeCompra = registro.unidadeDeCompra;
-                        objeto.unidadeDeReferencia = registro.unidadeDeReferencia;
-                        objeto.unidadeDeTransferencia = registro.unidadeDeTransferencia;
-                        objeto.unidadeDeVenda = registro.unidadeDeVenda;
-                        objeto.validade = registro.validade;
-                        objeto.validadeMinima = registro.validadeMinima;
-                        objeto.valorAgregacao = registro.valorAgregacao;
-                        objeto.associacao = registro.associacao;
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = registro.id;
+                        produto.altura = registro.altura;
+                        produto.ativoNoEcommerce = registro.ativoNoEcommerce;
+                        produto.atualizaFamilia = registro.atualizaFamilia;
+                        produto.baixaNaVendaComposto = registro.baixaNaVendaComposto;
+                        produto.cest = registro.cest;
+                        produto.codigoANP = registro.codigoANP;
+                        produto.codigoInterno = registro.codigoInterno;
+                        produto.comissaoCapitacao = registro.comissaoCapitacao;
+                        produto.comissaoProducao = registro.comissaoProducao;
+                        produto.comissaoVenda = registro.comissaoVenda;
+                        produto.compoeTotalDaNota = registro.compoeTotalDaNota;
+                        produto.composicao = registro.composicao;
+                        produto.comprimento = registro.comprimento;
+                        produto.controlaEstoque = registro.controlaEstoque;
+                        produto.controlaNumeroSerie = registro.controlaNumeroSerie;
+                        produto.controlaValidade = registro.controlaValidade;
+                        produto.custoMedio = registro.custoMedio;
+                        produto.dataAlteracao = registro.dataAlteracao;
+                        produto.dataInclusao = registro.dataInclusao;
+                        produto.dataSaida = registro.dataSaida;
+                        produto.descontoMaximo1 = registro.descontoMaximo1;
+                        produto.descontoMaximo2 = registro.descontoMaximo2;
+                        produto.descontoMaximo3 = registro.descontoMaximo3;
+                        produto.descricao = registro.descricao;
+                        produto.descricaoReduzida = registro.descricaoReduzida;
+                        produto.descricaoVariavel = registro.descricaoVariavel;
+                        produto.diasDeSeguranca = registro.diasDeSeguranca;
+                        produto.endereco = registro.endereco;
+                        produto.enviaBalanca = registro.enviaBalanca;
+                        produto.fatorBonificacao = registro.fatorBonificacao;
+                        produto.fatorRendimentoCusto = registro.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = registro.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = registro.finalidadeProduto;
+                        produto.foraDeLinha = registro.foraDeLinha;
+                        produto.fornecedorId = registro.fornecedorId;
+                        produto.frenteLoja = registro.frenteLoja;
+                        produto.funcionarioId = registro.funcionarioId;
+                        produto.generoId = registro.generoId;
+                        produto.grupoId = registro.grupoId;
+                        produto.identificadorDeOrigem = registro.identificadorDeOrigem;
+                        produto.idExterno = registro.idExterno;
+                        produto.imagem = registro.imagem;
+                        produto.incentivoZonaFranca = registro.incentivoZonaFranca;
+                        produto.incidenciaIPI = registro.incidenciaIPI;
+                        produto.indiceAT = registro.indiceAT;
+                        produto.ipi = registro.ipi;
+                        produto.itensEmbalagem = registro.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = registro.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = registro.itensEmbalagemVenda;
+                        produto.largura = registro.largura;
+                        produto.localDeImpressaoId = registro.localDeImpressaoId;
+                        produto.marcaId = registro.marcaId;
+                        produto.medidaReferencial = registro.medidaReferencial;
+                        produto.mix = registro.mix;
+                        produto.modelo = registro.modelo;
+                        produto.naturezaDeImpostoFederalId = registro.naturezaDeImpostoFederalId;
+                        produto.naturezaId = registro.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = registro.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = registro.nomeclaturaMercosulId;
+                        produto.pagaComissao = registro.pagaComissao;
+                        produto.percentualPerda = registro.percentualPerda;
+                        produto.permiteDesconto = registro.permiteDesconto;
+                        produto.pesoBruto = registro.pesoBruto;
+                        produto.pesoLiquido = registro.pesoLiquido;
+                        produto.pesoVariavel = registro.pesoVariavel;
+                        produto.precoVariavel = registro.precoVariavel;
+                        produto.producao = registro.producao;
+                        produto.produtoDestinoId = registro.produtoDestinoId;
+                        produto.qtdMaximaVenda = registro.qtdMaximaVenda;
+                        produto.quantidadeComposto = registro.quantidadeComposto;
+                        produto.quantidadeEtiqueta = registro.quantidadeEtiqueta;
+                        produto.secaoId = registro.secaoId;
+                        produto.situacaoFiscalId = registro.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = registro.situacaoFiscalSaidaId;
+                        produto.subgrupoId = registro.subgrupoId;
+                        produto.tabelaA = registro.tabelaA;
+                        produto.textoDaReceita = registro.textoDaReceita;
+                        produto.tipoAgregacao = registro.tipoAgregacao;
+                        produto.tipoBonificacao = registro.tipoBonificacao;
+                        produto.tipoFatorKit = registro.tipoFatorKit;
+                        produto.tipoIPI = registro.tipoIPI;
+                        produto.tributacaoId = registro.tributacaoId;
+                        produto.unidadeDeCompra = registro.unidadeDeCompra;
+                        produto.unidadeDeReferencia = registro.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = registro.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = registro.unidadeDeVenda;
+                        produto.validade = registro.validade;
+                        produto.validadeMinima = registro.validadeMinima;
+                        produto.valorAgregacao = registro.valorAgregacao;
+                        produto.associacao = registro.associacao;
 
                         if (registro.aplicacoesIds != null)
                         {
                             foreach (var aplicacao in registro.aplicacoesIds)
                             {
                                 // Each application id becomes its own child row.
-                                var item = new APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds();
-                                item.aplicacoesIds = aplicacao;
+                                var aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = aplicacao;
 
-                                objeto.AplicacoesIds.Add(item);
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
                         }
 
@@ -726,10 +721,10 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var caracteristica in registro.caracteristicasIds)
                             {
-                                var caractere = new APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds();
-                                caractere.caracteristicasIds = caracteristica;
+                                var caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristica;
 
-                                objeto.caracteristicasIds.Add(caractere);
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
 
@@ -737,16 +732,16 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var componente in registro.componentes)
                             {
-                                var item2 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Componente>(componente);
+                                var componenteProduto = _mapper.Map<Componente>(componente);
 
                                 // The remote component id is kept in `ComponenteId`.
-                                item2.ComponenteId = componente.id;
+                                componenteProduto.ComponenteId = componente.id;
 
                                 // The key here is nullable, so clearing it uses null instead of 0.
                                 // Either way, the store assigns the key.
-                                item2.id = null;
+                                componenteProduto.id = null;
 
-                                objeto.Componentes.Add(item2);
+                                produto.Componentes.Add(componenteProduto);
                             }
                         }
 
@@ -756,9 +751,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // Regimes, tax rates and stock are mapped without touching ids, so
                                 // any key the mapper copies is kept.
-                                var item3 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.RegimeEstadualProduto>(regime);
+                                var regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regime);
 
-                                objeto.RegimeEstadualProduto.Add(item3);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
 
@@ -766,9 +761,9 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var pauta in registro.pautasDoProduto)
                             {
-                                var item4 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.PautaDoProduto>(pauta);
+                                var pautaDoProduto = _mapper.Map<PautaDoProduto>(pauta);
 
-                                objeto.PautaDoProduto.Add(item4);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
 
@@ -776,36 +771,36 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var estoque in registro.estoqueDoProduto)
                             {
-                                var item5 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.EstoqueDoProduto>(estoque);
+                                var estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoque);
 
-                                objeto.EstoqueDoProduto.Add(item5);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
 
                         if (registro.itensImpostosFederais != null)
                         {
-                            foreach (var itensimpostosfederais in registro.itensImpostosFederais)
+                            foreach (var impostoFederal in registro.itensImpostosFederais)
                             {
-                                var item6 = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemImpostoFederal>(itensimpostosfederais);
+                                var itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(impostoFederal);
 
                                 // The remote federal tax item id is kept in
                                 // `ItemImpostoFederalId`, and the key is cleared so the row is
                                 // inserted as new.
-                                item6.ItemImpostoFederalId = itensimpostosfederais.id;
+                                itemImpostoFederal.ItemImpostoFederalId = impostoFederal.id;
 
-                                item6.id = null;
+                                itemImpostoFederal.id = null;
 
-                                objeto.ItemImpostoFederal.Add(item6);
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
 
 
-                        _produtoRepositorio.Adicionar(objeto);
+                        _produtoRepositorio.Adicionar(produto);
                     }
 
-                    skip_v = skip_v + result.count;
+                    inicio = inicio + produtoPagina.count;
 
-                } while (skip_v < result.total);
+                } while (inicio < produtoPagina.total);
             }
             catch (Exception e)
             {
@@ -818,114 +813,114 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sections are fetched first. Groups and subgroups are requested per stored
                 // section and per stored group, so they depend on this pass.
-                int skip_v = _secaoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.SecaoResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.SecaoResponse secaoPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                    result = ClientAPIVarejoFacil2.ProdutoSecao(token.accessToken, skip_v).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
 
-                    foreach (var registro in result.items)
+                    foreach (var registro in secaoPagina.items)
                     {
-                        var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Secao>(registro);
+                        var secao = _mapper.Map<Secao>(registro);
 
-                        objeto.assinante = assinante;
+                        secao.assinante = assinante;
 
                         // The id is stored as a string because the group and subgroup calls take
                         // it as a string path value.
-                        objeto.idVarejoFacil = Convert.ToString(registro.id);
+                        secao.idVarejoFacil = Convert.ToString(registro.id);
                         
                         // The section is added only when `ValidarId` accepts this id for the
                         // subscriber, so reruns that fetch the same sections do not add them
                         // twice.
-                        if (_secaoRepositorio.ValidarId(objeto.idVarejoFacil, objeto.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(objeto);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
 
-                    skip_v = skip_v + result.count;
+                    inicio = inicio + secaoPagina.count;
 
-                } while (skip_v < result.total);
+                } while (inicio < secaoPagina.total);
 
 
                 // Groups are fetched for every section stored for this subscriber, not only the
                 // ones added in this run. Because of that, groups are always re-read from offset
                 // 0.
-                var teste = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
-                foreach (var secao in teste)
+                foreach (var secao in secoes)
                 {
                     // The group offset restarts at 0 for every section and does not come from a
                     // stored value.
-                    int skip2 = 0;
+                    int inicioGrupo = 0;
 
-                    APICalsarex.Contratos.V1.VarejoFacilResponses.GrupoResponse resultado;
+                    APICalsarex.Contratos.V1.VarejoFacilResponses.GrupoResponse grupoPagina;
 
                     do
                     {
-                        token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
-                        resultado = ClientAPIVarejoFacil2.Grupo(token.accessToken, secao.idVarejoFacil, skip2).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPagina = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (var registro in resultado.items)
+                        foreach (var registro in grupoPagina.items)
                         {
-                            var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Grupo>(registro);
+                            var grupo = _mapper.Map<Grupo>(registro);
 
-                            objeto.assinante = assinante;
+                            grupo.assinante = assinante;
 
-                            objeto.idVarejoFacil = Convert.ToString(registro.id);
+                            grupo.idVarejoFacil = Convert.ToString(registro.id);
                             
                             // The duplicate check includes `secaoId`, so the same group id under
                             // another section counts as a separate group.
-                            if (_grupoRepositorio.ValidarId(objeto.idVarejoFacil, objeto.assinante, objeto.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(objeto);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
 
-                        skip2 = skip2 + resultado.count;
+                        inicioGrupo = inicioGrupo + grupoPagina.count;
 
-                    } while (skip2 < resultado.total);
+                    } while (inicioGrupo < grupoPagina.total);
                 }
 
                 // This runs after all groups are saved, so subgroups are requested for every
                 // stored group of the subscriber.
-                var teste2 = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
 
-                foreach (var grupo in teste2)
+                foreach (var grupo in grupos)
                 {
-                    int skip = 0;
+                    int inicioSubGrupo = 0;
 
-                    APICalsarex.Contratos.V1.VarejoFacilResponses.SubGrupoResponse resultado;
+                    APICalsarex.Contratos.V1.VarejoFacilResponses.SubGrupoResponse subGrupoPagina;
 
                     do
                     {
-                        token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // The subgroup request needs both the group id and its section id. The
                         // section id is converted to a string for the call.
-                        resultado = ClientAPIVarejoFacil2.SubGrupo(token.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), skip).Result;
+                        subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
 
-                        foreach (var registro in resultado.items)
+                        foreach (var registro in subGrupoPagina.items)
                         {
-                            var objeto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo>(registro);
+                            var subGrupo = _mapper.Map<SubGrupo>(registro);
 
-                            objeto.assinante = assinante;
+                            subGrupo.assinante = assinante;
 
-                            objeto.idVarejoFacil = Convert.ToString(registro.id);
+                            subGrupo.idVarejoFacil = Convert.ToString(registro.id);
 
                             // Subgroups are deduplicated by id, subscriber and section, like
                             // groups.
-                            if (_subGrupoRepositorio.ValidarId(objeto.idVarejoFacil, objeto.assinante, objeto.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(objeto);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
 
-                        skip = skip + resultado.count;
+                        inicioSubGrupo = inicioSubGrupo + subGrupoPagina.count;
 
-                    } while (skip < resultado.total);
+                    } while (inicioSubGrupo < subGrupoPagina.total);
                 }
             }
             catch (Exception e)
@@ -938,59 +933,59 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int skip_v = _vendaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
 
-                APICalsarex.Contratos.V1.VarejoFacilResponses.VendaResponse result;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.VendaResponse vendaPagina;
 
                 do
                 {
-                    token = APICalsarex.Helpers.ApiRoutes.auth(ClientAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // The Venda feed asks for pages of 250, smaller than the 500 used for
                     // payments.
-                    result = ClientAPIVarejoFacil2.VendaCuponFiscal(token.accessToken, skip_v, 250).Result;
+                    vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, inicio, 250).Result;
 
-                    foreach (var objeto in result.items)
+                    foreach (var registro in vendaPagina.items)
                     {
-                        var venda = new APICalsarex.Dominio.Entidades.VarejoFacil.Venda();
+                        var venda = new Venda();
 
                         venda.assinante = assinante;
-                        venda.idVarejoFacil = objeto.id;
-                        venda.data = objeto.data;
-                        venda.lojaId = objeto.lojaId;
+                        venda.idVarejoFacil = registro.id;
+                        venda.data = registro.data;
+                        venda.lojaId = registro.lojaId;
                         // The store's CNPJ is looked up locally for each sale, so the Loja feed
                         // must already have saved that store. `Convert.ToInt64` returns 0 for null
                         // and throws on text that is not a number, which stops this feed.
-                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(objeto.lojaId, assinante));
-                        venda.valor = objeto.valor;
-                        venda.acrescimo = objeto.acrescimo;
-                        venda.desconto = objeto.desconto;
-                        venda.qtdUnidadesCanceladas = objeto.qtdUnidadesCanceladas;
-                        venda.valorItensCancelados = objeto.valorItensCancelados;
-                        venda.dataVenda = objeto.dataVenda;
-                        venda.hora = objeto.hora;
-                        venda.cancelada = objeto.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(registro.lojaId, assinante));
+                        venda.valor = registro.valor;
+                        venda.acrescimo = registro.acrescimo;
+                        venda.desconto = registro.desconto;
+                        venda.qtdUnidadesCanceladas = registro.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = registro.valorItensCancelados;
+                        venda.dataVenda = registro.dataVenda;
+                        venda.hora = registro.hora;
+                        venda.cancelada = registro.cancelada;
                         // The subscriber's CNPJ is parsed the same way. If `ObterPorCNPJ` found
                         // nothing and `assinante` is null, this line throws on the first sale.
                         venda.assinanteCNPJ =  Convert.ToInt64(assinante.cnpj);
                         venda.assinante = assinante;
 
-                        if (objeto.itensVenda != null)
+                        if (registro.itensVenda != null)
                         {
-                            foreach (var item in objeto.itensVenda)
+                            foreach (var item in registro.itensVenda)
                             {
-                                var itemvenda = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda>(item);
+                                var itemVenda = _mapper.Map<ItemVenda>(item);
 
-                                itemvenda.ItemVendaId = item.id;
+                                itemVenda.ItemVendaId = item.id;
 
                                 // Each item carries the remote sale id, so items can be matched to
                                 // their sale by source id as well as by the local relation.
-                                itemvenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
 
                                 // The key is reset to 0 after the remote id is saved in
                                 // `ItemVendaId`, so the store assigns it.
-                                itemvenda.id = 0;
+                                itemVenda.id = 0;
 
-                                venda.itensVenda.Add(itemvenda);
+                                venda.itensVenda.Add(itemVenda);
                             }
 
                         }
@@ -998,8 +993,8 @@ namespace APICalsarex.Controllers.V1
                         _vendaRepositorio.Adicionar(venda);
                     }
 
-                    skip_v = skip_v + result.count;
-                } while (skip_v < result.total);
+                    inicio = inicio + vendaPagina.count;
+                } while (inicio < vendaPagina.total);
             }
             catch (Exception e)
             {

@@ -2,15 +2,9 @@ using System;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
-using AutoMapper;
-using APICalsarex.Repositorio;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos.V1.VarejoFacilRequests;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Dominio.Contratos;
-using System.Net.Http;
-using System.Net.Http.Headers;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -21,14 +15,14 @@ namespace APICalsarex.Controllers.V1
         {
             // The data client's base includes the version segment and the auth client's does not,
             // so each route is resolved against a different root.
-            IAPIVarejoFacil varejoFacilUrl = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"]);
-            IAPIVarejoFacil varejoFacilUrlApi = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"] + "v1");
+            IAPIVarejoFacil clienteAutenticacao = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"]);
+            IAPIVarejoFacil clienteDados = RestService.For<IAPIVarejoFacil>(hostUrl: _configuration["VarejoFacil:OFF_OUTLET_CE"] + "v1");
             // This token is replaced before every page request below; each later call takes a new
             // token right before it is used.
             var usuario = _configuration["VarejoFacilUsuario:OFF_OUTLET_CE"];
             var senha = _configuration["VarejoFacilSenha:OFF_OUTLET_CE"];
-            APICalsarex.Contratos.V1.VarejoFacilResponses.AuthResponse auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-            APICalsarex.Dominio.Entidades.VarejoFacil.Assinante assinanteSalva = null;
+            APICalsarex.Contratos.V1.VarejoFacilResponses.AuthResponse auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+            Assinante assinanteSalva = null;
 
             // Every section has its own try block, so an exception ends only the section it
             // happens in and the next section still runs; a subscriber failure answers 400.
@@ -39,9 +33,9 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks this request thread until the call finishes. A failed call
                 // surfaces here as an exception and skips the subscriber block.
-                var responseAssinante = varejoFacilUrlApi.Assinante().Result; 
+                var responseAssinante = clienteDados.Assinante().Result; 
 
-                assinanteSalva = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Assinante>(responseAssinante);
+                assinanteSalva = _mapper.Map<Assinante>(responseAssinante);
                 assinanteSalva.idVarejoFacil = responseAssinante.id;
 
                 // The subscriber is added only when ValidarId accepts its remote id, so repeated
@@ -54,8 +48,8 @@ namespace APICalsarex.Controllers.V1
                 // endpoint answers 400 and no later section runs.
                 assinanteSalva = _assinanteRepositorio.ObterPorCNPJ(assinanteSalva.cnpj);
             }
-            catch(Exception e){
-                return BadRequest(e.Message);
+            catch(Exception erro){
+                return BadRequest(erro.Message);
             }
 
             // This pagination pattern repeats in every section below. The offset starts at
@@ -66,7 +60,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 int contadorOffSetDevolucao = this._devolucaoRepositorio.PegarUltimoValor(assinanteSalva);
-                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoResponse responseAssinatura = null;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoResponse devolucaoPagina = null;
 
                 // A do-while always sends at least one request, even when the stored offset
                 // already equals total. That request returns the remaining page, which may be
@@ -74,659 +68,659 @@ namespace APICalsarex.Controllers.V1
                 do{
                         // A new token is taken for every page, so a long paging run never reuses
                         // an old one.
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                        responseAssinatura = varejoFacilUrlApi.FinanceiroMotivoDevolucao(auth.accessToken, contadorOffSetDevolucao).Result;
+                        auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, contadorOffSetDevolucao).Result;
 
-                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemDevolucao i in responseAssinatura.items)
+                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemDevolucao item in devolucaoPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao>(i);
+                            Devolucao devolucao = _mapper.Map<Devolucao>(item);
 
                             // The remote id is stored apart from the mapped fields, so the local
                             // key and the remote key stay separate.
-                            item.idVarejoFacil = i.id;
-                            item.assinante = assinanteSalva;
+                            devolucao.idVarejoFacil = item.id;
+                            devolucao.assinante = assinanteSalva;
 
-                            _devolucaoRepositorio.Adicionar(item);
+                            _devolucaoRepositorio.Adicionar(devolucao);
                         }
                     
                     // The count reported by the server drives the offset, not items.Count, so both
                     // must agree for paging to stay aligned.
-                    contadorOffSetDevolucao += responseAssinatura.count;
+                    contadorOffSetDevolucao += devolucaoPagina.count;
                 }
-                while (contadorOffSetDevolucao < responseAssinatura.total);
+                while (contadorOffSetDevolucao < devolucaoPagina.total);
             }
-            catch(Exception e){
-                erros.Add(e.Message);
+            catch(Exception erro){
+                erros.Add(erro.Message);
             }
 
             try
             {
                 int contadorOffSetFinanceiroCategoria = this._categoriaFinanceiraRepositorio.PegarUltimoValor(assinanteSalva);
-                APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse responseAssinatura = null;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
 
                 do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                        responseAssinatura = varejoFacilUrlApi.FinanceiroCategoria(auth.accessToken, contadorOffSetFinanceiroCategoria).Result;
+                        auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, contadorOffSetFinanceiroCategoria).Result;
 
-                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemFinanceiro i in responseAssinatura.items)
+                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemFinanceiro item in categoriaFinanceiraPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira>(i);
-                            item.assinante = assinanteSalva;
-                            item.idVarejoFacil = i.id;
+                            CategoriaFinanceira categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                            categoriaFinanceira.assinante = assinanteSalva;
+                            categoriaFinanceira.idVarejoFacil = item.id;
 
-                            _categoriaFinanceiraRepositorio.Adicionar(item);
+                            _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                         }
                     
-                    contadorOffSetFinanceiroCategoria += responseAssinatura.count;
+                    contadorOffSetFinanceiroCategoria += categoriaFinanceiraPagina.count;
                 }
-                while (contadorOffSetFinanceiroCategoria < responseAssinatura.total);
+                while (contadorOffSetFinanceiroCategoria < categoriaFinanceiraPagina.total);
             }
-            catch(Exception e){
-                erros.Add(e.Message);
+            catch(Exception erro){
+                erros.Add(erro.Message);
             }
 
             // Payments are mapped field by field. Their nested lists are rebuilt as new local
             // child rows.
             try{
                 int contadorOffSetPagamento = this._pagamentoRepositorio.PegarUltimoValor(assinanteSalva);
-                APICalsarex.Contratos.V1.VarejoFacilResponses.PDVPagamentoResponse responseAssinatura = null;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.PDVPagamentoResponse pagamentoPagina = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Payments ask for pages of 500. Most other sections use the client's default
                     // page size.
-                    responseAssinatura = varejoFacilUrlApi.PDVPagamento(auth.accessToken, contadorOffSetPagamento, 500).Result;
+                    pagamentoPagina = clienteDados.PDVPagamento(auth.accessToken, contadorOffSetPagamento, 500).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.PagamentoItemResponse i in responseAssinatura.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.PagamentoItemResponse item in pagamentoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento item = new Dominio.Entidades.VarejoFacil.Pagamento();
+                        Pagamento pagamento = new Pagamento();
 
-                        item.idVarejoFacil = i.id;
-                        item.assinante = assinanteSalva;
-                        item.autorizadorId = i.autorizadorId;
-                        item.codigoImpressora = i.codigoImpressora;
-                        item.contadorDocumento = i.contadorDocumento;
-                        item.coo = i.coo;
-                        item.data = i.data;
-                        item.dataHoraAberturaPagamento = i.dataHoraAberturaPagamento;
-                        item.dataHoraFechamentoPagamento = i.dataHoraFechamentoPagamento;
-                        item.funcionarioId = i.funcionarioId;
-                        item.hora = i.hora;
-                        item.idExterno = i.idExterno;
-                        item.lojaId = i.lojaId;
-                        item.numeroCaixa = i.numeroCaixa;
-                        item.numeroEquipamento = i.numeroEquipamento;
-                        item.sequencial = i.sequencial;
-                        item.sequencialOperador = i.sequencialOperador;
-                        item.serieEquipamento = i.serieEquipamento;
-                        item.valor = i.valor;
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinanteSalva;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
 
                         // Each nested list may be null in the response, and each one is checked
                         // before it is read.
-                        if(i.devolucoesDeCupomIds != null)
-                            foreach(int x in i.devolucoesDeCupomIds)
+                        if(item.devolucoesDeCupomIds != null)
+                            foreach(int idDevolucao in item.devolucoesDeCupomIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoPagamento devolucaoPagamento = new DevolucaoPagamento();
+                                DevolucaoPagamento devolucaoPagamento = new DevolucaoPagamento();
 
-                                devolucaoPagamento.IdDevolucao = x;
+                                devolucaoPagamento.IdDevolucao = idDevolucao;
 
-                                item.devolucoesDeCupomIds.Add(devolucaoPagamento);
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
 
-                        if(i.finalizacoes != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.FinalizacaoPagamentoResponse x in i.finalizacoes)
+                        if(item.finalizacoes != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.FinalizacaoPagamentoResponse finalizacao in item.finalizacoes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento finalizacaoPagamento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento>(x);
+                                FinalizacaoPagamento finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacao);
 
                                 // The remote id is kept in FinalizacaoPagamentoId and id is reset
                                 // to 0, so Entity Framework treats the row as new and generates
                                 // the key. A remote id left in the key could collide with existing
                                 // rows.
-                                finalizacaoPagamento.FinalizacaoPagamentoId = x.id;
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacao.id;
                                 finalizacaoPagamento.id = 0;
 
-                                item.finalizacoes.Add(finalizacaoPagamento);
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                             }
 
-                        if(i.itensPagamento != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ItemPagamentoResponse x in i.itensPagamento)
+                        if(item.itensPagamento != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ItemPagamentoResponse itemPagamentoResponse in item.itensPagamento)
                             {
                                 // These items are mapped without resetting id, so any key they
                                 // carry comes from the mapping.
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento itemPagamento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento>(x);
+                                ItemPagamento itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
 
-                                item.itensPagamento.Add(itemPagamento);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
 
-                        _pagamentoRepositorio.Adicionar(item);
+                        _pagamentoRepositorio.Adicionar(pagamento);
                     }
     
-                    contadorOffSetPagamento += responseAssinatura.count;
+                    contadorOffSetPagamento += pagamentoPagina.count;
                 }
-                while(contadorOffSetPagamento < responseAssinatura.total);
+                while(contadorOffSetPagamento < pagamentoPagina.total);
             }
-            catch(Exception e)
+            catch(Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
 
             // Receipts follow the payment pattern. RecebimentoId is set to null here.
             try
             {
-                int limite = this._recebimentoRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._recebimentoRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.PDVRecebimentoResponse respostaRecebimento = null;
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                    respostaRecebimento = varejoFacilUrlApi.PDVRecebimento(auth.accessToken, limite).Result;
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    respostaRecebimento = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.RecebimentoItem i in respostaRecebimento.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.RecebimentoItem item in respostaRecebimento.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento item = new Dominio.Entidades.VarejoFacil.Recebimento();
+                        Recebimento recebimento = new Recebimento();
                         
-                        item.assinante = assinanteSalva;
-                        item.RecebimentoId = null;
-                        item.idVarejoFacil = i.id;
-                        item.idExterno = i.idExterno;
-                        item.sequencial = i.sequencial;
-                        item.numeroCaixa = i.numeroCaixa;
-                        item.data = i.data;
-                        item.lojaId = i.lojaId;
-                        item.dataHoraAberturaRecebimento = i.dataHoraAberturaRecebimento;
-                        item.dataHoraFechamentoRecebimento = i.dataHoraFechamentoRecebimento;
-                        item.funcionarioId = i.funcionarioId;
-                        item.autorizadorId = i.autorizadorId;
-                        item.codigoImpressora = i.codigoImpressora;
-                        item.contadorDocumento = i.contadorDocumento;
-                        item.coo = i.coo;
-                        item.numeroEquipamento = i.numeroEquipamento;
-                        item.sequencialOperador = i.sequencialOperador;
-                        item.serieEquipamento = i.serieEquipamento;
-                        item.valor = i.valor;
+                        recebimento.assinante = assinanteSalva;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
 
-                        if(i.finalizacoes != null)
-                            foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.FinalizacaoRecebimentoResponse x in i.finalizacoes)
+                        if(item.finalizacoes != null)
+                            foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.FinalizacaoRecebimentoResponse finalizacao in item.finalizacoes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento finalizacaoRecebimento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(x);
+                                FinalizacaoRecebimento finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
 
                                 // The remote id goes into FinalizacaoRecebimentoId and the local key is
                                 // reset to 0, so the row is inserted as new.
-                                finalizacaoRecebimento.FinalizacaoRecebimentoId = x.id;
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacao.id;
                                 finalizacaoRecebimento.id = 0;
 
-                                item.finalizacoes.Add(finalizacaoRecebimento);
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
 
-                        if(i.itensRecebimento != null)
-                            foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemRecebimentoResponse x in i.itensRecebimento)
+                        if(item.itensRecebimento != null)
+                            foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemRecebimentoResponse itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento itemRecebimento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento>(x);
+                                ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
 
                                 // The remote id is kept in ItemRecebimentoId and id is reset to 0,
                                 // so the row is inserted as new.
-                                itemRecebimento.ItemRecebimentoId = x.id;
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
                                 itemRecebimento.id = 0;
 
-                                item.itensRecebimento.Add(itemRecebimento);
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
 
-                        _recebimentoRepositorio.Adicionar(item);
+                        _recebimentoRepositorio.Adicionar(recebimento);
 
                     }
 
-                    limite += respostaRecebimento.count;
-                } while (limite < respostaRecebimento.total);
+                    inicio += respostaRecebimento.count;
+                } while (inicio < respostaRecebimento.total);
             }
-            catch(Exception e){
-                erros.Add(e.Message);
+            catch(Exception erro){
+                erros.Add(erro.Message);
             }
 
             try
             {
                 int contadorOffSetDevolucaoCupom = this._devolucaoCupomRepositorio.PegarUltimoValor(assinanteSalva);
-                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoCupomResponse responseAssinatura = null;
+                APICalsarex.Contratos.V1.VarejoFacilResponses.DevolucaoCupomResponse devolucaoCupomPagina = null;
 
                 do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                        responseAssinatura = varejoFacilUrlApi.PDVTrocasDevolucaoCupon(auth.accessToken, contadorOffSetDevolucaoCupom).Result;
+                        auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, contadorOffSetDevolucaoCupom).Result;
 
-                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemDevolucaoCupom i in responseAssinatura.items)
+                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemDevolucaoCupom item in devolucaoCupomPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom>(i);
+                            DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
 
-                            item.idVarejoFacil = i.id;
-                            item.assinante = assinanteSalva;
+                            devolucaoCupom.idVarejoFacil = item.id;
+                            devolucaoCupom.assinante = assinanteSalva;
 
-                            _devolucaoCupomRepositorio.Adicionar(item);
+                            _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                         }
                     
-                    contadorOffSetDevolucaoCupom += responseAssinatura.count;
+                    contadorOffSetDevolucaoCupom += devolucaoCupomPagina.count;
                 }
-                while (contadorOffSetDevolucaoCupom < responseAssinatura.total);
+                while (contadorOffSetDevolucaoCupom < devolucaoCupomPagina.total);
             }
-            catch(Exception e){
-                erros.Add(e.Message);
+            catch(Exception erro){
+                erros.Add(erro.Message);
             }
 
             // Stores must be saved before the sales section, because each sale looks up its
             // store's CNPJ from the local store rows.
             try
             {
-                int limite = this._lojaRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._lojaRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.LojaResponse respostaLoja = null;
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                    respostaLoja = varejoFacilUrlApi.Loja(auth.accessToken, limite).Result;
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    respostaLoja = clienteDados.Loja(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemLoja i in respostaLoja.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemLoja item in respostaLoja.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Loja item = new Dominio.Entidades.VarejoFacil.Loja();
+                        Loja loja = new Loja();
 
                         // This loop reads locaisDaLojaId only when it is not null, so a store
                         // without that list is stored with no location rows.
-                        if (i.locaisDaLojaId != null)
-                            foreach (int x in i.locaisDaLojaId)
+                        if (item.locaisDaLojaId != null)
+                            foreach (int idLocal in item.locaisDaLojaId)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId local = new Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
+                                LocaisDaLojaId local = new LocaisDaLojaId();
 
-                                local.idLoja = x;
+                                local.idLoja = idLocal;
 
-                                item.locaisDaLojaId.Add(local);
+                                loja.locaisDaLojaId.Add(local);
                             }
                         
                         // Every store field is copied explicitly. A field added to ItemLoja is not
                         // stored until a matching line is added here.
-                        item.assinante = assinanteSalva;
+                        loja.assinante = assinanteSalva;
 
-                        item.idVarejoFacil = i.id;
-                        item.agenteValidacao = i.agenteValidacao;
-                        item.aliquotaTotal = i.aliquotaTotal;
-                        item.atividadeEconomicaEnum = i.atividadeEconomica;
-                        item.ativo = i.ativo;
-                        item.bairro = i.bairro;
-                        item.categoriaFinanceiraDeAcrescimosEmComprasId = i.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        item.categoriaFinanceiraDeAcrescimosEmVendasId = i.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        item.categoriaFinanceiraDeDescontosConcedidosId = i.categoriaFinanceiraDeDescontosConcedidosId;
-                        item.categoriaFinanceiraDeEstornosDePagamentoId = i.categoriaFinanceiraDeEstornosDePagamentoId;
-                        item.categoriaFinanceiraDeEstornosDeRecebimentoId = i.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        item.categoriaFinanceiraDeJurosPagosId = i.categoriaFinanceiraDeJurosPagosId;
-                        item.categoriaFinanceiraDeJurosRecebidosId = i.categoriaFinanceiraDeJurosRecebidosId;
-                        item.categoriaFinanceiraDeMultasPagasId = i.categoriaFinanceiraDeMultasPagasId;
-                        item.categoriaFinanceiraDeMultasRecebidasId = i.categoriaFinanceiraDeMultasRecebidasId;
-                        item.categoriaFinanceiraDePagamentosId = i.categoriaFinanceiraDePagamentosId;
-                        item.categoriaFinanceiraDeQuebraId = i.categoriaFinanceiraDeQuebraId;
-                        item.categoriaFinanceiraDeRecebimentosId = i.categoriaFinanceiraDeRecebimentosId;
-                        item.categoriaFinanceiraDeSobraId = i.categoriaFinanceiraDeSobraId;
-                        item.cei = i.cei;
-                        item.cep = i.cep;
-                        item.chaveDoServer = i.chaveDoServer;
-                        item.codigoIbge = i.codigoIbge;
-                        item.codigoPais = i.codigoPais;
-                        item.codReceitaCOFINS = i.codReceitaCOFINS;
-                        item.codReceitaICMS = i.codReceitaICMS;
-                        item.codReceitaICMSST = i.codReceitaICMSST;
-                        item.codReceitaPIS = i.codReceitaPIS;
-                        item.codRecolherICMSST = i.codRecolherICMSST;
-                        item.cofins = i.cofins;
-                        item.complemento = i.complemento;
-                        item.comunicadorDeMensagensInstantaneas = i.comunicadorDeMensagensInstantaneas;
-                        item.conciliadora = i.conciliadora;
-                        item.contaDeEmailId = i.contaDeEmailId;
-                        item.controlaCartao = i.controlaCartao;
-                        item.controlaValidade = i.controlaValidade;
-                        item.cpp = i.cpp;
-                        item.crt = i.crt;
-                        item.csll = i.csll;
-                        item.descricaoMunicipio = i.descricaoMunicipio;
-                        item.ecommerce = i.ecommerce;
-                        item.email = i.email;
-                        item.entradaDeNotaPorAtendimentoDePedido = i.entradaDeNotaPorAtendimentoDePedido;
-                        item.entradaDeNotaPorConferenciaDeMercadoria = i.entradaDeNotaPorConferenciaDeMercadoria;
-                        item.entradaDeNotaPorRecepcao = i.entradaDeNotaPorRecepcao;
-                        item.especializacaoSimplesNacional = i.especializacaoSimplesNacional;
-                        item.faixaFinal = i.faixaFinal;
-                        item.faixaInicial = i.faixaInicial;
-                        item.fantasia = i.fantasia;
-                        item.faturamedoInicial = i.faturamedoInicial;
-                        item.fax = i.fax;
-                        item.hashMd5DoSysPDV = i.hashMd5DoSysPDV;
-                        item.holdingId = i.holdingId;
-                        item.homePage = i.homePage;
-                        item.icms = i.icms;
-                        item.idExterno = i.idExterno;
-                        item.inscricaoMunicipal = i.inscricaoMunicipal;
-                        item.integracaoRmsAtiva = i.integracaoRmsAtiva;
-                        item.ip = i.ip;
-                        item.ipi = i.ipi;
-                        item.irpj = i.irpj;
-                        item.iss = i.iss;
-                        item.logradouro = i.logradouro;
-                        item.matriz = i.matriz;
-                        item.meses = i.meses;
-                        item.metroQuadrado = i.metroQuadrado;
-                        item.mix = i.mix;
-                        item.nome = i.nome;
-                        item.numero = i.numero;
-                        item.numeroDeIdentificacao = i.numeroDeIdentificacao;
-                        item.numeroDoDocumento = i.numeroDoDocumento;
-                        item.orgaoExpedidor = i.orgaoExpedidor;
-                        item.perfilFiscal = i.perfilFiscal;
-                        item.pis = i.pis;
-                        item.pontoReferencia = i.pontoReferencia;
-                        item.porta = i.porta;
-                        item.precoAplicado = i.precoAplicado;
-                        item.ramoAtuacaoId = i.ramoAtuacaoId;
-                        item.redeSocial = i.redeSocial;
-                        item.regimeEstadual = i.regimeEstadual;
-                        item.regimeEstadualTributarioId = i.regimeEstadualTributarioId;
-                        item.regimeFederal = i.regimeFederal;
-                        item.regimeMunicipal = i.regimeMunicipal;
-                        item.sigla = i.sigla;
-                        item.suframa = i.suframa;
-                        item.telefone1 = i.telefone1;
-                        item.telefone2 = i.telefone2;
-                        item.tipo = i.tipo;
-                        item.tipoContribuinte = i.tipoContribuinte;
-                        item.tokenBRWS = i.tokenBRWS;
-                        item.tokenNetpoints = i.tokenNetpoints;
-                        item.twitter = i.twitter;
-                        item.uf = i.uf;
-                        item.validarIcms = i.validarIcms;
-                        item.validarPisCofins = i.validarPisCofins;
-                        item.versaoDoPDV = i.versaoDoPDV;
-                        item.versaoDoServer = i.versaoDoServer;
-                        item.versaoNFe = i.versaoNFe;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
 
 
-                        _lojaRepositorio.Adicionar(item);
+                        _lojaRepositorio.Adicionar(loja);
                     }
 
-                    limite = limite + respostaLoja.count;
-                } while (limite < respostaLoja.total);
+                    inicio = inicio + respostaLoja.count;
+                } while (inicio < respostaLoja.total);
             }
-            catch (Exception e ){
-                erros.Add(e.Message);
+            catch (Exception erro ){
+                erros.Add(erro.Message);
             }
 
             try
             {
-                int limite = this._precoRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._precoRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.PrecoResponse respostaPreco = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Prices, product kinds and costs are mapped with AutoMapper and are linked
                     // only to the subscriber and the remote id.
-                    respostaPreco = varejoFacilUrlApi.ProdutoPreco(auth.accessToken, limite).Result;
+                    respostaPreco = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemPreco i in respostaPreco.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemPreco item in respostaPreco.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Preco item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Preco>(i);
+                        Preco preco = _mapper.Map<Preco>(item);
 
-                        item.assinante = assinanteSalva;
-                        item.idVarejoFacil = i.id;
+                        preco.assinante = assinanteSalva;
+                        preco.idVarejoFacil = item.id;
 
-                        _precoRepositorio.Adicionar(item);
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    limite = limite + respostaPreco.count;
+                    inicio = inicio + respostaPreco.count;
 
-                } while (limite < respostaPreco.total);
+                } while (inicio < respostaPreco.total);
             }
-            catch(Exception e)
+            catch(Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
 
             try{
-                int limite = this._generoRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._generoRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.GeneroResponse respostaGenero  = null;
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                    respostaGenero = varejoFacilUrlApi.ProdutoGenero(auth.accessToken, limite).Result;
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    respostaGenero = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemGenero i in respostaGenero.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemGenero item in respostaGenero.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Genero item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Genero>(i);
+                        Genero genero = _mapper.Map<Genero>(item);
 
-                        item.idVarejoFacil = i.id;
-                        item.assinante = assinanteSalva;
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinanteSalva;
 
-                        _generoRepositorio.Adicionar(item);
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    limite = limite + respostaGenero.count;
-                } while (limite < respostaGenero.total);
+                    inicio = inicio + respostaGenero.count;
+                } while (inicio < respostaGenero.total);
 
             }
-            catch (Exception e){
-                erros.Add(e.Message);
+            catch (Exception erro){
+                erros.Add(erro.Message);
             }
 
             try{                
-                int limite = this._custoRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._custoRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.CustoResponse respostaCusto = null;
 
                 do
                 {
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                    respostaCusto = varejoFacilUrlApi.ProdutoCusto(auth.accessToken, limite).Result;
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    respostaCusto = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemCusto i in respostaCusto.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemCusto item in respostaCusto.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Custo item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Custo>(i);
+                        Custo custo = _mapper.Map<Custo>(item);
 
-                        item.idVarejoFacil = i.id;
-                        item.assinante = assinanteSalva;
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinanteSalva;
 
-                        _custoRepositorio.Adicionar(item);
+                        _custoRepositorio.Adicionar(custo);
                     }
 
-                    limite = limite + respostaCusto.count;
-                } while (limite < respostaCusto.total);
+                    inicio = inicio + respostaCusto.count;
+                } while (inicio < respostaCusto.total);
             }
-            catch(Exception e){
-                erros.Add(e.Message);
+            catch(Exception erro){
+                erros.Add(erro.Message);
             }
 
             try
             {
                 // Products are copied field by field. Their id lists and nested collections become
                 // local child rows.
-                int limite = this._produtoRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._produtoRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.ProdutoResponse respostaProduto = null;
 
                 do{
 
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                    respostaProduto = varejoFacilUrlApi.ProdutoProduto(auth.accessToken, limite).Result;
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    respostaProduto = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemProduto i in respostaProduto.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.itemProduto item in respostaProduto.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Produto item = new Dominio.Entidades.VarejoFacil.Produto();
+                        Produto produto = new Produto();
 
-                        item.assinante = assinanteSalva;
+                        produto.assinante = assinanteSalva;
 
-                        item.idVarejoFacil = i.id;
-                        item.altura = i.altura;
-                        item.ativoNoEcommerce = i.ativoNoEcommerce;
-                        item.atualizaFamilia = i.atualizaFamilia;
-                        item.baixaNaVendaComposto = i.baixaNaVendaComposto;
-                        item.cest = i.cest;
-                        item.codigoANP = i.codigoANP;
-                        item.codigoInterno = i.codigoInterno;
-                        item.comissaoCapitacao = i.comissaoCapitacao;
-                        item.comissaoProducao = i.comissaoProducao;
-                        item.comissaoVenda = i.comissaoVenda;
-                        item.compoeTotalDaNota = i.compoeTotalDaNota;
-                        item.composicao = i.composicao;
-                        item.comprimento = i.comprimento;
-                        item.controlaEstoque = i.controlaEstoque;
-                        item.controlaNumeroSerie = i.controlaNumeroSerie;
-                        item.controlaValidade = i.controlaValidade;
-                        item.custoMedio = i.custoMedio;
-                        item.dataAlteracao = i.dataAlteracao;
-                        item.dataInclusao = i.dataInclusao;
-                        item.dataSaida = i.dataSaida;
-                        item.descontoMaximo1 = i.descontoMaximo1;
-                        item.descontoMaximo2 = i.descontoMaximo2;
-                        item.descontoMaximo3 = i.descontoMaximo3;
-                        item.descricao = i.descricao;
-                        item.descricaoReduzida = i.descricaoReduzida;
-                        item.descricaoVariavel = i.descricaoVariavel;
-                        item.diasDeSeguranca = i.diasDeSeguranca;
-                        item.endereco = i.endereco;
-                        item.enviaBalanca = i.enviaBalanca;
-                        item.fatorBonificacao = i.fatorBonificacao;
-                        item.fatorRendimentoCusto = i.fatorRendimentoCusto;
-                        item.fatorRendimentoUnidade = i.fatorRendimentoUnidade;
-                        item.finalidadeProduto = i.finalidadeProduto;
-                        item.foraDeLinha = i.foraDeLinha;
-                        item.fornecedorId = i.fornecedorId;
-                        item.frenteLoja = i.frenteLoja;
-                        item.funcionarioId = i.funcionarioId;
-                        item.generoId = i.generoId;
-                        item.grupoId = i.grupoId;
-                        item.identificadorDeOrigem = i.identificadorDeOrigem;
-                        item.idExterno = i.idExterno;
-                        item.imagem = i.imagem;
-                        item.incentivoZonaFranca = i.incentivoZonaFranca;
-                        item.incidenciaIPI = i.incidenciaIPI;
-                        item.indiceAT = i.indiceAT;
-                        item.ipi = i.ipi;
-                        item.itensEmbalagem = i.itensEmbalagem;
-                        item.itensEmbalagemTransferencia = i.itensEmbalagemTransferencia;
-                        item.itensEmbalagemVenda = i.itensEmbalagemVenda;
-                        item.largura = i.largura;
-                        item.localDeImpressaoId = i.localDeImpressaoId;
-                        item.marcaId = i.marcaId;
-                        item.medidaReferencial = i.medidaReferencial;
-                        item.mix = i.mix;
-                        item.modelo = i.modelo;
-                        item.naturezaDeImpostoFederalId = i.naturezaDeImpostoFederalId;
-                        item.naturezaId = i.naturezaId;
-                        item.nomeclaturaMercosulExcecaoId = i.nomeclaturaMercosulExcecaoId;
-                        item.nomeclaturaMercosulId = i.nomeclaturaMercosulId;
-                        item.pagaComissao = i.pagaComissao;
-                        item.percentualPerda = i.percentualPerda;
-                        item.permiteDesconto = i.permiteDesconto;
-                        item.pesoBruto = i.pesoBruto;
-                        item.pesoLiquido = i.pesoLiquido;
-                        item.pesoVariavel = i.pesoVariavel;
-                        item.precoVariavel = i.precoVariavel;
-                        item.producao = i.producao;
-                        item.produtoDestinoId = i.produtoDestinoId;
-                        item.qtdMaximaVenda = i.qtdMaximaVenda;
-                        item.quantidadeComposto = i.quantidadeComposto;
-                        item.quantidadeEtiqueta = i.quantidadeEtiqueta;
-                        item.secaoId = i.secaoId;
-                        item.situacaoFiscalId = i.situacaoFiscalId;
-                        item.situacaoFiscalSaidaId = i.situacaoFiscalSaidaId;
-                        item.subgrupoId = i.subgrupoId;
-                        item.tabelaA = i.tabelaA;
-                        item.textoDaReceita = i.textoDaReceita;
-                        item.tipoAgregacao = i.tipoAgregacao;
-                        item.tipoBonificacao = i.tipoBonificacao;
-                        item.tipoFatorKit = i.tipoFatorKit;
-                        item.tipoIPI = i.tipoIPI;
-                        item.tributacaoId = i.tributacaoId;
-                        item.unidadeDeCompra = i.unidadeDeCompra;
-                        item.unidadeDeReferencia = i.unidadeDeReferencia;
-                        item.unidadeDeTransferencia = i.unidadeDeTransferencia;
-                        item.unidadeDeVenda = i.unidadeDeVenda;
-                        item.validade = i.validade;
-                        item.validadeMinima = i.validadeMinima;
-                        item.valorAgregacao = i.valorAgregacao;
-                        item.associacao = i.associacao;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
 
                         // Plain id lists are wrapped in one entity per id, so each id is stored as
                         // its own row.
-                        if(i.aplicacoesIds != null)
-                            foreach(int x in i.aplicacoesIds)
+                        if(item.aplicacoesIds != null)
+                            foreach(int aplicacaoId in item.aplicacoesIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds aplicacoesIds = new AplicacoesIds();
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
 
-                                aplicacoesIds.aplicacoesIds = x;
+                                aplicacoesIds.aplicacoesIds = aplicacaoId;
 
-                                item.AplicacoesIds.Add(aplicacoesIds);
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
 
-                        if(i.caracteristicasIds != null)
-                            foreach(int x in i.caracteristicasIds)
+                        if(item.caracteristicasIds != null)
+                            foreach(int caracteristicaId in item.caracteristicasIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
 
-                                caracteristicasIds.caracteristicasIds = x;
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
 
-                                item.caracteristicasIds.Add(caracteristicasIds);
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
 
-                        if(i.componentes != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ComponenteProdutoResponse x in i.componentes)
+                        if(item.componentes != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ComponenteProdutoResponse componenteResponse in item.componentes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.Componente componente = _mapper.Map<Componente>(x);
+                                Componente componente = _mapper.Map<Componente>(componenteResponse);
 
                                 // The remote id goes into ComponenteId and the nullable local key
                                 // is set to null, so Entity Framework generates the key on insert.
-                                componente.ComponenteId = x.id;
+                                componente.ComponenteId = componenteResponse.id;
                                 componente.id = null;
 
-                                item.Componentes.Add(componente);
+                                produto.Componentes.Add(componente);
                             }
                     
-                        if(i.regimesDoProduto != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.RegimeEstadualProdutoResponse x in i.regimesDoProduto)
+                        if(item.regimesDoProduto != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.RegimeEstadualProdutoResponse regimeResponse in item.regimesDoProduto)
                             {
                                 // Regimes, pautas and stock rows are mapped without touching their
                                 // keys.
-                                APICalsarex.Dominio.Entidades.VarejoFacil.RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(x);
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regimeResponse);
 
-                                item.RegimeEstadualProduto.Add(regimeEstadualProduto);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
 
-                        if(i.pautasDoProduto != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.PautaDoProdutoResponse x in i.pautasDoProduto)
+                        if(item.pautasDoProduto != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.PautaDoProdutoResponse pautaResponse in item.pautasDoProduto)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(x);
+                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(pautaResponse);
 
-                                item.PautaDoProduto.Add(pautaDoProduto);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                     
-                        if(i.estoqueDoProduto != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.EstoqueDoProdutoResponse x in i.estoqueDoProduto)
+                        if(item.estoqueDoProduto != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.EstoqueDoProdutoResponse estoqueResponse in item.estoqueDoProduto)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(x);
+                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoqueResponse);
 
-                                item.EstoqueDoProduto.Add(estoqueDoProduto);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
 
-                        if(i.itensImpostosFederais != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ItemImpostoFederalResponse x in i.itensImpostosFederais)
+                        if(item.itensImpostosFederais != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ItemImpostoFederalResponse impostoResponse in item.itensImpostosFederais)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemImpostoFederal itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(x);
+                                ItemImpostoFederal itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(impostoResponse);
 
                                 // The remote id moves to ItemImpostoFederalId and the local key is
                                 // cleared, so the row is inserted as new.
-                                itemImpostoFederal.ItemImpostoFederalId = x.id;
+                                itemImpostoFederal.ItemImpostoFederalId = impostoResponse.id;
                                 itemImpostoFederal.id = null;
 
-                                item.ItemImpostoFederal.Add(itemImpostoFederal);
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
 
-                        _produtoRepositorio.Adicionar(item);
+                        _produtoRepositorio.Adicionar(produto);
                     }
 
-                    limite = limite + respostaProduto.count;
-                }while (limite < respostaProduto.total);
+                    inicio = inicio + respostaProduto.count;
+                }while (inicio < respostaProduto.total);
             }
-            catch(Exception e)
+            catch(Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
 
             // Sections, groups and subgroups share one try block because each level needs the
@@ -734,172 +728,172 @@ namespace APICalsarex.Controllers.V1
             // after it.
             try
             { 
-                int limite = this._secaoRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._secaoRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.SecaoResponse respostaSecao = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                    respostaSecao = varejoFacilUrlApi.ProdutoSecao(auth.accessToken, limite).Result;
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    respostaSecao = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemSecao i in respostaSecao.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemSecao item in respostaSecao.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Secao item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Secao>(i);
+                        Secao secao = _mapper.Map<Secao>(item);
                         
                         
-                        item.assinante = assinanteSalva;
+                        secao.assinante = assinanteSalva;
                         // Section ids are stored as strings because the group request takes the
                         // section id in that form.
-                        item.idVarejoFacil = Convert.ToString(i.id);
+                        secao.idVarejoFacil = Convert.ToString(item.id);
 
                         // A section is added only when ValidarId accepts its id for this
                         // subscriber. This check is what prevents duplicates, since groups and
                         // subgroups always start their paging at offset 0.
-                        if(_secaoRepositorio.ValidarId(item.idVarejoFacil, item.assinante)){
-                            _secaoRepositorio.Adicionar(item);
+                        if(_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante)){
+                            _secaoRepositorio.Adicionar(secao);
                         }                     
                     }
                     
-                        limite = limite + respostaSecao.count;
-                }while (limite < respostaSecao.total);
+                        inicio = inicio + respostaSecao.count;
+                }while (inicio < respostaSecao.total);
 
 
                 // Every stored section of this subscriber is reloaded, including sections from
                 // earlier runs, so groups are pulled again under all of them. The filter runs in
                 // memory after ObterTodos loads every section.
-                List<Secao> secaoVIM = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinanteSalva).ToList();
+                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(secaoSalva => secaoSalva.assinante == assinanteSalva).ToList();
                 
-                foreach (APICalsarex.Dominio.Entidades.VarejoFacil.Secao i in secaoVIM)
+                foreach (Secao secao in secoes)
                 {
                     // The group offset starts at 0 for each section and is not resumed from
                     // storage, so every run pages through each section's groups in full.
-                    int limiteGrupo = 0;
+                    int inicioGrupo = 0;
                     APICalsarex.Contratos.V1.VarejoFacilResponses.GrupoResponse respostaGrupo = null;
 
                     do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
-                        respostaGrupo = varejoFacilUrlApi.Grupo(auth.accessToken, i.idVarejoFacil, limiteGrupo).Result;
+                        auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        respostaGrupo = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
 
                         
-                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemGrupo k in respostaGrupo.items)
+                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemGrupo item in respostaGrupo.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.Grupo item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Grupo>(k);
+                            Grupo grupo = _mapper.Map<Grupo>(item);
                             
-                            item.assinante = assinanteSalva;
-                            item.idVarejoFacil = Convert.ToString(k.id);
+                            grupo.assinante = assinanteSalva;
+                            grupo.idVarejoFacil = Convert.ToString(item.id);
 
                             // A group is deduplicated by its remote id, the subscriber and
                             // secaoId, so the same group id under two sections is stored twice.
-                            if(_grupoRepositorio.ValidarId(item.idVarejoFacil, item.assinante, item.secaoId)){
-                                _grupoRepositorio.Adicionar(item);
+                            if(_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId)){
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
 
                         
-                            limiteGrupo = limiteGrupo + respostaGrupo.count;
-                        }while (limiteGrupo < respostaGrupo.total);
+                            inicioGrupo = inicioGrupo + respostaGrupo.count;
+                        }while (inicioGrupo < respostaGrupo.total);
                 }
                 
                 // Groups are reloaded after all group pages are saved, so subgroups are requested
                 // for both new groups and older ones.
-                List<Grupo> grupoVIM = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinanteSalva).ToList();
+                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(grupoSalvo => grupoSalvo.assinante == assinanteSalva).ToList();
 
-                foreach (APICalsarex.Dominio.Entidades.VarejoFacil.Grupo i in grupoVIM)
+                foreach (Grupo grupo in grupos)
                 {
-                    int limiteSubGrupo = 0;
+                    int inicioSubGrupo = 0;
                     APICalsarex.Contratos.V1.VarejoFacilResponses.SubGrupoResponse respostaSubGrupo = null;
 
                     do{
-                        auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
+                        auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                         // A subgroup request needs both the group id and its section id. secaoId
                         // is converted to a string for the route.
-                        respostaSubGrupo = varejoFacilUrlApi.SubGrupo(auth.accessToken, i.idVarejoFacil, Convert.ToString(i.secaoId), limiteSubGrupo).Result;
+                        respostaSubGrupo = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
 
-                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemSubGrupo y in respostaSubGrupo.items)
+                        foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.ItemSubGrupo item in respostaSubGrupo.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo item = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo>(y);
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(item);
 
-                            item.assinante = assinanteSalva;
-                            item.idVarejoFacil = Convert.ToString(y.id);
+                            subGrupo.assinante = assinanteSalva;
+                            subGrupo.idVarejoFacil = Convert.ToString(item.id);
 
                             // Subgroups are deduplicated by remote id, subscriber and secaoId, the
                             // same key shape used for groups.
-                            if(_subGrupoRepositorio.ValidarId(item.idVarejoFacil, item.assinante, item.secaoId)){
-                                _subGrupoRepositorio.Adicionar(item);
+                            if(_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId)){
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
 
-                        limiteSubGrupo = limiteSubGrupo + respostaSubGrupo.count;
-                    }while(limiteSubGrupo < respostaSubGrupo.total);
+                        inicioSubGrupo = inicioSubGrupo + respostaSubGrupo.count;
+                    }while(inicioSubGrupo < respostaSubGrupo.total);
                 }
             }
-            catch(Exception e)
+            catch(Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
 
             try
             {
                 // Sales come last because each sale needs the store rows saved earlier to fill
                 // lojaCNPJ.
-                int limite = this._vendaRepositorio.PegarUltimoValor(assinanteSalva);
+                int inicio = this._vendaRepositorio.PegarUltimoValor(assinanteSalva);
                 APICalsarex.Contratos.V1.VarejoFacilResponses.VendaResponse respostaVenda = null;
 
                 do{
-                    auth = Helpers.ApiRoutes.auth(varejoFacilUrl, usuario, senha);
+                    auth = Helpers.ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Sales ask for pages of 250.
-                    respostaVenda = varejoFacilUrlApi.VendaCuponFiscal(auth.accessToken, limite, 250).Result;
+                    respostaVenda = clienteDados.VendaCuponFiscal(auth.accessToken, inicio, 250).Result;
 
-                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.VendaItem i in respostaVenda.items)
+                    foreach (APICalsarex.Contratos.V1.VarejoFacilResponses.VendaItem item in respostaVenda.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Venda item = new Dominio.Entidades.VarejoFacil.Venda();
+                        Venda venda = new Venda();
 
-                        item.assinante = assinanteSalva;
-                        item.idVarejoFacil = i.id;
-                        item.data = i.data;
-                        item.lojaId = i.lojaId;
+                        venda.assinante = assinanteSalva;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
                         // The stored CNPJ must hold digits only. Convert.ToInt64 turns a null
                         // string into 0, and throws on any other non-numeric text, which ends the
                         // rest of the sales section.
-                        item.lojaCNPJ = Convert.ToInt64(this._lojaRepositorio.PegarCNPJ(i.lojaId, assinanteSalva));
-                        item.valor = i.valor;
-                        item.acrescimo = i.acrescimo;
-                        item.desconto = i.desconto;
-                        item.qtdUnidadesCanceladas = i.qtdUnidadesCanceladas;
-                        item.valorItensCancelados = i.valorItensCancelados;
-                        item.dataVenda = i.dataVenda;
-                        item.hora = i.hora;
-                        item.cancelada = i.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(this._lojaRepositorio.PegarCNPJ(item.lojaId, assinanteSalva));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
                         // This reads the subscriber's CNPJ and throws when assinanteSalva is null,
                         // so a subscriber that ObterPorCNPJ did not find stops every sale.
-                        item.assinanteCNPJ = Convert.ToInt64(assinanteSalva.cnpj);
-                        item.assinante = assinanteSalva;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinanteSalva.cnpj);
+                        venda.assinante = assinanteSalva;
 
-                        if(i.itensVenda != null)
-                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ItemVendaResponse x in i.itensVenda)
+                        if(item.itensVenda != null)
+                            foreach(APICalsarex.Contratos.V1.VarejoFacilResponses.ItemVendaResponse itemVendaResponse in item.itensVenda)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda itemVenda = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda>(x);
+                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
 
-                                itemVenda.ItemVendaId = x.id;
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
                                 // Each sale item keeps the sale's remote id as well as its own
                                 // remote id. Its local key is reset to 0, so the row is inserted
                                 // as new.
-                                itemVenda.idVarejoFacilVenda = item.idVarejoFacil;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
                                 itemVenda.id = 0;
 
-                                item.itensVenda.Add(itemVenda);
+                                venda.itensVenda.Add(itemVenda);
                             }
                         
 
-                        _vendaRepositorio.Adicionar(item);
+                        _vendaRepositorio.Adicionar(venda);
                     }
 
-                    limite = limite + respostaVenda.count;
-                } while (limite < respostaVenda.total);
+                    inicio = inicio + respostaVenda.count;
+                } while (inicio < respostaVenda.total);
             }
-            catch(Exception e)
+            catch(Exception erro)
             {
-                erros.Add(e.Message);
+                erros.Add(erro.Message);
             }
 
             // Ok is returned only when no section failed; otherwise 400 with the messages of the

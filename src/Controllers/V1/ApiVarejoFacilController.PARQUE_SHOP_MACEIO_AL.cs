@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos.V1.VarejoFacilRequests;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
@@ -41,12 +39,12 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks the request thread until the call finishes. A failed call
                 // surfaces as an AggregateException, which the catch below answers with 400.
-                var assinanteread = apiVarejoFacilv1.Assinante().Result;
+                var assinanteResponse = apiVarejoFacilv1.Assinante().Result;
 
-                assinante = _mapper.Map<Assinante>(assinanteread);
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
                 // The remote id is kept in idVarejoFacil, apart from the local key, so later runs
                 // can tell whether the record is already stored.
-                assinante.idVarejoFacil = assinanteread.id;
+                assinante.idVarejoFacil = assinanteResponse.id;
 
                 // The record is added only when ValidarId lets it through, so repeated runs do not
                 // insert the subscriber again.
@@ -69,20 +67,20 @@ namespace APICalsarex.Controllers.V1
                 // and pages of 500, the offsets sent are 0, 500 and 1000, and the loop stops at
                 // 1200.
                 var ultimaBusca = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse motivoDevolucao = null;
+                DevolucaoResponse devolucaoPagina = null;
                 do
                 {
                     // A new token is requested before every page rather than once per run, so a
                     // long paging loop does not run past the token's lifetime.
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    motivoDevolucao = apiVarejoFacilv1.FinanceiroMotivoDevolucao(token.accessToken, ultimaBusca)
+                    devolucaoPagina = apiVarejoFacilv1.FinanceiroMotivoDevolucao(token.accessToken, ultimaBusca)
                         .Result;
                     // A page that throws partway leaves the items added before the failure in
                     // place. The next run resumes from whatever PegarUltimoValor then reports.
-                    foreach (var t in motivoDevolucao.items)
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        var devolucao = _mapper.Map<Devolucao>(t);
-                        devolucao.idVarejoFacil = t.id;
+                        var devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
                         devolucao.assinante = assinante;
                         _devolucaoRepositorio.Adicionar(devolucao);
                     }
@@ -90,8 +88,8 @@ namespace APICalsarex.Controllers.V1
                     // A do/while sends at least one request even when nothing is new. If the
                     // stored value already equals the total, that page is processed and then the
                     // loop ends.
-                    ultimaBusca += motivoDevolucao.count;
-                } while (ultimaBusca < motivoDevolucao.total);
+                    ultimaBusca += devolucaoPagina.count;
+                } while (ultimaBusca < devolucaoPagina.total);
             }
             catch (Exception e)
             {
@@ -103,21 +101,21 @@ namespace APICalsarex.Controllers.V1
                 // Same resume-and-page pattern as the return reasons, keyed on this subscriber's
                 // stored finance categories.
                 var ultimaBusca = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse txResquest = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    txResquest = apiVarejoFacilv1.FinanceiroCategoria(token.accessToken, ultimaBusca).Result;
-                    foreach (var t in txResquest.items)
+                    categoriaFinanceiraPagina = apiVarejoFacilv1.FinanceiroCategoria(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        var Categoria = _mapper.Map<CategoriaFinanceira>(t);
+                        var Categoria = _mapper.Map<CategoriaFinanceira>(item);
                         Categoria.assinante = assinante;
-                        Categoria.idVarejoFacil = t.id;
+                        Categoria.idVarejoFacil = item.id;
                         _categoriaFinanceiraRepositorio.Adicionar(Categoria);
                     }
 
-                    ultimaBusca += txResquest.count;
-                } while (ultimaBusca < txResquest.total);
+                    ultimaBusca += categoriaFinanceiraPagina.count;
+                } while (ultimaBusca < categoriaFinanceiraPagina.total);
             }
             catch (Exception e)
             {
@@ -129,13 +127,13 @@ namespace APICalsarex.Controllers.V1
                 // Resume offset for till payments. This request asks for 500 items per page, and
                 // the offset always advances by the count the service actually returned.
                 var ultimaBusca = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse pagamentoPDVResquest = null;
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    pagamentoPDVResquest =
+                    pagamentoPagina =
                         apiVarejoFacilv1.PDVPagamento(token.accessToken, ultimaBusca, 500).Result;
-                    foreach (var item in pagamentoPDVResquest.items)
+                    foreach (var item in pagamentoPagina.items)
                     {
                         var pagamento = new Pagamento();
                         pagamento.idVarejoFacil = item.id;
@@ -161,26 +159,26 @@ namespace APICalsarex.Controllers.V1
                         // only when present.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var itemider in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
                                 // Each returned coupon-return id is wrapped in its own row,
                                 // because the local model stores the ids as child records.
                                 var devolucao = new DevolucaoPagamento();
-                                devolucao.IdDevolucao = itemider;
+                                devolucao.IdDevolucao = idDevolucao;
                                 pagamento.devolucoesDeCupomIds.Add(devolucao);
                             }
                         }
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var itemfina in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                var finalizacao = _mapper.Map<FinalizacaoPagamento>(itemfina);
+                                var finalizacao = _mapper.Map<FinalizacaoPagamento>(finalizacaoResponse);
                                 // The remote id moves to FinalizacaoPagamentoId and the local key
                                 // is reset to 0 so the database assigns a new key. Without the
                                 // reset, two payments holding the same remote finalizer id would
                                 // collide on insert.
-                                finalizacao.FinalizacaoPagamentoId = itemfina.id;
+                                finalizacao.FinalizacaoPagamentoId = finalizacaoResponse.id;
                                 finalizacao.id = 0;
                                 pagamento.finalizacoes.Add(finalizacao);
                             }
@@ -188,20 +186,20 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var itempag in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
                                 // Payment items are mapped as they come, with no key reset.
                                 // Whatever the mapper puts into the key is what gets inserted.
-                                var ipa = _mapper.Map<ItemPagamento>(itempag);
-                                pagamento.itensPagamento.Add(ipa);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
 
-                    ultimaBusca += pagamentoPDVResquest.count;
-                } while (ultimaBusca < pagamentoPDVResquest.total);
+                    ultimaBusca += pagamentoPagina.count;
+                } while (ultimaBusca < pagamentoPagina.total);
             }
             catch (Exception e)
             {
@@ -212,66 +210,66 @@ namespace APICalsarex.Controllers.V1
             {
                 // Resume offset for till receipts, using the service's default page size.
                 var ultimaBusca = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                PDVRecebimentoResponse recebimentoPDVResquest = null;
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    recebimentoPDVResquest = apiVarejoFacilv1.PDVRecebimento(token.accessToken, ultimaBusca).Result;
-                    foreach (var item in recebimentoPDVResquest.items)
+                    recebimentoPagina = apiVarejoFacilv1.PDVRecebimento(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in recebimentoPagina.items)
                     {
-                        var rebimento = new Recebimento();
-                        rebimento.assinante = assinante;
+                        var recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // The receipt has no parent receipt, so this reference is cleared
                         // explicitly.
-                        rebimento.RecebimentoId = null;
-                        rebimento.idVarejoFacil = item.id;
-                        rebimento.idExterno = item.idExterno;
-                        rebimento.sequencial = item.sequencial;
-                        rebimento.numeroCaixa = item.numeroCaixa;
-                        rebimento.data = item.data;
-                        rebimento.lojaId = item.lojaId;
-                        rebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
-                        rebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
-                        rebimento.funcionarioId = item.funcionarioId;
-                        rebimento.autorizadorId = item.autorizadorId;
-                        rebimento.codigoImpressora = item.codigoImpressora;
-                        rebimento.contadorDocumento = item.contadorDocumento;
-                        rebimento.coo = item.coo;
-                        rebimento.numeroEquipamento = item.numeroEquipamento;
-                        rebimento.sequencialOperador = item.sequencialOperador;
-                        rebimento.serieEquipamento = item.serieEquipamento;
-                        rebimento.valor = item.valor;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
                         if (item.finalizacoes != null)
                         {
-                            foreach (var itemfina in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                var finalizacao = _mapper.Map<FinalizacaoRecebimento>(itemfina);
+                                var finalizacao = _mapper.Map<FinalizacaoRecebimento>(finalizacaoResponse);
                                 // The remote id goes into FinalizacaoRecebimentoId and the local key is set
                                 // to 0, so the database generates the key for each new row.
-                                finalizacao.FinalizacaoRecebimentoId = itemfina.id;
+                                finalizacao.FinalizacaoRecebimentoId = finalizacaoResponse.id;
                                 finalizacao.id = 0;
-                                rebimento.finalizacoes.Add(finalizacao);
+                                recebimento.finalizacoes.Add(finalizacao);
                             }
                         }
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var itemrecebo in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                var itemRebri = _mapper.Map<ItemRecebimento>(itemrecebo);
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // Same split for receipt items: the remote id is kept in
                                 // ItemRecebimentoId and the local key is reset to 0.
-                                itemRebri.ItemRecebimentoId = itemrecebo.id;
-                                itemRebri.id = 0;
-                                rebimento.itensRecebimento.Add(itemRebri);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
-                        _recebimentoRepositorio.Adicionar(rebimento);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    ultimaBusca += recebimentoPDVResquest.count;
-                } while (ultimaBusca < recebimentoPDVResquest.total);
+                    ultimaBusca += recebimentoPagina.count;
+                } while (ultimaBusca < recebimentoPagina.total);
             }
             catch (Exception e)
             {
@@ -282,22 +280,22 @@ namespace APICalsarex.Controllers.V1
             {
                 // Resume offset for coupon returns.
                 var ultimaBusca = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse devolucaoCupomResquest = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    devolucaoCupomResquest = apiVarejoFacilv1.PDVTrocasDevolucaoCupon(token.accessToken, ultimaBusca)
+                    devolucaoCupomPagina = apiVarejoFacilv1.PDVTrocasDevolucaoCupon(token.accessToken, ultimaBusca)
                         .Result;
-                    foreach (var item in devolucaoCupomResquest.items)
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        var DevolucaoCupon = _mapper.Map<DevolucaoCupom>(item);
-                        DevolucaoCupon.idVarejoFacil = item.id;
-                        DevolucaoCupon.assinante = assinante;
-                        _devolucaoCupomRepositorio.Adicionar(DevolucaoCupon);
+                        var devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    ultimaBusca += devolucaoCupomResquest.count;
-                } while (ultimaBusca < devolucaoCupomResquest.total);
+                    ultimaBusca += devolucaoCupomPagina.count;
+                } while (ultimaBusca < devolucaoCupomPagina.total);
             }
             catch (Exception e)
             {
@@ -309,21 +307,21 @@ namespace APICalsarex.Controllers.V1
                 // Resume offset for stores. Stores must be stored before the sales step, because
                 // each sale looks up its store's CNPJ from this table.
                 var ultimaBusca = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse lojaResquest = null;
+                LojaResponse lojaPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    lojaResquest = apiVarejoFacilv1.Loja(token.accessToken, ultimaBusca).Result;
-                    foreach (var item in lojaResquest.items)
+                    lojaPagina = apiVarejoFacilv1.Loja(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in lojaPagina.items)
                     {
                         Loja loja = new Loja();
                         // locaisDaLojaId is iterated only when present. A store without that list
                         // is stored without location rows.
                         if (item.locaisDaLojaId != null)
-                            foreach (var itemrecebo in item.locaisDaLojaId)
+                            foreach (var localDaLojaId in item.locaisDaLojaId)
                             {
                                 LocaisDaLojaId locais = new LocaisDaLojaId();
-                                locais.idLoja = itemrecebo;
+                                locais.idLoja = localDaLojaId;
                                 loja.locaisDaLojaId.Add(locais);
                             }
 
@@ -435,8 +433,8 @@ namespace APICalsarex.Controllers.V1
                         _lojaRepositorio.Adicionar(loja);
                     }
 
-                    ultimaBusca += lojaResquest.count;
-                } while (ultimaBusca < lojaResquest.total);
+                    ultimaBusca += lojaPagina.count;
+                } while (ultimaBusca < lojaPagina.total);
             }
             catch (Exception e)
             {
@@ -445,24 +443,23 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                // Resume offset for prices. The name loja is only the page variable here and in
-                // the next few blocks.
+                // Resume offset for prices.
                 var ultimaBusca = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse loja = null;
+                PrecoResponse precoPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    loja = apiVarejoFacilv1.ProdutoPreco(token.accessToken, ultimaBusca).Result;
-                    foreach (var item in loja.items)
+                    precoPagina = apiVarejoFacilv1.ProdutoPreco(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in precoPagina.items)
                     {
-                        Preco info = _mapper.Map<Preco>(item);
-                        info.assinante = assinante;
-                        info.idVarejoFacil = item.id;
-                        _precoRepositorio.Adicionar(info);
+                        Preco preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    ultimaBusca = ultimaBusca + loja.count;
-                } while (ultimaBusca < loja.total);
+                    ultimaBusca = ultimaBusca + precoPagina.count;
+                } while (ultimaBusca < precoPagina.total);
             }
             catch (Exception e)
             {
@@ -473,21 +470,21 @@ namespace APICalsarex.Controllers.V1
             {
                 // Resume offset for product types (generos).
                 var ultimaBusca = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse loja = null;
+                GeneroResponse generoPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    loja = apiVarejoFacilv1.ProdutoGenero(token.accessToken, ultimaBusca).Result;
-                    foreach (var item in loja.items)
+                    generoPagina = apiVarejoFacilv1.ProdutoGenero(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in generoPagina.items)
                     {
-                        Genero info = _mapper.Map<Genero>(item);
-                        info.idVarejoFacil = item.id;
-                        info.assinante = assinante;
-                        _generoRepositorio.Adicionar(info);
+                        Genero genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    ultimaBusca = ultimaBusca + loja.count;
-                } while (ultimaBusca < loja.total);
+                    ultimaBusca = ultimaBusca + generoPagina.count;
+                } while (ultimaBusca < generoPagina.total);
             }
             catch (Exception e)
             {
@@ -498,12 +495,12 @@ namespace APICalsarex.Controllers.V1
             {
                 // Resume offset for costs.
                 var ultimaBusca = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse loja = null;
+                CustoResponse custoPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    loja = apiVarejoFacilv1.ProdutoCusto(token.accessToken, ultimaBusca).Result;
-                    foreach (var item in loja.items)
+                    custoPagina = apiVarejoFacilv1.ProdutoCusto(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in custoPagina.items)
                     {
                         Custo custo = _mapper.Map<Custo>(item);
                         custo.idVarejoFacil = item.id;
@@ -511,8 +508,8 @@ namespace APICalsarex.Controllers.V1
                         _custoRepositorio.Adicionar(custo);
                     }
 
-                    ultimaBusca = ultimaBusca + loja.count;
-                } while (ultimaBusca < loja.total);
+                    ultimaBusca = ultimaBusca + custoPagina.count;
+                } while (ultimaBusca < custoPagina.total);
             }
             catch (Exception e)
             {
@@ -524,12 +521,12 @@ namespace APICalsarex.Controllers.V1
                 // Resume offset for products. Scalars are copied field by field, and the nested
                 // lists below are copied only when present.
                 var ultimaBusca = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse loja = null;
+                ProdutoResponse produtoPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    loja = apiVarejoFacilv1.ProdutoProduto(token.accessToken, ultimaBusca).Result;
-                    foreach (var item in loja.items)
+                    produtoPagina = apiVarejoFacilv1.ProdutoProduto(token.accessToken, ultimaBusca).Result;
+                    foreach (var item in produtoPagina.items)
                     {
                         Produto produto = new Produto();
                         produto.assinante = assinante;
@@ -630,9 +627,9 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // Plain id lists are wrapped one row per id, in the same way as
                                 // the coupon-return ids on payments.
-                                var id = new AplicacoesIds();
-                                id.aplicacoesIds = itemaplicacoesIds;
-                                produto.AplicacoesIds.Add(id);
+                                var aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = itemaplicacoesIds;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
                         }
 
@@ -640,9 +637,9 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemcaracteristicasIds in item.caracteristicasIds)
                             {
-                                var id = new CaracteristicasIds();
-                                id.caracteristicasIds = itemcaracteristicasIds;
-                                produto.caracteristicasIds.Add(id);
+                                var caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = itemcaracteristicasIds;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
 
@@ -650,13 +647,13 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemComponents in item.componentes)
                             {
-                                var components = _mapper.Map<Componente>(itemComponents);
+                                var componente = _mapper.Map<Componente>(itemComponents);
                                 // Components and federal tax items keep the remote id in their own
                                 // *Id field, and their local key is set to null so the database
                                 // generates it.
-                                components.ComponenteId = itemComponents.id;
-                                components.id = null;
-                                produto.Componentes.Add(components);
+                                componente.ComponenteId = itemComponents.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
                             }
                         }
 
@@ -666,8 +663,8 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // Regimes, pautas and stock rows are mapped without touching their
                                 // keys, so the mapped values are inserted as they are.
-                                var components = _mapper.Map<RegimeEstadualProduto>(itemRegimeEstadualProdutoResponse);
-                                produto.RegimeEstadualProduto.Add(components);
+                                var regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(itemRegimeEstadualProdutoResponse);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
 
@@ -675,18 +672,18 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemPautaDoProdutoResponse in item.pautasDoProduto)
                             {
-                                var components = _mapper.Map<PautaDoProduto>(itemPautaDoProdutoResponse);
-                                produto.PautaDoProduto.Add(components);
+                                var pautaDoProduto = _mapper.Map<PautaDoProduto>(itemPautaDoProdutoResponse);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
 
                         if (item.estoqueDoProduto != null)
                         {
-                            foreach (var itemRegimeEstadualProdutoResponse in item.estoqueDoProduto)
+                            foreach (var itemEstoqueDoProdutoResponse in item.estoqueDoProduto)
                             {
-                                var components =
-                                    _mapper.Map<EstoqueDoProduto>(itemRegimeEstadualProdutoResponse);
-                                produto.EstoqueDoProduto.Add(components);
+                                var estoqueDoProduto =
+                                    _mapper.Map<EstoqueDoProduto>(itemEstoqueDoProdutoResponse);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
 
@@ -694,18 +691,18 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemImposto in item.itensImpostosFederais)
                             {
-                                var components = _mapper.Map<ItemImpostoFederal>(itemImposto);
-                                components.ItemImpostoFederalId = itemImposto.id;
-                                components.id = null;
-                                produto.ItemImpostoFederal.Add(components);
+                                var itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(itemImposto);
+                                itemImpostoFederal.ItemImpostoFederalId = itemImposto.id;
+                                itemImpostoFederal.id = null;
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
 
                         _produtoRepositorio.Adicionar(produto);
                     }
 
-                    ultimaBusca = ultimaBusca + loja.count;
-                } while (ultimaBusca < loja.total);
+                    ultimaBusca = ultimaBusca + produtoPagina.count;
+                } while (ultimaBusca < produtoPagina.total);
             }
             catch (Exception e)
             {
@@ -739,10 +736,10 @@ namespace APICalsarex.Controllers.V1
                 // Groups are fetched for every stored section of this subscriber, not just the
                 // ones added in this run. ObterTodos loads all sections and filters them in
                 // memory.
-                List<Secao> assinanteList = _secaoRepositorio.ObterTodos().Result
-                    .Where(x => x.assinante == assinante).ToList();
+                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result
+                    .Where(secao => secao.assinante == assinante).ToList();
 
-                foreach (Secao secao in assinanteList)
+                foreach (Secao secao in secoes)
                 {
                     // Groups have no stored resume point. Each section's groups are read from
                     // offset 0 every run, and ValidarId, keyed on id, subscriber and section,
@@ -769,7 +766,7 @@ namespace APICalsarex.Controllers.V1
 
                 // Reads all stored groups of this subscriber, including the ones added just above,
                 // so subgroups are fetched for each of them.
-                List<Grupo> grupoList = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante)
+                List<Grupo> grupoList = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante)
                     .ToList();
 
                 foreach (Grupo grupo in grupoList)
@@ -810,12 +807,12 @@ namespace APICalsarex.Controllers.V1
             {
                 // Resume offset for sales. This request asks for 250 items per page.
                 var ultimaBusca = _vendaRepositorio.PegarUltimoValor(assinante);
-                VendaResponse vendaResquest = null;
+                VendaResponse vendaPagina = null;
                 do
                 {
                     token = ApiRoutes.auth(apiVarejoFacil, usuario, senha);
-                    vendaResquest = apiVarejoFacilv1.VendaCuponFiscal(token.accessToken, ultimaBusca, 250).Result;
-                    foreach (var item in vendaResquest.items)
+                    vendaPagina = apiVarejoFacilv1.VendaCuponFiscal(token.accessToken, ultimaBusca, 250).Result;
+                    foreach (var item in vendaPagina.items)
                     {
                         var venda = new Venda();
                         venda.assinante = assinante;
@@ -842,13 +839,13 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemitensVenda in item.itensVenda)
                             {
-                                var item3 = _mapper.Map<ItemVenda>(itemitensVenda);
+                                var itemVenda = _mapper.Map<ItemVenda>(itemitensVenda);
                                 // Each sale item keeps its remote id and its sale's remote id. The
                                 // local key is reset to 0 so the database assigns it.
-                                item3.ItemVendaId = itemitensVenda.id;
-                                item3.idVarejoFacilVenda = venda.idVarejoFacil;
-                                item3.id = 0;
-                                venda.itensVenda.Add(item3);
+                                itemVenda.ItemVendaId = itemitensVenda.id;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.id = 0;
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
 
@@ -857,8 +854,8 @@ namespace APICalsarex.Controllers.V1
                         _vendaRepositorio.Adicionar(venda);
                     }
 
-                    ultimaBusca += vendaResquest.count;
-                } while (ultimaBusca < vendaResquest.total);
+                    ultimaBusca += vendaPagina.count;
+                } while (ultimaBusca < vendaPagina.total);
             }
             catch (Exception e)
             {

@@ -4,13 +4,8 @@ using System.Linq;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using Microsoft.AspNetCore.Mvc;
-using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Contratos;
-using Contracts = APICalsarex.Contratos;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Contratos.V1;
 
 namespace APICalsarex.Controllers.V1
 {
@@ -39,19 +34,19 @@ namespace APICalsarex.Controllers.V1
             #region Assinante
             // Stays null if the subscriber request or the mapping throws, and then the endpoint
             // answers 400 without running any later section.
-            APICalsarex.Dominio.Entidades.VarejoFacil.Assinante assinante = null;
+            Assinante assinante = null;
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
 
             try
             {
-                var response = api.Assinante().Result;
+                var assinanteResponse = api.Assinante().Result;
 
                 // AutoMapper builds the entity, but the remote id is copied by hand into
                 // idVarejoFacil on the next line. The entity's own key is left for the database.
-                assinante = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Assinante>(response);
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
 
-                assinante.idVarejoFacil = response.id;
+                assinante.idVarejoFacil = assinanteResponse.id;
 
                 // Inserts only when ValidarId returns true for this remote id. A second call with
                 // the same subscriber does not add a duplicate row.
@@ -81,7 +76,7 @@ namespace APICalsarex.Controllers.V1
                 // total of 300, requests start at offset 120.
                 var ultimoValor = _devolucaoRepositorio.PegarUltimoValor(assinante);
 
-                DevolucaoResponse response = null;
+                DevolucaoResponse devolucaoPagina = null;
                 // Page loop shared by every list. The offset grows by the count of items returned
                 // until it reaches the total the server reports. For example, with pages of 100
                 // and a total of 250, the offsets are 0, 100 and 200. The loop ends only when the
@@ -92,11 +87,11 @@ namespace APICalsarex.Controllers.V1
                     // A new token is taken before every page request.
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.FinanceiroMotivoDevolucao(auth.accessToken, ultimoValor).Result;
+                    devolucaoPagina = api.FinanceiroMotivoDevolucao(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao devolucao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao>(item);
+                        Devolucao devolucao = _mapper.Map<Devolucao>(item);
 
                         devolucao.idVarejoFacil = item.id;
                         devolucao.assinante = assinante;
@@ -108,9 +103,9 @@ namespace APICalsarex.Controllers.V1
 
                     // Adds the count the server reports for this page, not items.Length. The two
                     // are assumed to match.
-                    ultimoValor += response.count;
+                    ultimoValor += devolucaoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < devolucaoPagina.total);
             }
             catch (Exception ex)
             {
@@ -125,16 +120,16 @@ namespace APICalsarex.Controllers.V1
             {
                 var ultimoValor = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
-                FinanceiroCategoriaResponse response = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.FinanceiroCategoria(auth.accessToken, ultimoValor).Result;
+                    categoriaFinanceiraPagina = api.FinanceiroCategoria(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira financeiroCategoria = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira>(item);
+                        CategoriaFinanceira financeiroCategoria = _mapper.Map<CategoriaFinanceira>(item);
 
                         financeiroCategoria.assinante = assinante;
                         financeiroCategoria.idVarejoFacil = item.id;
@@ -142,9 +137,9 @@ namespace APICalsarex.Controllers.V1
                         _categoriaFinanceiraRepositorio.Adicionar(financeiroCategoria);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += categoriaFinanceiraPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < categoriaFinanceiraPagina.total);
             }
             catch (Exception ex)
             {
@@ -159,18 +154,18 @@ namespace APICalsarex.Controllers.V1
                 // argument.
                 var ultimoValor = _pagamentoRepositorio.PegarUltimoValor(assinante);
 
-                PDVPagamentoResponse response = null;
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.PDVPagamento(auth.accessToken, ultimoValor, 500).Result;
+                    pagamentoPagina = api.PDVPagamento(auth.accessToken, ultimoValor, 500).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // Built field by field instead of through AutoMapper. A field added to the
                         // response must be copied here by hand or it will not be stored.
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento pagamento = new APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento();
+                        Pagamento pagamento = new Pagamento();
 
                         pagamento.idVarejoFacil = item.id;
                         pagamento.assinante = assinante;
@@ -210,7 +205,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var finalizacoesPagamento in item.finalizacoes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento finalizacaoPagamento = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento>(finalizacoesPagamento);
+                                FinalizacaoPagamento finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacoesPagamento);
 
                                 // The remote id is kept in FinalizacaoPagamentoId, and id is set
                                 // to 0 on the next line. An entity key of 0 lets Entity Framework
@@ -226,22 +221,22 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var itenPagamento in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
                                 // Unlike the finalizations, these children keep whatever id the
                                 // mapper copied from the response.
-                                var it = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento>(itenPagamento);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
 
-                                pagamento.itensPagamento.Add(it);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += pagamentoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < pagamentoPagina.total);
             }
             catch (Exception ex)
             {
@@ -255,16 +250,16 @@ namespace APICalsarex.Controllers.V1
                 // Same paging pattern, using the server's default page size.
                 var ultimoValor = _recebimentoRepositorio.PegarUltimoValor(assinante);
 
-                PDVRecebimentoResponse response = null;
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.PDVRecebimento(auth.accessToken, ultimoValor).Result;
+                    recebimentoPagina = api.PDVRecebimento(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in recebimentoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento recebimento = new APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento();
+                        Recebimento recebimento = new Recebimento();
 
                         recebimento.assinante = assinante;
 
@@ -293,7 +288,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var finalizacoesRecebimento in item.finalizacoes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento finalizacao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(finalizacoesRecebimento);
+                                FinalizacaoRecebimento finalizacao = _mapper.Map<FinalizacaoRecebimento>(finalizacoesRecebimento);
 
                                 // The remote finalization id is stored in FinalizacaoRecebimentoId, and id
                                 // is reset to 0 so the database assigns the key.
@@ -307,26 +302,26 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var itenRecebimento in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento it = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento>(itenRecebimento);
+                                ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
 
                                 // Same rule as finalizations: keep the remote id in
                                 // ItemRecebimentoId and reset id to 0 for a generated key.
-                                it.ItemRecebimentoId = itenRecebimento.id;
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
 
-                                it.id = 0;
+                                itemRecebimento.id = 0;
 
-                                recebimento.itensRecebimento.Add(it);
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += recebimentoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < recebimentoPagina.total);
             }
             catch (Exception ex)
             {
@@ -341,16 +336,16 @@ namespace APICalsarex.Controllers.V1
                 // remote id and the subscriber.
                 var ultimoValor = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
 
-                DevolucaoCupomResponse response = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.PDVTrocasDevolucaoCupon(auth.accessToken, ultimoValor).Result;
+                    devolucaoCupomPagina = api.PDVTrocasDevolucaoCupon(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom devolucaoCupom = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom>(item);
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
 
                         devolucaoCupom.idVarejoFacil = item.id;
 
@@ -359,9 +354,9 @@ namespace APICalsarex.Controllers.V1
                         _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += devolucaoCupomPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < devolucaoCupomPagina.total);
             }
             catch (Exception ex)
             {
@@ -376,14 +371,14 @@ namespace APICalsarex.Controllers.V1
                 // needs its own line here.
                 var ultimoValor = _lojaRepositorio.PegarUltimoValor(assinante);
 
-                LojaResponse response = null;
+                LojaResponse lojaPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.Loja(auth.accessToken, ultimoValor).Result;
+                    lojaPagina = api.Loja(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in lojaPagina.items)
                     {
                         Loja loja = new Loja();
 
@@ -392,7 +387,7 @@ namespace APICalsarex.Controllers.V1
                         if (item.locaisDaLojaId != null)
                             foreach (var locaisDaLojaId in item.locaisDaLojaId)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId locaisLojaId = new LocaisDaLojaId();
+                                LocaisDaLojaId locaisLojaId = new LocaisDaLojaId();
 
                                 locaisLojaId.idLoja = locaisDaLojaId;
 
@@ -507,9 +502,9 @@ namespace APICalsarex.Controllers.V1
                         _lojaRepositorio.Adicionar(loja);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += lojaPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < lojaPagina.total);
             }
             catch (Exception ex)
             {
@@ -523,16 +518,16 @@ namespace APICalsarex.Controllers.V1
                 // Same paging pattern as returns.
                 var ultimoValor = _precoRepositorio.PegarUltimoValor(assinante);
 
-                PrecoResponse response = null;
+                PrecoResponse precoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.ProdutoPreco(auth.accessToken, ultimoValor).Result;
+                    precoPagina = api.ProdutoPreco(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in precoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Preco preco = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Preco>(item);
+                        Preco preco = _mapper.Map<Preco>(item);
 
                         preco.assinante = assinante;
 
@@ -541,9 +536,9 @@ namespace APICalsarex.Controllers.V1
                         _precoRepositorio.Adicionar(preco);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += precoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < precoPagina.total);
             }
             catch (Exception ex)
             {
@@ -558,16 +553,16 @@ namespace APICalsarex.Controllers.V1
                 // Same paging pattern as returns.
                 var ultimoValor = _generoRepositorio.PegarUltimoValor(assinante);
 
-                GeneroResponse response = null;
+                GeneroResponse generoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.ProdutoGenero(auth.accessToken, ultimoValor).Result;
+                    generoPagina = api.ProdutoGenero(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in generoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Genero genero = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Genero>(item);
+                        Genero genero = _mapper.Map<Genero>(item);
 
                         genero.idVarejoFacil = item.id;
 
@@ -576,9 +571,9 @@ namespace APICalsarex.Controllers.V1
                         _generoRepositorio.Adicionar(genero);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += generoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < generoPagina.total);
             }
             catch (Exception ex)
             {
@@ -593,16 +588,16 @@ namespace APICalsarex.Controllers.V1
                 // Same paging pattern as returns.
                 var ultimoValor = _custoRepositorio.PegarUltimoValor(assinante);
 
-                CustoResponse response = null;
+                CustoResponse custoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.ProdutoCusto(auth.accessToken, ultimoValor).Result;
+                    custoPagina = api.ProdutoCusto(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in custoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Custo custo = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Custo>(item);
+                        Custo custo = _mapper.Map<Custo>(item);
 
                         custo.idVarejoFacil = item.id;
 
@@ -611,9 +606,9 @@ namespace APICalsarex.Controllers.V1
                         _custoRepositorio.Adicionar(custo);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += custoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < custoPagina.total);
             }
             catch (Exception ex)
             {
@@ -630,18 +625,18 @@ namespace APICalsarex.Controllers.V1
                 // collection per nested list in the response.
                 var ultimoValor = _produtoRepositorio.PegarUltimoValor(assinante);
 
-                ProdutoResponse response = null;
+                ProdutoResponse produtoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.ProdutoProduto(auth.accessToken, ultimoValor).Result;
+                    produtoPagina = api.ProdutoProduto(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in produtoPagina.items)
                     {
                         // Each nested list below is guarded against null, so a product without
                         // that list simply gets no child rows.
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Produto produto = new APICalsarex.Dominio.Entidades.VarejoFacil.Produto();
+                        Produto produto = new Produto();
 
 
                         produto.assinante = assinante;
@@ -743,7 +738,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemAplicacoesIds in item.aplicacoesIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds aplicacoesIds = new APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds();
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
 
                                 // Each application id is wrapped in its own row so the many-valued
                                 // list can be stored in a separate table.
@@ -757,7 +752,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemCaracteristicasIds in item.caracteristicasIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds caracteristicasIds = new APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds();
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
 
                                 caracteristicasIds.caracteristicasIds = itemCaracteristicasIds;
                                 produto.caracteristicasIds.Add(caracteristicasIds);
@@ -769,7 +764,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemComponentes in item.componentes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.Componente componente = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Componente>(itemComponentes);
+                                Componente componente = _mapper.Map<Componente>(itemComponentes);
 
                                 // The remote component id is kept in ComponenteId, and id is
                                 // cleared to null so the database generates the key.
@@ -788,7 +783,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // Mapped as is. Any id the mapper copies is kept, unlike
                                 // components and federal tax items.
-                                APICalsarex.Dominio.Entidades.VarejoFacil.RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.RegimeEstadualProduto>(itemRegimeEstadualProduto);
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(itemRegimeEstadualProduto);
 
                                 produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
@@ -799,7 +794,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemPautaDoProduto in item.pautasDoProduto)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.PautaDoProduto pautaDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.PautaDoProduto>(itemPautaDoProduto);
+                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(itemPautaDoProduto);
 
                                 produto.PautaDoProduto.Add(pautaDoProduto);
                             }
@@ -810,7 +805,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemEstoqueDoProduto in item.estoqueDoProduto)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.EstoqueDoProduto estoqueDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.EstoqueDoProduto>(itemEstoqueDoProduto);
+                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(itemEstoqueDoProduto);
 
                                 produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
@@ -821,7 +816,7 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemItemImpostoFederal in item.itensImpostosFederais)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemImpostoFederal itemImpostoFederal = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemImpostoFederal>(itemItemImpostoFederal);
+                                ItemImpostoFederal itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(itemItemImpostoFederal);
 
                                 // The remote id is kept in ItemImpostoFederalId, and id is set to
                                 // null for a generated key.
@@ -836,9 +831,9 @@ namespace APICalsarex.Controllers.V1
                         _produtoRepositorio.Adicionar(produto);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += produtoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < produtoPagina.total);
             }
             catch (Exception ex)
             {
@@ -854,16 +849,16 @@ namespace APICalsarex.Controllers.V1
                 // checked with ValidarId before insert.
                 var ultimoValor = _secaoRepositorio.PegarUltimoValor(assinante);
 
-                SecaoResponse response = null;
+                SecaoResponse secaoPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.ProdutoSecao(auth.accessToken, ultimoValor).Result;
+                    secaoPagina = api.ProdutoSecao(auth.accessToken, ultimoValor).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in secaoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Secao secao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Secao>(item);
+                        Secao secao = _mapper.Map<Secao>(item);
 
                         secao.assinante = assinante;
 
@@ -879,31 +874,31 @@ namespace APICalsarex.Controllers.V1
                         }
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += secaoPagina.count;
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < secaoPagina.total);
 
                 // Groups are requested for every stored section of this subscriber, not only the
                 // sections added in this run. Runs after section paging so new sections are
                 // included.
-                var idSsecoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
-                foreach (var itemSsecao in idSsecoes)
+                foreach (var secao in secoes)
                 {
                     // Group paging always starts at 0 for each section, so every run re-reads all
                     // groups. Repeats are filtered by ValidarId below.
-                    var ultimoValorSecaoId = 0;
+                    var inicioGrupo = 0;
 
-                    GrupoResponse responseSecao = null;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
                         auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                        responseSecao = api.Grupo(auth.accessToken, itemSsecao.idVarejoFacil, ultimoValorSecaoId).Result;
+                        grupoPagina = api.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (var item in responseSecao.items)
+                        foreach (var item in grupoPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.Grupo grupo = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Grupo>(item);
+                            Grupo grupo = _mapper.Map<Grupo>(item);
                             grupo.assinante = assinante;
                             grupo.idVarejoFacil = Convert.ToString(item.id);
 
@@ -915,33 +910,33 @@ namespace APICalsarex.Controllers.V1
                                 _grupoRepositorio.Adicionar(grupo);
                             }
                         }
-                        ultimoValorSecaoId += responseSecao.count;
+                        inicioGrupo += grupoPagina.count;
                     }
-                    while (ultimoValorSecaoId < responseSecao.total);
+                    while (inicioGrupo < grupoPagina.total);
                 }
 
                 // Reads the groups back after all sections are processed, so subgroups are fetched
                 // for groups saved moments ago as well.
-                var idGruposecao = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
 
-                foreach (var itemIdGrupo in idGruposecao)
+                foreach (var grupo in grupos)
                 {
                     // Starts at 0 for every group, so all subgroups are re-read on each run and
                     // filtered by ValidarId.
-                    var ultimoValorIdGrupo = 0;
+                    var inicioSubGrupo = 0;
 
-                    SubGrupoResponse responseIdGrupo = null;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
                         auth = ApiRoutes.auth(apiBase, usuario, senha);
 
                         // The subgroup request needs both the group id and its section id, so the
                         // section id is converted to a string to match.
-                        responseIdGrupo = api.SubGrupo(auth.accessToken, itemIdGrupo.idVarejoFacil, Convert.ToString(itemIdGrupo.secaoId), ultimoValorIdGrupo).Result;
+                        subGrupoPagina = api.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
 
-                        foreach (var itemSubGrupo in responseIdGrupo.items)
+                        foreach (var itemSubGrupo in subGrupoPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo subGrupo = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo>(itemSubGrupo);
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
                             subGrupo.assinante = assinante;
                             subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
 
@@ -952,9 +947,9 @@ namespace APICalsarex.Controllers.V1
                                 _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
-                        ultimoValorIdGrupo += responseIdGrupo.count;
+                        inicioSubGrupo += subGrupoPagina.count;
                     }
-                    while (ultimoValorIdGrupo < responseIdGrupo.total);
+                    while (inicioSubGrupo < subGrupoPagina.total);
 
                 }
 
@@ -974,16 +969,16 @@ namespace APICalsarex.Controllers.V1
                 // run.
                 var ultimoValor = _vendaRepositorio.PegarUltimoValor(assinante);
 
-                VendaResponse response = null;
+                VendaResponse vendaPagina = null;
                 do
                 {
                     auth = ApiRoutes.auth(apiBase, usuario, senha);
 
-                    response = api.VendaCuponFiscal(auth.accessToken, ultimoValor, 250).Result;
+                    vendaPagina = api.VendaCuponFiscal(auth.accessToken, ultimoValor, 250).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in vendaPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Venda venda = new APICalsarex.Dominio.Entidades.VarejoFacil.Venda();
+                        Venda venda = new Venda();
 
                         venda.assinante = assinante;
                         venda.idVarejoFacil = item.id;
@@ -1010,29 +1005,29 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                ItemVenda itemvenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
 
                                 // The remote item id is kept in ItemVendaId, and the parent sale's
                                 // remote id is copied so items can be matched to the sale outside
                                 // the entity relationship.
-                                itemvenda.ItemVendaId = itemVendaResponse.id;
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
 
-                                itemvenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
 
                                 // Reset to 0 so Entity Framework generates the key for each sale
                                 // item.
-                                itemvenda.id = 0;
+                                itemVenda.id = 0;
 
-                                venda.itensVenda.Add(itemvenda);
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
                         _vendaRepositorio.Adicionar(venda);
                     }
 
-                    ultimoValor += response.count;
+                    ultimoValor += vendaPagina.count;
 
                 }
-                while (ultimoValor < response.total);
+                while (ultimoValor < vendaPagina.total);
             }
             catch (Exception ex)
             {

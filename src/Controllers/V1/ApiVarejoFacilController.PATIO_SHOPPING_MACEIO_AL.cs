@@ -1,4 +1,3 @@
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using Microsoft.AspNetCore.Mvc;
@@ -6,8 +5,6 @@ using Refit;
 using System;
 using System.Collections.Generic;
 using APICalsarex.Helpers;
-using System.Net.Http;
-using AutoMapper;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 
@@ -25,17 +22,17 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients are built on the same host. Login goes through the base path and every
             // data call goes through the /v1 path.
-            var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_SHOPPING_MACEIO_AL"]);
-            var api1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_SHOPPING_MACEIO_AL"] + "v1");
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_SHOPPING_MACEIO_AL"]);
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:PATIO_SHOPPING_MACEIO_AL"] + "v1");
             // This first token is only a starting value. Every page request below logs in again
             // and replaces it, so a token that expires during a long run is renewed before the
             // next page.
             var usuario = _configuration["VarejoFacilUsuario:PATIO_SHOPPING_MACEIO_AL"];
             var senha = _configuration["VarejoFacilSenha:PATIO_SHOPPING_MACEIO_AL"];
-            var auth = ApiRoutes.auth(api, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
             // Set by the subscriber step below. If that step fails, the endpoint answers 400 and
             // no later set runs.
-            Assinante assinante1 = null;
+            Assinante assinante = null;
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
 
@@ -43,18 +40,18 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks until the call finishes. A failed call surfaces as an
                 // AggregateException, which the catch below answers with 400.
-                var retorno = api1.Assinante().Result;
-                assinante1 = _mapper.Map<Assinante>(retorno);
-                assinante1.idVarejoFacil = retorno.id;
+                var assinanteResponse = clienteDados.Assinante().Result;
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
+                assinante.idVarejoFacil = assinanteResponse.id;
                 // Adds the subscriber only when ValidarId returns true for its remote id, so a
                 // repeated run does not insert it twice.
-                if (_assinanteRepositorio.ValidarId(assinante1.idVarejoFacil, assinante1))
+                if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante))
                 {
-                    _assinanteRepositorio.Adicionar(assinante1);
+                    _assinanteRepositorio.Adicionar(assinante);
                 }
                 // Reloads the subscriber from the database by CNPJ. All later rows are then tied
                 // to the stored record, whether it was just added or already existed.
-                assinante1 = _assinanteRepositorio.ObterPorCNPJ(assinante1.cnpj);
+                assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
             }
             catch(Exception ex)
             {
@@ -68,19 +65,19 @@ namespace APICalsarex.Controllers.V1
                 // this tenant, adds each page's count, and stops once the offset reaches the
                 // reported total. For example, starting at 0 with pages of 500 and a total of 1200
                 // asks for offsets 0, 500 and 1000, then stops at 1200.
-                var contador = _devolucaoRepositorio.PegarUltimoValor(assinante1);
+                var contador = _devolucaoRepositorio.PegarUltimoValor(assinante);
                 DevolucaoResponse retorno_devolucao;
                 // A do-while always sends at least one request, even when the stored offset
                 // already equals the total.
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
-                    retorno_devolucao = api1.FinanceiroMotivoDevolucao(auth.accessToken, contador).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    retorno_devolucao = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, contador).Result;
                     foreach (var item in retorno_devolucao.items)
                     {
                         var devolucao = _mapper.Map<Devolucao>(item);
                         devolucao.idVarejoFacil = item.id;
-                        devolucao.assinante = assinante1;
+                        devolucao.assinante = assinante;
                         _devolucaoRepositorio.Adicionar(devolucao);
                     }
                     // Advances by the number of items the page reports, not by a fixed size, so a
@@ -95,21 +92,21 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante1);
-                FinanceiroCategoriaResponse retorno_finannceiro;
+                var contador = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
-                    retorno_finannceiro = api1.FinanceiroCategoria(auth.accessToken, contador).Result;
-                    foreach (var item in retorno_finannceiro.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, contador).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
                         var financeiro_categoria = _mapper.Map<CategoriaFinanceira>(item);
-                        financeiro_categoria.assinante = assinante1;
+                        financeiro_categoria.assinante = assinante;
                         financeiro_categoria.idVarejoFacil = item.id;
                         _categoriaFinanceiraRepositorio.Adicionar(financeiro_categoria);
                     }
-                    contador += retorno_finannceiro.count;
-                } while (contador < retorno_finannceiro.total);
+                    contador += categoriaFinanceiraPagina.count;
+                } while (contador < categoriaFinanceiraPagina.total);
             }
             catch(Exception ex)
             {
@@ -117,20 +114,20 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _pagamentoRepositorio.PegarUltimoValor(assinante1);
-                PDVPagamentoResponse retorno;
+                var contador = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse pagamentoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Asks for up to 500 payments per page. The other sets leave the page size to
                     // the API, except sales, which ask for 250.
-                    retorno = api1.PDVPagamento(auth.accessToken, contador, 500).Result;
-                    foreach(var item in retorno.items)
+                    pagamentoPagina = clienteDados.PDVPagamento(auth.accessToken, contador, 500).Result;
+                    foreach(var item in pagamentoPagina.items)
                     {
                         // Fields are copied one by one rather than through the mapper.
                         var pagamento = new Pagamento();
                         pagamento.idVarejoFacil = item.id;
-                        pagamento.assinante = assinante1;
+                        pagamento.assinante = assinante;
                         pagamento.autorizadorId = item.autorizadorId;
                         pagamento.codigoImpressora = item.codigoImpressora;
                         pagamento.contadorDocumento = item.contadorDocumento;
@@ -155,9 +152,9 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach(var devolucaoID in item.devolucoesDeCupomIds)
                             {
-                                var ids = new DevolucaoPagamento();
-                                ids.IdDevolucao = devolucaoID;
-                                pagamento.devolucoesDeCupomIds.Add(ids);
+                                var devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = devolucaoID;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
                         if(item.finalizacoes != null)
@@ -185,8 +182,8 @@ namespace APICalsarex.Controllers.V1
                         }
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += pagamentoPagina.count;
+                } while (contador < pagamentoPagina.total);
             }
             catch(Exception ex)
             {
@@ -194,16 +191,16 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _recebimentoRepositorio.PegarUltimoValor(assinante1);
-                PDVRecebimentoResponse retorno;
+                var contador = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                PDVRecebimentoResponse recebimentoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
-                    retorno = api1.PDVRecebimento(auth.accessToken, contador).Result;
-                    foreach (var item in retorno.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoPagina = clienteDados.PDVRecebimento(auth.accessToken, contador).Result;
+                    foreach (var item in recebimentoPagina.items)
                     {
                         var recebimento = new Recebimento();
-                        recebimento.assinante = assinante1;
+                        recebimento.assinante = assinante;
                         // The local key is left null so the database assigns it.
                         recebimento.RecebimentoId = null;
                         recebimento.idVarejoFacil = item.id;
@@ -251,8 +248,8 @@ namespace APICalsarex.Controllers.V1
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += recebimentoPagina.count;
+                } while (contador < recebimentoPagina.total);
             }
             catch (Exception ex)
             {
@@ -260,24 +257,24 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _devolucaoCupomRepositorio.PegarUltimoValor(assinante1);
-                DevolucaoCupomResponse retorno;
+                var contador = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // This call returns the cupom returns that payments refer to through
                     // devolucoesDeCupomIds.
-                    retorno = api1.PDVTrocasDevolucaoCupon(auth.accessToken, contador).Result;
-                    foreach(var item in retorno.items)
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, contador).Result;
+                    foreach(var item in devolucaoCupomPagina.items)
                     {
                         var devolucao_cupom = _mapper.Map<DevolucaoCupom>(item);
                         devolucao_cupom.idVarejoFacil = item.id;
-                        devolucao_cupom.assinante = assinante1;
+                        devolucao_cupom.assinante = assinante;
                         _devolucaoCupomRepositorio.Adicionar(devolucao_cupom);
                     }
                    
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += devolucaoCupomPagina.count;
+                } while (contador < devolucaoCupomPagina.total);
             }
             catch (Exception ex)
             {
@@ -285,14 +282,14 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _lojaRepositorio.PegarUltimoValor(assinante1);
-                LojaResponse retorno;
+                var contador = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retorno = api1.Loja(auth.accessToken, contador).Result;
-                    foreach (var item in retorno.items)
+                    lojaPagina = clienteDados.Loja(auth.accessToken, contador).Result;
+                    foreach (var item in lojaPagina.items)
                     {
                         var loja = new Loja();
 
@@ -305,7 +302,7 @@ namespace APICalsarex.Controllers.V1
                                 idLoja.idLoja = lojaID;
                                 loja.locaisDaLojaId.Add(idLoja);
                             }
-                        loja.assinante = assinante1;
+                        loja.assinante = assinante;
                         // Sales later look up the store CNPJ by this remote store id, so stores
                         // are loaded before sales.
                         loja.idVarejoFacil = item.id;
@@ -410,8 +407,8 @@ namespace APICalsarex.Controllers.V1
 
                         _lojaRepositorio.Adicionar(loja);
                     }
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += lojaPagina.count;
+                } while (contador < lojaPagina.total);
             }
             catch(Exception ex)
             {
@@ -421,24 +418,24 @@ namespace APICalsarex.Controllers.V1
             {
                 // Prices, genres and costs are mapped whole. Only the owner and the remote id are
                 // set by hand.
-                var contador = _precoRepositorio.PegarUltimoValor(assinante1);
+                var contador = _precoRepositorio.PegarUltimoValor(assinante);
 
-                PrecoResponse retorno;
+                PrecoResponse precoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retorno = api1.ProdutoPreco(auth.accessToken, contador).Result;
-                    foreach(var item in retorno.items)
+                    precoPagina = clienteDados.ProdutoPreco(auth.accessToken, contador).Result;
+                    foreach(var item in precoPagina.items)
                     {
                         var preco = _mapper.Map<Preco>(item);
-                        preco.assinante = assinante1;
+                        preco.assinante = assinante;
                         preco.idVarejoFacil = item.id;
                         _precoRepositorio.Adicionar(preco);
                     }
 
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += precoPagina.count;
+                } while (contador < precoPagina.total);
             }
             catch(Exception ex)
             {
@@ -446,24 +443,24 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _generoRepositorio.PegarUltimoValor(assinante1);
-                GeneroResponse retorno;
+                var contador = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse generoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retorno = api1.ProdutoGenero(auth.accessToken, contador).Result;
-                    foreach(var item in retorno.items)
+                    generoPagina = clienteDados.ProdutoGenero(auth.accessToken, contador).Result;
+                    foreach(var item in generoPagina.items)
                     {
                         var genero = _mapper.Map<Genero>(item);
                         genero.idVarejoFacil = item.id;
-                        genero.assinante = assinante1;
+                        genero.assinante = assinante;
                         _generoRepositorio.Adicionar(genero);
                     }
 
 
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += generoPagina.count;
+                } while (contador < generoPagina.total);
             }
             catch (Exception ex)
             {
@@ -471,23 +468,23 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _custoRepositorio.PegarUltimoValor(assinante1);
-                CustoResponse retorno;
+                var contador = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse custoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retorno = api1.ProdutoCusto(auth.accessToken, contador).Result;
-                    foreach(var item in retorno.items)
+                    custoPagina = clienteDados.ProdutoCusto(auth.accessToken, contador).Result;
+                    foreach(var item in custoPagina.items)
                     {
                         var custo = _mapper.Map<Custo>(item);
                         custo.idVarejoFacil = item.id;
-                        custo.assinante = assinante1;
+                        custo.assinante = assinante;
                         _custoRepositorio.Adicionar(custo);
                     }
 
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += custoPagina.count;
+                } while (contador < custoPagina.total);
             }
             catch(Exception ex)
             {
@@ -495,19 +492,19 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _produtoRepositorio.PegarUltimoValor(assinante1);
-                ProdutoResponse retorno;
+                var contador = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retorno = api1.ProdutoProduto(auth.accessToken, contador).Result;
-                    foreach (var item in retorno.items)
+                    produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, contador).Result;
+                    foreach (var item in produtoPagina.items)
                     {
                         // The scalar fields are copied by hand. The child lists below are mapped
                         // one element at a time.
                         var produto = new Produto();
-                        produto.assinante = assinante1;
+                        produto.assinante = assinante;
 
                         produto.idVarejoFacil = item.id;
                         produto.altura = item.altura;
@@ -679,8 +676,8 @@ namespace APICalsarex.Controllers.V1
                         _produtoRepositorio.Adicionar(produto);
                     }
 
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += produtoPagina.count;
+                } while (contador < produtoPagina.total);
             }
             catch (Exception ex)
             {
@@ -690,17 +687,17 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sections, groups and subgroups share one try block. A failure in sections
                 // therefore also skips the group and subgroup loads for this run.
-                var contador = _secaoRepositorio.PegarUltimoValor(assinante1);
-                SecaoResponse retorno;
+                var contador = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retorno = api1.ProdutoSecao(auth.accessToken, contador).Result;
-                    foreach (var item in retorno.items)
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, contador).Result;
+                    foreach (var item in secaoPagina.items)
                     {
                         var secao = _mapper.Map<Secao>(item);
-                        secao.assinante = assinante1;
+                        secao.assinante = assinante;
                         // The section id is stored as a string, because groups and subgroups pass
                         // it back to the API as text.
                         secao.idVarejoFacil = Convert.ToString(item.id);
@@ -711,27 +708,27 @@ namespace APICalsarex.Controllers.V1
                             _secaoRepositorio.Adicionar(secao);
                         }
                     }
-                    contador+= retorno.count;
-                } while (contador < retorno.total);
+                    contador+= secaoPagina.count;
+                } while (contador < secaoPagina.total);
                 // Groups are fetched for every stored section of this tenant, including sections
                 // saved in earlier runs, not only the ones just read.
-                var grupos = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante1).ToList();
-                foreach(var item in grupos)
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
+                foreach(var item in secoes)
                 {
                     // Group paging starts from 0 for each section. Every run re-reads all groups,
                     // and duplicates are filtered by ValidarId.
-                    var contadorIterno = 0;
+                    var inicioGrupo = 0;
                     GrupoResponse retornoGrupo;
                     do
                     {
-                        auth = ApiRoutes.auth(api, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                         // A group request is scoped to a single section id.
-                        retornoGrupo = api1.Grupo(auth.accessToken, item.idVarejoFacil, contadorIterno).Result;
+                        retornoGrupo = clienteDados.Grupo(auth.accessToken, item.idVarejoFacil, inicioGrupo).Result;
                         foreach(var gruposalvar in retornoGrupo.items)
                         {
                             var grupo = _mapper.Map<Grupo>(gruposalvar);
-                            grupo.assinante = assinante1;
+                            grupo.assinante = assinante;
                             grupo.idVarejoFacil = Convert.ToString(gruposalvar.id);
                             // The duplicate check takes the section id as well as the group id and
                             // tenant.
@@ -740,29 +737,29 @@ namespace APICalsarex.Controllers.V1
                                 _grupoRepositorio.Adicionar(grupo);
                             }
                         }
-                        contadorIterno+= retornoGrupo.count;
-                    } while (contadorIterno < retornoGrupo.total);
+                        inicioGrupo+= retornoGrupo.count;
+                    } while (inicioGrupo < retornoGrupo.total);
                 }
                                 // Subgroups are fetched for every stored group of this tenant
                                 // after all groups have been loaded. That is why this loop comes
                                 // after the group loop.
-                                var subgrupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante1).ToList();
-                foreach(var item in subgrupos)
+                                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
+                foreach(var item in grupos)
                 {
                     var contadorSubGrupo = 0;
                     SubGrupoResponse retornoSubGrupo;
                     do
                     {
-                        auth = ApiRoutes.auth(api, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                         // A subgroup request needs both the group id and that group's section id,
                         // as text.
-                        retornoSubGrupo = api1.SubGrupo(auth.accessToken, item.idVarejoFacil, Convert.ToString(item.secaoId), contadorSubGrupo).Result;
+                        retornoSubGrupo = clienteDados.SubGrupo(auth.accessToken, item.idVarejoFacil, Convert.ToString(item.secaoId), contadorSubGrupo).Result;
 
                         foreach(var subgrupo in retornoSubGrupo.items)
                         {
                             var subGrupo = _mapper.Map<SubGrupo>(subgrupo);
-                            subGrupo.assinante = assinante1;
+                            subGrupo.assinante = assinante;
                             subGrupo.idVarejoFacil = Convert.ToString(subgrupo.id);
                             // The duplicate check takes the subgroup id, the tenant and the
                             // section id.
@@ -784,25 +781,25 @@ namespace APICalsarex.Controllers.V1
             }
             try
             {
-                var contador = _vendaRepositorio.PegarUltimoValor(assinante1);
-                VendaResponse retorno;
+                var contador = _vendaRepositorio.PegarUltimoValor(assinante);
+                VendaResponse vendaPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     // Asks for up to 250 sales per page.
-                    retorno = api1.VendaCuponFiscal(auth.accessToken, contador, 250).Result;
-                    foreach (var item in retorno.items)
+                    vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, contador, 250).Result;
+                    foreach (var item in vendaPagina.items)
                     {
                         var venda = new Venda();
-                        venda.assinante = assinante1;
+                        venda.assinante = assinante;
                         venda.idVarejoFacil = item.id;
                         venda.data = item.data;
                         venda.lojaId = item.lojaId;
                         // The CNPJ is found among the stores saved above and converted to a
                         // number. Text that is not numeric throws here, which ends the sales set
                         // for this run.
-                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante1));
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
                         venda.valor = item.valor;
                         venda.acrescimo = item.acrescimo;
                         venda.desconto = item.desconto;
@@ -812,9 +809,9 @@ namespace APICalsarex.Controllers.V1
                         venda.hora = item.hora;
                         venda.cancelada = item.cancelada;
                         // The tenant CNPJ is converted to a number in the same way. If
-                        // ObterPorCNPJ found no subscriber, assinante1 is null and this line throws.
-                        venda.assinanteCNPJ = Convert.ToInt64(assinante1.cnpj);
-                        venda.assinante = assinante1;
+                        // ObterPorCNPJ found no subscriber, assinante is null and this line throws.
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
                         if (item.itensVenda != null)
                         {
                             foreach (var itensVenda in item.itensVenda)
@@ -833,8 +830,8 @@ namespace APICalsarex.Controllers.V1
                         _vendaRepositorio.Adicionar(venda);
                     }
 
-                    contador += retorno.count;
-                } while (contador < retorno.total);
+                    contador += vendaPagina.count;
+                } while (contador < vendaPagina.total);
             }
             catch(Exception ex)
             {

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Repositorio;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 
@@ -19,11 +16,11 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilSHOPPING_BELA_VISTA")]
         public ActionResult APIVarejoFacilSHOPPING_BELA_VISTA()
         {
-            var api = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"]);
-            var api1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"] + "v1");
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"]);
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_BELA_VISTA"] + "v1");
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_BELA_VISTA"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_BELA_VISTA"];
-            var authrespons = ApiRoutes.auth(api, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
 
 
@@ -34,7 +31,7 @@ namespace APICalsarex.Controllers.V1
             #region Assinante
             try
             {
-                var assinanteResult = api1.Assinante().Result;
+                var assinanteResult = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assinanteResult);
                 assinante.idVarejoFacil = assinanteResult.id;
                 if (_assinanteRepositorio.ValidarId(assinante.idVarejoFacil, assinante))
@@ -54,12 +51,12 @@ namespace APICalsarex.Controllers.V1
             #region Devolucao
             try
             {
-                int PosicaoInicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
                 DevolucaoResponse devolucaoResponse = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
-                    devolucaoResponse = api1.FinanceiroMotivoDevolucao(authrespons.accessToken, PosicaoInicio).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoResponse = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
                     foreach (itemDevolucao item in devolucaoResponse.items)
                     {
                         Devolucao devolucao = _mapper.Map<Devolucao>(item);
@@ -71,10 +68,10 @@ namespace APICalsarex.Controllers.V1
                         _devolucaoRepositorio.Adicionar(devolucao);
                     }
 
-                    PosicaoInicio = (PosicaoInicio + devolucaoResponse.count);
+                    inicio = (inicio + devolucaoResponse.count);
 
 
-                } while (PosicaoInicio < devolucaoResponse.total);
+                } while (inicio < devolucaoResponse.total);
 
 
             }
@@ -90,13 +87,13 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio1 = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse FinanceiroCategoria = null;
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse financeiroCategoriaPagina = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
-                    FinanceiroCategoria = api1.FinanceiroCategoria(authrespons.accessToken, PosicaoInicio1).Result;
-                    foreach (itemFinanceiro item in FinanceiroCategoria.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    financeiroCategoriaPagina = clienteDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
+                    foreach (itemFinanceiro item in financeiroCategoriaPagina.items)
                     {
                         CategoriaFinanceira financeiroCategoria = _mapper.Map<CategoriaFinanceira>(item);
                         financeiroCategoria.assinante = assinante;
@@ -104,10 +101,10 @@ namespace APICalsarex.Controllers.V1
                         _categoriaFinanceiraRepositorio.Adicionar(financeiroCategoria);
                     }
 
-                    PosicaoInicio1 = (PosicaoInicio1 + FinanceiroCategoria.count);
+                    inicio = (inicio + financeiroCategoriaPagina.count);
 
 
-                } while (PosicaoInicio1 < FinanceiroCategoria.total);
+                } while (inicio < financeiroCategoriaPagina.total);
             }
             catch (Exception e)
             {
@@ -119,13 +116,13 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio2 = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
                 PDVPagamentoResponse pdvPagamento = null;
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
-                    pdvPagamento = api1.PDVPagamento(authrespons.accessToken, PosicaoInicio2, 500).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    pdvPagamento = clienteDados.PDVPagamento(auth.accessToken, inicio, 500).Result;
 
                     foreach (PagamentoItemResponse item in pdvPagamento.items)
                     {
@@ -162,10 +159,10 @@ namespace APICalsarex.Controllers.V1
                         }
                         if (item.finalizacoes != null)
                         {
-                            foreach (var itemfinalizacoe in item.finalizacoes)
+                            foreach (var itemfinalizacao in item.finalizacoes)
                             {
-                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(itemfinalizacoe);
-                                finalizacao.FinalizacaoPagamentoId = itemfinalizacoe.id;
+                                FinalizacaoPagamento finalizacao = _mapper.Map<FinalizacaoPagamento>(itemfinalizacao);
+                                finalizacao.FinalizacaoPagamentoId = itemfinalizacao.id;
                                 finalizacao.id = 0;
                                 pagamento.finalizacoes.Add(finalizacao);
                             }
@@ -181,9 +178,9 @@ namespace APICalsarex.Controllers.V1
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
 
-                    PosicaoInicio2 = (PosicaoInicio2 + pdvPagamento.count);
+                    inicio = (inicio + pdvPagamento.count);
 
-                } while (PosicaoInicio2 < pdvPagamento.total);
+                } while (inicio < pdvPagamento.total);
 
             }
             catch (Exception e)
@@ -197,13 +194,13 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio3 = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
                 PDVRecebimentoResponse pdvRecebimento = null;
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
-                    pdvRecebimento = api1.PDVRecebimento(authrespons.accessToken, PosicaoInicio3).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    pdvRecebimento = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
 
                     foreach (RecebimentoItem item in pdvRecebimento.items)
                     {
@@ -232,10 +229,10 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemfinalizacao in item.finalizacoes)
                             {
-                                FinalizacaoRecebimento finalizacaoPagamento = _mapper.Map<FinalizacaoRecebimento>(itemfinalizacao);
-                                finalizacaoPagamento.FinalizacaoRecebimentoId = itemfinalizacao.id;
-                                finalizacaoPagamento.id = 0;
-                                recebimento.finalizacoes.Add(finalizacaoPagamento);
+                                FinalizacaoRecebimento finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(itemfinalizacao);
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = itemfinalizacao.id;
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
                         }
                         if (item.itensRecebimento != null)
@@ -254,9 +251,9 @@ namespace APICalsarex.Controllers.V1
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    PosicaoInicio3 = (PosicaoInicio3 + pdvRecebimento.count);
+                    inicio = (inicio + pdvRecebimento.count);
 
-                } while (PosicaoInicio3 < pdvRecebimento.total);
+                } while (inicio < pdvRecebimento.total);
 
 
 
@@ -272,27 +269,27 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio4 = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse devolucaoCupom = null;
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
 
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
-                    devolucaoCupom = api1.PDVTrocasDevolucaoCupon(authrespons.accessToken, PosicaoInicio4).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
 
-                    foreach (var itemdevolucaoCupom in devolucaoCupom.items)
+                    foreach (var itemdevolucaoCupom in devolucaoCupomPagina.items)
                     {
 
-                        DevolucaoCupom dcp = _mapper.Map<DevolucaoCupom>(itemdevolucaoCupom);
-                        dcp.idVarejoFacil = itemdevolucaoCupom.id;
-                        dcp.assinante = assinante;
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(itemdevolucaoCupom);
+                        devolucaoCupom.idVarejoFacil = itemdevolucaoCupom.id;
+                        devolucaoCupom.assinante = assinante;
 
-                        _devolucaoCupomRepositorio.Adicionar(dcp);
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    PosicaoInicio4 = (PosicaoInicio4 + devolucaoCupom.count);
-                } while (PosicaoInicio4 < devolucaoCupom.total);
+                    inicio = (inicio + devolucaoCupomPagina.count);
+                } while (inicio < devolucaoCupomPagina.total);
 
 
             }
@@ -308,20 +305,20 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio5 = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse loja = null;
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina = null;
                 do
                 {
 
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
-                    loja = api1.Loja(authrespons.accessToken,PosicaoInicio5).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(auth.accessToken,inicio).Result;
 
-                    foreach (ItemLoja itemitem in loja.items)
+                    foreach (ItemLoja item in lojaPagina.items)
                     {
                         Loja lojaDoBancoDeDados = new Loja();
 
-                        if (itemitem.locaisDaLojaId != null)
-                            foreach (var itemlocaisDaLojaId in itemitem.locaisDaLojaId)
+                        if (item.locaisDaLojaId != null)
+                            foreach (var itemlocaisDaLojaId in item.locaisDaLojaId)
                             {
                                 LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
                                 locaisDaLojaId.idLoja = itemlocaisDaLojaId;
@@ -329,110 +326,110 @@ namespace APICalsarex.Controllers.V1
                             }
 
                         lojaDoBancoDeDados.assinante = assinante;
-                        lojaDoBancoDeDados.idVarejoFacil = itemitem.id;
-                        lojaDoBancoDeDados.agenteValidacao = itemitem.agenteValidacao;
-                        lojaDoBancoDeDados.aliquotaTotal = itemitem.aliquotaTotal;
-                        lojaDoBancoDeDados.atividadeEconomicaEnum = itemitem.atividadeEconomica;
-                        lojaDoBancoDeDados.ativo = itemitem.ativo;
-                        lojaDoBancoDeDados.bairro = itemitem.bairro;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeAcrescimosEmComprasId = itemitem.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeAcrescimosEmVendasId = itemitem.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeDescontosConcedidosId = itemitem.categoriaFinanceiraDeDescontosConcedidosId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeEstornosDePagamentoId = itemitem.categoriaFinanceiraDeEstornosDePagamentoId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeEstornosDeRecebimentoId = itemitem.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeJurosPagosId = itemitem.categoriaFinanceiraDeJurosPagosId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeJurosRecebidosId = itemitem.categoriaFinanceiraDeJurosRecebidosId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeMultasPagasId = itemitem.categoriaFinanceiraDeMultasPagasId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeMultasRecebidasId = itemitem.categoriaFinanceiraDeMultasRecebidasId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDePagamentosId = itemitem.categoriaFinanceiraDePagamentosId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeQuebraId = itemitem.categoriaFinanceiraDeQuebraId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeRecebimentosId = itemitem.categoriaFinanceiraDeRecebimentosId;
-                        lojaDoBancoDeDados.categoriaFinanceiraDeSobraId = itemitem.categoriaFinanceiraDeSobraId;
-                        lojaDoBancoDeDados.cei = itemitem.cei;
-                        lojaDoBancoDeDados.cep = itemitem.cep;
-                        lojaDoBancoDeDados.chaveDoServer = itemitem.chaveDoServer;
-                        lojaDoBancoDeDados.codigoIbge = itemitem.codigoIbge;
-                        lojaDoBancoDeDados.codigoPais = itemitem.codigoPais;
-                        lojaDoBancoDeDados.codReceitaCOFINS = itemitem.codReceitaCOFINS;
-                        lojaDoBancoDeDados.codReceitaICMS = itemitem.codReceitaICMS;
-                        lojaDoBancoDeDados.codReceitaICMSST = itemitem.codReceitaICMSST;
-                        lojaDoBancoDeDados.codReceitaPIS = itemitem.codReceitaPIS;
-                        lojaDoBancoDeDados.codRecolherICMSST = itemitem.codRecolherICMSST;
-                        lojaDoBancoDeDados.cofins = itemitem.cofins;
-                        lojaDoBancoDeDados.complemento = itemitem.complemento;
-                        lojaDoBancoDeDados.comunicadorDeMensagensInstantaneas = itemitem.comunicadorDeMensagensInstantaneas;
-                        lojaDoBancoDeDados.conciliadora = itemitem.conciliadora;
-                        lojaDoBancoDeDados.contaDeEmailId = itemitem.contaDeEmailId;
-                        lojaDoBancoDeDados.controlaCartao = itemitem.controlaCartao;
-                        lojaDoBancoDeDados.controlaValidade = itemitem.controlaValidade;
-                        lojaDoBancoDeDados.cpp = itemitem.cpp;
-                        lojaDoBancoDeDados.crt = itemitem.crt;
-                        lojaDoBancoDeDados.csll = itemitem.csll;
-                        lojaDoBancoDeDados.descricaoMunicipio = itemitem.descricaoMunicipio;
-                        lojaDoBancoDeDados.ecommerce = itemitem.ecommerce;
-                        lojaDoBancoDeDados.email = itemitem.email;
-                        lojaDoBancoDeDados.entradaDeNotaPorAtendimentoDePedido = itemitem.entradaDeNotaPorAtendimentoDePedido;
-                        lojaDoBancoDeDados.entradaDeNotaPorConferenciaDeMercadoria = itemitem.entradaDeNotaPorConferenciaDeMercadoria;
-                        lojaDoBancoDeDados.entradaDeNotaPorRecepcao = itemitem.entradaDeNotaPorRecepcao;
-                        lojaDoBancoDeDados.especializacaoSimplesNacional = itemitem.especializacaoSimplesNacional;
-                        lojaDoBancoDeDados.faixaFinal = itemitem.faixaFinal;
-                        lojaDoBancoDeDados.faixaInicial = itemitem.faixaInicial;
-                        lojaDoBancoDeDados.fantasia = itemitem.fantasia;
-                        lojaDoBancoDeDados.faturamedoInicial = itemitem.faturamedoInicial;
-                        lojaDoBancoDeDados.fax = itemitem.fax;
-                        lojaDoBancoDeDados.hashMd5DoSysPDV = itemitem.hashMd5DoSysPDV;
-                        lojaDoBancoDeDados.holdingId = itemitem.holdingId;
-                        lojaDoBancoDeDados.homePage = itemitem.homePage;
-                        lojaDoBancoDeDados.icms = itemitem.icms;
-                        lojaDoBancoDeDados.idExterno = itemitem.idExterno;
-                        lojaDoBancoDeDados.inscricaoMunicipal = itemitem.inscricaoMunicipal;
-                        lojaDoBancoDeDados.integracaoRmsAtiva = itemitem.integracaoRmsAtiva;
-                        lojaDoBancoDeDados.ip = itemitem.ip;
-                        lojaDoBancoDeDados.ipi = itemitem.ipi;
-                        lojaDoBancoDeDados.irpj = itemitem.irpj;
-                        lojaDoBancoDeDados.iss = itemitem.iss;
-                        lojaDoBancoDeDados.logradouro = itemitem.logradouro;
-                        lojaDoBancoDeDados.matriz = itemitem.matriz;
-                        lojaDoBancoDeDados.meses = itemitem.meses;
-                        lojaDoBancoDeDados.metroQuadrado = itemitem.metroQuadrado;
-                        lojaDoBancoDeDados.mix = itemitem.mix;
-                        lojaDoBancoDeDados.nome = itemitem.nome;
-                        lojaDoBancoDeDados.numero = itemitem.numero;
-                        lojaDoBancoDeDados.numeroDeIdentificacao = itemitem.numeroDeIdentificacao;
-                        lojaDoBancoDeDados.numeroDoDocumento = itemitem.numeroDoDocumento;
-                        lojaDoBancoDeDados.orgaoExpedidor = itemitem.orgaoExpedidor;
-                        lojaDoBancoDeDados.perfilFiscal = itemitem.perfilFiscal;
-                        lojaDoBancoDeDados.pis = itemitem.pis;
-                        lojaDoBancoDeDados.pontoReferencia = itemitem.pontoReferencia;
-                        lojaDoBancoDeDados.porta = itemitem.porta;
-                        lojaDoBancoDeDados.precoAplicado = itemitem.precoAplicado;
-                        lojaDoBancoDeDados.ramoAtuacaoId = itemitem.ramoAtuacaoId;
-                        lojaDoBancoDeDados.redeSocial = itemitem.redeSocial;
-                        lojaDoBancoDeDados.regimeEstadual = itemitem.regimeEstadual;
-                        lojaDoBancoDeDados.regimeEstadualTributarioId = itemitem.regimeEstadualTributarioId;
-                        lojaDoBancoDeDados.regimeFederal = itemitem.regimeFederal;
-                        lojaDoBancoDeDados.regimeMunicipal = itemitem.regimeMunicipal;
-                        lojaDoBancoDeDados.sigla = itemitem.sigla;
-                        lojaDoBancoDeDados.suframa = itemitem.suframa;
-                        lojaDoBancoDeDados.telefone1 = itemitem.telefone1;
-                        lojaDoBancoDeDados.telefone2 = itemitem.telefone2;
-                        lojaDoBancoDeDados.tipo = itemitem.tipo;
-                        lojaDoBancoDeDados.tipoContribuinte = itemitem.tipoContribuinte;
-                        lojaDoBancoDeDados.tokenBRWS = itemitem.tokenBRWS;
-                        lojaDoBancoDeDados.tokenNetpoints = itemitem.tokenNetpoints;
-                        lojaDoBancoDeDados.twitter = itemitem.twitter;
-                        lojaDoBancoDeDados.uf = itemitem.uf;
-                        lojaDoBancoDeDados.validarIcms = itemitem.validarIcms;
-                        lojaDoBancoDeDados.validarPisCofins = itemitem.validarPisCofins;
-                        lojaDoBancoDeDados.versaoDoPDV = itemitem.versaoDoPDV;
-                        lojaDoBancoDeDados.versaoDoServer = itemitem.versaoDoServer;
-                        lojaDoBancoDeDados.versaoNFe = itemitem.versaoNFe;
+                        lojaDoBancoDeDados.idVarejoFacil = item.id;
+                        lojaDoBancoDeDados.agenteValidacao = item.agenteValidacao;
+                        lojaDoBancoDeDados.aliquotaTotal = item.aliquotaTotal;
+                        lojaDoBancoDeDados.atividadeEconomicaEnum = item.atividadeEconomica;
+                        lojaDoBancoDeDados.ativo = item.ativo;
+                        lojaDoBancoDeDados.bairro = item.bairro;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        lojaDoBancoDeDados.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        lojaDoBancoDeDados.cei = item.cei;
+                        lojaDoBancoDeDados.cep = item.cep;
+                        lojaDoBancoDeDados.chaveDoServer = item.chaveDoServer;
+                        lojaDoBancoDeDados.codigoIbge = item.codigoIbge;
+                        lojaDoBancoDeDados.codigoPais = item.codigoPais;
+                        lojaDoBancoDeDados.codReceitaCOFINS = item.codReceitaCOFINS;
+                        lojaDoBancoDeDados.codReceitaICMS = item.codReceitaICMS;
+                        lojaDoBancoDeDados.codReceitaICMSST = item.codReceitaICMSST;
+                        lojaDoBancoDeDados.codReceitaPIS = item.codReceitaPIS;
+                        lojaDoBancoDeDados.codRecolherICMSST = item.codRecolherICMSST;
+                        lojaDoBancoDeDados.cofins = item.cofins;
+                        lojaDoBancoDeDados.complemento = item.complemento;
+                        lojaDoBancoDeDados.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        lojaDoBancoDeDados.conciliadora = item.conciliadora;
+                        lojaDoBancoDeDados.contaDeEmailId = item.contaDeEmailId;
+                        lojaDoBancoDeDados.controlaCartao = item.controlaCartao;
+                        lojaDoBancoDeDados.controlaValidade = item.controlaValidade;
+                        lojaDoBancoDeDados.cpp = item.cpp;
+                        lojaDoBancoDeDados.crt = item.crt;
+                        lojaDoBancoDeDados.csll = item.csll;
+                        lojaDoBancoDeDados.descricaoMunicipio = item.descricaoMunicipio;
+                        lojaDoBancoDeDados.ecommerce = item.ecommerce;
+                        lojaDoBancoDeDados.email = item.email;
+                        lojaDoBancoDeDados.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        lojaDoBancoDeDados.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        lojaDoBancoDeDados.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        lojaDoBancoDeDados.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        lojaDoBancoDeDados.faixaFinal = item.faixaFinal;
+                        lojaDoBancoDeDados.faixaInicial = item.faixaInicial;
+                        lojaDoBancoDeDados.fantasia = item.fantasia;
+                        lojaDoBancoDeDados.faturamedoInicial = item.faturamedoInicial;
+                        lojaDoBancoDeDados.fax = item.fax;
+                        lojaDoBancoDeDados.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        lojaDoBancoDeDados.holdingId = item.holdingId;
+                        lojaDoBancoDeDados.homePage = item.homePage;
+                        lojaDoBancoDeDados.icms = item.icms;
+                        lojaDoBancoDeDados.idExterno = item.idExterno;
+                        lojaDoBancoDeDados.inscricaoMunicipal = item.inscricaoMunicipal;
+                        lojaDoBancoDeDados.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        lojaDoBancoDeDados.ip = item.ip;
+                        lojaDoBancoDeDados.ipi = item.ipi;
+                        lojaDoBancoDeDados.irpj = item.irpj;
+                        lojaDoBancoDeDados.iss = item.iss;
+                        lojaDoBancoDeDados.logradouro = item.logradouro;
+                        lojaDoBancoDeDados.matriz = item.matriz;
+                        lojaDoBancoDeDados.meses = item.meses;
+                        lojaDoBancoDeDados.metroQuadrado = item.metroQuadrado;
+                        lojaDoBancoDeDados.mix = item.mix;
+                        lojaDoBancoDeDados.nome = item.nome;
+                        lojaDoBancoDeDados.numero = item.numero;
+                        lojaDoBancoDeDados.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        lojaDoBancoDeDados.numeroDoDocumento = item.numeroDoDocumento;
+                        lojaDoBancoDeDados.orgaoExpedidor = item.orgaoExpedidor;
+                        lojaDoBancoDeDados.perfilFiscal = item.perfilFiscal;
+                        lojaDoBancoDeDados.pis = item.pis;
+                        lojaDoBancoDeDados.pontoReferencia = item.pontoReferencia;
+                        lojaDoBancoDeDados.porta = item.porta;
+                        lojaDoBancoDeDados.precoAplicado = item.precoAplicado;
+                        lojaDoBancoDeDados.ramoAtuacaoId = item.ramoAtuacaoId;
+                        lojaDoBancoDeDados.redeSocial = item.redeSocial;
+                        lojaDoBancoDeDados.regimeEstadual = item.regimeEstadual;
+                        lojaDoBancoDeDados.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        lojaDoBancoDeDados.regimeFederal = item.regimeFederal;
+                        lojaDoBancoDeDados.regimeMunicipal = item.regimeMunicipal;
+                        lojaDoBancoDeDados.sigla = item.sigla;
+                        lojaDoBancoDeDados.suframa = item.suframa;
+                        lojaDoBancoDeDados.telefone1 = item.telefone1;
+                        lojaDoBancoDeDados.telefone2 = item.telefone2;
+                        lojaDoBancoDeDados.tipo = item.tipo;
+                        lojaDoBancoDeDados.tipoContribuinte = item.tipoContribuinte;
+                        lojaDoBancoDeDados.tokenBRWS = item.tokenBRWS;
+                        lojaDoBancoDeDados.tokenNetpoints = item.tokenNetpoints;
+                        lojaDoBancoDeDados.twitter = item.twitter;
+                        lojaDoBancoDeDados.uf = item.uf;
+                        lojaDoBancoDeDados.validarIcms = item.validarIcms;
+                        lojaDoBancoDeDados.validarPisCofins = item.validarPisCofins;
+                        lojaDoBancoDeDados.versaoDoPDV = item.versaoDoPDV;
+                        lojaDoBancoDeDados.versaoDoServer = item.versaoDoServer;
+                        lojaDoBancoDeDados.versaoNFe = item.versaoNFe;
 
                         _lojaRepositorio.Adicionar(lojaDoBancoDeDados);
                     }
 
-                    PosicaoInicio5 = (PosicaoInicio5 + loja.count);
-                } while (PosicaoInicio5 < loja.total);
+                    inicio = (inicio + lojaPagina.count);
+                } while (inicio < lojaPagina.total);
 
 
             }
@@ -445,14 +442,14 @@ namespace APICalsarex.Controllers.V1
             #region Preco
             try
             {
-                int PosicaoInicio6 = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse preco = null;
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
+                PrecoResponse precoPagina = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    preco = api1.ProdutoPreco(authrespons.accessToken, PosicaoInicio6).Result;
-                    foreach (itemPreco item in preco.items)
+                    precoPagina = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
+                    foreach (itemPreco item in precoPagina.items)
                     {
                         Preco precoDoBancoDeDados = _mapper.Map<Preco>(item);
 
@@ -461,9 +458,9 @@ namespace APICalsarex.Controllers.V1
                         _precoRepositorio.Adicionar(precoDoBancoDeDados);
                     }
 
-                    PosicaoInicio6 = (PosicaoInicio6 + preco.count);
+                    inicio = (inicio + precoPagina.count);
 
-                } while (PosicaoInicio6 < preco.total);
+                } while (inicio < precoPagina.total);
 
 
             }
@@ -481,15 +478,15 @@ namespace APICalsarex.Controllers.V1
             try
             {
 
-                int PosicaoInicio7 = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse genero = null;
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse generoPagina = null;
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    genero = api1.ProdutoGenero(authrespons.accessToken, PosicaoInicio7).Result;
-                    foreach (itemGenero item in genero.items)
+                    generoPagina = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
+                    foreach (itemGenero item in generoPagina.items)
                     {
                         Genero generoDoBancoDeDados = _mapper.Map<Genero>(item);
                         generoDoBancoDeDados.idVarejoFacil = item.id;
@@ -498,9 +495,9 @@ namespace APICalsarex.Controllers.V1
 
                     }
 
-                    PosicaoInicio7 = (PosicaoInicio7 + genero.count);
+                    inicio = (inicio + generoPagina.count);
 
-                } while (PosicaoInicio7 < genero.total);
+                } while (inicio < generoPagina.total);
 
             }
             catch (Exception e)
@@ -514,26 +511,26 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio8 = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse custo = null;
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse custoPagina = null;
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    custo = api1.ProdutoCusto(authrespons.accessToken, PosicaoInicio8).Result;
-                    foreach (itemCusto item in custo.items)
+                    custoPagina = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
+                    foreach (itemCusto item in custoPagina.items)
                     {
-                        Custo custoDoBNco = _mapper.Map<Custo>(item);
-                        custoDoBNco.idVarejoFacil = item.id;
-                        custoDoBNco.assinante = assinante;
-                        _custoRepositorio.Adicionar(custoDoBNco);
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
 
 
-                    PosicaoInicio8 = (PosicaoInicio8 + custo.count);
+                    inicio = (inicio + custoPagina.count);
 
-                } while (PosicaoInicio8 < custo.total);
+                } while (inicio < custoPagina.total);
 
 
             }
@@ -548,16 +545,16 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio9 = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse produto = null;
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina = null;
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    produto = api1.ProdutoProduto(authrespons.accessToken, PosicaoInicio9).Result;
+                    produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
 
-                    foreach (itemProduto item in produto.items)
+                    foreach (itemProduto item in produtoPagina.items)
                     {
                         Produto produtoDoBancoDeDados = new Produto();
                         produtoDoBancoDeDados.assinante = assinante;
@@ -659,10 +656,10 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemaplicacoesIds in item.aplicacoesIds)
                             {
-                                AplicacoesIds aplicacoesIds01 = new AplicacoesIds();
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
 
-                                aplicacoesIds01.aplicacoesIds = itemaplicacoesIds;
-                                produtoDoBancoDeDados.AplicacoesIds.Add(aplicacoesIds01);
+                                aplicacoesIds.aplicacoesIds = itemaplicacoesIds;
+                                produtoDoBancoDeDados.AplicacoesIds.Add(aplicacoesIds);
                             }
 
                         }
@@ -670,9 +667,9 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemcaracteristicasIds in item.caracteristicasIds)
                             {
-                                CaracteristicasIds caracteristicasIds1 = new CaracteristicasIds();
-                                caracteristicasIds1.caracteristicasIds = itemcaracteristicasIds;
-                                produtoDoBancoDeDados.caracteristicasIds.Add(caracteristicasIds1);
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = itemcaracteristicasIds;
+                                produtoDoBancoDeDados.caracteristicasIds.Add(caracteristicasIds);
                             }
 
                         }
@@ -736,9 +733,9 @@ namespace APICalsarex.Controllers.V1
                         _produtoRepositorio.Adicionar(produtoDoBancoDeDados);
                     }
 
-                    PosicaoInicio9 = (PosicaoInicio9 + produto.count);
+                    inicio = (inicio + produtoPagina.count);
 
-                } while (PosicaoInicio9 < produto.total);
+                } while (inicio < produtoPagina.total);
 
 
 
@@ -754,15 +751,15 @@ namespace APICalsarex.Controllers.V1
             #region ProdutoSecao
             try
             {
-                int PosicaoInicio10 = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse secao = null;
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina = null;
 
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    secao = api1.ProdutoSecao(authrespons.accessToken, PosicaoInicio10).Result;
-                    foreach (ItemSecao item in secao.items)
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
+                    foreach (ItemSecao item in secaoPagina.items)
                     {
                         Secao secaoDoBancoDeDados = _mapper.Map<Secao>(item);
 
@@ -775,21 +772,21 @@ namespace APICalsarex.Controllers.V1
                         }
                     }
 
-                    PosicaoInicio10 = (PosicaoInicio10 + secao.count);
+                    inicio = (inicio + secaoPagina.count);
 
-                } while (PosicaoInicio10 < secao.total);
+                } while (inicio < secaoPagina.total);
 
-                var listSecao = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
-                foreach (var itemId in listSecao)
+                var listSecao = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
+                foreach (var secao in listSecao)
                 {
-                    int PosicaoInicio11 = 0;
-                    GrupoResponse grupo = null;
+                    int inicioGrupo = 0;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                        authrespons = ApiRoutes.auth(api, usuario, senha);
-                        grupo = api1.Grupo(authrespons.accessToken, itemId.idVarejoFacil, PosicaoInicio11).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPagina = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (ItemGrupo item in grupo.items)
+                        foreach (ItemGrupo item in grupoPagina.items)
                         {
                             Grupo grupoDOBancoDeDados = _mapper.Map<Grupo>(item);
 
@@ -803,24 +800,24 @@ namespace APICalsarex.Controllers.V1
 
                         }
 
-                        PosicaoInicio11 = (PosicaoInicio11 + grupo.count);
+                        inicioGrupo = (inicioGrupo + grupoPagina.count);
 
-                    } while (PosicaoInicio11 < grupo.total);
+                    } while (inicioGrupo < grupoPagina.total);
                 }
 
-                var ListaGrupo = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var ListaGrupo = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
                 foreach (var itemGrupo in ListaGrupo)
                 {
 
 
-                    int PosicaoInicio12 = 0;
-                    SubGrupoResponse subGrupo = null;
+                    int inicioSubGrupo = 0;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
-                        authrespons = ApiRoutes.auth(api, usuario, senha);
-                        subGrupo = api1.SubGrupo(authrespons.accessToken, itemGrupo.idVarejoFacil, Convert.ToString(itemGrupo.secaoId), PosicaoInicio12).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, itemGrupo.idVarejoFacil, Convert.ToString(itemGrupo.secaoId), inicioSubGrupo).Result;
 
-                        foreach (ItemSubGrupo item in subGrupo.items)
+                        foreach (ItemSubGrupo item in subGrupoPagina.items)
                         {
                             SubGrupo subGrupoDoBancoDeDados = _mapper.Map<SubGrupo>(item);
 
@@ -834,9 +831,9 @@ namespace APICalsarex.Controllers.V1
 
                         }
 
-                        PosicaoInicio12 = (PosicaoInicio12 + subGrupo.count);
+                        inicioSubGrupo = (inicioSubGrupo + subGrupoPagina.count);
 
-                    } while (PosicaoInicio12 < subGrupo.total);
+                    } while (inicioSubGrupo < subGrupoPagina.total);
 
 
 
@@ -853,13 +850,13 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int PosicaoInicio13 = _vendaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
                 VendaResponse vendaCupomfiscal = null;
                 do
                 {
-                    authrespons = ApiRoutes.auth(api, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    vendaCupomfiscal = api1.VendaCuponFiscal(authrespons.accessToken, PosicaoInicio13,250).Result;
+                    vendaCupomfiscal = clienteDados.VendaCuponFiscal(auth.accessToken, inicio,250).Result;
                     foreach (VendaItem item in vendaCupomfiscal.items)
                     {
                         Venda vendaDoBanco = new Venda();
@@ -896,9 +893,9 @@ namespace APICalsarex.Controllers.V1
                         _vendaRepositorio.Adicionar(vendaDoBanco);
                     }
 
-                    PosicaoInicio13 = (PosicaoInicio13 + vendaCupomfiscal.count);
+                    inicio = (inicio + vendaCupomfiscal.count);
 
-                } while (PosicaoInicio13 < vendaCupomfiscal.total);
+                } while (inicio < vendaCupomfiscal.total);
 
 
 

@@ -1,22 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using APICalsarex.Contratos.V1;
-using APICalsarex.Contratos.V1.Responses;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Controllers.V1Mapper;
-using APICalsarex.Dominio.Contratos;
-using APICalsarex.Dominio.Entidades;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Options;
 using Refit;
 
 namespace APICalsarex.Controllers.V1
@@ -27,7 +16,7 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilSHOPPING_CENTER_LAPA")]
         public ActionResult APIVarejoFacilSHOPPING_CENTER_LAPA()
         {
-            var consumo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_CENTER_LAPA"] + "v1");
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_CENTER_LAPA"] + "v1");
             var consumoLogin = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_CENTER_LAPA"]);
             
 
@@ -43,7 +32,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                var assinanteResponse = consumo.Assinante().Result;
+                var assinanteResponse = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assinanteResponse);
                 assinante.idVarejoFacil = assinanteResponse.id;
 
@@ -66,12 +55,12 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 
-                int vlUltimo = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
                 DevolucaoResponse devolucaoResponse = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    devolucaoResponse = consumo.FinanceiroMotivoDevolucao(login.accessToken, vlUltimo).Result;   
+                    devolucaoResponse = clienteDados.FinanceiroMotivoDevolucao(login.accessToken, inicio).Result;   
                     foreach(itemDevolucao item in devolucaoResponse.items)
                     {
                         
@@ -82,9 +71,9 @@ namespace APICalsarex.Controllers.V1
                         
                     }
                     
-                    vlUltimo = vlUltimo + devolucaoResponse.count;
+                    inicio = inicio + devolucaoResponse.count;
                     
-                } while (vlUltimo < devolucaoResponse.total);    
+                } while (inicio < devolucaoResponse.total);    
           
             }
             catch (Exception e)
@@ -96,14 +85,14 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
                 FinanceiroCategoriaResponse financeiroResponse = null;
                 do
                 {
 
                 
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    financeiroResponse = consumo.FinanceiroCategoria(login.accessToken, vlUltimo).Result;   
+                    financeiroResponse = clienteDados.FinanceiroCategoria(login.accessToken, inicio).Result;   
                     foreach(itemFinanceiro item in financeiroResponse.items)
                     {
                         
@@ -114,8 +103,8 @@ namespace APICalsarex.Controllers.V1
                         
                     }
                     
-                    vlUltimo = vlUltimo + financeiroResponse.count;
-                } while (vlUltimo < financeiroResponse.total);    
+                    inicio = inicio + financeiroResponse.count;
+                } while (inicio < financeiroResponse.total);    
                 
                 
               
@@ -132,13 +121,13 @@ namespace APICalsarex.Controllers.V1
             //////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse pdvp = null;
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    pdvp = consumo.PDVPagamento(login.accessToken, vlUltimo, 500).Result;   
-                    foreach (PagamentoItemResponse item in pdvp.items)
+                    pagamentoPagina = clienteDados.PDVPagamento(login.accessToken, inicio, 500).Result;   
+                    foreach (PagamentoItemResponse item in pagamentoPagina.items)
                     {
 
                         Pagamento pagamento = new Pagamento();
@@ -163,10 +152,10 @@ namespace APICalsarex.Controllers.V1
                         pagamento.valor = item.valor;
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach(int ret in item.devolucoesDeCupomIds )
+                            foreach(int devolucaoCupomId in item.devolucoesDeCupomIds )
                             {
                                 DevolucaoPagamento devolucaoPagamento = new DevolucaoPagamento();
-                                devolucaoPagamento.IdDevolucao = ret;
+                                devolucaoPagamento.IdDevolucao = devolucaoCupomId;
                                 pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }    
                         }
@@ -193,8 +182,8 @@ namespace APICalsarex.Controllers.V1
                         
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
-                    vlUltimo = vlUltimo + pdvp.count;
-                } while (vlUltimo < pdvp.total);
+                    inicio = inicio + pagamentoPagina.count;
+                } while (inicio < pagamentoPagina.total);
                 
                 
 
@@ -209,13 +198,13 @@ namespace APICalsarex.Controllers.V1
             ///
             try
             {
-                int vlUltimo = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                PDVRecebimentoResponse pdvp = null;
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    pdvp = consumo.PDVRecebimento(login.accessToken, vlUltimo).Result;   
-                    foreach (RecebimentoItem item in pdvp.items)
+                    recebimentoPagina = clienteDados.PDVRecebimento(login.accessToken, inicio).Result;   
+                    foreach (RecebimentoItem item in recebimentoPagina.items)
                     {
                         Recebimento recebimento = new Recebimento();
                         recebimento.assinante = assinante;
@@ -253,18 +242,18 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (ItemRecebimentoResponse resp in item.itensRecebimento)
                             {
-                                ItemRecebimento itensRecebimento = _mapper.Map<ItemRecebimento>(resp);
-                                itensRecebimento.ItemRecebimentoId = resp.id;
-                                itensRecebimento.id = 0;
-                                recebimento.itensRecebimento.Add(itensRecebimento);
+                                ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(resp);
+                                itemRecebimento.ItemRecebimentoId = resp.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
                         
                         
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
-                    vlUltimo = vlUltimo + pdvp.count;
-                } while (vlUltimo < pdvp.total);
+                    inicio = inicio + recebimentoPagina.count;
+                } while (inicio < recebimentoPagina.total);
             }
             catch (Exception e)
             {
@@ -274,13 +263,13 @@ namespace APICalsarex.Controllers.V1
             try
             {
             
-                int vlUltimo = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse dv = null;
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    dv = consumo.PDVTrocasDevolucaoCupon(login.accessToken, vlUltimo).Result;   
-                    foreach(itemDevolucaoCupom item in dv.items)
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(login.accessToken, inicio).Result;   
+                    foreach(itemDevolucaoCupom item in devolucaoCupomPagina.items)
                     {
                         DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
                         
@@ -290,8 +279,8 @@ namespace APICalsarex.Controllers.V1
                         
                     }
                     
-                    vlUltimo = vlUltimo + dv.count;
-                } while (vlUltimo < dv.total);    
+                    inicio = inicio + devolucaoCupomPagina.count;
+                } while (inicio < devolucaoCupomPagina.total);    
 
             }
             catch (Exception e)
@@ -303,22 +292,22 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse vendas = null;
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    vendas = consumo.Loja(login.accessToken, vlUltimo).Result;   
-                    foreach(ItemLoja item in vendas.items)
+                    lojaPagina = clienteDados.Loja(login.accessToken, inicio).Result;   
+                    foreach(ItemLoja item in lojaPagina.items)
                     {
                         Loja loja = new Loja();
                         if (item.locaisDaLojaId != null)
-                            foreach (int i in item.locaisDaLojaId)
+                            foreach (int localId in item.locaisDaLojaId)
                             {
-                                LocaisDaLojaId teste = new LocaisDaLojaId();
-                                teste.idLoja = i;
+                                LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = localId;
                             
-                                loja.locaisDaLojaId.Add(teste);
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
                         
                         loja.assinante = assinante;
@@ -423,8 +412,8 @@ namespace APICalsarex.Controllers.V1
 
                         _lojaRepositorio.Adicionar(loja);
                     }
-                    vlUltimo = vlUltimo + vendas.count;
-                } while (vlUltimo < vendas.total);    
+                    inicio = inicio + lojaPagina.count;
+                } while (inicio < lojaPagina.total);    
             }
             catch (Exception e)
             {
@@ -438,24 +427,24 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse preco = null;
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
+                PrecoResponse precoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    preco = consumo.ProdutoPreco(login.accessToken, vlUltimo).Result;
-                    foreach (itemPreco item in preco.items)
+                    precoPagina = clienteDados.ProdutoPreco(login.accessToken, inicio).Result;
+                    foreach (itemPreco item in precoPagina.items)
                     {
-                        Preco prc = _mapper.Map<Preco>(item);
-                        prc.assinante = assinante;
-                        prc.idVarejoFacil = item.id;
+                        Preco preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
 
-                        _precoRepositorio.Adicionar(prc);
+                        _precoRepositorio.Adicionar(preco);
 
                     }
 
-                    vlUltimo = vlUltimo + preco.count;
-                } while (vlUltimo < preco.total);    
+                    inicio = inicio + precoPagina.count;
+                } while (inicio < precoPagina.total);    
             }
             catch (Exception e)
             {
@@ -469,24 +458,24 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse genero = null;
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse generoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    genero = consumo.ProdutoGenero(login.accessToken, vlUltimo).Result;
-                    foreach (itemGenero item in genero.items)
+                    generoPagina = clienteDados.ProdutoGenero(login.accessToken, inicio).Result;
+                    foreach (itemGenero item in generoPagina.items)
                     {
-                        Genero gnr = _mapper.Map<Genero>(item);
-                        gnr.idVarejoFacil = item.id;
-                        gnr.assinante = assinante;
+                        Genero genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
 
-                        _generoRepositorio.Adicionar(gnr);
+                        _generoRepositorio.Adicionar(genero);
 
                     }
 
-                    vlUltimo = vlUltimo + genero.count;
-                } while (vlUltimo < genero.total);
+                    inicio = inicio + generoPagina.count;
+                } while (inicio < generoPagina.total);
                 
                 
                
@@ -506,23 +495,23 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse custo = null;
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse custoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    custo = consumo.ProdutoCusto(login.accessToken, vlUltimo).Result;
-                    foreach (itemCusto item in custo.items)
+                    custoPagina = clienteDados.ProdutoCusto(login.accessToken, inicio).Result;
+                    foreach (itemCusto item in custoPagina.items)
                     {
-                        Custo cst = _mapper.Map<Custo>(item);
-                        cst.idVarejoFacil = item.id;
-                        cst.assinante = assinante;
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
 
-                        _custoRepositorio.Adicionar(cst);
+                        _custoRepositorio.Adicionar(custo);
                     }
 
-                    vlUltimo = vlUltimo + custo.count;
-                } while (vlUltimo < custo.total);
+                    inicio = inicio + custoPagina.count;
+                } while (inicio < custoPagina.total);
                 
                 
                 
@@ -538,125 +527,125 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////    
             try
             {
-                int vlUltimo = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse prod = null;
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    prod = consumo.ProdutoProduto(login.accessToken, vlUltimo).Result;
-                    foreach (itemProduto item in prod.items)
+                    produtoPagina = clienteDados.ProdutoProduto(login.accessToken, inicio).Result;
+                    foreach (itemProduto item in produtoPagina.items)
                     {
-                        Produto prd = new Produto();
-                        prd.assinante = assinante;
-                        prd.idVarejoFacil = item.id;
-                        prd.altura = item.altura;
-                        prd.ativoNoEcommerce = item.ativoNoEcommerce;
-                        prd.atualizaFamilia = item.atualizaFamilia;
-                        prd.baixaNaVendaComposto = item.baixaNaVendaComposto;
-                        prd.cest = item.cest;
-                        prd.codigoANP = item.codigoANP;
-                        prd.codigoInterno = item.codigoInterno;
-                        prd.comissaoCapitacao = item.comissaoCapitacao;
-                        prd.comissaoProducao = item.comissaoProducao;
-                        prd.comissaoVenda = item.comissaoVenda;
-                        prd.compoeTotalDaNota = item.compoeTotalDaNota;
-                        prd.composicao = item.composicao;
-                        prd.comprimento = item.comprimento;
-                        prd.controlaEstoque = item.controlaEstoque;
-                        prd.controlaNumeroSerie = item.controlaNumeroSerie;
-                        prd.controlaValidade = item.controlaValidade;
-                        prd.custoMedio = item.custoMedio;
-                        prd.dataAlteracao = item.dataAlteracao;
-                        prd.dataInclusao = item.dataInclusao;
-                        prd.dataSaida = item.dataSaida;
-                        prd.descontoMaximo1 = item.descontoMaximo1;
-                        prd.descontoMaximo2 = item.descontoMaximo2;
-                        prd.descontoMaximo3 = item.descontoMaximo3;
-                        prd.descricao = item.descricao;
-                        prd.descricaoReduzida = item.descricaoReduzida;
-                        prd.descricaoVariavel = item.descricaoVariavel;
-                        prd.diasDeSeguranca = item.diasDeSeguranca;
-                        prd.endereco = item.endereco;
-                        prd.enviaBalanca = item.enviaBalanca;
-                        prd.fatorBonificacao = item.fatorBonificacao;
-                        prd.fatorRendimentoCusto = item.fatorRendimentoCusto;
-                        prd.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
-                        prd.finalidadeProduto = item.finalidadeProduto;
-                        prd.foraDeLinha = item.foraDeLinha;
-                        prd.fornecedorId = item.fornecedorId;
-                        prd.frenteLoja = item.frenteLoja;
-                        prd.funcionarioId = item.funcionarioId;
-                        prd.generoId = item.generoId;
-                        prd.grupoId = item.grupoId;
-                        prd.identificadorDeOrigem = item.identificadorDeOrigem;
-                        prd.idExterno = item.idExterno;
-                        prd.imagem = item.imagem;
-                        prd.incentivoZonaFranca = item.incentivoZonaFranca;
-                        prd.incidenciaIPI = item.incidenciaIPI;
-                        prd.indiceAT = item.indiceAT;
-                        prd.ipi = item.ipi;
-                        prd.itensEmbalagem = item.itensEmbalagem;
-                        prd.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
-                        prd.itensEmbalagemVenda = item.itensEmbalagemVenda;
-                        prd.largura = item.largura;
-                        prd.localDeImpressaoId = item.localDeImpressaoId;
-                        prd.marcaId = item.marcaId;
-                        prd.medidaReferencial = item.medidaReferencial;
-                        prd.mix = item.mix;
-                        prd.modelo = item.modelo;
-                        prd.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
-                        prd.naturezaId = item.naturezaId;
-                        prd.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
-                        prd.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
-                        prd.pagaComissao = item.pagaComissao;
-                        prd.percentualPerda = item.percentualPerda;
-                        prd.permiteDesconto = item.permiteDesconto;
-                        prd.pesoBruto = item.pesoBruto;
-                        prd.pesoLiquido = item.pesoLiquido;
-                        prd.pesoVariavel = item.pesoVariavel;
-                        prd.precoVariavel = item.precoVariavel;
-                        prd.producao = item.producao;
-                        prd.produtoDestinoId = item.produtoDestinoId;
-                        prd.qtdMaximaVenda = item.qtdMaximaVenda;
-                        prd.quantidadeComposto = item.quantidadeComposto;
-                        prd.quantidadeEtiqueta = item.quantidadeEtiqueta;
-                        prd.secaoId = item.secaoId;
-                        prd.situacaoFiscalId = item.situacaoFiscalId;
-                        prd.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
-                        prd.subgrupoId = item.subgrupoId;
-                        prd.tabelaA = item.tabelaA;
-                        prd.textoDaReceita = item.textoDaReceita;
-                        prd.tipoAgregacao = item.tipoAgregacao;
-                        prd.tipoBonificacao = item.tipoBonificacao;
-                        prd.tipoFatorKit = item.tipoFatorKit;
-                        prd.tipoIPI = item.tipoIPI;
-                        prd.tributacaoId = item.tributacaoId;
-                        prd.unidadeDeCompra = item.unidadeDeCompra;
-                        prd.unidadeDeReferencia = item.unidadeDeReferencia;
-                        prd.unidadeDeTransferencia = item.unidadeDeTransferencia;
-                        prd.unidadeDeVenda = item.unidadeDeVenda;
-                        prd.validade = item.validade;
-                        prd.validadeMinima = item.validadeMinima;
-                        prd.valorAgregacao = item.valorAgregacao;
-                        prd.associacao = item.associacao;
+                        Produto produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
                         if (item.aplicacoesIds != null)
                         {
-                            foreach (int i in item.aplicacoesIds)
+                            foreach (int aplicacaoId in item.aplicacoesIds)
                             {
-                                AplicacoesIds teste = new AplicacoesIds();
-                                teste.aplicacoesIds = i;
-                                prd.AplicacoesIds.Add(teste);
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = aplicacaoId;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
 
                            
                         }
                         if (item.caracteristicasIds != null)
                         {
-                            foreach (int i in item.caracteristicasIds)
+                            foreach (int caracteristicaId in item.caracteristicasIds)
                             {
-                                CaracteristicasIds teste = new CaracteristicasIds();
-                                teste.caracteristicasIds = i;
-                                prd.caracteristicasIds.Add(teste);
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
 
@@ -667,7 +656,7 @@ namespace APICalsarex.Controllers.V1
                                 Componente componente = _mapper.Map<Componente>(resp);
                                 componente.ComponenteId = resp.id;
                                 componente.id = null;
-                                prd.Componentes.Add(componente);
+                                produto.Componentes.Add(componente);
                             }
                         }
 
@@ -677,7 +666,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 RegimeEstadualProduto regimeEstadualProduto =
                                     _mapper.Map<RegimeEstadualProduto>(resp);
-                                prd.RegimeEstadualProduto.Add(regimeEstadualProduto);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
                         if (item.pautasDoProduto != null)
@@ -686,7 +675,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 PautaDoProduto pautaDoProduto =
                                     _mapper.Map<PautaDoProduto>(resp);
-                                prd.PautaDoProduto.Add(pautaDoProduto);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
                         if (item.estoqueDoProduto != null)
@@ -695,7 +684,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 EstoqueDoProduto estoqueDoProduto =
                                     _mapper.Map<EstoqueDoProduto>(resp);
-                                prd.EstoqueDoProduto.Add(estoqueDoProduto);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
 
@@ -707,15 +696,15 @@ namespace APICalsarex.Controllers.V1
                                     _mapper.Map<ItemImpostoFederal>(resp);
                                 itemImpostoFederal.ItemImpostoFederalId = resp.id;
                                 itemImpostoFederal.id = null;
-                                prd.ItemImpostoFederal.Add(itemImpostoFederal);
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
 
-                        _produtoRepositorio.Adicionar(prd);
+                        _produtoRepositorio.Adicionar(produto);
                     }
 
-                    vlUltimo = vlUltimo + prod.count;
-                } while (vlUltimo < prod.total);
+                    inicio = inicio + produtoPagina.count;
+                } while (inicio < produtoPagina.total);
                 
                 
             }
@@ -730,81 +719,81 @@ namespace APICalsarex.Controllers.V1
             ////////////////////////////////////////////////////////////////////////////////
             try
             {
-                int vlUltimo = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse sec = null;
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    sec = consumo.ProdutoSecao(login.accessToken, vlUltimo).Result;
-                    foreach (ItemSecao item in sec.items)
+                    secaoPagina = clienteDados.ProdutoSecao(login.accessToken, inicio).Result;
+                    foreach (ItemSecao item in secaoPagina.items)
                     {
-                        Secao sc = _mapper.Map<Secao>(item);
-                        sc.assinante = assinante;
-                        sc.idVarejoFacil = Convert.ToString(item.id);
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
+                        secao.idVarejoFacil = Convert.ToString(item.id);
                         
                         
-                        if (_secaoRepositorio.ValidarId(sc.idVarejoFacil, sc.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                        _secaoRepositorio.Adicionar(sc);    
+                        _secaoRepositorio.Adicionar(secao);    
                         }
                         
                     }
                     
-                    vlUltimo = vlUltimo + sec.count;
-                } while (vlUltimo < sec.total);
-                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                    inicio = inicio + secaoPagina.count;
+                } while (inicio < secaoPagina.total);
+                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
                 foreach (Secao item in secoes)
                 {
-                    int vlUltimoGrupo = 0;
+                    int inicioGrupo = 0;
                     GrupoResponse grupoSecaoResponse = null;
                     do
                     {
                         login = ApiRoutes.auth(consumoLogin, usuario, senha);
                         grupoSecaoResponse =
-                            consumo.Grupo(login.accessToken, item.idVarejoFacil, vlUltimoGrupo).Result;
-                        foreach (ItemGrupo grupo in grupoSecaoResponse.items)
+                            clienteDados.Grupo(login.accessToken, item.idVarejoFacil, inicioGrupo).Result;
+                        foreach (ItemGrupo itemGrupo in grupoSecaoResponse.items)
                         {
-                            Grupo grp = _mapper.Map<Grupo>(grupo);
-                            grp.assinante = assinante;
-                            grp.idVarejoFacil = Convert.ToString(grupo.id);
+                            Grupo grupo = _mapper.Map<Grupo>(itemGrupo);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
 
-                            if (_grupoRepositorio.ValidarId(grp.idVarejoFacil, grp.assinante, grp.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(grp);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
 
-                        vlUltimoGrupo = vlUltimoGrupo + grupoSecaoResponse.count;
+                        inicioGrupo = inicioGrupo + grupoSecaoResponse.count;
 
 
-                    } while (vlUltimoGrupo < grupoSecaoResponse.total);
+                    } while (inicioGrupo < grupoSecaoResponse.total);
                 }
 
                 
-                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
                 foreach(Grupo item in grupos)
                 {
-                    int vlUltimoSubgrupoResponse = 0;
+                    int inicioSubGrupo = 0;
                     SubGrupoResponse subGrupoResponse = null;
                     do
                     {
                         login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                        subGrupoResponse = consumo.SubGrupo(login.accessToken, item.idVarejoFacil, 
-                                                Convert.ToString(item.secaoId), vlUltimoSubgrupoResponse).Result;
+                        subGrupoResponse = clienteDados.SubGrupo(login.accessToken, item.idVarejoFacil, 
+                                                Convert.ToString(item.secaoId), inicioSubGrupo).Result;
                         foreach (ItemSubGrupo itemSubGrupoResponse in subGrupoResponse.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo sg = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo>(itemSubGrupoResponse); 
-                            sg.assinante = assinante;
-                            sg.idVarejoFacil = Convert.ToString(itemSubGrupoResponse.id);
-                            if (_subGrupoRepositorio.ValidarId(sg.idVarejoFacil,sg.assinante,sg.secaoId))
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(itemSubGrupoResponse); 
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupoResponse.id);
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil,subGrupo.assinante,subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(sg);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                             
 
                         }
-                        vlUltimoSubgrupoResponse = vlUltimoSubgrupoResponse + subGrupoResponse.count;
-                    } while (vlUltimoSubgrupoResponse < subGrupoResponse.total);   
+                        inicioSubGrupo = inicioSubGrupo + subGrupoResponse.count;
+                    } while (inicioSubGrupo < subGrupoResponse.total);   
                     
                     
                 }                 
@@ -824,12 +813,12 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int vlUltimo = _vendaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
                 VendaResponse vendas = null;
                 do
                 {
                     login = ApiRoutes.auth(consumoLogin,usuario,senha);
-                    vendas = consumo.VendaCuponFiscal(login.accessToken, vlUltimo, 250).Result;   
+                    vendas = clienteDados.VendaCuponFiscal(login.accessToken, inicio, 250).Result;   
                     foreach(VendaItem item in vendas.items)
                     {
                         Venda venda = new Venda();
@@ -862,8 +851,8 @@ namespace APICalsarex.Controllers.V1
                         
                         _vendaRepositorio.Adicionar(venda);
                     }
-                    vlUltimo = vlUltimo + vendas.count;
-                } while (vlUltimo < vendas.total);    
+                    inicio = inicio + vendas.count;
+                } while (inicio < vendas.total);    
                 
                 
                 

@@ -1,9 +1,7 @@
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;
@@ -31,13 +29,13 @@ namespace APICalsarex.Controllers.V1
         {
             // The token request goes to the base path, while the data requests use the v1 client
             // below. The two clients differ only in their base address.
-            IAPIVarejoFacil varejoFacilModeloApi = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"]);
-            IAPIVarejoFacil varejoFacilModeloApiV1 = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"] + "v1");
+            IAPIVarejoFacil clienteAutenticacao = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"]);
+            IAPIVarejoFacil clienteDados = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_FENVITEC_OLINDA_PE"] + "v1");
             // This first token is replaced before every page request. The assignment is kept so
             // the variable is definitely set.
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_FENVITEC_OLINDA_PE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_FENVITEC_OLINDA_PE"];
-            var auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
             // This stays null until the subscriber block below resolves it. If that block throws,
             // the endpoint answers 400 and no later feed runs.
             Assinante assinante = null;
@@ -47,7 +45,7 @@ namespace APICalsarex.Controllers.V1
             try
             {
 
-                var RetornoAssinante = varejoFacilModeloApiV1.Assinante().Result;
+                var RetornoAssinante = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(RetornoAssinante);
                 // The remote id is stored in its own field. The mapped entity keeps a separate
                 // local identity.
@@ -90,20 +88,20 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is requested for every page, so a long run never sends a token
                     // that has expired between pages.
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     // .Result blocks the request thread until the page arrives. A failed call
                     // surfaces as an exception here and ends this feed.
-                    RetornoDevolucao = varejoFacilModeloApiV1.FinanceiroMotivoDevolucao(auth.accessToken, startindex).Result;
+                    RetornoDevolucao = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, startindex).Result;
 
                     foreach (var item in RetornoDevolucao.items)
                     {
-                        var itemModelAdd = _mapper.Map<Devolucao>(item);
-                        itemModelAdd.idVarejoFacil = item.id;
+                        var devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
 
-                        itemModelAdd.assinante = assinante;
+                        devolucao.assinante = assinante;
 
-                        _devolucaoRepositorio.Adicionar(itemModelAdd);
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
                     // The position advances by the count the server reports, not by a fixed page
                     // size, so a short last page still lands exactly on the total.
@@ -123,22 +121,22 @@ namespace APICalsarex.Controllers.V1
                 var startindex = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
 
-                FinanceiroCategoriaResponse retornoFC = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoFC = varejoFacilModeloApiV1.FinanceiroCategoria(auth.accessToken, startindex).Result;
-                    foreach (var item in retornoFC.items)
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, startindex).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        var itemModelAdd = _mapper.Map<CategoriaFinanceira>(item);
-                        itemModelAdd.assinante = assinante;
-                        itemModelAdd.idVarejoFacil = item.id;
-                        _categoriaFinanceiraRepositorio.Adicionar(itemModelAdd);
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    startindex += retornoFC.count;
-                } while (startindex < retornoFC.total);
+                    startindex += categoriaFinanceiraPagina.count;
+                } while (startindex < categoriaFinanceiraPagina.total);
             }
             catch (Exception ex)
             {
@@ -155,48 +153,48 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse retornoPagamento = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     // This requests pages of 500, so the position normally grows in steps of 500
                     // until the final short page.
-                    retornoPagamento = varejoFacilModeloApiV1.PDVPagamento(auth.accessToken, startindex, 500).Result;
+                    retornoPagamento = clienteDados.PDVPagamento(auth.accessToken, startindex, 500).Result;
                     foreach (var itemRequest in retornoPagamento.items)
                     {
                         // The payment is built field by field instead of through the mapper, so a
                         // new remote field is stored only if a line is added here.
-                        var itemModelAdd = new Pagamento();
-                        itemModelAdd.idVarejoFacil = itemRequest.id;
-                        itemModelAdd.assinante = assinante;
-                        itemModelAdd.autorizadorId = itemRequest.autorizadorId;
-                        itemModelAdd.codigoImpressora = itemRequest.codigoImpressora;
-                        itemModelAdd.contadorDocumento = itemRequest.contadorDocumento;
-                        itemModelAdd.coo = itemRequest.coo;
-                        itemModelAdd.data = itemRequest.data;
-                        itemModelAdd.dataHoraAberturaPagamento = itemRequest.dataHoraAberturaPagamento;
-                        itemModelAdd.dataHoraFechamentoPagamento = itemRequest.dataHoraFechamentoPagamento;
+                        var pagamento = new Pagamento();
+                        pagamento.idVarejoFacil = itemRequest.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = itemRequest.autorizadorId;
+                        pagamento.codigoImpressora = itemRequest.codigoImpressora;
+                        pagamento.contadorDocumento = itemRequest.contadorDocumento;
+                        pagamento.coo = itemRequest.coo;
+                        pagamento.data = itemRequest.data;
+                        pagamento.dataHoraAberturaPagamento = itemRequest.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = itemRequest.dataHoraFechamentoPagamento;
 
-                        itemModelAdd.funcionarioId = itemRequest.funcionarioId;
-                        itemModelAdd.hora = itemRequest.hora;
-                        itemModelAdd.idExterno = itemRequest.idExterno;
-                        itemModelAdd.lojaId = itemRequest.lojaId;
-                        itemModelAdd.numeroCaixa = itemRequest.numeroCaixa;
-                        itemModelAdd.numeroEquipamento = itemRequest.numeroEquipamento;
-                        itemModelAdd.sequencial = itemRequest.sequencial;
-                        itemModelAdd.sequencialOperador = itemRequest.sequencialOperador;
-                        itemModelAdd.serieEquipamento = itemRequest.serieEquipamento;
-                        itemModelAdd.valor = itemRequest.valor;
+                        pagamento.funcionarioId = itemRequest.funcionarioId;
+                        pagamento.hora = itemRequest.hora;
+                        pagamento.idExterno = itemRequest.idExterno;
+                        pagamento.lojaId = itemRequest.lojaId;
+                        pagamento.numeroCaixa = itemRequest.numeroCaixa;
+                        pagamento.numeroEquipamento = itemRequest.numeroEquipamento;
+                        pagamento.sequencial = itemRequest.sequencial;
+                        pagamento.sequencialOperador = itemRequest.sequencialOperador;
+                        pagamento.serieEquipamento = itemRequest.serieEquipamento;
+                        pagamento.valor = itemRequest.valor;
 
                         // Null child lists are skipped, so a payment without coupon returns is
                         // still stored with an empty collection.
                         if (itemRequest.devolucoesDeCupomIds != null)
                         {
-                            foreach (var itemRequestdevolucoesDeCupomIds in itemRequest.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in itemRequest.devolucoesDeCupomIds)
                             {
-                                var addItem = new DevolucaoPagamento();
+                                var devolucaoPagamento = new DevolucaoPagamento();
                                 // Only the remote return id is kept. Each id becomes its own child
                                 // row of this payment.
-                                addItem.IdDevolucao = itemRequestdevolucoesDeCupomIds;
-                                itemModelAdd.devolucoesDeCupomIds.Add(addItem);
+                                devolucaoPagamento.IdDevolucao = idDevolucao;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
 
@@ -204,14 +202,14 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemFinalizacoes in itemRequest.finalizacoes)
                             {
-                                var addItem = _mapper.Map<FinalizacaoPagamento>(itemFinalizacoes);
+                                var finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(itemFinalizacoes);
                                 // The remote finalization id moves to its own field.
-                                addItem.FinalizacaoPagamentoId = itemFinalizacoes.id;
+                                finalizacaoPagamento.FinalizacaoPagamentoId = itemFinalizacoes.id;
                                 // The mapped id is reset to 0 so the store assigns the key.
                                 // Keeping the remote value would clash with rows stored for other
                                 // payments.
-                                addItem.id = 0;
-                                itemModelAdd.finalizacoes.Add(addItem);
+                                finalizacaoPagamento.id = 0;
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                             }
                         }
 
@@ -221,15 +219,15 @@ namespace APICalsarex.Controllers.V1
                             {
                                 // The mapped payment items are added as they are, with no id
                                 // reset, unlike the finalizations above.
-                                var addItem = _mapper.Map<ItemPagamento>(itemItensPagamento);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(itemItensPagamento);
 
-                                itemModelAdd.itensPagamento.Add(addItem);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 
                         // Children are attached before this call, so they are stored together with
                         // their payment.
-                        _pagamentoRepositorio.Adicionar(itemModelAdd);
+                        _pagamentoRepositorio.Adicionar(pagamento);
                     }
                     startindex += retornoPagamento.count;
                 } while (startindex < retornoPagamento.total);
@@ -248,43 +246,43 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse retornoRecebimento = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoRecebimento = varejoFacilModeloApiV1.PDVRecebimento(auth.accessToken, startIndex).Result;
+                    retornoRecebimento = clienteDados.PDVRecebimento(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoRecebimento.items)
                     {
-                        var itemModelAdd = new Recebimento();
-                        itemModelAdd.assinante = assinante;
+                        var recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // The local key is cleared so the store generates it. The remote id goes
                         // to idVarejoFacil on the next line.
-                        itemModelAdd.RecebimentoId = null;
-                        itemModelAdd.idVarejoFacil = itemRequest.id;
-                        itemModelAdd.idExterno = itemRequest.idExterno;
-                        itemModelAdd.sequencial = itemRequest.sequencial;
-                        itemModelAdd.numeroCaixa = itemRequest.numeroCaixa;
-                        itemModelAdd.data = itemRequest.data;
-                        itemModelAdd.lojaId = itemRequest.lojaId;
-                        itemModelAdd.dataHoraAberturaRecebimento = itemRequest.dataHoraAberturaRecebimento;
-                        itemModelAdd.dataHoraFechamentoRecebimento = itemRequest.dataHoraFechamentoRecebimento;
-                        itemModelAdd.funcionarioId = itemRequest.funcionarioId;
-                        itemModelAdd.autorizadorId = itemRequest.autorizadorId;
-                        itemModelAdd.codigoImpressora = itemRequest.codigoImpressora;
-                        itemModelAdd.contadorDocumento = itemRequest.contadorDocumento;
-                        itemModelAdd.coo = itemRequest.coo;
-                        itemModelAdd.numeroEquipamento = itemRequest.numeroEquipamento;
-                        itemModelAdd.sequencialOperador = itemRequest.sequencialOperador;
-                        itemModelAdd.serieEquipamento = itemRequest.serieEquipamento;
-                        itemModelAdd.valor = itemRequest.valor;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = itemRequest.id;
+                        recebimento.idExterno = itemRequest.idExterno;
+                        recebimento.sequencial = itemRequest.sequencial;
+                        recebimento.numeroCaixa = itemRequest.numeroCaixa;
+                        recebimento.data = itemRequest.data;
+                        recebimento.lojaId = itemRequest.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = itemRequest.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = itemRequest.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = itemRequest.funcionarioId;
+                        recebimento.autorizadorId = itemRequest.autorizadorId;
+                        recebimento.codigoImpressora = itemRequest.codigoImpressora;
+                        recebimento.contadorDocumento = itemRequest.contadorDocumento;
+                        recebimento.coo = itemRequest.coo;
+                        recebimento.numeroEquipamento = itemRequest.numeroEquipamento;
+                        recebimento.sequencialOperador = itemRequest.sequencialOperador;
+                        recebimento.serieEquipamento = itemRequest.serieEquipamento;
+                        recebimento.valor = itemRequest.valor;
                         if (itemRequest.finalizacoes != null)
                         {
                             foreach (var itemFinalizacoes in itemRequest.finalizacoes)
                             {
-                                var addItem = _mapper.Map<FinalizacaoRecebimento>(itemFinalizacoes);
+                                var finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(itemFinalizacoes);
                                 // The remote finalization id is kept in FinalizacaoRecebimentoId, and the
                                 // key is reset on the next line so the store assigns it.
-                                addItem.FinalizacaoRecebimentoId = itemFinalizacoes.id;
-                                addItem.id = 0;
-                                itemModelAdd.finalizacoes.Add(addItem);
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = itemFinalizacoes.id;
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
                         }
 
@@ -292,18 +290,18 @@ namespace APICalsarex.Controllers.V1
                         {
                             foreach (var itemItensRecebimento in itemRequest.itensRecebimento)
                             {
-                                var addItem = _mapper.Map<ItemRecebimento>(itemItensRecebimento);
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(itemItensRecebimento);
                                 // The remote receipt item id is kept apart from the local key, and
                                 // the key is zeroed so the store assigns it.
-                                addItem.ItemRecebimentoId = itemItensRecebimento.id;
-                                addItem.id = 0;
-                                itemModelAdd.itensRecebimento.Add(addItem);
+                                itemRecebimento.ItemRecebimentoId = itemItensRecebimento.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
 
 
-                        _recebimentoRepositorio.Adicionar(itemModelAdd);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
                     startIndex += retornoRecebimento.count;
                 } while (startIndex < retornoRecebimento.total);
@@ -319,24 +317,24 @@ namespace APICalsarex.Controllers.V1
                 // The resume position comes from the stored coupon returns of this subscriber.
                 var startIndex = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
 
-                DevolucaoCupomResponse retornoDC = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
 
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     // Each coupon return page is mapped whole. Only the remote id and the
                     // subscriber are set by hand.
-                    retornoDC = varejoFacilModeloApiV1.PDVTrocasDevolucaoCupon(auth.accessToken, startIndex).Result;
-                    foreach (var itemRequest in retornoDC.items)
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, startIndex).Result;
+                    foreach (var itemRequest in devolucaoCupomPagina.items)
                     {
-                        var itemModelAdd = _mapper.Map<DevolucaoCupom>(itemRequest);
-                        itemModelAdd.idVarejoFacil = itemRequest.id;
-                        itemModelAdd.assinante = assinante;
-                        _devolucaoCupomRepositorio.Adicionar(itemModelAdd);
+                        var devolucaoCupom = _mapper.Map<DevolucaoCupom>(itemRequest);
+                        devolucaoCupom.idVarejoFacil = itemRequest.id;
+                        devolucaoCupom.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
-                    startIndex += retornoDC.count;
-                } while (startIndex < retornoDC.total);
+                    startIndex += devolucaoCupomPagina.count;
+                } while (startIndex < devolucaoCupomPagina.total);
             }
 
             catch (Exception ex)
@@ -354,9 +352,9 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse retornoLoja = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoLoja = varejoFacilModeloApiV1.Loja(auth.accessToken, startIndex).Result;
+                    retornoLoja = clienteDados.Loja(auth.accessToken, startIndex).Result;
                     foreach (var item in retornoLoja.items)
                     {
                         // The store is copied field by field, so new remote fields need a line
@@ -364,10 +362,10 @@ namespace APICalsarex.Controllers.V1
                         var loja = new Loja();
                         // Each store location id becomes its own child row of the store.
                         if (item.locaisDaLojaId != null)
-                            foreach (var itemModelAdd in item.locaisDaLojaId)
+                            foreach (var idLocal in item.locaisDaLojaId)
                             {
                                 var lojalocaisId = new LocaisDaLojaId();
-                                lojalocaisId.idLoja = itemModelAdd;
+                                lojalocaisId.idLoja = idLocal;
                                 loja.locaisDaLojaId.Add(lojalocaisId);
                             }
 
@@ -495,15 +493,15 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse retornoPreco = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoPreco = varejoFacilModeloApiV1.ProdutoPreco(auth.accessToken, startIndex).Result;
+                    retornoPreco = clienteDados.ProdutoPreco(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoPreco.items)
                     {
-                        var itemModelAdd = _mapper.Map<Preco>(itemRequest);
-                        itemModelAdd.assinante = assinante;
-                        itemModelAdd.idVarejoFacil = itemRequest.id;
-                        _precoRepositorio.Adicionar(itemModelAdd);
+                        var preco = _mapper.Map<Preco>(itemRequest);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = itemRequest.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
                     startIndex += retornoPreco.count;
                 } while (startIndex < retornoPreco.total);
@@ -523,15 +521,15 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse retornoGenero = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoGenero = varejoFacilModeloApiV1.ProdutoGenero(auth.accessToken, startIndex).Result;
+                    retornoGenero = clienteDados.ProdutoGenero(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoGenero.items)
                     {
-                        var itemModelAdd = _mapper.Map<Genero>(itemRequest);
-                        itemModelAdd.idVarejoFacil = itemRequest.id;
-                        itemModelAdd.assinante = assinante;
-                        _generoRepositorio.Adicionar(itemModelAdd);
+                        var genero = _mapper.Map<Genero>(itemRequest);
+                        genero.idVarejoFacil = itemRequest.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
 
                     startIndex += retornoGenero.count;
@@ -552,15 +550,15 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse retornoCusto = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoCusto = varejoFacilModeloApiV1.ProdutoCusto(auth.accessToken, startIndex).Result;
+                    retornoCusto = clienteDados.ProdutoCusto(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoCusto.items)
                     {
-                        var itemModelAdd = _mapper.Map<Custo>(itemRequest);
-                        itemModelAdd.idVarejoFacil = itemRequest.id;
-                        itemModelAdd.assinante = assinante;
-                        _custoRepositorio.Adicionar(itemModelAdd);
+                        var custo = _mapper.Map<Custo>(itemRequest);
+                        custo.idVarejoFacil = itemRequest.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
 
                     startIndex += retornoCusto.count;
@@ -579,9 +577,9 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse retornoProduto = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoProduto = varejoFacilModeloApiV1.ProdutoProduto(auth.accessToken, startIndex).Result;
+                    retornoProduto = clienteDados.ProdutoProduto(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoProduto.items)
                     {
                         // The product is copied field by field. Its child lists follow below, and
@@ -703,14 +701,14 @@ namespace APICalsarex.Controllers.V1
                         }
                         if (itemRequest.componentes != null)
                         {
-                            foreach (var Componentes in itemRequest.componentes)
+                            foreach (var itemComponente in itemRequest.componentes)
                             {
-                                var ComponentesAdd = _mapper.Map<Componente>(Componentes);
+                                var componente = _mapper.Map<Componente>(itemComponente);
                                 // The remote component id is kept in ComponenteId. The key is set
                                 // to null on the next line so the store generates it.
-                                ComponentesAdd.ComponenteId = Componentes.id;
-                                ComponentesAdd.id = null;
-                                produto.Componentes.Add(ComponentesAdd);
+                                componente.ComponenteId = itemComponente.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
                             }
                         }
 
@@ -778,21 +776,21 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse retornoSecao = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    retornoSecao = varejoFacilModeloApiV1.ProdutoSecao(auth.accessToken, startIndex).Result;
+                    retornoSecao = clienteDados.ProdutoSecao(auth.accessToken, startIndex).Result;
                     foreach (var itemRequest in retornoSecao.items)
                     {
-                        var itemModelAdd = _mapper.Map<Secao>(itemRequest);
-                        itemModelAdd.assinante = assinante;
+                        var secao = _mapper.Map<Secao>(itemRequest);
+                        secao.assinante = assinante;
                         // Remote ids are stored as strings here, because the group and subgroup
                         // requests take the section and group ids as strings.
-                        itemModelAdd.idVarejoFacil = Convert.ToString(itemRequest.id);
+                        secao.idVarejoFacil = Convert.ToString(itemRequest.id);
                         // A section is added only when ValidarId returns true for this id and
                         // subscriber. Re-reading pages does not duplicate sections.
-                        if (_secaoRepositorio.ValidarId(itemModelAdd.idVarejoFacil, itemModelAdd.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(itemModelAdd);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
                     startIndex += retornoSecao.count;
@@ -809,23 +807,23 @@ namespace APICalsarex.Controllers.V1
                     GrupoResponse retornoGrupo = null;
                     do
                     {
-                        auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
 
                         // Groups are requested one section at a time, using the section's remote
                         // id.
-                        retornoGrupo = varejoFacilModeloApiV1.Grupo(auth.accessToken, itemSecao.idVarejoFacil, startIndexGrupo).Result;
+                        retornoGrupo = clienteDados.Grupo(auth.accessToken, itemSecao.idVarejoFacil, startIndexGrupo).Result;
 
                         foreach (var itemRequest in retornoGrupo.items)
                         {
-                            var itemModelAdd = _mapper.Map<Grupo>(itemRequest);
-                            itemModelAdd.assinante = assinante;
-                            itemModelAdd.idVarejoFacil = Convert.ToString(itemRequest.id);
+                            var grupo = _mapper.Map<Grupo>(itemRequest);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(itemRequest.id);
                             // The duplicate check for groups also takes the section id, so the
                             // same group id can be stored under different sections.
-                            if (_grupoRepositorio.ValidarId(itemModelAdd.idVarejoFacil, itemModelAdd.assinante,itemModelAdd.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante,grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(itemModelAdd);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
                         startIndexGrupo += retornoGrupo.count;
@@ -843,26 +841,26 @@ namespace APICalsarex.Controllers.V1
                     SubGrupoResponse retornoSubGrupo = null;
                     do
                     {
-                        auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
 
 
                         // The subgroup request needs both the group's remote id and its section
                         // id, which is converted to a string for the call.
-                        retornoSubGrupo = varejoFacilModeloApiV1.SubGrupo(auth.accessToken, itemGrupo.idVarejoFacil, Convert.ToString(itemGrupo.secaoId), startIndexSubGrupo).Result;
+                        retornoSubGrupo = clienteDados.SubGrupo(auth.accessToken, itemGrupo.idVarejoFacil, Convert.ToString(itemGrupo.secaoId), startIndexSubGrupo).Result;
 
 
 
 
                         foreach (var itemRequest in retornoSubGrupo.items)
                         {
-                            var itemModelAdd = _mapper.Map<SubGrupo>(itemRequest);
-                            itemModelAdd.assinante = assinante;
-                            itemModelAdd.idVarejoFacil = Convert.ToString(itemRequest.id);
+                            var subGrupo = _mapper.Map<SubGrupo>(itemRequest);
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(itemRequest.id);
                             // Subgroups get the same per-section duplicate check as groups.
-                            if (_subGrupoRepositorio.ValidarId(itemModelAdd.idVarejoFacil, itemModelAdd.assinante, itemModelAdd.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(itemModelAdd);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
 
 
@@ -894,10 +892,10 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse retornoVenda = null;
                 do
                 {
-                    auth = ApiRoutes.auth(varejoFacilModeloApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     // This requests pages of 250.
-                    retornoVenda = varejoFacilModeloApiV1.VendaCuponFiscal(auth.accessToken, startIndex,250).Result;
+                    retornoVenda = clienteDados.VendaCuponFiscal(auth.accessToken, startIndex,250).Result;
                     foreach (var itemRequest in retornoVenda.items)
                     {
                         var venda = new Venda();
@@ -923,17 +921,17 @@ namespace APICalsarex.Controllers.V1
                         venda.assinante = assinante;
                         if (itemRequest.itensVenda != null)
                         {
-                            foreach (var itemVenda in itemRequest.itensVenda)
+                            foreach (var itemVendaResponse in itemRequest.itensVenda)
                             {
-                                var itemModelAdd = _mapper.Map<ItemVenda>(itemVenda);
-                                itemModelAdd.ItemVendaId= itemVenda.id;
+                                var itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                                itemVenda.ItemVendaId= itemVendaResponse.id;
                                 // Each item keeps its sale's remote id. The item can then be
                                 // matched to its sale without the local key.
-                                itemModelAdd.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
                                 // The key is zeroed so the store assigns it. The remote item id is
                                 // kept in ItemVendaId.
-                                itemModelAdd.id = 0;
-                                venda.itensVenda.Add(itemModelAdd);
+                                itemVenda.id = 0;
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
 

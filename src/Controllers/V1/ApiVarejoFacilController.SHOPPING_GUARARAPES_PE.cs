@@ -1,8 +1,6 @@
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
-using AutoMapper;
 
 using Microsoft.AspNetCore.Mvc;
 
@@ -22,26 +20,26 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients share one host. Authentication goes through the base address, and every
             // data call goes through the "v1" address.
-            var varejofacilOriginal = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"]);
-            var varejofacil = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"] + "v1");
+            var clienteAutenticacao = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"]);
+            var clienteDados = RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_GUARARAPES_PE"] + "v1");
             // This first token is never used for data. Each page below authenticates again and
             // overwrites "resposta" before its request.
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_GUARARAPES_PE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_GUARARAPES_PE"];
-            var resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
+            var resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             // Set by the block below. If fetching or saving the subscriber fails, the endpoint
             // answers 400 and no later section runs.
-            Dominio.Entidades.VarejoFacil.Assinante assinante = null;
+            Assinante assinante = null;
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
 
             try
             {
-                var ass = varejofacil.Assinante().Result;
+                var assinanteResponse = clienteDados.Assinante().Result;
 
-                assinante = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Assinante>(ass);
-                assinante.idVarejoFacil = ass.id;
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
+                assinante.idVarejoFacil = assinanteResponse.id;
 
                 // The subscriber is added only when ValidarId returns true for its remote id.
                 // Repeat runs for an already stored subscriber skip the insert.
@@ -67,19 +65,19 @@ namespace APICalsarex.Controllers.V1
                 // The start offset comes from local state, so a rerun resumes after what is
                 // already stored instead of paging from zero.
                 var ultimoRegistro_devolucao = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse resultado = null;
+                DevolucaoResponse devolucaoPagina = null;
                 // do/while always sends at least one request, even when the stored offset already
                 // equals the remote total.
                 do
                 {
                     // A fresh token is fetched before every page, so a long paging run does not
                     // depend on one token's lifetime.
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.FinanceiroMotivoDevolucao(resposta.accessToken, ultimoRegistro_devolucao).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(resposta.accessToken, ultimoRegistro_devolucao).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao devolucao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Devolucao>(item);
+                        Devolucao devolucao = _mapper.Map<Devolucao>(item);
 
                         devolucao.idVarejoFacil = item.id;
 
@@ -88,10 +86,10 @@ namespace APICalsarex.Controllers.V1
                     }
                     // The offset advances by the number of rows the page returned. With total 250
                     // and pages of 100, the offset goes 0 → 100 → 200 → 250 and the loop stops.
-                    ultimoRegistro_devolucao = ultimoRegistro_devolucao + resultado.count;
+                    ultimoRegistro_devolucao = ultimoRegistro_devolucao + devolucaoPagina.count;
 
                 }
-                while (ultimoRegistro_devolucao < resultado.total);
+                while (ultimoRegistro_devolucao < devolucaoPagina.total);
             }
             catch (Exception ex)
             {
@@ -106,25 +104,25 @@ namespace APICalsarex.Controllers.V1
                 // Same resume-and-page pattern as return reasons: a stored offset, a token per
                 // page, and the offset advanced by "count" until it reaches "total".
                 var ultimoRegistro_FinanceiroCategoria = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse resultado = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    resultado = varejofacil.FinanceiroCategoria(resposta.accessToken, ultimoRegistro_FinanceiroCategoria).Result;
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(resposta.accessToken, ultimoRegistro_FinanceiroCategoria).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        var categoriaFinanceira = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.CategoriaFinanceira>(item);
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
                         categoriaFinanceira.assinante = assinante;
                         categoriaFinanceira.idVarejoFacil = item.id;
                         _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
                     // The loop condition relies on "count" and "total" from the same response
                     // being consistent.
-                    ultimoRegistro_FinanceiroCategoria += resultado.count;
+                    ultimoRegistro_FinanceiroCategoria += categoriaFinanceiraPagina.count;
 
-                } while (ultimoRegistro_FinanceiroCategoria < resultado.total);
+                } while (ultimoRegistro_FinanceiroCategoria < categoriaFinanceiraPagina.total);
             }
             catch (Exception ex)
             {
@@ -137,19 +135,19 @@ namespace APICalsarex.Controllers.V1
             {
                 // Payments resume from the locally stored offset, like the other sections.
                 var ultimoRegistro_PDVPagamento = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse resultado = null;
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Payments are requested 500 per page. The loop still advances by the "count"
                     // returned, so a shorter page is handled the same way.
-                    resultado = varejofacil.PDVPagamento(resposta.accessToken, ultimoRegistro_PDVPagamento, 500).Result;
+                    pagamentoPagina = clienteDados.PDVPagamento(resposta.accessToken, ultimoRegistro_PDVPagamento, 500).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // Built field by field instead of through AutoMapper. A field added to the
                         // response stays unstored until it is copied here.
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento pagamento = new APICalsarex.Dominio.Entidades.VarejoFacil.Pagamento();
+                        Pagamento pagamento = new Pagamento();
 
                         pagamento.idVarejoFacil = item.id;
                         pagamento.assinante = assinante;
@@ -175,46 +173,46 @@ namespace APICalsarex.Controllers.V1
                         // saved with an empty collection.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var a in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoPagamento devolucao = new APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoPagamento();
+                                DevolucaoPagamento devolucao = new DevolucaoPagamento();
                                 // Each remote coupon-return id becomes its own child row under
                                 // this payment.
-                                devolucao.IdDevolucao = a;
+                                devolucao.IdDevolucao = idDevolucao;
                                 pagamento.devolucoesDeCupomIds.Add(devolucao);
                             }
                         }
                         if (item.finalizacoes != null)
                         {
-                            foreach (var a in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento>(a);
+                                var finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacaoResponse);
 
                                 // The remote finalization id is kept in FinalizacaoPagamentoId.
-                                registro.FinalizacaoPagamentoId = a.id;
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacaoResponse.id;
                                 // "id" is zeroed so Entity Framework treats the row as new and
                                 // generates the local key, instead of reusing the remote id
                                 // AutoMapper may have copied.
-                                registro.id = 0;
-                                pagamento.finalizacoes.Add(registro);
+                                finalizacaoPagamento.id = 0;
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                             }
                         }
                         if (item.itensPagamento != null)
                         {
-                            foreach (var a in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
                                 // Payment items keep whatever id AutoMapper maps. Unlike
                                 // finalizations, no key is reset here.
-                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento>(a);
-                                pagamento.itensPagamento.Add(registro);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
-                    ultimoRegistro_PDVPagamento += resultado.count;
+                    ultimoRegistro_PDVPagamento += pagamentoPagina.count;
 
-                } while (ultimoRegistro_PDVPagamento < resultado.total);
+                } while (ultimoRegistro_PDVPagamento < pagamentoPagina.total);
             }
             catch (Exception ex)
             {
@@ -227,15 +225,15 @@ namespace APICalsarex.Controllers.V1
             {
                 // Receipts resume from the stored offset and use the service's default page size.
                 var ultimoRegistro_PDVRecebimento = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                PDVRecebimentoResponse resultado = null;
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.PDVRecebimento(resposta.accessToken, ultimoRegistro_PDVRecebimento).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoPagina = clienteDados.PDVRecebimento(resposta.accessToken, ultimoRegistro_PDVRecebimento).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in recebimentoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento recebimento = new APICalsarex.Dominio.Entidades.VarejoFacil.Recebimento();
+                        Recebimento recebimento = new Recebimento();
                         recebimento.assinante = assinante;
                         // The local key is cleared so the row is inserted as new. The remote id
                         // goes into idVarejoFacil below.
@@ -260,36 +258,36 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var a in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoRecebimento>(a);
+                                var finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacaoResponse);
                                 // The remote finalization id is stored as FinalizacaoRecebimentoId before
                                 // the local key is zeroed.
-                                registro.FinalizacaoRecebimentoId = a.id;
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacaoResponse.id;
                                 // Zeroed so Entity Framework generates the key for each
                                 // finalization row.
-                                registro.id = 0;
-                                recebimento.finalizacoes.Add(registro);
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
                         }
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var a in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                var registro = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemRecebimento>(a);
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // The remote item id is kept in ItemRecebimentoId, and the local
                                 // "id" is reset for insertion.
-                                registro.ItemRecebimentoId = a.id;
-                                registro.id = 0;
-                                recebimento.itensRecebimento.Add(registro);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
-                    ultimoRegistro_PDVRecebimento += resultado.count;
+                    ultimoRegistro_PDVRecebimento += recebimentoPagina.count;
 
-                } while (ultimoRegistro_PDVRecebimento < resultado.total);
+                } while (ultimoRegistro_PDVRecebimento < recebimentoPagina.total);
             }
 
             catch (Exception ex)
@@ -303,23 +301,23 @@ namespace APICalsarex.Controllers.V1
             {
                 // Coupon returns resume from the stored offset, like the other flat sections.
                 var ultimoRegistro_devolucao_cupom = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse resultado = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.PDVTrocasDevolucaoCupon(resposta.accessToken, ultimoRegistro_devolucao_cupom).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(resposta.accessToken, ultimoRegistro_devolucao_cupom).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom devolucao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.DevolucaoCupom>(item);
+                        DevolucaoCupom devolucao = _mapper.Map<DevolucaoCupom>(item);
 
                         devolucao.idVarejoFacil = item.id;
                         devolucao.assinante = assinante;
                         _devolucaoCupomRepositorio.Adicionar(devolucao);
                     }
-                    ultimoRegistro_devolucao_cupom = ultimoRegistro_devolucao_cupom + resultado.count;
+                    ultimoRegistro_devolucao_cupom = ultimoRegistro_devolucao_cupom + devolucaoCupomPagina.count;
 
-                } while (ultimoRegistro_devolucao_cupom < resultado.total);
+                } while (ultimoRegistro_devolucao_cupom < devolucaoCupomPagina.total);
             }
             catch (Exception ex)
             {
@@ -333,23 +331,23 @@ namespace APICalsarex.Controllers.V1
                 // Stores resume from the stored offset. Sales further down look up a store's CNPJ
                 // locally, so this section has to run before sales.
                 var ultimoRegistro_Loja = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse resultado = null;
+                LojaResponse lojaPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.Loja(resposta.accessToken, ultimoRegistro_Loja).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(resposta.accessToken, ultimoRegistro_Loja).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in lojaPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Loja loja = new APICalsarex.Dominio.Entidades.VarejoFacil.Loja();
+                        Loja loja = new Loja();
 
                         // Each store location id becomes a child row.
                         if (item.locaisDaLojaId != null)
-                            foreach (var a in item.locaisDaLojaId)
+                            foreach (var localDaLojaId in item.locaisDaLojaId)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId registro = new APICalsarex.Dominio.Entidades.VarejoFacil.LocaisDaLojaId();
-                                registro.idLoja = a;
-                                loja.locaisDaLojaId.Add(registro);
+                                LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = localDaLojaId;
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
 
 
@@ -455,9 +453,9 @@ namespace APICalsarex.Controllers.V1
 
                         _lojaRepositorio.Adicionar(loja);
                     }
-                    ultimoRegistro_Loja += resultado.count;
+                    ultimoRegistro_Loja += lojaPagina.count;
 
-                } while (ultimoRegistro_Loja < resultado.total);
+                } while (ultimoRegistro_Loja < lojaPagina.total);
             }
 
             catch (Exception ex)
@@ -471,22 +469,22 @@ namespace APICalsarex.Controllers.V1
             {
                 // Prices follow the same mapped, resume-and-page pattern as return reasons.
                 var ultimoRegistro_ProdutoPreco = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse resultado = null;
+                PrecoResponse precoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.ProdutoPreco(resposta.accessToken, ultimoRegistro_ProdutoPreco).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoPagina = clienteDados.ProdutoPreco(resposta.accessToken, ultimoRegistro_ProdutoPreco).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in precoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Preco preco = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Preco>(item);
+                        Preco preco = _mapper.Map<Preco>(item);
                         preco.assinante = assinante;
                         preco.idVarejoFacil = item.id;
                         _precoRepositorio.Adicionar(preco);
                     }
-                    ultimoRegistro_ProdutoPreco += resultado.count;
+                    ultimoRegistro_ProdutoPreco += precoPagina.count;
 
-                } while (ultimoRegistro_ProdutoPreco < resultado.total);
+                } while (ultimoRegistro_ProdutoPreco < precoPagina.total);
             }
 
             catch (Exception ex)
@@ -500,22 +498,22 @@ namespace APICalsarex.Controllers.V1
             {
                 // Product kinds follow the same mapped, resume-and-page pattern.
                 var ultimoRegistro_ProdutoGenero = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse resultado = null;
+                GeneroResponse generoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.ProdutoGenero(resposta.accessToken, ultimoRegistro_ProdutoGenero).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(resposta.accessToken, ultimoRegistro_ProdutoGenero).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in generoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Genero genero = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Genero>(item);
+                        Genero genero = _mapper.Map<Genero>(item);
                         genero.idVarejoFacil = item.id;
                         genero.assinante = assinante;
                         _generoRepositorio.Adicionar(genero);
                     }
-                    ultimoRegistro_ProdutoGenero += resultado.count;
+                    ultimoRegistro_ProdutoGenero += generoPagina.count;
 
-                } while (ultimoRegistro_ProdutoGenero < resultado.total);
+                } while (ultimoRegistro_ProdutoGenero < generoPagina.total);
             }
 
             catch (Exception ex)
@@ -529,22 +527,22 @@ namespace APICalsarex.Controllers.V1
             {
                 // Costs follow the same mapped, resume-and-page pattern.
                 var ultimoRegistro_ProdutoCusto = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse resultado = null;
+                CustoResponse custoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.ProdutoCusto(resposta.accessToken, ultimoRegistro_ProdutoCusto).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(resposta.accessToken, ultimoRegistro_ProdutoCusto).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in custoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Custo produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Custo>(item);
-                        produto.idVarejoFacil = item.id;
-                        produto.assinante = assinante;
-                        _custoRepositorio.Adicionar(produto);
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
-                    ultimoRegistro_ProdutoCusto += resultado.count;
+                    ultimoRegistro_ProdutoCusto += custoPagina.count;
 
-                } while (ultimoRegistro_ProdutoCusto < resultado.total);
+                } while (ultimoRegistro_ProdutoCusto < custoPagina.total);
             }
 
             catch (Exception ex)
@@ -558,17 +556,17 @@ namespace APICalsarex.Controllers.V1
             {
                 // Products resume from the stored offset and are copied field by field.
                 var ultimoRegistro_ProdutoProduto = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse resultado = null;
+                ProdutoResponse produtoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.ProdutoProduto(resposta.accessToken, ultimoRegistro_ProdutoProduto).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(resposta.accessToken, ultimoRegistro_ProdutoProduto).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in produtoPagina.items)
                     {
                         // Built by hand, so any new response field must be copied explicitly to be
                         // stored.
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Produto produto = new APICalsarex.Dominio.Entidades.VarejoFacil.Produto();
+                        Produto produto = new Produto();
                         produto.assinante = assinante;
                         produto.idVarejoFacil = item.id;
                         produto.altura = item.altura;
@@ -666,77 +664,77 @@ namespace APICalsarex.Controllers.V1
                         // the product's collection empty.
                         if (item.aplicacoesIds != null)
                         {
-                            foreach (var a in item.aplicacoesIds)
+                            foreach (var aplicacaoId in item.aplicacoesIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds aplicacao = new APICalsarex.Dominio.Entidades.VarejoFacil.AplicacoesIds();
-                                aplicacao.aplicacoesIds = a;
+                                AplicacoesIds aplicacao = new AplicacoesIds();
+                                aplicacao.aplicacoesIds = aplicacaoId;
                                 produto.AplicacoesIds.Add(aplicacao);
                             }
                         }
                         if (item.caracteristicasIds != null)
                         {
-                            foreach (var a in item.caracteristicasIds)
+                            foreach (var caracteristicaId in item.caracteristicasIds)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds aplicacao = new APICalsarex.Dominio.Entidades.VarejoFacil.CaracteristicasIds();
-                                aplicacao.caracteristicasIds = a;
-                                produto.caracteristicasIds.Add(aplicacao);
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
                         if (item.componentes != null)
                         {
-                            foreach (var a in item.componentes)
+                            foreach (var componenteResponse in item.componentes)
                             {
-                                var componente = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Componente>(a);
+                                var componente = _mapper.Map<Componente>(componenteResponse);
                                 // The remote component id is kept in ComponenteId, and the local
                                 // "id" is cleared so the database assigns it.
-                                componente.ComponenteId = a.id;
+                                componente.ComponenteId = componenteResponse.id;
                                 componente.id = null;
                                 produto.Componentes.Add(componente);
                             }
                         }
                         if (item.regimesDoProduto != null)
                         {
-                            foreach (var a in item.regimesDoProduto)
+                            foreach (var regimeEstadualProdutoResponse in item.regimesDoProduto)
                             {
                                 // Regimes, guide values and stock rows keep whatever keys
                                 // AutoMapper produces. No remote id is moved aside for them.
-                                var regimesDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.RegimeEstadualProduto>(a);
+                                var regimesDoProduto = _mapper.Map<RegimeEstadualProduto>(regimeEstadualProdutoResponse);
                                 produto.RegimeEstadualProduto.Add(regimesDoProduto);
                             }
                         }
                         if (item.pautasDoProduto != null)
                         {
-                            foreach (var a in item.pautasDoProduto)
+                            foreach (var pautaDoProdutoResponse in item.pautasDoProduto)
                             {
-                                var pautaDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.PautaDoProduto>(a);
+                                var pautaDoProduto = _mapper.Map<PautaDoProduto>(pautaDoProdutoResponse);
                                 produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
                         if (item.estoqueDoProduto != null)
                         {
-                            foreach (var a in item.estoqueDoProduto)
+                            foreach (var estoqueDoProdutoResponse in item.estoqueDoProduto)
                             {
-                                var estoqueDoProduto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.EstoqueDoProduto>(a);
+                                var estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoqueDoProdutoResponse);
                                 produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
                         if (item.itensImpostosFederais != null)
                         {
-                            foreach (var a in item.itensImpostosFederais)
+                            foreach (var itemImpostoFederalResponse in item.itensImpostosFederais)
                             {
-                                var impostosFederais = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemImpostoFederal>(a);
+                                var impostosFederais = _mapper.Map<ItemImpostoFederal>(itemImpostoFederalResponse);
                                 // The remote federal tax item id is kept in ItemImpostoFederalId,
                                 // and "id" is nulled for a generated key.
-                                impostosFederais.ItemImpostoFederalId = a.id;
+                                impostosFederais.ItemImpostoFederalId = itemImpostoFederalResponse.id;
                                 impostosFederais.id = null;
                                 produto.ItemImpostoFederal.Add(impostosFederais);
                             }
                         }
                         _produtoRepositorio.Adicionar(produto);
                     }
-                    ultimoRegistro_ProdutoProduto += resultado.count;
+                    ultimoRegistro_ProdutoProduto += produtoPagina.count;
 
-                } while (ultimoRegistro_ProdutoProduto < resultado.total);
+                } while (ultimoRegistro_ProdutoProduto < produtoPagina.total);
             }
 
             catch (Exception ex)
@@ -751,94 +749,94 @@ namespace APICalsarex.Controllers.V1
                 // Sections are paged from the stored offset. Each row is added only if ValidarId
                 // accepts its id for this subscriber, so repeated sections are not duplicated.
                 var ultimoRegistro_ProdutoSecao = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse resultado = null;
+                SecaoResponse secaoPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.ProdutoSecao(resposta.accessToken, ultimoRegistro_ProdutoSecao).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(resposta.accessToken, ultimoRegistro_ProdutoSecao).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in secaoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Secao produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Secao>(item);
-                        produto.assinante = assinante;
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
                         // The remote id is stored as a string here, and the group and subgroup
                         // lookups below pass it back as a string.
-                        produto.idVarejoFacil = Convert.ToString(item.id);
-                        if (_secaoRepositorio.ValidarId(produto.idVarejoFacil, produto.assinante))
+                        secao.idVarejoFacil = Convert.ToString(item.id);
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(produto);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
-                    ultimoRegistro_ProdutoSecao += resultado.count;
+                    ultimoRegistro_ProdutoSecao += secaoPagina.count;
 
-                } while (ultimoRegistro_ProdutoSecao < resultado.total);
+                } while (ultimoRegistro_ProdutoSecao < secaoPagina.total);
 
                 // Loads every stored section of this subscriber, old and new, so groups are
                 // fetched for all of them. The filter runs in memory after ObterTodos returns
                 // everything.
-                var secoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
                 foreach (var itemsecao in secoes)
                 {
                     // Groups are paged from zero for each section every run. Duplicates are kept
                     // out only by ValidarId.
                     var ultimoRegistro_ProdutoGrupo = 0;
-                    GrupoResponse resultado2 = null;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                        resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
+                        resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // Groups are requested per section, so the number of calls grows with the
                         // number of stored sections times their pages.
-                        resultado2 = varejofacil.Grupo(resposta.accessToken, itemsecao.idVarejoFacil, ultimoRegistro_ProdutoGrupo).Result;
+                        grupoPagina = clienteDados.Grupo(resposta.accessToken, itemsecao.idVarejoFacil, ultimoRegistro_ProdutoGrupo).Result;
 
-                        foreach (var item in resultado2.items)
+                        foreach (var item in grupoPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.Grupo produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Grupo>(item);
-                            produto.assinante = assinante;
-                            produto.idVarejoFacil = Convert.ToString(item.id);
+                            Grupo grupo = _mapper.Map<Grupo>(item);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(item.id);
                             // A group counts as a duplicate only when id, subscriber and section
                             // all match. The same group id under another section is added.
-                            if (_grupoRepositorio.ValidarId(produto.idVarejoFacil, produto.assinante, produto.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(produto);
+                                _grupoRepositorio.Adicionar(grupo);
                             }                     
                         }
-                        ultimoRegistro_ProdutoGrupo += resultado2.count;
+                        ultimoRegistro_ProdutoGrupo += grupoPagina.count;
 
-                    } while (ultimoRegistro_ProdutoGrupo < resultado2.total);
+                    } while (ultimoRegistro_ProdutoGrupo < grupoPagina.total);
                 }
 
                 // Reloads every stored group of this subscriber, including ones added just above,
                 // as parents for the subgroup requests.
-                var grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
 
                 foreach (var itemgrupo in grupos)
                 {
                     // Subgroups are also paged from zero for every group on each run.
                     var ultimoRegistro_ProdutoSubGrupo = 0;
-                    SubGrupoResponse resultado3 = null;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
-                        resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
+                        resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // A subgroup request needs both the group id and its section id. The
                         // section id is converted to a string for the route.
-                        resultado3 = varejofacil.SubGrupo(resposta.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), ultimoRegistro_ProdutoSubGrupo).Result;
+                        subGrupoPagina = clienteDados.SubGrupo(resposta.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), ultimoRegistro_ProdutoSubGrupo).Result;
 
-                        foreach (var item in resultado3.items)
+                        foreach (var item in subGrupoPagina.items)
                         {
-                            APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo produto = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.SubGrupo>(item);
-                            produto.assinante = assinante;
-                            produto.idVarejoFacil = Convert.ToString(item.id);
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(item);
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(item.id);
                             // Subgroups are deduplicated by id, subscriber and section. The group
                             // is not part of the check.
-                            if (_subGrupoRepositorio.ValidarId(produto.idVarejoFacil, produto.assinante, produto.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(produto);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
-                        ultimoRegistro_ProdutoSubGrupo += resultado3.count;
+                        ultimoRegistro_ProdutoSubGrupo += subGrupoPagina.count;
 
-                    } while (ultimoRegistro_ProdutoSubGrupo < resultado3.total);
+                    } while (ultimoRegistro_ProdutoSubGrupo < subGrupoPagina.total);
                 }
             }
             catch (Exception ex)
@@ -854,15 +852,15 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sales resume from the stored offset and are requested 250 per page.
                 var ultimoRegistro_Venda = _vendaRepositorio.PegarUltimoValor(assinante);
-                VendaResponse resultado = null;
+                VendaResponse vendaPagina = null;
                 do
                 {
-                    resposta = ApiRoutes.auth(varejofacilOriginal, usuario, senha);
-                    resultado = varejofacil.VendaCuponFiscal(resposta.accessToken, ultimoRegistro_Venda, 250).Result;
+                    resposta = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    vendaPagina = clienteDados.VendaCuponFiscal(resposta.accessToken, ultimoRegistro_Venda, 250).Result;
 
-                    foreach (var item in resultado.items)
+                    foreach (var item in vendaPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Venda venda = new APICalsarex.Dominio.Entidades.VarejoFacil.Venda();
+                        Venda venda = new Venda();
                         venda.assinante = assinante;
                         venda.idVarejoFacil = item.id;
                         venda.data = item.data;
@@ -886,10 +884,10 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensVenda != null)
                         {
-                            foreach (var a in item.itensVenda)
+                            foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                var itensVenda = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda>(a);
-                                itensVenda.ItemVendaId = a.id;
+                                var itensVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                                itensVenda.ItemVendaId = itemVendaResponse.id;
                                 // Each item keeps its parent sale's remote id alongside its own
                                 // remote id in ItemVendaId.
                                 itensVenda.idVarejoFacilVenda = venda.idVarejoFacil;
@@ -900,9 +898,9 @@ namespace APICalsarex.Controllers.V1
                         }
                         _vendaRepositorio.Adicionar(venda);
                     }
-                    ultimoRegistro_Venda += resultado.count;
+                    ultimoRegistro_Venda += vendaPagina.count;
 
-                } while (ultimoRegistro_Venda < resultado.total);
+                } while (ultimoRegistro_Venda < vendaPagina.total);
             }
 
             catch (Exception ex)

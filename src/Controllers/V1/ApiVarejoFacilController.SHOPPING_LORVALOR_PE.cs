@@ -1,4 +1,3 @@
-using AutoMapper;
 using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
@@ -7,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using Refit;
 
@@ -26,13 +24,13 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients on the same host. The unversioned base is used only for authentication,
             // and every data call goes through the "/v1" client.
-            var gitHubApi = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"]);
-            var gitHubApiVersion = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"] + "v1");
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"]);
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_LORVALOR_PE"] + "v1");
             // This first token is never used for data. Every paging loop below signs in again
             // before each request.
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_LORVALOR_PE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_LORVALOR_PE"];
-            var variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             // Starts as null. If the subscriber block throws, the endpoint answers 400 and no later
             // block runs.
@@ -46,7 +44,7 @@ namespace APICalsarex.Controllers.V1
                 // `.Result` blocks the request thread until the HTTP call finishes. A failed call
                 // surfaces here wrapped in an AggregateException and is handled by the catch
                 // below.
-                var resultAssinante = gitHubApiVersion.Assinante().Result;
+                var resultAssinante = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(resultAssinante);
                 // The remote id is copied after mapping, so whatever AutoMapper put in
                 // idVarejoFacil is replaced by the service's own id.
@@ -73,8 +71,8 @@ namespace APICalsarex.Controllers.V1
             {
                 // The paging start comes from local state for this subscriber, so each run
                 // continues where the stored data ends instead of starting again at zero.
-                var pagina = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse resultado = null;
+                var inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                DevolucaoResponse devolucaoPagina = null;
 
                 // Paging rule shared by every loop below: the offset grows by the number of items
                 // the service says it returned, and the loop repeats while the offset is still
@@ -85,22 +83,22 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Signing in again before every page means a long run never sends an expired
                     // token, at the cost of one extra sign-in per page.
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.FinanceiroMotivoDevolucao(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        var dados = _mapper.Map<Devolucao>(res);
+                        var devolucao = _mapper.Map<Devolucao>(item);
 
-                        dados.idVarejoFacil = res.id;
-                        dados.assinante = assinante;
-                        _devolucaoRepositorio.Adicionar(dados);
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = assinante;
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
 
                     // Advances by the reported count, not by the page size, so a short last page
                     // still moves the offset by exactly what was stored.
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + devolucaoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < devolucaoPagina.total);
             }
             catch (Exception ex)
             {
@@ -111,23 +109,23 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same incremental paging as the return reasons block, with the start taken from
                 // the stored finance categories of this subscriber.
-                var pagina = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse resultado = null;
+                var inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.FinanceiroCategoria(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        var dados = _mapper.Map<CategoriaFinanceira>(res);
-                        dados.assinante = assinante;
-                        dados.idVarejoFacil = res.id;
-                        _categoriaFinanceiraRepositorio.Adicionar(dados);
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + categoriaFinanceiraPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < categoriaFinanceiraPagina.total);
             }
             catch (Exception ex)
             {
@@ -139,60 +137,60 @@ namespace APICalsarex.Controllers.V1
                 // Payments are fetched with an explicit page size of 500. The offset still
                 // advances by `count`, so a smaller page returned by the service is handled the
                 // same way.
-                var pagina = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse resultado = null;
+                var inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.PDVPagamento(variosAuth.accessToken, pagina, 500).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    pagamentoPagina = clienteDados.PDVPagamento(auth.accessToken, inicio, 500).Result;
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // Built field by field instead of through AutoMapper. A new field on the
                         // response is therefore not stored until it is assigned here.
-                        var dados = new Pagamento();
+                        var pagamento = new Pagamento();
 
 
 
-                        dados.idVarejoFacil = res.id;
-                        dados.assinante = assinante;
-                        dados.autorizadorId = res.autorizadorId;
-                        dados.codigoImpressora = res.codigoImpressora;
-                        dados.contadorDocumento = res.contadorDocumento;
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
 
-                        dados.coo = res.coo;
-                        dados.data = res.data;
-                        dados.dataHoraAberturaPagamento = res.dataHoraAberturaPagamento;
-                        dados.dataHoraFechamentoPagamento = res.dataHoraFechamentoPagamento;
-                        dados.funcionarioId = res.funcionarioId;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
 
-                        dados.hora = res.hora;
-                        dados.idExterno = res.idExterno;
-                        dados.lojaId = res.lojaId;
-                        dados.numeroCaixa = res.numeroCaixa;
-                        dados.numeroEquipamento = res.numeroEquipamento;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
 
-                        dados.sequencial = res.sequencial;
-                        dados.sequencialOperador = res.sequencialOperador;
-                        dados.serieEquipamento = res.serieEquipamento;
-                        dados.valor = res.valor;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
 
                         // Each of the three child lists is optional in the response, and a null
                         // list simply adds no children. The children are attached to the payment
                         // and saved with it by the single Adicionar call.
-                        if (res.devolucoesDeCupomIds != null)
+                        if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var devolucoesDeCupom in res.devolucoesDeCupomIds)
+                            foreach (var devolucoesDeCupom in item.devolucoesDeCupomIds)
                             {
                                 var devolucaoPagamento = new DevolucaoPagamento();
                                 // Each return id becomes its own DevolucaoPagamento row, and only
                                 // IdDevolucao is set.
                                 devolucaoPagamento.IdDevolucao = devolucoesDeCupom;
-                                dados.devolucoesDeCupomIds.Add(devolucaoPagamento);
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
-                        if (res.finalizacoes != null)
+                        if (item.finalizacoes != null)
                         {
-                            foreach (var finalizacoes in res.finalizacoes)
+                            foreach (var finalizacoes in item.finalizacoes)
                             {
                                 var dadosFinalizacoes = _mapper.Map<FinalizacaoPagamento>(finalizacoes);
                                 // The remote id is kept in FinalizacaoPagamentoId, and `id` is
@@ -200,27 +198,27 @@ namespace APICalsarex.Controllers.V1
                                 // a local key on save instead of reusing the service's id.
                                 dadosFinalizacoes.FinalizacaoPagamentoId = finalizacoes.id;
                                 dadosFinalizacoes.id = 0;
-                                dados.finalizacoes.Add(dadosFinalizacoes);
+                                pagamento.finalizacoes.Add(dadosFinalizacoes);
                             }
                         }
-                        if (res.itensPagamento!= null)
+                        if (item.itensPagamento!= null)
                         {
-                            foreach (var itensPagamento in res.itensPagamento)
+                            foreach (var itensPagamento in item.itensPagamento)
                             {
                                 // Payment items are mapped as they come and keep whatever id the
                                 // mapping gives them. Unlike the finalizations, their remote id is
                                 // not moved to another field.
                                 var dadosItensPagamento = _mapper.Map<ItemPagamento>(itensPagamento);
-                                dados.itensPagamento.Add(dadosItensPagamento);
+                                pagamento.itensPagamento.Add(dadosItensPagamento);
                             }
                         }
 
-                        _pagamentoRepositorio.Adicionar(dados);
+                        _pagamentoRepositorio.Adicionar(pagamento);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + pagamentoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < pagamentoPagina.total);
             }
             catch (Exception ex)
             {
@@ -229,44 +227,43 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                // Despite its name, dataInicio holds an offset like `pagina` in the other blocks.
-                // It starts from the stored receipts and is advanced by `count`.
-                var dataInicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                PDVRecebimentoResponse resultado = null;
+                // The offset starts from the stored receipts and is advanced by `count`.
+                var inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // No page size is passed here, so the service decides how many receipts come
                     // back per page.
-                    resultado = gitHubApiVersion.PDVRecebimento(variosAuth.accessToken, dataInicio).Result;
-                    foreach (var res in resultado.items)
+                    recebimentoPagina = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
+                    foreach (var item in recebimentoPagina.items)
                     {
                         var dadosRecebimento = new Recebimento();
                         dadosRecebimento.assinante = assinante;
                         // RecebimentoId is set to null on purpose so that the new receipt carries
                         // no key from the service.
                         dadosRecebimento.RecebimentoId = null;
-                        dadosRecebimento.idVarejoFacil = res.id;
-                        dadosRecebimento.idExterno = res.idExterno;
-                        dadosRecebimento.sequencial = res.sequencial;
-                        dadosRecebimento.numeroCaixa = res.numeroCaixa;
-                        dadosRecebimento.data = res.data;
-                        dadosRecebimento.lojaId = res.lojaId;
-                        dadosRecebimento.dataHoraAberturaRecebimento = res.dataHoraAberturaRecebimento;
-                        dadosRecebimento.dataHoraFechamentoRecebimento = res.dataHoraFechamentoRecebimento;
-                        dadosRecebimento.funcionarioId = res.funcionarioId;
-                        dadosRecebimento.autorizadorId = res.autorizadorId;
-                        dadosRecebimento.codigoImpressora = res.codigoImpressora;
-                        dadosRecebimento.contadorDocumento = res.contadorDocumento;
-                        dadosRecebimento.coo = res.coo;
-                        dadosRecebimento.numeroEquipamento = res.numeroEquipamento;
-                        dadosRecebimento.sequencialOperador = res.sequencialOperador;
-                        dadosRecebimento.serieEquipamento = res.serieEquipamento;
-                        dadosRecebimento.valor = res.valor;
+                        dadosRecebimento.idVarejoFacil = item.id;
+                        dadosRecebimento.idExterno = item.idExterno;
+                        dadosRecebimento.sequencial = item.sequencial;
+                        dadosRecebimento.numeroCaixa = item.numeroCaixa;
+                        dadosRecebimento.data = item.data;
+                        dadosRecebimento.lojaId = item.lojaId;
+                        dadosRecebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        dadosRecebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        dadosRecebimento.funcionarioId = item.funcionarioId;
+                        dadosRecebimento.autorizadorId = item.autorizadorId;
+                        dadosRecebimento.codigoImpressora = item.codigoImpressora;
+                        dadosRecebimento.contadorDocumento = item.contadorDocumento;
+                        dadosRecebimento.coo = item.coo;
+                        dadosRecebimento.numeroEquipamento = item.numeroEquipamento;
+                        dadosRecebimento.sequencialOperador = item.sequencialOperador;
+                        dadosRecebimento.serieEquipamento = item.serieEquipamento;
+                        dadosRecebimento.valor = item.valor;
 
-                        if (res.finalizacoes != null)
+                        if (item.finalizacoes != null)
                         {
-                            foreach (var finalizacoes in res.finalizacoes)
+                            foreach (var finalizacoes in item.finalizacoes)
                             {
                                 var dadosFinalizacoes = _mapper.Map<FinalizacaoRecebimento>(finalizacoes);
                                 // The remote finalization id goes into FinalizacaoRecebimentoId and the
@@ -277,9 +274,9 @@ namespace APICalsarex.Controllers.V1
                                 dadosRecebimento.finalizacoes.Add(dadosFinalizacoes);
                             }
                         }
-                        if (res.itensRecebimento != null)
+                        if (item.itensRecebimento != null)
                         {
-                            foreach (var itensRecebimento in res.itensRecebimento)
+                            foreach (var itensRecebimento in item.itensRecebimento)
                             {
                                 var dadosItensRecebimento = _mapper.Map<ItemRecebimento>(itensRecebimento);
                                 // Receipt items keep their remote id in ItemRecebimentoId, and
@@ -295,9 +292,9 @@ namespace APICalsarex.Controllers.V1
 
                     // Same stop rule as the other loops: the loop continues while the offset is
                     // below the reported total.
-                    dataInicio = dataInicio + resultado.count;
+                    inicio = inicio + recebimentoPagina.count;
                 }
-                while (dataInicio < resultado.total);
+                while (inicio < recebimentoPagina.total);
             }
             catch (Exception ex)
             {
@@ -308,26 +305,26 @@ namespace APICalsarex.Controllers.V1
             {
                 // Voucher returns page from the stored offset for this subscriber, with a default
                 // page size.
-                var dataInicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse resultado = null;
+                var inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.PDVTrocasDevolucaoCupon(variosAuth.accessToken, dataInicio).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
                         // Mapped whole by AutoMapper. Only the remote id and the subscriber are
                         // set by hand afterwards.
-                        var dadosDevolucaoCupom = _mapper.Map<DevolucaoCupom>(res);
-                        dadosDevolucaoCupom.idVarejoFacil = res.id;
+                        var dadosDevolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        dadosDevolucaoCupom.idVarejoFacil = item.id;
                         dadosDevolucaoCupom.assinante = assinante;
 
                         _devolucaoCupomRepositorio.Adicionar(dadosDevolucaoCupom);
                     }
 
-                    dataInicio = dataInicio + resultado.count;
+                    inicio = inicio + devolucaoCupomPagina.count;
                 }
-                while (dataInicio < resultado.total);
+                while (inicio < devolucaoCupomPagina.total);
             }
             catch (Exception ex)
             {
@@ -338,20 +335,20 @@ namespace APICalsarex.Controllers.V1
             {
                 // Stores must be loaded before the sales block, because each sale looks up its
                 // store's CNPJ among the locally saved stores.
-                var dataInicio = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse resultado = null;
+                var inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.Loja(variosAuth.accessToken, dataInicio).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(auth.accessToken, inicio).Result;
+                    foreach (var item in lojaPagina.items)
                     {
                         var dadosLoja = new Loja();
 
                         // Each location id on the store becomes its own LocaisDaLojaId row
                         // attached to the store.
-                        if (res.locaisDaLojaId != null)
-                            foreach (var locaisDaLojaId in res.locaisDaLojaId)
+                        if (item.locaisDaLojaId != null)
+                            foreach (var locaisDaLojaId in item.locaisDaLojaId)
                             {
                                 var dadosLocaisId = new LocaisDaLojaId();
                                 dadosLocaisId.idLoja = locaisDaLojaId;
@@ -359,106 +356,106 @@ namespace APICalsarex.Controllers.V1
                             }
 
                         dadosLoja.assinante = assinante;
-                        dadosLoja.idVarejoFacil = res.id;
-                        dadosLoja.agenteValidacao = res.agenteValidacao;
-                        dadosLoja.aliquotaTotal = res.aliquotaTotal;
-                        dadosLoja.atividadeEconomicaEnum = res.atividadeEconomica;
-                        dadosLoja.ativo = res.ativo;
-                        dadosLoja.bairro = res.bairro;
-                        dadosLoja.categoriaFinanceiraDeAcrescimosEmComprasId = res.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        dadosLoja.categoriaFinanceiraDeAcrescimosEmVendasId = res.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        dadosLoja.categoriaFinanceiraDeDescontosConcedidosId = res.categoriaFinanceiraDeDescontosConcedidosId;
-                        dadosLoja.categoriaFinanceiraDeEstornosDePagamentoId = res.categoriaFinanceiraDeEstornosDePagamentoId;
-                        dadosLoja.categoriaFinanceiraDeEstornosDeRecebimentoId = res.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        dadosLoja.categoriaFinanceiraDeJurosPagosId = res.categoriaFinanceiraDeJurosPagosId;
-                        dadosLoja.categoriaFinanceiraDeJurosRecebidosId = res.categoriaFinanceiraDeJurosRecebidosId;
-                        dadosLoja.categoriaFinanceiraDeMultasPagasId = res.categoriaFinanceiraDeMultasPagasId;
-                        dadosLoja.categoriaFinanceiraDeMultasRecebidasId = res.categoriaFinanceiraDeMultasRecebidasId;
-                        dadosLoja.categoriaFinanceiraDePagamentosId = res.categoriaFinanceiraDePagamentosId;
-                        dadosLoja.categoriaFinanceiraDeQuebraId = res.categoriaFinanceiraDeQuebraId;
-                        dadosLoja.categoriaFinanceiraDeRecebimentosId = res.categoriaFinanceiraDeRecebimentosId;
-                        dadosLoja.categoriaFinanceiraDeSobraId = res.categoriaFinanceiraDeSobraId;
-                        dadosLoja.cei = res.cei;
-                        dadosLoja.cep = res.cep;
-                        dadosLoja.chaveDoServer = res.chaveDoServer;
-                        dadosLoja.codigoIbge = res.codigoIbge;
-                        dadosLoja.codigoPais = res.codigoPais;
-                        dadosLoja.codReceitaCOFINS = res.codReceitaCOFINS;
-                        dadosLoja.codReceitaICMS = res.codReceitaICMS;
-                        dadosLoja.codReceitaICMSST = res.codReceitaICMSST;
-                        dadosLoja.codReceitaPIS = res.codReceitaPIS;
-                        dadosLoja.codRecolherICMSST = res.codRecolherICMSST;
-                        dadosLoja.cofins = res.cofins;
-                        dadosLoja.complemento = res.complemento;
-                        dadosLoja.comunicadorDeMensagensInstantaneas = res.comunicadorDeMensagensInstantaneas;
-                        dadosLoja.conciliadora = res.conciliadora;
-                        dadosLoja.contaDeEmailId = res.contaDeEmailId;
-                        dadosLoja.controlaCartao = res.controlaCartao;
-                        dadosLoja.controlaValidade = res.controlaValidade;
-                        dadosLoja.cpp = res.cpp;
-                        dadosLoja.crt = res.crt;
-                        dadosLoja.csll = res.csll;
-                        dadosLoja.descricaoMunicipio = res.descricaoMunicipio;
-                        dadosLoja.ecommerce = res.ecommerce;
-                        dadosLoja.email = res.email;
-                        dadosLoja.entradaDeNotaPorAtendimentoDePedido = res.entradaDeNotaPorAtendimentoDePedido;
-                        dadosLoja.entradaDeNotaPorConferenciaDeMercadoria = res.entradaDeNotaPorConferenciaDeMercadoria;
-                        dadosLoja.entradaDeNotaPorRecepcao = res.entradaDeNotaPorRecepcao;
-                        dadosLoja.especializacaoSimplesNacional = res.especializacaoSimplesNacional;
-                        dadosLoja.faixaFinal = res.faixaFinal;
-                        dadosLoja.faixaInicial = res.faixaInicial;
-                        dadosLoja.fantasia = res.fantasia;
-                        dadosLoja.faturamedoInicial = res.faturamedoInicial;
-                        dadosLoja.fax = res.fax;
-                        dadosLoja.hashMd5DoSysPDV = res.hashMd5DoSysPDV;
-                        dadosLoja.holdingId = res.holdingId;
-                        dadosLoja.homePage = res.homePage;
-                        dadosLoja.icms = res.icms;
-                        dadosLoja.idExterno = res.idExterno;
-                        dadosLoja.inscricaoMunicipal = res.inscricaoMunicipal;
-                        dadosLoja.integracaoRmsAtiva = res.integracaoRmsAtiva;
-                        dadosLoja.ip = res.ip;
-                        dadosLoja.ipi = res.ipi;
-                        dadosLoja.irpj = res.irpj;
-                        dadosLoja.iss = res.iss;
-                        dadosLoja.logradouro = res.logradouro;
-                        dadosLoja.matriz = res.matriz;
-                        dadosLoja.meses = res.meses;
-                        dadosLoja.metroQuadrado = res.metroQuadrado;
-                        dadosLoja.mix = res.mix;
-                        dadosLoja.nome = res.nome;
+                        dadosLoja.idVarejoFacil = item.id;
+                        dadosLoja.agenteValidacao = item.agenteValidacao;
+                        dadosLoja.aliquotaTotal = item.aliquotaTotal;
+                        dadosLoja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        dadosLoja.ativo = item.ativo;
+                        dadosLoja.bairro = item.bairro;
+                        dadosLoja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        dadosLoja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        dadosLoja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        dadosLoja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        dadosLoja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        dadosLoja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        dadosLoja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        dadosLoja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        dadosLoja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        dadosLoja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        dadosLoja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        dadosLoja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        dadosLoja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        dadosLoja.cei = item.cei;
+                        dadosLoja.cep = item.cep;
+                        dadosLoja.chaveDoServer = item.chaveDoServer;
+                        dadosLoja.codigoIbge = item.codigoIbge;
+                        dadosLoja.codigoPais = item.codigoPais;
+                        dadosLoja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        dadosLoja.codReceitaICMS = item.codReceitaICMS;
+                        dadosLoja.codReceitaICMSST = item.codReceitaICMSST;
+                        dadosLoja.codReceitaPIS = item.codReceitaPIS;
+                        dadosLoja.codRecolherICMSST = item.codRecolherICMSST;
+                        dadosLoja.cofins = item.cofins;
+                        dadosLoja.complemento = item.complemento;
+                        dadosLoja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        dadosLoja.conciliadora = item.conciliadora;
+                        dadosLoja.contaDeEmailId = item.contaDeEmailId;
+                        dadosLoja.controlaCartao = item.controlaCartao;
+                        dadosLoja.controlaValidade = item.controlaValidade;
+                        dadosLoja.cpp = item.cpp;
+                        dadosLoja.crt = item.crt;
+                        dadosLoja.csll = item.csll;
+                        dadosLoja.descricaoMunicipio = item.descricaoMunicipio;
+                        dadosLoja.ecommerce = item.ecommerce;
+                        dadosLoja.email = item.email;
+                        dadosLoja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        dadosLoja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        dadosLoja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        dadosLoja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        dadosLoja.faixaFinal = item.faixaFinal;
+                        dadosLoja.faixaInicial = item.faixaInicial;
+                        dadosLoja.fantasia = item.fantasia;
+                        dadosLoja.faturamedoInicial = item.faturamedoInicial;
+                        dadosLoja.fax = item.fax;
+                        dadosLoja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        dadosLoja.holdingId = item.holdingId;
+                        dadosLoja.homePage = item.homePage;
+                        dadosLoja.icms = item.icms;
+                        dadosLoja.idExterno = item.idExterno;
+                        dadosLoja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        dadosLoja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        dadosLoja.ip = item.ip;
+                        dadosLoja.ipi = item.ipi;
+                        dadosLoja.irpj = item.irpj;
+                        dadosLoja.iss = item.iss;
+                        dadosLoja.logradouro = item.logradouro;
+                        dadosLoja.matriz = item.matriz;
+                        dadosLoja.meses = item.meses;
+                        dadosLoja.metroQuadrado = item.metroQuadrado;
+                        dadosLoja.mix = item.mix;
+                        dadosLoja.nome = item.nome;
 
-                        dadosLoja.numero = res.numero;
-                        dadosLoja.numeroDeIdentificacao = res.numeroDeIdentificacao;
-                        dadosLoja.numeroDoDocumento = res.numeroDoDocumento;
-                        dadosLoja.orgaoExpedidor = res.orgaoExpedidor;
-                        dadosLoja.perfilFiscal = res.perfilFiscal;
-                        dadosLoja.pis = res.pis;
-                        dadosLoja.pontoReferencia = res.pontoReferencia;
-                        dadosLoja.porta = res.porta;
-                        dadosLoja.precoAplicado = res.precoAplicado;
-                        dadosLoja.ramoAtuacaoId = res.ramoAtuacaoId;
-                        dadosLoja.redeSocial = res.redeSocial;
-                        dadosLoja.regimeEstadual = res.regimeEstadual;
+                        dadosLoja.numero = item.numero;
+                        dadosLoja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        dadosLoja.numeroDoDocumento = item.numeroDoDocumento;
+                        dadosLoja.orgaoExpedidor = item.orgaoExpedidor;
+                        dadosLoja.perfilFiscal = item.perfilFiscal;
+                        dadosLoja.pis = item.pis;
+                        dadosLoja.pontoReferencia = item.pontoReferencia;
+                        dadosLoja.porta = item.porta;
+                        dadosLoja.precoAplicado = item.precoAplicado;
+                        dadosLoja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        dadosLoja.redeSocial = item.redeSocial;
+                        dadosLoja.regimeEstadual = item.regimeEstadual;
 
-                        dadosLoja.regimeEstadualTributarioId = res.regimeEstadualTributarioId;
-                        dadosLoja.regimeFederal = res.regimeFederal;
-                        dadosLoja.regimeMunicipal = res.regimeMunicipal;
-                        dadosLoja.sigla = res.sigla;
-                        dadosLoja.suframa = res.suframa;
-                        dadosLoja.telefone1 = res.telefone1;
-                        dadosLoja.telefone2 = res.telefone2;
-                        dadosLoja.tipo = res.tipo;
-                        dadosLoja.tipoContribuinte = res.tipoContribuinte;
-                        dadosLoja.tokenBRWS = res.tokenBRWS;
-                        dadosLoja.tokenNetpoints = res.tokenNetpoints;
-                        dadosLoja.twitter = res.twitter;
-                        dadosLoja.uf = res.uf;
-                        dadosLoja.validarIcms = res.validarIcms;
-                        dadosLoja.validarPisCofins = res.validarPisCofins;
-                        dadosLoja.versaoDoPDV = res.versaoDoPDV;
-                        dadosLoja.versaoDoServer = res.versaoDoServer;
-                        dadosLoja.versaoNFe = res.versaoNFe;
+                        dadosLoja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        dadosLoja.regimeFederal = item.regimeFederal;
+                        dadosLoja.regimeMunicipal = item.regimeMunicipal;
+                        dadosLoja.sigla = item.sigla;
+                        dadosLoja.suframa = item.suframa;
+                        dadosLoja.telefone1 = item.telefone1;
+                        dadosLoja.telefone2 = item.telefone2;
+                        dadosLoja.tipo = item.tipo;
+                        dadosLoja.tipoContribuinte = item.tipoContribuinte;
+                        dadosLoja.tokenBRWS = item.tokenBRWS;
+                        dadosLoja.tokenNetpoints = item.tokenNetpoints;
+                        dadosLoja.twitter = item.twitter;
+                        dadosLoja.uf = item.uf;
+                        dadosLoja.validarIcms = item.validarIcms;
+                        dadosLoja.validarPisCofins = item.validarPisCofins;
+                        dadosLoja.versaoDoPDV = item.versaoDoPDV;
+                        dadosLoja.versaoDoServer = item.versaoDoServer;
+                        dadosLoja.versaoNFe = item.versaoNFe;
 
                         // The store and its location rows are saved together by a single Adicionar
                         // call.
@@ -468,9 +465,9 @@ namespace APICalsarex.Controllers.V1
 
                     // The offset advances by the number of stores returned, under the same rule as
                     // the other loops.
-                    dataInicio = dataInicio + resultado.count;
+                    inicio = inicio + lojaPagina.count;
                 }
-                while (dataInicio < resultado.total);
+                while (inicio < lojaPagina.total);
             }
             catch (Exception ex)
             {
@@ -479,25 +476,24 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                // Prices page from the stored offset. The local variable is named dadosGrupo, but
-                // it holds a Preco.
-                var pagina = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse resultado = null;
+                // Prices page from the stored offset.
+                var inicio = _precoRepositorio.PegarUltimoValor(assinante);
+                PrecoResponse precoPagina = null;
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.ProdutoPreco(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoPagina = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
+                    foreach (var item in precoPagina.items)
                     {
-                        var dadosGrupo = _mapper.Map<Preco>(res);
-                        dadosGrupo.assinante = assinante;
-                        dadosGrupo.idVarejoFacil = res.id;
-                        _precoRepositorio.Adicionar(dadosGrupo);
+                        var preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + precoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < precoPagina.total);
             }
             catch (Exception ex)
             {
@@ -507,24 +503,24 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Product types page from the stored offset for this subscriber.
-                var pagina = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse resultado = null;
+                var inicio = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse generoPagina = null;
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.ProdutoGenero(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
+                    foreach (var item in generoPagina.items)
                     {
-                        var dadosGenero = _mapper.Map<Genero>(res);
-                        dadosGenero.idVarejoFacil = res.id;
+                        var dadosGenero = _mapper.Map<Genero>(item);
+                        dadosGenero.idVarejoFacil = item.id;
                         dadosGenero.assinante = assinante;
                         _generoRepositorio.Adicionar(dadosGenero);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + generoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < generoPagina.total);
             }
             catch (Exception ex)
             {
@@ -534,24 +530,24 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Costs page from the stored offset for this subscriber.
-                var pagina = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse resultado = null;
+                var inicio = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse custoPagina = null;
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.ProdutoCusto(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
+                    foreach (var item in custoPagina.items)
                     {
-                        var dadosCusto = _mapper.Map<Custo>(res);
-                        dadosCusto.idVarejoFacil = res.id;
+                        var dadosCusto = _mapper.Map<Custo>(item);
+                        dadosCusto.idVarejoFacil = item.id;
                         dadosCusto.assinante = assinante;
                         _custoRepositorio.Adicionar(dadosCusto);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + custoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < custoPagina.total);
             }
             catch (Exception ex)
             {
@@ -563,190 +559,190 @@ namespace APICalsarex.Controllers.V1
             {
                 // Products page from the stored offset with a default page size. Every scalar
                 // field is copied by hand below.
-                var pagina = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse resultado = null;
+                var inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina = null;
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.ProdutoProduto(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
+                    foreach (var item in produtoPagina.items)
                     {
-                        var dadosProdutos = new Produto();
+                        var produto = new Produto();
 
-                        dadosProdutos.assinante = assinante;
-                        dadosProdutos.idVarejoFacil = res.id;
-                        dadosProdutos.altura = res.altura;
-                        dadosProdutos.ativoNoEcommerce = res.ativoNoEcommerce;
-                        dadosProdutos.atualizaFamilia = res.atualizaFamilia;
-                        dadosProdutos.baixaNaVendaComposto = res.baixaNaVendaComposto;
-                        dadosProdutos.cest = res.cest;
-                        dadosProdutos.codigoANP = res.codigoANP;
-                        dadosProdutos.codigoInterno = res.codigoInterno;
-                        dadosProdutos.comissaoCapitacao = res.comissaoCapitacao;
-                        dadosProdutos.comissaoProducao = res.comissaoProducao;
-                        dadosProdutos.comissaoVenda = res.comissaoVenda;
-                        dadosProdutos.compoeTotalDaNota = res.compoeTotalDaNota;
-                        dadosProdutos.composicao = res.composicao;
-                        dadosProdutos.comprimento = res.comprimento;
-                        dadosProdutos.controlaEstoque = res.controlaEstoque;
-                        dadosProdutos.controlaNumeroSerie = res.controlaNumeroSerie;
-                        dadosProdutos.controlaValidade = res.controlaValidade;
-                        dadosProdutos.custoMedio = res.custoMedio;
-                        dadosProdutos.dataAlteracao = res.dataAlteracao;
-                        dadosProdutos.dataInclusao = res.dataInclusao;
-                        dadosProdutos.dataSaida = res.dataSaida;
-                        dadosProdutos.descontoMaximo1 = res.descontoMaximo1;
-                        dadosProdutos.descontoMaximo2 = res.descontoMaximo2;
-                        dadosProdutos.descontoMaximo3 = res.descontoMaximo3;
-                        dadosProdutos.descricao = res.descricao;
-                        dadosProdutos.descricaoReduzida = res.descricaoReduzida;
-                        dadosProdutos.descricaoVariavel = res.descricaoVariavel;
-                        dadosProdutos.diasDeSeguranca = res.diasDeSeguranca;
-                        dadosProdutos.endereco = res.endereco;
-                        dadosProdutos.enviaBalanca = res.enviaBalanca;
-                        dadosProdutos.fatorBonificacao = res.fatorBonificacao;
-                        dadosProdutos.fatorRendimentoCusto = res.fatorRendimentoCusto;
-                        dadosProdutos.fatorRendimentoUnidade = res.fatorRendimentoUnidade;
-                        dadosProdutos.finalidadeProduto = res.finalidadeProduto;
-                        dadosProdutos.foraDeLinha = res.foraDeLinha;
-                        dadosProdutos.fornecedorId = res.fornecedorId;
-                        dadosProdutos.frenteLoja = res.frenteLoja;
-                        dadosProdutos.funcionarioId = res.funcionarioId;
-                        dadosProdutos.generoId = res.generoId;
-                        dadosProdutos.grupoId = res.grupoId;
-                        dadosProdutos.identificadorDeOrigem = res.identificadorDeOrigem;
-                        dadosProdutos.idExterno = res.idExterno;
-                        dadosProdutos.imagem = res.imagem;
-                        dadosProdutos.incentivoZonaFranca = res.incentivoZonaFranca;
-                        dadosProdutos.incidenciaIPI = res.incidenciaIPI;
-                        dadosProdutos.indiceAT = res.indiceAT;
-                        dadosProdutos.ipi = res.ipi;
-                        dadosProdutos.itensEmbalagem = res.itensEmbalagem;
-                        dadosProdutos.itensEmbalagemTransferencia = res.itensEmbalagemTransferencia;
-                        dadosProdutos.itensEmbalagemVenda = res.itensEmbalagemVenda;
-                        dadosProdutos.largura = res.largura;
-                        dadosProdutos.localDeImpressaoId = res.localDeImpressaoId;
-                        dadosProdutos.marcaId = res.marcaId;
-                        dadosProdutos.medidaReferencial = res.medidaReferencial;
-                        dadosProdutos.mix = res.mix;
-                        dadosProdutos.modelo = res.modelo;
-                        dadosProdutos.naturezaDeImpostoFederalId = res.naturezaDeImpostoFederalId;
-                        dadosProdutos.naturezaId = res.naturezaId;
-                        dadosProdutos.nomeclaturaMercosulExcecaoId = res.nomeclaturaMercosulExcecaoId;
-                        dadosProdutos.nomeclaturaMercosulId = res.nomeclaturaMercosulId;
-                        dadosProdutos.pagaComissao = res.pagaComissao;
-                        dadosProdutos.percentualPerda = res.percentualPerda;
-                        dadosProdutos.permiteDesconto = res.permiteDesconto;
-                        dadosProdutos.pesoBruto = res.pesoBruto;
-                        dadosProdutos.pesoLiquido = res.pesoLiquido;
-                        dadosProdutos.pesoVariavel = res.pesoVariavel;
-                        dadosProdutos.precoVariavel = res.precoVariavel;
-                        dadosProdutos.producao = res.producao;
-                        dadosProdutos.produtoDestinoId = res.produtoDestinoId;
-                        dadosProdutos.qtdMaximaVenda = res.qtdMaximaVenda;
-                        dadosProdutos.quantidadeComposto = res.quantidadeComposto;
-                        dadosProdutos.quantidadeEtiqueta = res.quantidadeEtiqueta;
-                        dadosProdutos.secaoId = res.secaoId;
-                        dadosProdutos.situacaoFiscalId = res.situacaoFiscalId;
-                        dadosProdutos.situacaoFiscalSaidaId = res.situacaoFiscalSaidaId;
-                        dadosProdutos.subgrupoId = res.subgrupoId;
-                        dadosProdutos.tabelaA = res.tabelaA;
-                        dadosProdutos.textoDaReceita = res.textoDaReceita;
-                        dadosProdutos.tipoAgregacao = res.tipoAgregacao;
-                        dadosProdutos.tipoBonificacao = res.tipoBonificacao;
-                        dadosProdutos.tipoFatorKit = res.tipoFatorKit;
-                        dadosProdutos.tipoIPI = res.tipoIPI;
-                        dadosProdutos.tributacaoId = res.tributacaoId;
-                        dadosProdutos.unidadeDeCompra = res.unidadeDeCompra;
-                        dadosProdutos.unidadeDeReferencia = res.unidadeDeReferencia;
-                        dadosProdutos.unidadeDeTransferencia = res.unidadeDeTransferencia;
-                        dadosProdutos.unidadeDeVenda = res.unidadeDeVenda;
-                        dadosProdutos.validade = res.validade;
-                        dadosProdutos.validadeMinima = res.validadeMinima;
-                        dadosProdutos.valorAgregacao = res.valorAgregacao;
-                        dadosProdutos.associacao = res.associacao;
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
 
 
 
                         // Application and characteristic ids arrive as plain values, so each one
                         // is wrapped in its own row to be stored as a child of the product.
-                        if (res.aplicacoesIds != null)
+                        if (item.aplicacoesIds != null)
                         {
-                            foreach (var aplicacoesIds in res.aplicacoesIds)
+                            foreach (var aplicacoesIds in item.aplicacoesIds)
                             {
                                 var dadosAplicacaoIds = new AplicacoesIds();
                                 dadosAplicacaoIds.aplicacoesIds = aplicacoesIds;
-                                dadosProdutos.AplicacoesIds.Add(dadosAplicacaoIds);
+                                produto.AplicacoesIds.Add(dadosAplicacaoIds);
                             }
                         }
-                        if (res.caracteristicasIds != null)
+                        if (item.caracteristicasIds != null)
                         {
-                            foreach (var caracteristicas in res.caracteristicasIds)
+                            foreach (var caracteristicas in item.caracteristicasIds)
                             {
                                 var dadosCaracteristicasId = new CaracteristicasIds();
                                 dadosCaracteristicasId.caracteristicasIds = caracteristicas;
-                                dadosProdutos.caracteristicasIds.Add(dadosCaracteristicasId);
+                                produto.caracteristicasIds.Add(dadosCaracteristicasId);
                             }
                         }
-                        if(res.componentes != null)
+                        if(item.componentes != null)
                         {
-                            foreach (var componente in res.componentes)
+                            foreach (var componente in item.componentes)
                             {
                                 var dadosComponente = _mapper.Map<Componente>(componente);
                                 // The remote component id moves to ComponenteId, and `id` is set
                                 // to null so the component is treated as a new row.
                                 dadosComponente.ComponenteId = componente.id;
                                 dadosComponente.id = null;
-                                dadosProdutos.Componentes.Add(dadosComponente);
+                                produto.Componentes.Add(dadosComponente);
                             }
                         }
-                        if (res.regimesDoProduto != null)
+                        if (item.regimesDoProduto != null)
                         {
-                            foreach (var regimesDoProduto in res.regimesDoProduto)
+                            foreach (var regimesDoProduto in item.regimesDoProduto)
                             {
                                 // Regimes, tax schedules and stock entries are mapped as they
                                 // come, and no id is re-keyed for them.
                                 var dadosRegimeDoProduto = _mapper.Map<RegimeEstadualProduto>(regimesDoProduto);
-                                dadosProdutos.RegimeEstadualProduto.Add(dadosRegimeDoProduto);
+                                produto.RegimeEstadualProduto.Add(dadosRegimeDoProduto);
                             }
                         }
-                        if (res.pautasDoProduto != null)
+                        if (item.pautasDoProduto != null)
                         {
-                            foreach (var pautasDoProduto in res.pautasDoProduto)
+                            foreach (var pautasDoProduto in item.pautasDoProduto)
                             {
                                 var dadosPautadoProduto = _mapper.Map<PautaDoProduto>(pautasDoProduto);
-                                dadosProdutos.PautaDoProduto.Add(dadosPautadoProduto);
+                                produto.PautaDoProduto.Add(dadosPautadoProduto);
                             }
                         }
-                        if (res.estoqueDoProduto != null)
+                        if (item.estoqueDoProduto != null)
                         {
-                            foreach (var estoqueDoProduto in res.estoqueDoProduto)
+                            foreach (var estoqueDoProduto in item.estoqueDoProduto)
                             {
                                 var dadosEstoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoqueDoProduto);
-                                dadosProdutos.EstoqueDoProduto.Add(dadosEstoqueDoProduto);
+                                produto.EstoqueDoProduto.Add(dadosEstoqueDoProduto);
                             }
                         }
-                        if(res.itensImpostosFederais != null)
+                        if(item.itensImpostosFederais != null)
                         {
-                            foreach (var itensImpostosFederais in res.itensImpostosFederais)
+                            foreach (var itensImpostosFederais in item.itensImpostosFederais)
                             {
                                 var dadosItensImpostoFederal = _mapper.Map<ItemImpostoFederal>(itensImpostosFederais);
                                 // The remote federal tax item id moves to ItemImpostoFederalId,
                                 // and `id` is cleared to null.
                                 dadosItensImpostoFederal.ItemImpostoFederalId = itensImpostosFederais.id;
                                 dadosItensImpostoFederal.id = null;
-                                dadosProdutos.ItemImpostoFederal.Add(dadosItensImpostoFederal);
+                                produto.ItemImpostoFederal.Add(dadosItensImpostoFederal);
                             }
                         }
 
                         // The product and all its child collections are saved by this one call.
-                        _produtoRepositorio.Adicionar(dadosProdutos);
+                        _produtoRepositorio.Adicionar(produto);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + produtoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < produtoPagina.total);
 
             }
             catch (Exception ex)
@@ -758,20 +754,20 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sections, groups and subgroups share one try. A failure while loading sections
                 // therefore also skips the group and subgroup passes.
-                var pagina = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse resultado = null;
+                var inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina = null;
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.ProdutoSecao(variosAuth.accessToken, pagina).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
+                    foreach (var item in secaoPagina.items)
                     {
-                        var dadosSecao = _mapper.Map<Secao>(res);
+                        var dadosSecao = _mapper.Map<Secao>(item);
                         dadosSecao.assinante = assinante;
                         // The remote id is stored as a string. Groups are later requested with
                         // this string value.
-                        dadosSecao.idVarejoFacil = Convert.ToString(res.id);
+                        dadosSecao.idVarejoFacil = Convert.ToString(item.id);
 
                         // A section is added only when ValidarId passes for this id and
                         // subscriber, so running the sync again does not add the same section
@@ -782,9 +778,9 @@ namespace APICalsarex.Controllers.V1
                         }
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + secaoPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < secaoPagina.total);
 
                 // Uses every stored section of this subscriber, including ones from earlier runs,
                 // not just the sections fetched in this run. `.Result` blocks until the repository
@@ -796,18 +792,18 @@ namespace APICalsarex.Controllers.V1
                     // Group paging always starts at 0 for each section. Groups have no stored
                     // offset, so every run requests them all and relies on ValidarId to skip those
                     // already stored.
-                    int paginaGrupo = 0;
-                    GrupoResponse resultadoGrupo = null;
+                    int inicioGrupo = 0;
+                    GrupoResponse grupoPagina = null;
 
                     do
                     {
-                        variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                        resultadoGrupo = gitHubApiVersion.Grupo(variosAuth.accessToken, secao.idVarejoFacil, paginaGrupo).Result;
-                        foreach (var res in resultadoGrupo.items)
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPagina = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
+                        foreach (var item in grupoPagina.items)
                         {
-                            var dadosGrupo = _mapper.Map<Grupo>(res);
+                            var dadosGrupo = _mapper.Map<Grupo>(item);
                             dadosGrupo.assinante = assinante;
-                            dadosGrupo.idVarejoFacil = Convert.ToString(res.id);
+                            dadosGrupo.idVarejoFacil = Convert.ToString(item.id);
 
                             // The duplicate check for groups also takes the section id, so the
                             // same remote group id can exist under different sections.
@@ -817,9 +813,9 @@ namespace APICalsarex.Controllers.V1
                             }
                         }
 
-                        paginaGrupo = paginaGrupo + resultadoGrupo.count;
+                        inicioGrupo = inicioGrupo + grupoPagina.count;
                     }
-                    while (paginaGrupo < resultadoGrupo.total);
+                    while (inicioGrupo < grupoPagina.total);
                 }
 
                 // Subgroups are requested for every stored group of this subscriber, so groups
@@ -828,20 +824,20 @@ namespace APICalsarex.Controllers.V1
 
                 foreach (var grupo in grupos)
                 {
-                    int paginaSubGrupo = 0;
-                    SubGrupoResponse resultadoSubGrupo = null;
+                    int inicioSubGrupo = 0;
+                    SubGrupoResponse subGrupoPagina = null;
 
                     do
                     {
-                        variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // A subgroup request needs both the group's remote id and its section id,
                         // the latter converted to a string for the call.
-                        resultadoSubGrupo = gitHubApiVersion.SubGrupo(variosAuth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), paginaSubGrupo).Result;
-                        foreach (var res in resultadoSubGrupo.items)
+                        subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
+                        foreach (var item in subGrupoPagina.items)
                         {
-                            var dadosSubGrupo = _mapper.Map<SubGrupo>(res);
+                            var dadosSubGrupo = _mapper.Map<SubGrupo>(item);
                             dadosSubGrupo.assinante = assinante;
-                            dadosSubGrupo.idVarejoFacil = Convert.ToString(res.id);
+                            dadosSubGrupo.idVarejoFacil = Convert.ToString(item.id);
                             // As with groups, the duplicate check includes the section id along
                             // with the subscriber.
                             if (_subGrupoRepositorio.ValidarId(dadosSubGrupo.idVarejoFacil, dadosSubGrupo.assinante, dadosSubGrupo.secaoId))
@@ -850,9 +846,9 @@ namespace APICalsarex.Controllers.V1
                             }
                         }
 
-                        paginaSubGrupo = paginaSubGrupo + resultadoSubGrupo.count;
+                        inicioSubGrupo = inicioSubGrupo + subGrupoPagina.count;
                     }
-                    while (paginaSubGrupo < resultadoSubGrupo.total);
+                    while (inicioSubGrupo < subGrupoPagina.total);
                 }
             }
             catch(Exception ex)
@@ -865,62 +861,62 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Sales page 250 at a time from the stored offset for this subscriber.
-                var pagina = _vendaRepositorio.PegarUltimoValor(assinante);
-                VendaResponse resultado = null;
+                var inicio = _vendaRepositorio.PegarUltimoValor(assinante);
+                VendaResponse vendaPagina = null;
 
                 do
                 {
-                    variosAuth = ApiRoutes.auth(gitHubApi, usuario, senha);
-                    resultado = gitHubApiVersion.VendaCuponFiscal(variosAuth.accessToken, pagina,250).Result;
-                    foreach (var res in resultado.items)
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, inicio,250).Result;
+                    foreach (var item in vendaPagina.items)
                     {
-                        var dadosVnda = new Venda();
+                        var venda = new Venda();
 
-                        dadosVnda.assinante = assinante;
-                        dadosVnda.idVarejoFacil = res.id;
-                        dadosVnda.data = res.data;
-                        dadosVnda.lojaId = res.lojaId;
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
                         // The store's CNPJ is read from the locally saved stores. Convert.ToInt64
                         // turns a null string into 0 and throws on non-numeric text. A throw here
                         // ends the whole sales block, and sales already added are kept.
-                        dadosVnda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(res.lojaId, assinante));
-                        dadosVnda.valor = res.valor;
-                        dadosVnda.acrescimo = res.acrescimo;
-                        dadosVnda.desconto = res.desconto;
-                        dadosVnda.qtdUnidadesCanceladas = res.qtdUnidadesCanceladas;
-                        dadosVnda.valorItensCancelados = res.valorItensCancelados;
-                        dadosVnda.dataVenda = res.dataVenda;
-                        dadosVnda.hora = res.hora;
-                        dadosVnda.cancelada = res.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
                         // The subscriber's CNPJ string is converted the same way. If
                         // ObterPorCNPJ found no subscriber, `assinante` is null here and the first
                         // sale throws.
-                        dadosVnda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
-                        dadosVnda.assinante = assinante;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
 
-                        if (res.itensVenda != null)
+                        if (item.itensVenda != null)
                         {
-                            foreach (var dadositensCupomFiscalResponseV1 in res.itensVenda)
+                            foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                var dadosItensVenda = _mapper.Map<ItemVenda>(dadositensCupomFiscalResponseV1);
-                                dadosItensVenda.ItemVendaId = dadositensCupomFiscalResponseV1.id;
+                                var dadosItensVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                                dadosItensVenda.ItemVendaId = itemVendaResponse.id;
                                 // Each item keeps its remote id in ItemVendaId and also copies the
                                 // sale's remote id, so items can be matched to their sale without
                                 // the local key.
-                                dadosItensVenda.idVarejoFacilVenda = dadosVnda.idVarejoFacil;
+                                dadosItensVenda.idVarejoFacilVenda = venda.idVarejoFacil;
                                 // The local item id is zeroed so each item is inserted as a new
                                 // row.
                                 dadosItensVenda.id = 0;
-                                dadosVnda.itensVenda.Add(dadosItensVenda);
+                                venda.itensVenda.Add(dadosItensVenda);
                             }
                         }
 
-                        _vendaRepositorio.Adicionar(dadosVnda);
+                        _vendaRepositorio.Adicionar(venda);
                     }
 
-                    pagina = pagina + resultado.count;
+                    inicio = inicio + vendaPagina.count;
                 }
-                while (pagina < resultado.total);
+                while (inicio < vendaPagina.total);
             }
             catch (Exception ex)
             {

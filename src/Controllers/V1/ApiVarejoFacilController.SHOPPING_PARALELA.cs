@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using AutoMapper;
-using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 
@@ -19,27 +16,27 @@ namespace APICalsarex.Controllers.V1
             [HttpGet("api/APIVarejoFacilSHOPPING_PARALELA")]
             public ActionResult APIVarejoFacilSHOPPING_PARALELA()
             {
-                var apiClient = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"]);
-                var apiClient2 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"] + "v1");
+                var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"]);
+                var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PARALELA"] + "v1");
                 var usuario = _configuration["VarejoFacilUsuario:SHOPPING_PARALELA"];
                 var senha = _configuration["VarejoFacilSenha:SHOPPING_PARALELA"];
-                var para = ApiRoutes.auth(apiClient, usuario, senha);
+                var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                
-                Assinante retorno = null;
+                Assinante assinante = null;
                 // The message of each step below that fails; the answer reports them.
                 var erros = new List<string>();
 
                 #region Assinante 
                 try
                 {
-                    var assinante = apiClient2.Assinante().Result;
-                    retorno = _mapper.Map<Assinante>(assinante);
-                    retorno.idVarejoFacil = assinante.id;
-                    if(_assinanteRepositorio.ValidarId(retorno.idVarejoFacil,retorno))   
-                    _assinanteRepositorio.Adicionar(retorno);
+                    var assinanteResponse = clienteDados.Assinante().Result;
+                    assinante = _mapper.Map<Assinante>(assinanteResponse);
+                    assinante.idVarejoFacil = assinanteResponse.id;
+                    if(_assinanteRepositorio.ValidarId(assinante.idVarejoFacil,assinante))   
+                    _assinanteRepositorio.Adicionar(assinante);
 
-                    retorno = _assinanteRepositorio.ObterPorCNPJ(retorno.cnpj);
+                    assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
                 }catch(Exception ex)
                 {
                     return BadRequest(ex.Message);
@@ -49,25 +46,25 @@ namespace APICalsarex.Controllers.V1
                 #region Devolucao
                 try
                 {
-                    int UltimoIDCOnsulta = _devolucaoRepositorio.PegarUltimoValor(retorno);
-                    DevolucaoResponse pagamento = null;
+                    int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                    DevolucaoResponse devolucaoPagina = null;
             
                     do
                     {
                         
-                        para = ApiRoutes.auth(apiClient, usuario, senha);
-                        pagamento = apiClient2.FinanceiroMotivoDevolucao(para.accessToken, UltimoIDCOnsulta).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
 
-                        foreach (var pagame in pagamento.items)
+                        foreach (var item in devolucaoPagina.items)
                         {
-                            Devolucao dev = _mapper.Map<Devolucao>(pagame);
-                            dev.idVarejoFacil = pagame.id;                      
-                            dev.assinante = retorno;
-                            _devolucaoRepositorio.Adicionar(dev);
+                            Devolucao devolucao = _mapper.Map<Devolucao>(item);
+                            devolucao.idVarejoFacil = item.id;                      
+                            devolucao.assinante = assinante;
+                            _devolucaoRepositorio.Adicionar(devolucao);
                         }
-                        UltimoIDCOnsulta = UltimoIDCOnsulta + pagamento.count;
+                        inicio = inicio + devolucaoPagina.count;
 
-                    } while (UltimoIDCOnsulta < pagamento.total);
+                    } while (inicio < devolucaoPagina.total);
 
                 }
                 catch(Exception ex)
@@ -80,28 +77,28 @@ namespace APICalsarex.Controllers.V1
             #region CategoriaFinanceira
             try
             {
-                int UltimoIDCOnsulta = _categoriaFinanceiraRepositorio.PegarUltimoValor(retorno);
-                FinanceiroCategoriaResponse pagamento = null;
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    pagamento = apiClient2.FinanceiroCategoria(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
 
-                    foreach (var pagame in pagamento.items)
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        CategoriaFinanceira dev = _mapper.Map<CategoriaFinanceira>(pagame);                       
-                        dev.assinante = retorno;
-                        dev.idVarejoFacil = pagame.id;
+                        CategoriaFinanceira categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);                       
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
 
-                            _categoriaFinanceiraRepositorio.Adicionar(dev);
+                            _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                         
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + pagamento.count;
+                    inicio = inicio + categoriaFinanceiraPagina.count;
 
-                } while (UltimoIDCOnsulta < pagamento.total);
+                } while (inicio < categoriaFinanceiraPagina.total);
 
                 
             }
@@ -114,71 +111,71 @@ namespace APICalsarex.Controllers.V1
             #region Pagamento
             try
             {
-                int UltimoIDCOnsulta = _pagamentoRepositorio.PegarUltimoValor(retorno);
-                PDVPagamentoResponse pagamento = null;
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse pagamentoPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    pagamento = apiClient2.PDVPagamento(para.accessToken, UltimoIDCOnsulta,500).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    pagamentoPagina = clienteDados.PDVPagamento(auth.accessToken, inicio,500).Result;
 
-                    foreach (var pagame in pagamento.items)
+                    foreach (var item in pagamentoPagina.items)
                     {
-                        Pagamento dev = new Pagamento();
-                        dev.idVarejoFacil = pagame.id;
-                        dev.assinante = retorno;
-                        dev.autorizadorId = pagame.autorizadorId;
-                        dev.codigoImpressora = pagame.codigoImpressora;
-                        dev.contadorDocumento = pagame.contadorDocumento;
-                        dev.coo = pagame.coo;
-                        dev.data = pagame.data;
-                        dev.dataHoraAberturaPagamento = pagame.dataHoraAberturaPagamento;
-                        dev.dataHoraFechamentoPagamento = pagame.dataHoraFechamentoPagamento;
-                        dev.funcionarioId = pagame.funcionarioId;
-                        dev.hora = pagame.hora;
-                        dev.idExterno = pagame.idExterno;
-                        dev.lojaId = pagame.lojaId;
-                        dev.numeroCaixa = pagame.numeroCaixa;
-                        dev.numeroEquipamento = pagame.numeroEquipamento;
-                        dev.sequencial = pagame.sequencial;
-                        dev.sequencialOperador = pagame.sequencialOperador;
-                        dev.serieEquipamento = pagame.serieEquipamento;
-                        dev.valor = pagame.valor;
+                        Pagamento pagamento = new Pagamento();
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
 
-                        if (pagame.devolucoesDeCupomIds != null)
+                        if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var dd in pagame.devolucoesDeCupomIds)
+                            foreach (var devolucaoCupomId in item.devolucoesDeCupomIds)
                             {
-                                DevolucaoPagamento itenscompra = new DevolucaoPagamento();
-                                itenscompra.IdDevolucao = dd;
-                                dev.devolucoesDeCupomIds.Add(itenscompra);
+                                DevolucaoPagamento devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = devolucaoCupomId;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
-                        if (pagame.finalizacoes != null)
+                        if (item.finalizacoes != null)
                         {
-                            foreach (var dd in pagame.finalizacoes)
+                            foreach (var finalizacao in item.finalizacoes)
                             {
-                                FinalizacaoPagamento itenscompra = _mapper.Map<FinalizacaoPagamento>(dd);
-                                itenscompra.FinalizacaoPagamentoId = dd.id;
-                                itenscompra.id = 0;
-                                dev.finalizacoes.Add(itenscompra);
+                                FinalizacaoPagamento finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacao);
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacao.id;
+                                finalizacaoPagamento.id = 0;
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                             }
                         }
-                        if (pagame.itensPagamento != null)
+                        if (item.itensPagamento != null)
                         {
-                            foreach (var dd in pagame.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
-                                ItemPagamento itenscompra = _mapper.Map<ItemPagamento>(dd);                             
-                                dev.itensPagamento.Add(itenscompra);
+                                ItemPagamento itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);                             
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
-                        _pagamentoRepositorio.Adicionar(dev);
+                        _pagamentoRepositorio.Adicionar(pagamento);
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + pagamento.count;
+                    inicio = inicio + pagamentoPagina.count;
 
-                } while (UltimoIDCOnsulta < pagamento.total);
+                } while (inicio < pagamentoPagina.total);
 
              
             }
@@ -192,63 +189,63 @@ namespace APICalsarex.Controllers.V1
             #region Recebimento
             try
             {
-                int UltimoIDCOnsulta = _recebimentoRepositorio.PegarUltimoValor(retorno);
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
                 PDVRecebimentoResponse recebimentoResponse = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    recebimentoResponse = apiClient2.PDVRecebimento(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoResponse = clienteDados.PDVRecebimento(auth.accessToken, inicio).Result;
 
-                    foreach (var Receb in recebimentoResponse.items)
+                    foreach (var item in recebimentoResponse.items)
                     {
-                        Recebimento Receive = new Recebimento();
-                        Receive.assinante = retorno;
-                        Receive.RecebimentoId = null;
-                        Receive.idVarejoFacil = Receb.id;
-                        Receive.idExterno = Receb.idExterno;
-                        Receive.sequencial = Receb.sequencial;
-                        Receive.numeroCaixa = Receb.numeroCaixa;
-                        Receive.data = Receb.data;
-                        Receive.lojaId = Receb.lojaId;
-                        Receive.dataHoraAberturaRecebimento = Receb.dataHoraAberturaRecebimento;
-                        Receive.dataHoraFechamentoRecebimento = Receb.dataHoraFechamentoRecebimento;
-                        Receive.funcionarioId = Receb.funcionarioId;
-                        Receive.autorizadorId = Receb.autorizadorId;
-                        Receive.codigoImpressora = Receb.codigoImpressora;
-                        Receive.contadorDocumento = Receb.contadorDocumento;
-                        Receive.coo = Receb.coo;
-                        Receive.numeroEquipamento = Receb.numeroEquipamento;
-                        Receive.sequencialOperador = Receb.sequencialOperador;
-                        Receive.serieEquipamento = Receb.serieEquipamento;
-                        Receive.valor = Receb.valor;
-                        if (Receb.finalizacoes != null)
+                        Recebimento recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
+                        if (item.finalizacoes != null)
                         {
-                            foreach (var dd in Receb.finalizacoes)
+                            foreach (var finalizacao in item.finalizacoes)
                             {
-                                FinalizacaoRecebimento itenscompra = _mapper.Map<FinalizacaoRecebimento>(dd);
-                                itenscompra.FinalizacaoRecebimentoId = dd.id;
-                                itenscompra.id = 0;
-                                Receive.finalizacoes.Add(itenscompra);
+                                FinalizacaoRecebimento finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacao.id;
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
                         }
-                        if (Receb.itensRecebimento != null)
+                        if (item.itensRecebimento != null)
                         {
-                            foreach (var dd in Receb.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                ItemRecebimento itenscompra = _mapper.Map<ItemRecebimento>(dd);
-                                itenscompra.ItemRecebimentoId = dd.id;
-                                itenscompra.id = 0;                               
-                                Receive.itensRecebimento.Add(itenscompra);
+                                ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;                               
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
-                        _recebimentoRepositorio.Adicionar(Receive);
+                        _recebimentoRepositorio.Adicionar(recebimento);
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + recebimentoResponse.count;
+                    inicio = inicio + recebimentoResponse.count;
 
-                } while (UltimoIDCOnsulta < recebimentoResponse.total);
+                } while (inicio < recebimentoResponse.total);
 
 
             }
@@ -262,27 +259,27 @@ namespace APICalsarex.Controllers.V1
             #region DevolucaoCupon
             try
             {
-                int UltimoIDCOnsulta = _devolucaoCupomRepositorio.PegarUltimoValor(retorno);
-                DevolucaoCupomResponse devolutiva = null;
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    devolutiva = apiClient2.PDVTrocasDevolucaoCupon(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
 
-                    foreach (var devolut in devolutiva.items)
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        DevolucaoCupom Devol = _mapper.Map<DevolucaoCupom>(devolut);
-                        Devol.idVarejoFacil = devolut.id;
-                        Devol.assinante = retorno;
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
                  
-                            _devolucaoCupomRepositorio.Adicionar(Devol);
+                            _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + devolutiva.count;
+                    inicio = inicio + devolucaoCupomPagina.count;
 
-                } while (UltimoIDCOnsulta < devolutiva.total);
+                } while (inicio < devolucaoCupomPagina.total);
 
                
             }
@@ -296,135 +293,135 @@ namespace APICalsarex.Controllers.V1
             #region Loja
             try
             {
-                int UltimoIDCOnsulta = _lojaRepositorio.PegarUltimoValor(retorno);
-                LojaResponse loja = null;
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    loja = apiClient2.Loja(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(auth.accessToken, inicio).Result;
 
-                    foreach (var item in loja.items)
+                    foreach (var item in lojaPagina.items)
                     {
-                        Loja lo = new Loja();
+                        Loja loja = new Loja();
                         if (item.locaisDaLojaId != null)
                             foreach (var itemlocal in item.locaisDaLojaId)
                             {
                                 LocaisDaLojaId localdaloja = new LocaisDaLojaId();
                                 localdaloja.idLoja = itemlocal;
-                                lo.locaisDaLojaId.Add(localdaloja);
+                                loja.locaisDaLojaId.Add(localdaloja);
                             }
                         
                         
                                  
-                        lo.assinante = retorno;
-                        lo.idVarejoFacil = item.id;
-                        lo.agenteValidacao = item.agenteValidacao;
-                        lo.aliquotaTotal = item.aliquotaTotal;
-                        lo.atividadeEconomicaEnum = item.atividadeEconomica;
-                        lo.ativo = item.ativo;
-                        lo.bairro = item.bairro;
-                        lo.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        lo.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lo.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        lo.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        lo.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        lo.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        lo.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lo.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        lo.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        lo.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        lo.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        lo.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        lo.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        lo.cei = item.cei;
-                        lo.cep = item.cep;
-                        lo.chaveDoServer = item.chaveDoServer;
-                        lo.codigoIbge = item.codigoIbge;
-                        lo.codigoPais = item.codigoPais;
-                        lo.codReceitaCOFINS = item.codReceitaCOFINS;
-                        lo.codReceitaICMS = item.codReceitaICMS;
-                        lo.codReceitaICMSST = item.codReceitaICMSST;
-                        lo.codReceitaPIS = item.codReceitaPIS;
-                        lo.codRecolherICMSST = item.codRecolherICMSST;
-                        lo.cofins = item.cofins;
-                        lo.complemento = item.complemento;
-                        lo.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        lo.conciliadora = item.conciliadora;
-                        lo.contaDeEmailId = item.contaDeEmailId;
-                        lo.controlaCartao = item.controlaCartao;
-                        lo.controlaValidade = item.controlaValidade;
-                        lo.cpp = item.cpp;
-                        lo.crt = item.crt;
-                        lo.csll = item.csll;
-                        lo.descricaoMunicipio = item.descricaoMunicipio;
-                        lo.ecommerce = item.ecommerce;
-                        lo.email = item.email;
-                        lo.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        lo.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        lo.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        lo.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        lo.faixaFinal = item.faixaFinal;
-                        lo.faixaInicial = item.faixaInicial;
-                        lo.fantasia = item.fantasia;
-                        lo.faturamedoInicial = item.faturamedoInicial;
-                        lo.fax = item.fax;
-                        lo.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        lo.holdingId = item.holdingId;
-                        lo.homePage = item.homePage;
-                        lo.icms = item.icms;
-                        lo.idExterno = item.idExterno;
-                        lo.inscricaoMunicipal = item.inscricaoMunicipal;
-                        lo.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        lo.ip = item.ip;
-                        lo.ipi = item.ipi;
-                        lo.irpj = item.irpj;
-                        lo.iss = item.iss;
-                        lo.logradouro = item.logradouro;
-                        lo.matriz = item.matriz;
-                        lo.meses = item.meses;
-                        lo.metroQuadrado = item.metroQuadrado;
-                        lo.mix = item.mix;
-                        lo.nome = item.nome;
-                        lo.numero = item.numero;
-                        lo.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        lo.numeroDoDocumento = item.numeroDoDocumento;
-                        lo.orgaoExpedidor = item.orgaoExpedidor;
-                        lo.perfilFiscal = item.perfilFiscal;
-                        lo.pis = item.pis;
-                        lo.pontoReferencia = item.pontoReferencia;
-                        lo.porta = item.porta;
-                        lo.precoAplicado = item.precoAplicado;
-                        lo.ramoAtuacaoId = item.ramoAtuacaoId;
-                        lo.redeSocial = item.redeSocial;
-                        lo.regimeEstadual = item.regimeEstadual;
-                        lo.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        lo.regimeFederal = item.regimeFederal;
-                        lo.regimeMunicipal = item.regimeMunicipal;
-                        lo.sigla = item.sigla;
-                        lo.suframa = item.suframa;
-                        lo.telefone1 = item.telefone1;
-                        lo.telefone2 = item.telefone2;
-                        lo.tipo = item.tipo;
-                        lo.tipoContribuinte = item.tipoContribuinte;
-                        lo.tokenBRWS = item.tokenBRWS;
-                        lo.tokenNetpoints = item.tokenNetpoints;
-                        lo.twitter = item.twitter;
-                        lo.uf = item.uf;
-                        lo.validarIcms = item.validarIcms;
-                        lo.validarPisCofins = item.validarPisCofins;
-                        lo.versaoDoPDV = item.versaoDoPDV;
-                        lo.versaoDoServer = item.versaoDoServer;
-                        lo.versaoNFe = item.versaoNFe;
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
 
-                        _lojaRepositorio.Adicionar(lo);
+                        _lojaRepositorio.Adicionar(loja);
 
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + loja.count;
+                    inicio = inicio + lojaPagina.count;
 
-                } while (UltimoIDCOnsulta < loja.total);
+                } while (inicio < lojaPagina.total);
 
 
             }
@@ -438,27 +435,27 @@ namespace APICalsarex.Controllers.V1
             #region ProdutoPreco
             try
             {
-                int UltimoIDCOnsulta = _precoRepositorio.PegarUltimoValor(retorno);
-                PrecoResponse preco = null;
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
+                PrecoResponse precoPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    preco = apiClient2.ProdutoPreco(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoPagina = clienteDados.ProdutoPreco(auth.accessToken, inicio).Result;
 
-                    foreach (var pre in preco.items)
+                    foreach (var item in precoPagina.items)
                     {
-                        Preco pr = _mapper.Map<Preco>(pre);
-                        pr.assinante = retorno;
-                        pr.idVarejoFacil = pre.id;
+                        Preco preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
                       
-                            _precoRepositorio.Adicionar(pr);
+                            _precoRepositorio.Adicionar(preco);
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + preco.count;
+                    inicio = inicio + precoPagina.count;
 
-                } while (UltimoIDCOnsulta < preco.total);
+                } while (inicio < precoPagina.total);
 
             }
             catch (Exception ex)
@@ -471,26 +468,26 @@ namespace APICalsarex.Controllers.V1
             #region ProdutoGenero
             try
             {
-                int UltimoIDCOnsulta = _generoRepositorio.PegarUltimoValor(retorno);
-                GeneroResponse preco = null;
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse generoPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    preco = apiClient2.ProdutoGenero(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(auth.accessToken, inicio).Result;
 
-                    foreach (var pre in preco.items)
+                    foreach (var item in generoPagina.items)
                     {
-                        Genero pr = _mapper.Map<Genero>(pre);
-                        pr.idVarejoFacil = pre.id;
-                        pr.assinante = retorno;
-                        _generoRepositorio.Adicionar(pr);
+                        Genero genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + preco.count;
+                    inicio = inicio + generoPagina.count;
 
-                } while (UltimoIDCOnsulta < preco.total);
+                } while (inicio < generoPagina.total);
 
             }
             catch (Exception ex)
@@ -503,26 +500,26 @@ namespace APICalsarex.Controllers.V1
             #region ProdutoCusto
             try
             {
-                int UltimoIDCOnsulta = _custoRepositorio.PegarUltimoValor(retorno);
-                CustoResponse custo = null;
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse custoPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    custo = apiClient2.ProdutoCusto(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(auth.accessToken, inicio).Result;
 
-                    foreach (var cust in custo.items)
+                    foreach (var item in custoPagina.items)
                     {
-                        Custo pr = _mapper.Map<Custo>(cust);
-                        pr.idVarejoFacil = cust.id;
-                        pr.assinante = retorno;
-                        _custoRepositorio.Adicionar(pr);
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
 
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + custo.count;
+                    inicio = inicio + custoPagina.count;
 
-                } while (UltimoIDCOnsulta < custo.total);
+                } while (inicio < custoPagina.total);
 
             }
             catch (Exception ex)
@@ -535,197 +532,197 @@ namespace APICalsarex.Controllers.V1
             #region ProdutoProduto
             try
             {
-                int UltimoExterno = _produtoRepositorio.PegarUltimoValor(retorno);
-                ProdutoResponse produto = null;
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    produto = apiClient2.ProdutoProduto(para.accessToken, UltimoExterno).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(auth.accessToken, inicio).Result;
 
-                    foreach (var itemproduto in produto.items)
+                    foreach (var itemproduto in produtoPagina.items)
                     {
-                        Produto prodExterno = new Produto();
-                        prodExterno.assinante = retorno;
-                        prodExterno.idVarejoFacil = itemproduto.id;
-                        prodExterno.altura = itemproduto.altura;
-                        prodExterno.ativoNoEcommerce = itemproduto.ativoNoEcommerce;
-                        prodExterno.atualizaFamilia = itemproduto.atualizaFamilia;
-                        prodExterno.baixaNaVendaComposto = itemproduto.baixaNaVendaComposto;
-                        prodExterno.cest = itemproduto.cest;
-                        prodExterno.codigoANP = itemproduto.codigoANP;
-                        prodExterno.codigoInterno = itemproduto.codigoInterno;
-                        prodExterno.comissaoCapitacao = itemproduto.comissaoCapitacao;
-                        prodExterno.comissaoProducao = itemproduto.comissaoProducao;
-                        prodExterno.comissaoVenda = itemproduto.comissaoVenda;
-                        prodExterno.compoeTotalDaNota = itemproduto.compoeTotalDaNota;
-                        prodExterno.composicao = itemproduto.composicao;
-                        prodExterno.comprimento = itemproduto.comprimento;
-                        prodExterno.controlaEstoque = itemproduto.controlaEstoque;
-                        prodExterno.controlaNumeroSerie = itemproduto.controlaNumeroSerie;
-                        prodExterno.controlaValidade = itemproduto.controlaValidade;
-                        prodExterno.custoMedio = itemproduto.custoMedio;
-                        prodExterno.dataAlteracao = itemproduto.dataAlteracao;
-                        prodExterno.dataInclusao = itemproduto.dataInclusao;
-                        prodExterno.dataSaida = itemproduto.dataSaida;
-                        prodExterno.descontoMaximo1 = itemproduto.descontoMaximo1;
-                        prodExterno.descontoMaximo2 = itemproduto.descontoMaximo2;
-                        prodExterno.descontoMaximo3 = itemproduto.descontoMaximo3;
-                        prodExterno.descricao = itemproduto.descricao;
-                        prodExterno.descricaoReduzida = itemproduto.descricaoReduzida;
-                        prodExterno.descricaoVariavel = itemproduto.descricaoVariavel;
-                        prodExterno.diasDeSeguranca = itemproduto.diasDeSeguranca;
-                        prodExterno.endereco = itemproduto.endereco;
-                        prodExterno.enviaBalanca = itemproduto.enviaBalanca;
-                        prodExterno.fatorBonificacao = itemproduto.fatorBonificacao;
-                        prodExterno.fatorRendimentoCusto = itemproduto.fatorRendimentoCusto;
-                        prodExterno.fatorRendimentoUnidade = itemproduto.fatorRendimentoUnidade;
-                        prodExterno.finalidadeProduto = itemproduto.finalidadeProduto;
-                        prodExterno.foraDeLinha = itemproduto.foraDeLinha;
-                        prodExterno.fornecedorId = itemproduto.fornecedorId;
-                        prodExterno.frenteLoja = itemproduto.frenteLoja;
-                        prodExterno.funcionarioId = itemproduto.funcionarioId;
-                        prodExterno.generoId = itemproduto.generoId;
-                        prodExterno.grupoId = itemproduto.grupoId;
-                        prodExterno.identificadorDeOrigem = itemproduto.identificadorDeOrigem;
-                        prodExterno.idExterno = itemproduto.idExterno;
-                        prodExterno.imagem = itemproduto.imagem;
-                        prodExterno.incentivoZonaFranca = itemproduto.incentivoZonaFranca;
-                        prodExterno.incidenciaIPI = itemproduto.incidenciaIPI;
-                        prodExterno.indiceAT = itemproduto.indiceAT;
-                        prodExterno.ipi = itemproduto.ipi;
-                        prodExterno.itensEmbalagem = itemproduto.itensEmbalagem;
-                        prodExterno.itensEmbalagemTransferencia = itemproduto.itensEmbalagemTransferencia;
-                        prodExterno.itensEmbalagemVenda = itemproduto.itensEmbalagemVenda;
-                        prodExterno.largura = itemproduto.largura;
-                        prodExterno.localDeImpressaoId = itemproduto.localDeImpressaoId;
-                        prodExterno.marcaId = itemproduto.marcaId;
-                        prodExterno.medidaReferencial = itemproduto.medidaReferencial;
-                        prodExterno.mix = itemproduto.mix;
-                        prodExterno.modelo = itemproduto.modelo;
-                        prodExterno.naturezaDeImpostoFederalId = itemproduto.naturezaDeImpostoFederalId;
-                        prodExterno.naturezaId = itemproduto.naturezaId;
-                        prodExterno.nomeclaturaMercosulExcecaoId = itemproduto.nomeclaturaMercosulExcecaoId;
-                        prodExterno.nomeclaturaMercosulId = itemproduto.nomeclaturaMercosulId;
-                        prodExterno.pagaComissao = itemproduto.pagaComissao;
-                        prodExterno.percentualPerda = itemproduto.percentualPerda;
-                        prodExterno.permiteDesconto = itemproduto.permiteDesconto;
-                        prodExterno.pesoBruto = itemproduto.pesoBruto;
-                        prodExterno.pesoLiquido = itemproduto.pesoLiquido;
-                        prodExterno.pesoVariavel = itemproduto.pesoVariavel;
-                        prodExterno.precoVariavel = itemproduto.precoVariavel;
-                        prodExterno.producao = itemproduto.producao;
-                        prodExterno.produtoDestinoId = itemproduto.produtoDestinoId;
-                        prodExterno.qtdMaximaVenda = itemproduto.qtdMaximaVenda;
-                        prodExterno.quantidadeComposto = itemproduto.quantidadeComposto;
-                        prodExterno.quantidadeEtiqueta = itemproduto.quantidadeEtiqueta;
-                        prodExterno.secaoId = itemproduto.secaoId;
-                        prodExterno.situacaoFiscalId = itemproduto.situacaoFiscalId;
-                        prodExterno.situacaoFiscalSaidaId = itemproduto.situacaoFiscalSaidaId;
-                        prodExterno.subgrupoId = itemproduto.subgrupoId;
-                        prodExterno.tabelaA = itemproduto.tabelaA;
-                        prodExterno.textoDaReceita = itemproduto.textoDaReceita;
-                        prodExterno.tipoAgregacao = itemproduto.tipoAgregacao;
-                        prodExterno.tipoBonificacao = itemproduto.tipoBonificacao;
-                        prodExterno.tipoFatorKit = itemproduto.tipoFatorKit;
-                        prodExterno.tipoIPI = itemproduto.tipoIPI;
-                        prodExterno.tributacaoId = itemproduto.tributacaoId;
-                        prodExterno.unidadeDeCompra = itemproduto.unidadeDeCompra;
-                        prodExterno.unidadeDeReferencia = itemproduto.unidadeDeReferencia;
-                        prodExterno.unidadeDeTransferencia = itemproduto.unidadeDeTransferencia;
-                        prodExterno.unidadeDeVenda = itemproduto.unidadeDeVenda;
-                        prodExterno.validade = itemproduto.validade;
-                        prodExterno.validadeMinima = itemproduto.validadeMinima;
-                        prodExterno.valorAgregacao = itemproduto.valorAgregacao;
-                        prodExterno.associacao = itemproduto.associacao;
+                        Produto produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = itemproduto.id;
+                        produto.altura = itemproduto.altura;
+                        produto.ativoNoEcommerce = itemproduto.ativoNoEcommerce;
+                        produto.atualizaFamilia = itemproduto.atualizaFamilia;
+                        produto.baixaNaVendaComposto = itemproduto.baixaNaVendaComposto;
+                        produto.cest = itemproduto.cest;
+                        produto.codigoANP = itemproduto.codigoANP;
+                        produto.codigoInterno = itemproduto.codigoInterno;
+                        produto.comissaoCapitacao = itemproduto.comissaoCapitacao;
+                        produto.comissaoProducao = itemproduto.comissaoProducao;
+                        produto.comissaoVenda = itemproduto.comissaoVenda;
+                        produto.compoeTotalDaNota = itemproduto.compoeTotalDaNota;
+                        produto.composicao = itemproduto.composicao;
+                        produto.comprimento = itemproduto.comprimento;
+                        produto.controlaEstoque = itemproduto.controlaEstoque;
+                        produto.controlaNumeroSerie = itemproduto.controlaNumeroSerie;
+                        produto.controlaValidade = itemproduto.controlaValidade;
+                        produto.custoMedio = itemproduto.custoMedio;
+                        produto.dataAlteracao = itemproduto.dataAlteracao;
+                        produto.dataInclusao = itemproduto.dataInclusao;
+                        produto.dataSaida = itemproduto.dataSaida;
+                        produto.descontoMaximo1 = itemproduto.descontoMaximo1;
+                        produto.descontoMaximo2 = itemproduto.descontoMaximo2;
+                        produto.descontoMaximo3 = itemproduto.descontoMaximo3;
+                        produto.descricao = itemproduto.descricao;
+                        produto.descricaoReduzida = itemproduto.descricaoReduzida;
+                        produto.descricaoVariavel = itemproduto.descricaoVariavel;
+                        produto.diasDeSeguranca = itemproduto.diasDeSeguranca;
+                        produto.endereco = itemproduto.endereco;
+                        produto.enviaBalanca = itemproduto.enviaBalanca;
+                        produto.fatorBonificacao = itemproduto.fatorBonificacao;
+                        produto.fatorRendimentoCusto = itemproduto.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = itemproduto.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = itemproduto.finalidadeProduto;
+                        produto.foraDeLinha = itemproduto.foraDeLinha;
+                        produto.fornecedorId = itemproduto.fornecedorId;
+                        produto.frenteLoja = itemproduto.frenteLoja;
+                        produto.funcionarioId = itemproduto.funcionarioId;
+                        produto.generoId = itemproduto.generoId;
+                        produto.grupoId = itemproduto.grupoId;
+                        produto.identificadorDeOrigem = itemproduto.identificadorDeOrigem;
+                        produto.idExterno = itemproduto.idExterno;
+                        produto.imagem = itemproduto.imagem;
+                        produto.incentivoZonaFranca = itemproduto.incentivoZonaFranca;
+                        produto.incidenciaIPI = itemproduto.incidenciaIPI;
+                        produto.indiceAT = itemproduto.indiceAT;
+                        produto.ipi = itemproduto.ipi;
+                        produto.itensEmbalagem = itemproduto.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = itemproduto.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = itemproduto.itensEmbalagemVenda;
+                        produto.largura = itemproduto.largura;
+                        produto.localDeImpressaoId = itemproduto.localDeImpressaoId;
+                        produto.marcaId = itemproduto.marcaId;
+                        produto.medidaReferencial = itemproduto.medidaReferencial;
+                        produto.mix = itemproduto.mix;
+                        produto.modelo = itemproduto.modelo;
+                        produto.naturezaDeImpostoFederalId = itemproduto.naturezaDeImpostoFederalId;
+                        produto.naturezaId = itemproduto.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = itemproduto.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = itemproduto.nomeclaturaMercosulId;
+                        produto.pagaComissao = itemproduto.pagaComissao;
+                        produto.percentualPerda = itemproduto.percentualPerda;
+                        produto.permiteDesconto = itemproduto.permiteDesconto;
+                        produto.pesoBruto = itemproduto.pesoBruto;
+                        produto.pesoLiquido = itemproduto.pesoLiquido;
+                        produto.pesoVariavel = itemproduto.pesoVariavel;
+                        produto.precoVariavel = itemproduto.precoVariavel;
+                        produto.producao = itemproduto.producao;
+                        produto.produtoDestinoId = itemproduto.produtoDestinoId;
+                        produto.qtdMaximaVenda = itemproduto.qtdMaximaVenda;
+                        produto.quantidadeComposto = itemproduto.quantidadeComposto;
+                        produto.quantidadeEtiqueta = itemproduto.quantidadeEtiqueta;
+                        produto.secaoId = itemproduto.secaoId;
+                        produto.situacaoFiscalId = itemproduto.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = itemproduto.situacaoFiscalSaidaId;
+                        produto.subgrupoId = itemproduto.subgrupoId;
+                        produto.tabelaA = itemproduto.tabelaA;
+                        produto.textoDaReceita = itemproduto.textoDaReceita;
+                        produto.tipoAgregacao = itemproduto.tipoAgregacao;
+                        produto.tipoBonificacao = itemproduto.tipoBonificacao;
+                        produto.tipoFatorKit = itemproduto.tipoFatorKit;
+                        produto.tipoIPI = itemproduto.tipoIPI;
+                        produto.tributacaoId = itemproduto.tributacaoId;
+                        produto.unidadeDeCompra = itemproduto.unidadeDeCompra;
+                        produto.unidadeDeReferencia = itemproduto.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = itemproduto.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = itemproduto.unidadeDeVenda;
+                        produto.validade = itemproduto.validade;
+                        produto.validadeMinima = itemproduto.validadeMinima;
+                        produto.valorAgregacao = itemproduto.valorAgregacao;
+                        produto.associacao = itemproduto.associacao;
 
                         //infos anexo
                         #region AplicacoesIds
                         if (itemproduto.aplicacoesIds != null)
                         {
-                            foreach (var dd in itemproduto.aplicacoesIds)
+                            foreach (var aplicacaoId in itemproduto.aplicacoesIds)
                             {
-                                AplicacoesIds itenscompra = new AplicacoesIds();
-                                itenscompra.aplicacoesIds = dd;
-                                prodExterno.AplicacoesIds.Add(itenscompra);
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = aplicacaoId;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
                         }
                         #endregion
                         #region CaracteristicasIds
                         if (itemproduto.caracteristicasIds != null)
                         {
-                            foreach (var dd in itemproduto.caracteristicasIds)
+                            foreach (var caracteristicaId in itemproduto.caracteristicasIds)
                             {
-                                CaracteristicasIds itenscompra = new CaracteristicasIds();
-                                itenscompra.caracteristicasIds = dd;
-                                prodExterno.caracteristicasIds.Add(itenscompra);
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
                         #endregion
                         #region Componentes
                         if (itemproduto.componentes != null)
                         {
-                            foreach (var dd in itemproduto.componentes)
+                            foreach (var componenteProduto in itemproduto.componentes)
                             {
-                                Componente itenscompra = _mapper.Map<Componente>(dd);
-                                itenscompra.ComponenteId = dd.id;
-                                itenscompra.id = null;
-                                prodExterno.Componentes.Add(itenscompra);
+                                Componente componente = _mapper.Map<Componente>(componenteProduto);
+                                componente.ComponenteId = componenteProduto.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
                             }
                         }
                         #endregion
                         #region RegimeDoproduto
                         if (itemproduto.regimesDoProduto != null)
                         {
-                            foreach (var dd in itemproduto.regimesDoProduto)
+                            foreach (var regimeDoProduto in itemproduto.regimesDoProduto)
                             {
-                                RegimeEstadualProduto itenscompra = _mapper.Map<RegimeEstadualProduto>(dd);                                
-                                prodExterno.RegimeEstadualProduto.Add(itenscompra);
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regimeDoProduto);                                
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
                         #endregion
                         #region PautasDoProduto
                         if (itemproduto.pautasDoProduto != null)
                         {
-                            foreach (var dd in itemproduto.pautasDoProduto)
+                            foreach (var pautaResponse in itemproduto.pautasDoProduto)
                             {
-                                PautaDoProduto itenscompra = _mapper.Map<PautaDoProduto>(dd);
-                                prodExterno.PautaDoProduto.Add(itenscompra);
+                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(pautaResponse);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
                         #endregion
                         #region EstoqueDoProduto
                         if (itemproduto.estoqueDoProduto != null)
                         {
-                            foreach (var dd in itemproduto.estoqueDoProduto)
+                            foreach (var estoqueResponse in itemproduto.estoqueDoProduto)
                             {
-                                EstoqueDoProduto itenscompra = _mapper.Map<EstoqueDoProduto>(dd);                              
-                                prodExterno.EstoqueDoProduto.Add(itenscompra);
+                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoqueResponse);                              
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
                         #endregion
                         #region ItensImpostosFederais
                         if (itemproduto.itensImpostosFederais != null)
                         {
-                            foreach (var dd in itemproduto.itensImpostosFederais)
+                            foreach (var impostoFederal in itemproduto.itensImpostosFederais)
                             {
-                                ItemImpostoFederal itenscompra = _mapper.Map<ItemImpostoFederal>(dd);
-                                itenscompra.ItemImpostoFederalId = dd.id;
-                                itenscompra.id = null;
-                                prodExterno.ItemImpostoFederal.Add(itenscompra);
+                                ItemImpostoFederal itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(impostoFederal);
+                                itemImpostoFederal.ItemImpostoFederalId = impostoFederal.id;
+                                itemImpostoFederal.id = null;
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
                         #endregion
 
                       
-                            _produtoRepositorio.Adicionar(prodExterno);
+                            _produtoRepositorio.Adicionar(produto);
 
 
                     }
-                    UltimoExterno = UltimoExterno + produto.count;
+                    inicio = inicio + produtoPagina.count;
 
-                } while (UltimoExterno < produto.total);
+                } while (inicio < produtoPagina.total);
                 
 
             }
@@ -739,82 +736,82 @@ namespace APICalsarex.Controllers.V1
             #region ProdutoSecao
             try
             {
-                int UltimoIDCOnsulta = _secaoRepositorio.PegarUltimoValor(retorno);
-                SecaoResponse secao = null;
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    secao = apiClient2.ProdutoSecao(para.accessToken, UltimoIDCOnsulta).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(auth.accessToken, inicio).Result;
 
-                    foreach (var se in secao.items)
+                    foreach (var item in secaoPagina.items)
                     {
-                        Secao sec = _mapper.Map<Secao>(se);
-                        sec.assinante = retorno;
-                        sec.idVarejoFacil = Convert.ToString(se.id);
-                        if (_secaoRepositorio.ValidarId(sec.idVarejoFacil, sec.assinante))
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
+                        secao.idVarejoFacil = Convert.ToString(item.id);
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(sec);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + secao.count;
+                    inicio = inicio + secaoPagina.count;
 
-                } while (UltimoIDCOnsulta < secao.total);
+                } while (inicio < secaoPagina.total);
 
-                var retornoSecao = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == retorno).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
 
 
-                foreach(var item in retornoSecao)
+                foreach(var item in secoes)
                 {
-                    int UltimoIDCOnsultaGrupo = 0;
-                    GrupoResponse grupo = null;
+                    int inicioGrupo = 0;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                        para = ApiRoutes.auth(apiClient, usuario, senha);
-                        grupo = apiClient2.Grupo(para.accessToken, item.idVarejoFacil, UltimoIDCOnsultaGrupo).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPagina = clienteDados.Grupo(auth.accessToken, item.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (var se in grupo.items)
+                        foreach (var itemGrupo in grupoPagina.items)
                         {
-                            Grupo sec = _mapper.Map<Grupo>(se);
-                            sec.assinante = retorno;
-                            sec.idVarejoFacil = Convert.ToString(se.id);
-                            if (_grupoRepositorio.ValidarId(sec.idVarejoFacil, sec.assinante, sec.secaoId))
+                            Grupo grupo = _mapper.Map<Grupo>(itemGrupo);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(sec);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
-                        UltimoIDCOnsultaGrupo = UltimoIDCOnsultaGrupo + grupo.count;
+                        inicioGrupo = inicioGrupo + grupoPagina.count;
 
-                    } while (UltimoIDCOnsultaGrupo < grupo.total);
+                    } while (inicioGrupo < grupoPagina.total);
                 }
                 
-                var retornoGrupo = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == retorno).ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
 
 
-                foreach(var itemgrupo in retornoGrupo)
+                foreach(var itemgrupo in grupos)
                 {
-                    int UltimoIDCOnsultaSubGrupo = 0;
-                    SubGrupoResponse grupo = null;
+                    int inicioSubGrupo = 0;
+                    SubGrupoResponse subGrupoPagina = null;
                     do
                     {
-                        para = ApiRoutes.auth(apiClient, usuario, senha);
-                        grupo = apiClient2.SubGrupo(para.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), UltimoIDCOnsultaSubGrupo).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        subGrupoPagina = clienteDados.SubGrupo(auth.accessToken, itemgrupo.idVarejoFacil, Convert.ToString(itemgrupo.secaoId), inicioSubGrupo).Result;
 
-                        foreach (var se in grupo.items)
+                        foreach (var itemSubGrupo in subGrupoPagina.items)
                         {
-                            SubGrupo sec = _mapper.Map<SubGrupo>(se);
-                            sec.assinante = retorno;
-                            sec.idVarejoFacil = Convert.ToString(se.id);
-                            if (_subGrupoRepositorio.ValidarId(sec.idVarejoFacil, sec.assinante,sec.secaoId))
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante,subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(sec);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
-                        UltimoIDCOnsultaSubGrupo = UltimoIDCOnsultaSubGrupo + grupo.count;
+                        inicioSubGrupo = inicioSubGrupo + subGrupoPagina.count;
 
-                    } while (UltimoIDCOnsultaSubGrupo < grupo.total);
+                    } while (inicioSubGrupo < subGrupoPagina.total);
                 }
 
             }
@@ -829,51 +826,51 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                int UltimoIDCOnsulta = _vendaRepositorio.PegarUltimoValor(retorno);
-                VendaResponse venda = null;
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
+                VendaResponse vendaPagina = null;
 
                 do
                 {
 
-                    para = ApiRoutes.auth(apiClient, usuario, senha);
-                    venda = apiClient2.VendaCuponFiscal(para.accessToken, UltimoIDCOnsulta,250).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    vendaPagina = clienteDados.VendaCuponFiscal(auth.accessToken, inicio,250).Result;
 
-                    foreach(var venf in venda.items)
+                    foreach(var item in vendaPagina.items)
                     {
-                        Venda ven = new Venda();
-                        ven.assinante = retorno;
-                        ven.idVarejoFacil = venf.id;
-                        ven.data = venf.data;
-                        ven.lojaId = venf.lojaId;
-                        ven.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(venf.lojaId,retorno));
-                        ven.valor = venf.valor;
-                        ven.acrescimo = venf.acrescimo;
-                        ven.desconto = venf.desconto;
-                        ven.qtdUnidadesCanceladas = venf.qtdUnidadesCanceladas;
-                        ven.valorItensCancelados = venf.valorItensCancelados;
-                        ven.dataVenda = venf.dataVenda;
-                        ven.hora = venf.hora;
-                        ven.cancelada = venf.cancelada;
-                        ven.assinanteCNPJ = Convert.ToInt64(retorno.cnpj);
-                        ven.assinante = retorno;
-                        if(venf.itensVenda!= null)
+                        Venda venda = new Venda();
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId,assinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
+                        if(item.itensVenda!= null)
                         {
-                          foreach(var vv in venf.itensVenda)
+                          foreach(var itemVendaResponse in item.itensVenda)
                         {
-                            ItemVenda itenscompra = _mapper.Map<ItemVenda>(vv);
-                            itenscompra.ItemVendaId = vv.id;
-                            itenscompra.idVarejoFacilVenda = ven.idVarejoFacil;
-                            itenscompra.id = 0;
-                            ven.itensVenda.Add(itenscompra);
+                            ItemVenda itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                            itemVenda.ItemVendaId = itemVendaResponse.id;
+                            itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                            itemVenda.id = 0;
+                            venda.itensVenda.Add(itemVenda);
                         }
                         }
                         
 
-                        _vendaRepositorio.Adicionar(ven);
+                        _vendaRepositorio.Adicionar(venda);
                     }
-                    UltimoIDCOnsulta = UltimoIDCOnsulta + venda.count;
+                    inicio = inicio + vendaPagina.count;
 
-                } while (UltimoIDCOnsulta < venda.total);
+                } while (inicio < vendaPagina.total);
 
                 
             }

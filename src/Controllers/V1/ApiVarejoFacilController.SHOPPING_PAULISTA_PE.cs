@@ -1,11 +1,9 @@
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using APICalsarex.Helpers;
 using Refit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos.V1.Requests;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.InterfaceConsumoVarejoFacil;
@@ -18,13 +16,13 @@ namespace APICalsarex.Controllers.V1
         [Route("api/APIVarejoFacilSHOPPING_PAULISTA_PE")]
         public ActionResult APIVarejoFacilSHOPPING_PAULISTA_PE()
         {
-            var autoVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"]);
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"]);
 
-            var moniVarejo = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"] + "v1");
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_PAULISTA_PE"] + "v1");
 
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_PAULISTA_PE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_PAULISTA_PE"];
-            AuthResponse token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+            AuthResponse token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             Assinante assinanteJaInserido = null;
 
@@ -33,7 +31,7 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                var RespostaAssinante = moniVarejo.Assinante().Result;
+                var RespostaAssinante = clienteDados.Assinante().Result;
 
                 assinanteJaInserido = _mapper.Map<Assinante>(RespostaAssinante);
                 assinanteJaInserido.idVarejoFacil = RespostaAssinante.id;
@@ -60,9 +58,9 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    devolucao = moniVarejo.FinanceiroMotivoDevolucao(token_auth.accessToken, skip).Result;
+                    devolucao = clienteDados.FinanceiroMotivoDevolucao(token_auth.accessToken, skip).Result;
 
                     foreach (var item in devolucao.items)
                     {
@@ -94,9 +92,9 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    financeiroCategoria = moniVarejo.FinanceiroCategoria(token_auth.accessToken, skip).Result;
+                    financeiroCategoria = clienteDados.FinanceiroCategoria(token_auth.accessToken, skip).Result;
 
                     foreach (var item in financeiroCategoria.items)
                     {
@@ -127,9 +125,9 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    pagamento = moniVarejo.PDVPagamento(token_auth.accessToken, skip, 500).Result;
+                    pagamento = clienteDados.PDVPagamento(token_auth.accessToken, skip, 500).Result;
 
                     foreach (var item in pagamento.items)
                     {
@@ -209,9 +207,9 @@ namespace APICalsarex.Controllers.V1
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    recebimento = moniVarejo.PDVRecebimento(token_auth.accessToken, skip).Result;
+                    recebimento = clienteDados.PDVRecebimento(token_auth.accessToken, skip).Result;
 
                     foreach (var item in recebimento.items)
                     {
@@ -251,12 +249,12 @@ namespace APICalsarex.Controllers.V1
                             }
 
                         if (item.itensRecebimento != null)
-                            foreach (var itemsRecebimento in item.itensRecebimento)
+                            foreach (var itemRecebimento in item.itensRecebimento)
                             {
                                 ItemRecebimento itemRecebimentoValue = _mapper
-                                    .Map<ItemRecebimento>(itemsRecebimento);
+                                    .Map<ItemRecebimento>(itemRecebimento);
 
-                                itemRecebimentoValue.ItemRecebimentoId = itemsRecebimento.id;
+                                itemRecebimentoValue.ItemRecebimentoId = itemRecebimento.id;
 
                                 itemRecebimentoValue.id = 0;
 
@@ -280,29 +278,29 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _devolucaoCupomRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                DevolucaoCupomResponse devolucaoCupom = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
 
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    devolucaoCupom = moniVarejo.PDVTrocasDevolucaoCupon(token_auth.accessToken, skip).Result;
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in devolucaoCupom.items)
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        DevolucaoCupom _motivoDevolucao = _mapper.Map<DevolucaoCupom>(item);
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
 
-                        _motivoDevolucao.idVarejoFacil = item.id;
+                        devolucaoCupom.idVarejoFacil = item.id;
 
-                        _motivoDevolucao.assinante = assinanteJaInserido;
+                        devolucaoCupom.assinante = assinanteJaInserido;
 
-                        _devolucaoCupomRepositorio.Adicionar(_motivoDevolucao);
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    skip += devolucaoCupom.count;
+                    skip += devolucaoCupomPagina.count;
                 }
-                while (skip < devolucaoCupom.total);
+                while (skip < devolucaoCupomPagina.total);
             }
             catch (Exception e)
             {
@@ -314,19 +312,19 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _lojaRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                LojaResponse loja = null;
+                LojaResponse lojaPagina = null;
 
                 
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    loja = moniVarejo.Loja(token_auth.accessToken, skip).Result;
+                    lojaPagina = clienteDados.Loja(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in loja.items)
+                    foreach (var item in lojaPagina.items)
                     {
-                        Loja _loja = new Loja();
+                        Loja loja = new Loja();
 
                         if (item.locaisDaLojaId != null)
                             foreach (int idLoja in item.locaisDaLojaId)
@@ -335,116 +333,116 @@ namespace APICalsarex.Controllers.V1
 
                                 local.idLoja = idLoja;
 
-                                _loja.locaisDaLojaId.Add(local);
+                                loja.locaisDaLojaId.Add(local);
                             }
 
-                        _loja.assinante = assinanteJaInserido;
+                        loja.assinante = assinanteJaInserido;
 
-                        _loja.idVarejoFacil = item.id;
-                        _loja.agenteValidacao = item.agenteValidacao;
-                        _loja.aliquotaTotal = item.aliquotaTotal;
-                        _loja.atividadeEconomicaEnum = item.atividadeEconomica;
-                        _loja.ativo = item.ativo;
-                        _loja.bairro = item.bairro;
-                        _loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        _loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        _loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        _loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        _loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        _loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        _loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        _loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        _loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        _loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        _loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        _loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        _loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        _loja.cei = item.cei;
-                        _loja.cep = item.cep;
-                        _loja.chaveDoServer = item.chaveDoServer;
-                        _loja.codigoIbge = item.codigoIbge;
-                        _loja.codigoPais = item.codigoPais;
-                        _loja.codReceitaCOFINS = item.codReceitaCOFINS;
-                        _loja.codReceitaICMS = item.codReceitaICMS;
-                        _loja.codReceitaICMSST = item.codReceitaICMSST;
-                        _loja.codReceitaPIS = item.codReceitaPIS;
-                        _loja.codRecolherICMSST = item.codRecolherICMSST;
-                        _loja.cofins = item.cofins;
-                        _loja.complemento = item.complemento;
-                        _loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        _loja.conciliadora = item.conciliadora;
-                        _loja.contaDeEmailId = item.contaDeEmailId;
-                        _loja.controlaCartao = item.controlaCartao;
-                        _loja.controlaValidade = item.controlaValidade;
-                        _loja.cpp = item.cpp;
-                        _loja.crt = item.crt;
-                        _loja.csll = item.csll;
-                        _loja.descricaoMunicipio = item.descricaoMunicipio;
-                        _loja.ecommerce = item.ecommerce;
-                        _loja.email = item.email;
-                        _loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        _loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        _loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        _loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        _loja.faixaFinal = item.faixaFinal;
-                        _loja.faixaInicial = item.faixaInicial;
-                        _loja.fantasia = item.fantasia;
-                        _loja.faturamedoInicial = item.faturamedoInicial;
-                        _loja.fax = item.fax;
-                        _loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        _loja.holdingId = item.holdingId;
-                        _loja.homePage = item.homePage;
-                        _loja.icms = item.icms;
-                        _loja.idExterno = item.idExterno;
-                        _loja.inscricaoMunicipal = item.inscricaoMunicipal;
-                        _loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        _loja.ip = item.ip;
-                        _loja.ipi = item.ipi;
-                        _loja.irpj = item.irpj;
-                        _loja.iss = item.iss;
-                        _loja.logradouro = item.logradouro;
-                        _loja.matriz = item.matriz;
-                        _loja.meses = item.meses;
-                        _loja.metroQuadrado = item.metroQuadrado;
-                        _loja.mix = item.mix;
-                        _loja.nome = item.nome;
-                        _loja.numero = item.numero;
-                        _loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        _loja.numeroDoDocumento = item.numeroDoDocumento;
-                        _loja.orgaoExpedidor = item.orgaoExpedidor;
-                        _loja.perfilFiscal = item.perfilFiscal;
-                        _loja.pis = item.pis;
-                        _loja.pontoReferencia = item.pontoReferencia;
-                        _loja.porta = item.porta;
-                        _loja.precoAplicado = item.precoAplicado;
-                        _loja.ramoAtuacaoId = item.ramoAtuacaoId;
-                        _loja.redeSocial = item.redeSocial;
-                        _loja.regimeEstadual = item.regimeEstadual;
-                        _loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        _loja.regimeFederal = item.regimeFederal;
-                        _loja.regimeMunicipal = item.regimeMunicipal;
-                        _loja.sigla = item.sigla;
-                        _loja.suframa = item.suframa;
-                        _loja.telefone1 = item.telefone1;
-                        _loja.telefone2 = item.telefone2;
-                        _loja.tipo = item.tipo;
-                        _loja.tipoContribuinte = item.tipoContribuinte;
-                        _loja.tokenBRWS = item.tokenBRWS;
-                        _loja.tokenNetpoints = item.tokenNetpoints;
-                        _loja.twitter = item.twitter;
-                        _loja.uf = item.uf;
-                        _loja.validarIcms = item.validarIcms;
-                        _loja.validarPisCofins = item.validarPisCofins;
-                        _loja.versaoDoPDV = item.versaoDoPDV;
-                        _loja.versaoDoServer = item.versaoDoServer;
-                        _loja.versaoNFe = item.versaoNFe;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
 
-                        _lojaRepositorio.Adicionar(_loja);
+                        _lojaRepositorio.Adicionar(loja);
                     }
 
-                    skip += loja.count;
+                    skip += lojaPagina.count;
                 }
-                while (skip < loja.total);
+                while (skip < lojaPagina.total);
             }
             catch (Exception e)
             {
@@ -456,29 +454,29 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _precoRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                PrecoResponse preco = null;
+                PrecoResponse precoPagina = null;
                
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    preco = moniVarejo.ProdutoPreco(token_auth.accessToken, skip).Result;
+                    precoPagina = clienteDados.ProdutoPreco(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in preco.items)
+                    foreach (var item in precoPagina.items)
                     {
-                        var preco_ = _mapper.Map<Preco>(item);
+                        var preco = _mapper.Map<Preco>(item);
 
-                        preco_.assinante = assinanteJaInserido;
+                        preco.assinante = assinanteJaInserido;
 
-                        preco_.idVarejoFacil = item.id;
+                        preco.idVarejoFacil = item.id;
 
-                        _precoRepositorio.Adicionar(preco_);
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    skip += preco.count;
+                    skip += precoPagina.count;
                 }
-                while (skip < preco.total);
+                while (skip < precoPagina.total);
             }
             catch (Exception e)
             {
@@ -490,28 +488,28 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _generoRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                GeneroResponse genero = null;
+                GeneroResponse generoPagina = null;
              
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    genero = moniVarejo.ProdutoGenero(token_auth.accessToken, skip).Result;
+                    generoPagina = clienteDados.ProdutoGenero(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in genero.items)
+                    foreach (var item in generoPagina.items)
                     {
-                        Genero genero_ = _mapper.Map<Genero>(item);
+                        Genero genero = _mapper.Map<Genero>(item);
 
-                        genero_.idVarejoFacil = item.id;
-                        genero_.assinante = assinanteJaInserido;
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinanteJaInserido;
 
-                        _generoRepositorio.Adicionar(genero_);
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    skip += genero.count;
+                    skip += generoPagina.count;
                 }
-                while (skip < genero.total);
+                while (skip < generoPagina.total);
             }
             catch (Exception e)
             {
@@ -523,29 +521,29 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _custoRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                CustoResponse custo = null;
+                CustoResponse custoPagina = null;
 
                
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    custo = moniVarejo.ProdutoCusto(token_auth.accessToken, skip).Result;
+                    custoPagina = clienteDados.ProdutoCusto(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in custo.items)
+                    foreach (var item in custoPagina.items)
                     {
-                        Custo custo_ = _mapper.Map<Custo>(item);
+                        Custo custo = _mapper.Map<Custo>(item);
 
-                        custo_.idVarejoFacil = item.id;
-                        custo_.assinante = assinanteJaInserido;
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinanteJaInserido;
 
-                        _custoRepositorio.Adicionar(custo_);
+                        _custoRepositorio.Adicionar(custo);
                     }
 
-                    skip += custo.count;
+                    skip += custoPagina.count;
                 }
-                while (skip < custo.total);
+                while (skip < custoPagina.total);
             }
             catch (Exception e)
             {
@@ -557,122 +555,122 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _produtoRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                ProdutoResponse produto = null;
+                ProdutoResponse produtoPagina = null;
 
                 
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    produto = moniVarejo.ProdutoProduto(token_auth.accessToken, skip).Result;
+                    produtoPagina = clienteDados.ProdutoProduto(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in produto.items)
+                    foreach (var item in produtoPagina.items)
                     {
-                        APICalsarex.Dominio.Entidades.VarejoFacil.Produto produtos = new Dominio.Entidades.VarejoFacil.Produto();
+                        Produto produto = new Produto();
 
-                        produtos.assinante = assinanteJaInserido;
+                        produto.assinante = assinanteJaInserido;
 
-                        produtos.idVarejoFacil = item.id;                      
-                        produtos.altura = item.altura;
-                        produtos.ativoNoEcommerce = item.ativoNoEcommerce;
-                        produtos.atualizaFamilia = item.atualizaFamilia;
-                        produtos.baixaNaVendaComposto = item.baixaNaVendaComposto;
-                        produtos.cest = item.cest;
-                        produtos.codigoANP = item.codigoANP;
-                        produtos.codigoInterno = item.codigoInterno;
-                        produtos.comissaoCapitacao = item.comissaoCapitacao;
-                        produtos.comissaoProducao = item.comissaoProducao;
-                        produtos.comissaoVenda = item.comissaoVenda;
-                        produtos.compoeTotalDaNota = item.compoeTotalDaNota;
-                        produtos.composicao = item.composicao;
-                        produtos.comprimento = item.comprimento;
-                        produtos.controlaEstoque = item.controlaEstoque;
-                        produtos.controlaNumeroSerie = item.controlaNumeroSerie;
-                        produtos.controlaValidade = item.controlaValidade;
-                        produtos.custoMedio = item.custoMedio;
-                        produtos.dataAlteracao = item.dataAlteracao;
-                        produtos.dataInclusao = item.dataInclusao;
-                        produtos.dataSaida = item.dataSaida;
-                        produtos.descontoMaximo1 = item.descontoMaximo1;
-                        produtos.descontoMaximo2 = item.descontoMaximo2;
-                        produtos.descontoMaximo3 = item.descontoMaximo3;
-                        produtos.descricao = item.descricao;
-                        produtos.descricaoReduzida = item.descricaoReduzida;
-                        produtos.descricaoVariavel = item.descricaoVariavel;
-                        produtos.diasDeSeguranca = item.diasDeSeguranca;
-                        produtos.endereco = item.endereco;
-                        produtos.enviaBalanca = item.enviaBalanca;
-                        produtos.fatorBonificacao = item.fatorBonificacao;
-                        produtos.fatorRendimentoCusto = item.fatorRendimentoCusto;
-                        produtos.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
-                        produtos.finalidadeProduto = item.finalidadeProduto;
-                        produtos.foraDeLinha = item.foraDeLinha;
-                        produtos.fornecedorId = item.fornecedorId;
-                        produtos.frenteLoja = item.frenteLoja;
-                        produtos.funcionarioId = item.funcionarioId;
-                        produtos.generoId = item.generoId;
-                        produtos.grupoId = item.grupoId;
-                        produtos.identificadorDeOrigem = item.identificadorDeOrigem;
-                        produtos.idExterno = item.idExterno;
-                        produtos.imagem = item.imagem;
-                        produtos.incentivoZonaFranca = item.incentivoZonaFranca;
-                        produtos.incidenciaIPI = item.incidenciaIPI;
-                        produtos.indiceAT = item.indiceAT;
-                        produtos.ipi = item.ipi;
-                        produtos.itensEmbalagem = item.itensEmbalagem;
-                        produtos.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
-                        produtos.itensEmbalagemVenda = item.itensEmbalagemVenda;
-                        produtos.largura = item.largura;
-                        produtos.localDeImpressaoId = item.localDeImpressaoId;
-                        produtos.marcaId = item.marcaId;
-                        produtos.medidaReferencial = item.medidaReferencial;
-                        produtos.mix = item.mix;
-                        produtos.modelo = item.modelo;
-                        produtos.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
-                        produtos.naturezaId = item.naturezaId;
-                        produtos.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
-                        produtos.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
-                        produtos.pagaComissao = item.pagaComissao;
-                        produtos.percentualPerda = item.percentualPerda;
-                        produtos.permiteDesconto = item.permiteDesconto;
-                        produtos.pesoBruto = item.pesoBruto;
-                        produtos.pesoLiquido = item.pesoLiquido;
-                        produtos.pesoVariavel = item.pesoVariavel;
-                        produtos.precoVariavel = item.precoVariavel;
-                        produtos.producao = item.producao;
-                        produtos.produtoDestinoId = item.produtoDestinoId;
-                        produtos.qtdMaximaVenda = item.qtdMaximaVenda;
-                        produtos.quantidadeComposto = item.quantidadeComposto;
-                        produtos.quantidadeEtiqueta = item.quantidadeEtiqueta;
-                        produtos.secaoId = item.secaoId;
-                        produtos.situacaoFiscalId = item.situacaoFiscalId;
-                        produtos.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
-                        produtos.subgrupoId = item.subgrupoId;
-                        produtos.tabelaA = item.tabelaA;
-                        produtos.textoDaReceita = item.textoDaReceita;
-                        produtos.tipoAgregacao = item.tipoAgregacao;
-                        produtos.tipoBonificacao = item.tipoBonificacao;
-                        produtos.tipoFatorKit = item.tipoFatorKit;
-                        produtos.tipoIPI = item.tipoIPI;
-                        produtos.tributacaoId = item.tributacaoId;
-                        produtos.unidadeDeCompra = item.unidadeDeCompra;
-                        produtos.unidadeDeReferencia = item.unidadeDeReferencia;
-                        produtos.unidadeDeTransferencia = item.unidadeDeTransferencia;
-                        produtos.unidadeDeVenda = item.unidadeDeVenda;
-                        produtos.validade = item.validade;
-                        produtos.validadeMinima = item.validadeMinima;
-                        produtos.valorAgregacao = item.valorAgregacao;
-                        produtos.associacao = item.associacao;
+                        produto.idVarejoFacil = item.id;                      
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
 
                         if (item.aplicacoesIds != null)
-                            foreach (var idProd in item.aplicacoesIds)
+                            foreach (var idAplicacao in item.aplicacoesIds)
                             {
                                 AplicacoesIds prodAplica = new AplicacoesIds();
 
-                                prodAplica.aplicacoesIds = idProd;
+                                prodAplica.aplicacoesIds = idAplicacao;
 
-                                produtos.AplicacoesIds.Add(prodAplica);
+                                produto.AplicacoesIds.Add(prodAplica);
                             }
 
                         if (item.caracteristicasIds != null)
@@ -682,7 +680,7 @@ namespace APICalsarex.Controllers.V1
 
                                 prodCaracteristicas.caracteristicasIds = idCarac;
 
-                                produtos.caracteristicasIds.Add(prodCaracteristicas);
+                                produto.caracteristicasIds.Add(prodCaracteristicas);
                             }
 
                         if (item.componentes != null)
@@ -694,7 +692,7 @@ namespace APICalsarex.Controllers.V1
 
                                 prodComponente.id = null;
 
-                                produtos.Componentes.Add(prodComponente);
+                                produto.Componentes.Add(prodComponente);
                             }
 
                         if (item.regimesDoProduto != null)
@@ -702,7 +700,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 RegimeEstadualProduto prodRegime = _mapper.Map<RegimeEstadualProduto>(itemRegime);
 
-                                produtos.RegimeEstadualProduto.Add(prodRegime);
+                                produto.RegimeEstadualProduto.Add(prodRegime);
                             }
 
                         if (item.pautasDoProduto != null)
@@ -710,7 +708,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 PautaDoProduto prodPauta = _mapper.Map<PautaDoProduto>(itemPauta);
 
-                                produtos.PautaDoProduto.Add(prodPauta);
+                                produto.PautaDoProduto.Add(prodPauta);
                             }
 
                         if (item.estoqueDoProduto != null)
@@ -718,7 +716,7 @@ namespace APICalsarex.Controllers.V1
                             {
                                 EstoqueDoProduto registroEstoque = _mapper.Map<EstoqueDoProduto>(itemEstoque);
 
-                                produtos.EstoqueDoProduto.Add(registroEstoque);
+                                produto.EstoqueDoProduto.Add(registroEstoque);
                             }
 
                         if (item.itensImpostosFederais != null)
@@ -730,15 +728,15 @@ namespace APICalsarex.Controllers.V1
 
                                 prodImpostoFederal.id = null;
 
-                                produtos.ItemImpostoFederal.Add(prodImpostoFederal);
+                                produto.ItemImpostoFederal.Add(prodImpostoFederal);
                             }
 
-                        _produtoRepositorio.Adicionar(produtos);
+                        _produtoRepositorio.Adicionar(produto);
                     }
 
-                    skip += produto.count;
+                    skip += produtoPagina.count;
                 }
-                while (skip < produto.total);
+                while (skip < produtoPagina.total);
             }
             catch (Exception e)
             {
@@ -750,65 +748,65 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _secaoRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                SecaoResponse secao = null;
+                SecaoResponse secaoPagina = null;
 
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    secao = moniVarejo.ProdutoSecao(token_auth.accessToken, skip).Result;
+                    secaoPagina = clienteDados.ProdutoSecao(token_auth.accessToken, skip).Result;
 
-                    foreach (var item in secao.items)
+                    foreach (var item in secaoPagina.items)
                     {
-                        var _secao = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Secao>(item);
+                        var secao = _mapper.Map<Secao>(item);
 
-                        _secao.assinante = assinanteJaInserido;
+                        secao.assinante = assinanteJaInserido;
 
-                        _secao.idVarejoFacil = Convert.ToString(item.id);
+                        secao.idVarejoFacil = Convert.ToString(item.id);
 
-                        if (_secaoRepositorio.ValidarId(_secao.idVarejoFacil, _secao.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(_secao);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
 
-                    skip += secao.count;
+                    skip += secaoPagina.count;
                 }
-                while (skip < secao.total);
+                while (skip < secaoPagina.total);
 
-                var secaos = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinanteJaInserido).ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinanteJaInserido).ToList();
 
-                foreach (var item in secaos)
+                foreach (var item in secoes)
                 {
                     var skipgrupo = 0;
 
-                    GrupoResponse grupo = null;
+                    GrupoResponse grupoPagina = null;
 
                     do
                     {
 
-                        token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                        token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                        grupo = moniVarejo.Grupo(token_auth.accessToken, item.idVarejoFacil, skipgrupo).Result;
+                        grupoPagina = clienteDados.Grupo(token_auth.accessToken, item.idVarejoFacil, skipgrupo).Result;
 
-                        foreach (var itemGrupo in grupo.items)
+                        foreach (var itemGrupo in grupoPagina.items)
                         {
-                            var _grupo = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.Grupo>(itemGrupo);
+                            var grupo = _mapper.Map<Grupo>(itemGrupo);
 
-                            _grupo.assinante = assinanteJaInserido;
+                            grupo.assinante = assinanteJaInserido;
 
-                            _grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
 
-                            if (_grupoRepositorio.ValidarId(_grupo.idVarejoFacil, _grupo.assinante, _grupo.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(_grupo);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
 
-                        skipgrupo += grupo.count;
+                        skipgrupo += grupoPagina.count;
                     }
-                    while (skipgrupo < grupo.total);
+                    while (skipgrupo < grupoPagina.total);
 
                 }
                 var grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinanteJaInserido).ToList();
@@ -818,32 +816,32 @@ namespace APICalsarex.Controllers.V1
                 {
                     var skip_Subgrupo = 0;
 
-                    SubGrupoResponse subGrupo = null;
+                    SubGrupoResponse subGrupoPagina = null;
                     
                     do
                     {
 
-                        token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                        token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                        subGrupo = moniVarejo.SubGrupo(token_auth.accessToken, item.idVarejoFacil, Convert.ToString(item.secaoId), skip_Subgrupo).Result;
+                        subGrupoPagina = clienteDados.SubGrupo(token_auth.accessToken, item.idVarejoFacil, Convert.ToString(item.secaoId), skip_Subgrupo).Result;
 
-                        foreach (var itemSubGrupo in subGrupo.items)
+                        foreach (var itemSubGrupo in subGrupoPagina.items)
                         {
-                            var subgrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
+                            var subGrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
 
-                            subgrupo.assinante = assinanteJaInserido;
+                            subGrupo.assinante = assinanteJaInserido;
 
-                            subgrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
+                            subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
 
-                            if (_subGrupoRepositorio.ValidarId(subgrupo.idVarejoFacil, subgrupo.assinante, subgrupo.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(subgrupo);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
 
-                        skip_Subgrupo += subGrupo.count;
+                        skip_Subgrupo += subGrupoPagina.count;
                     }
-                    while (skip_Subgrupo < subGrupo.total);
+                    while (skip_Subgrupo < subGrupoPagina.total);
                 }
             }
             catch (Exception e)
@@ -856,36 +854,36 @@ namespace APICalsarex.Controllers.V1
             {
                 int skip = _vendaRepositorio.PegarUltimoValor(assinanteJaInserido);
 
-                VendaResponse venda = null;
+                VendaResponse vendaPagina = null;
 
                 do
                 {
 
-                    token_auth = ApiRoutes.auth(autoVarejo, usuario, senha);
+                    token_auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    venda = moniVarejo.VendaCuponFiscal(token_auth.accessToken, skip, 250).Result;
+                    vendaPagina = clienteDados.VendaCuponFiscal(token_auth.accessToken, skip, 250).Result;
 
-                    foreach (var item in venda.items)
+                    foreach (var item in vendaPagina.items)
                     {
-                        Venda vendas = new Venda();
+                        Venda venda = new Venda();
 
-                        vendas.assinante = assinanteJaInserido;
+                        venda.assinante = assinanteJaInserido;
 
-                        vendas.idVarejoFacil = item.id;
+                        venda.idVarejoFacil = item.id;
 
-                        vendas.data = item.data;
-                        vendas.lojaId = item.lojaId;
-                        vendas.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinanteJaInserido));
-                        vendas.valor = item.valor;
-                        vendas.acrescimo = item.acrescimo;
-                        vendas.desconto = item.desconto;
-                        vendas.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
-                        vendas.valorItensCancelados = item.valorItensCancelados;
-                        vendas.dataVenda = item.dataVenda;
-                        vendas.hora = item.hora;
-                        vendas.cancelada = item.cancelada;
-                        vendas.assinanteCNPJ = Convert.ToInt64(assinanteJaInserido.cnpj);
-                        vendas.assinante = assinanteJaInserido;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinanteJaInserido));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinanteJaInserido.cnpj);
+                        venda.assinante = assinanteJaInserido;
 
                         if (item.itensVenda != null)
                             foreach (var itemVenda in item.itensVenda)
@@ -894,19 +892,19 @@ namespace APICalsarex.Controllers.V1
 
                                 itemVendaModel.ItemVendaId = itemVenda.id;
 
-                                itemVendaModel.idVarejoFacilVenda = vendas.idVarejoFacil;
+                                itemVendaModel.idVarejoFacilVenda = venda.idVarejoFacil;
 
                                 itemVendaModel.id = 0;
 
-                                vendas.itensVenda.Add(itemVendaModel);
+                                venda.itensVenda.Add(itemVendaModel);
                             }
 
-                        _vendaRepositorio.Adicionar(vendas);
+                        _vendaRepositorio.Adicionar(venda);
                     }
 
-                    skip += venda.count;
+                    skip += vendaPagina.count;
                 }
-                while (skip < venda.total);
+                while (skip < vendaPagina.total);
             }
             catch (Exception e)
             {

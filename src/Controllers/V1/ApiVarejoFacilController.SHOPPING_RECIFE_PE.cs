@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AutoMapper;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 
@@ -36,11 +33,11 @@ namespace APICalsarex.Controllers.V1
 
             try 
             {
-                var response = API_VarejoFacil.Assinante().Result;
+                var assinanteResponse = API_VarejoFacil.Assinante().Result;
 
-                assinante = _mapper.Map<Assinante>(response);
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
 
-                assinante.idVarejoFacil = response.id;
+                assinante.idVarejoFacil = assinanteResponse.id;
 
                 // The subscriber is added only when ValidarId returns true for its id, so a
                 // repeated run does not insert the same subscriber twice.
@@ -66,25 +63,25 @@ namespace APICalsarex.Controllers.V1
                 // Paging resumes from PegarUltimoValor for this subscriber, so only records past
                 // what is already stored are requested. Example: 120 stored and a page of 50 fetch
                 // offsets 120, 170, ... until the offset reaches total.
-                var x = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                var response = new DevolucaoResponse();
+                var inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                var devolucaoPagina = new DevolucaoResponse();
                 do
                 {
                     // A fresh token is requested before every page, so each page call runs with a
                     // newly issued token.
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.FinanceiroMotivoDevolucao(token.accessToken, x).Result;
+                    devolucaoPagina = API_VarejoFacil.FinanceiroMotivoDevolucao(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        var verify = _mapper.Map<Devolucao>(item);
-                        verify.idVarejoFacil = item.id;
-                        verify.assinante = assinante;
-                        _devolucaoRepositorio.Adicionar(verify);
+                        var devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = assinante;
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + devolucaoPagina.count;
+                } while (inicio < devolucaoPagina.total);
             }
             catch(Exception e)
             {
@@ -95,23 +92,23 @@ namespace APICalsarex.Controllers.V1
             #region FinanceiroCategoria
             try
             {
-                var x = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                var response = new FinanceiroCategoriaResponse();
+                var inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                var categoriaFinanceiraPagina = new FinanceiroCategoriaResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.FinanceiroCategoria(token.accessToken, x).Result;
+                    categoriaFinanceiraPagina = API_VarejoFacil.FinanceiroCategoria(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        var verify = _mapper.Map<CategoriaFinanceira>(item);
-                        verify.assinante = assinante;
-                        verify.idVarejoFacil = item.id;
-                        _categoriaFinanceiraRepositorio.Adicionar(verify);
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + categoriaFinanceiraPagina.count;
+                } while (inicio < categoriaFinanceiraPagina.total);
             }
             catch(Exception e)
             {
@@ -123,83 +120,83 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                var x = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                var response = new PDVPagamentoResponse();
+                var inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                var pagamentoPagina = new PDVPagamentoResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
                     // Payments are requested 500 per page; the offset still advances by the count
                     // the service reports, not by 500.
-                    response = API_VarejoFacil.PDVPagamento(token.accessToken, x, 500).Result;
-                    var adicionar = new Pagamento();
+                    pagamentoPagina = API_VarejoFacil.PDVPagamento(token.accessToken, inicio, 500).Result;
+                    var pagamento = new Pagamento();
 
-                    foreach (var item in response.items)
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // A new entity per item keeps the child collections of one payment from
                         // being shared with the next.
-                        adicionar = new Pagamento();
-                        adicionar.idVarejoFacil = item.id;
-                        adicionar.assinante = assinante;
-                        adicionar.autorizadorId = item.autorizadorId;
-                        adicionar.codigoImpressora = item.codigoImpressora;
-                        adicionar.contadorDocumento = item.contadorDocumento;
-                        adicionar.coo = item.coo;
-                        adicionar.data = item.data;
-                        adicionar.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
-                        adicionar.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
-                        adicionar.funcionarioId = item.funcionarioId;
-                        adicionar.hora = item.hora;
-                        adicionar.idExterno = item.idExterno;
-                        adicionar.lojaId = item.lojaId;
-                        adicionar.numeroCaixa = item.numeroCaixa;
-                        adicionar.numeroEquipamento = item.numeroEquipamento;
-                        adicionar.sequencial = item.sequencial;
-                        adicionar.sequencialOperador = item.sequencialOperador;
-                        adicionar.serieEquipamento = item.serieEquipamento;
-                        adicionar.valor = item.valor;
+                        pagamento = new Pagamento();
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
 
                         // Returned coupon ids, finalizations and items are each optional in the
                         // response; a null list just adds no child rows.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var item1 in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
-                                var devolucoesDeCupomIds = new DevolucaoPagamento();
-                                devolucoesDeCupomIds.IdDevolucao = item1;
-                                adicionar.devolucoesDeCupomIds.Add(devolucoesDeCupomIds);
+                                var devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = idDevolucao;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var item1 in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                var itensMap = _mapper.Map<FinalizacaoPagamento>(item1);
+                                var finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacaoResponse);
                                 // The service id is kept in FinalizacaoPagamentoId and id is reset
                                 // to 0 so the local database assigns its own key instead of
                                 // reusing the remote one.
-                                itensMap.FinalizacaoPagamentoId = item1.id;
-                                itensMap.id = 0;
-                                adicionar.finalizacoes.Add(itensMap);
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacaoResponse.id;
+                                finalizacaoPagamento.id = 0;
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
 
                             }
                         }
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var item2 in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
-                                var itensMap = _mapper.Map<ItemPagamento>(item2);
-                                adicionar.itensPagamento.Add(itensMap);
+                                var itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
 
-                        _pagamentoRepositorio.Adicionar(adicionar);
+                        _pagamentoRepositorio.Adicionar(pagamento);
 
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + pagamentoPagina.count;
+                } while (inicio < pagamentoPagina.total);
             }
             catch(Exception e)
             {
@@ -210,69 +207,69 @@ namespace APICalsarex.Controllers.V1
             #region Recebimento
             try
             {
-                var x = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                var response = new PDVRecebimentoResponse();
+                var inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                var recebimentoPagina = new PDVRecebimentoResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.PDVRecebimento(token.accessToken, x).Result;
+                    recebimentoPagina = API_VarejoFacil.PDVRecebimento(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in recebimentoPagina.items)
                     {
-                        var verify = new Recebimento();
-                        verify.assinante = assinante;
+                        var recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // RecebimentoId is cleared so the row gets no link from the remote data;
                         // the service id lives in idVarejoFacil.
-                        verify.RecebimentoId = null;
-                        verify.idVarejoFacil = item.id;
-                        verify.idExterno = item.idExterno;
-                        verify.sequencial = item.sequencial;
-                        verify.numeroCaixa = item.numeroCaixa;
-                        verify.data = item.data;
-                        verify.lojaId = item.lojaId;
-                        verify.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
-                        verify.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
-                        verify.funcionarioId = item.funcionarioId;
-                        verify.autorizadorId = item.autorizadorId;
-                        verify.codigoImpressora = item.codigoImpressora;
-                        verify.contadorDocumento = item.contadorDocumento;
-                        verify.coo = item.coo;
-                        verify.numeroEquipamento = item.numeroEquipamento;
-                        verify.sequencialOperador = item.sequencialOperador;
-                        verify.serieEquipamento = item.serieEquipamento;
-                        verify.valor = item.valor;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var item1 in item.finalizacoes)
+                            foreach (var finalizacaoResponse in item.finalizacoes)
                             {
-                                var itensMap = _mapper.Map<FinalizacaoRecebimento>(item1);
+                                var finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacaoResponse);
                                 // The remote finalization id is stored as FinalizacaoRecebimentoId and id is
                                 // reset to 0 so the database generates the key.
-                                itensMap.FinalizacaoRecebimentoId = item1.id;
-                                itensMap.id = 0;
-                                verify.finalizacoes.Add(itensMap);
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacaoResponse.id;
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
                         }
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var item1 in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                var itensMap = _mapper.Map<ItemRecebimento>(item1);
+                                var itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // Same split as above: the remote item id goes into
                                 // ItemRecebimentoId and the local key is left for the database.
-                                itensMap.ItemRecebimentoId = item1.id;
-                                itensMap.id = 0;
-                                verify.itensRecebimento.Add(itensMap);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
-                        _recebimentoRepositorio.Adicionar(verify);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + recebimentoPagina.count;
+                } while (inicio < recebimentoPagina.total);
             }
             catch(Exception e)
             {
@@ -283,23 +280,23 @@ namespace APICalsarex.Controllers.V1
             #region DevolucaoCupom
             try
             {
-                var x = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                var response = new DevolucaoCupomResponse();
+                var inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                var devolucaoCupomPagina = new DevolucaoCupomResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.PDVTrocasDevolucaoCupon(token.accessToken, x).Result;
+                    devolucaoCupomPagina = API_VarejoFacil.PDVTrocasDevolucaoCupon(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        var verify = _mapper.Map<DevolucaoCupom>(item);
-                        verify.idVarejoFacil = item.id;
-                        verify.assinante = assinante;
-                        _devolucaoCupomRepositorio.Adicionar(verify);
+                        var devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + devolucaoCupomPagina.count;
+                } while (inicio < devolucaoCupomPagina.total);
             }
             catch (Exception ex)
             {
@@ -311,131 +308,131 @@ namespace APICalsarex.Controllers.V1
             #region Loja
             try
             {
-                var x = _lojaRepositorio.PegarUltimoValor(assinante);
-                var response = new LojaResponse();
+                var inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                var lojaPagina = new LojaResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.Loja(token.accessToken, x).Result;
+                    lojaPagina = API_VarejoFacil.Loja(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in lojaPagina.items)
                     {
-                        var verify = new Loja();
+                        var loja = new Loja();
                         // Like the other child lists, locaisDaLojaId is null-checked, so a store
                         // without it is stored with no location rows.
                         if (item.locaisDaLojaId != null)
-                            foreach (var data2 in item.locaisDaLojaId)
+                            foreach (var localDaLojaId in item.locaisDaLojaId)
                             {
                                 var locaisDaLojaId = new LocaisDaLojaId();
-                                locaisDaLojaId.idLoja = data2;
-                                verify.locaisDaLojaId.Add(locaisDaLojaId);
+                                locaisDaLojaId.idLoja = localDaLojaId;
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
 
-                        verify.assinante = assinante;
-                        verify.idVarejoFacil = item.id;
-                        verify.agenteValidacao = item.agenteValidacao;
-                        verify.aliquotaTotal = item.aliquotaTotal;
-                        verify.atividadeEconomicaEnum = item.atividadeEconomica;
-                        verify.ativo = item.ativo;
-                        verify.bairro = item.bairro;
-                        verify.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        verify.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        verify.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        verify.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        verify.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        verify.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        verify.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        verify.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        verify.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        verify.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        verify.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        verify.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        verify.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        verify.cei = item.cei;
-                        verify.cep = item.cep;
-                        verify.chaveDoServer = item.chaveDoServer;
-                        verify.codigoIbge = item.codigoIbge;
-                        verify.codigoPais = item.codigoPais;
-                        verify.codReceitaCOFINS = item.codReceitaCOFINS;
-                        verify.codReceitaICMS = item.codReceitaICMS;
-                        verify.codReceitaICMSST = item.codReceitaICMSST;
-                        verify.codReceitaPIS = item.codReceitaPIS;
-                        verify.codRecolherICMSST = item.codRecolherICMSST;
-                        verify.cofins = item.cofins;
-                        verify.complemento = item.complemento;
-                        verify.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        verify.conciliadora = item.conciliadora;
-                        verify.contaDeEmailId = item.contaDeEmailId;
-                        verify.controlaCartao = item.controlaCartao;
-                        verify.controlaValidade = item.controlaValidade;
-                        verify.cpp = item.cpp;
-                        verify.crt = item.crt;
-                        verify.csll = item.csll;
-                        verify.descricaoMunicipio = item.descricaoMunicipio;
-                        verify.ecommerce = item.ecommerce;
-                        verify.email = item.email;
-                        verify.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        verify.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        verify.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        verify.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        verify.faixaFinal = item.faixaFinal;
-                        verify.faixaInicial = item.faixaInicial;
-                        verify.fantasia = item.fantasia;
-                        verify.faturamedoInicial = item.faturamedoInicial;
-                        verify.fax = item.fax;
-                        verify.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        verify.holdingId = item.holdingId;
-                        verify.homePage = item.homePage;
-                        verify.icms = item.icms;
-                        verify.idExterno = item.idExterno;
-                        verify.inscricaoMunicipal = item.inscricaoMunicipal;
-                        verify.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        verify.ip = item.ip;
-                        verify.ipi = item.ipi;
-                        verify.irpj = item.irpj;
-                        verify.iss = item.iss;
-                        verify.logradouro = item.logradouro;
-                        verify.matriz = item.matriz;
-                        verify.meses = item.meses;
-                        verify.metroQuadrado = item.metroQuadrado;
-                        verify.mix = item.mix;
-                        verify.nome = item.nome;
-                        verify.numero = item.numero;
-                        verify.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        verify.numeroDoDocumento = item.numeroDoDocumento;
-                        verify.orgaoExpedidor = item.orgaoExpedidor;
-                        verify.perfilFiscal = item.perfilFiscal;
-                        verify.pis = item.pis;
-                        verify.pontoReferencia = item.pontoReferencia;
-                        verify.porta = item.porta;
-                        verify.precoAplicado = item.precoAplicado;
-                        verify.ramoAtuacaoId = item.ramoAtuacaoId;
-                        verify.redeSocial = item.redeSocial;
-                        verify.regimeEstadual = item.regimeEstadual;
-                        verify.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        verify.regimeFederal = item.regimeFederal;
-                        verify.regimeMunicipal = item.regimeMunicipal;
-                        verify.sigla = item.sigla;
-                        verify.suframa = item.suframa;
-                        verify.telefone1 = item.telefone1;
-                        verify.telefone2 = item.telefone2;
-                        verify.tipo = item.tipo;
-                        verify.tipoContribuinte = item.tipoContribuinte;
-                        verify.tokenBRWS = item.tokenBRWS;
-                        verify.tokenNetpoints = item.tokenNetpoints;
-                        verify.twitter = item.twitter;
-                        verify.uf = item.uf;
-                        verify.validarIcms = item.validarIcms;
-                        verify.validarPisCofins = item.validarPisCofins;
-                        verify.versaoDoPDV = item.versaoDoPDV;
-                        verify.versaoDoServer = item.versaoDoServer;
-                        verify.versaoNFe = item.versaoNFe;
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
 
-                        _lojaRepositorio.Adicionar(verify);
+                        _lojaRepositorio.Adicionar(loja);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + lojaPagina.count;
+                } while (inicio < lojaPagina.total);
             }
             catch(Exception e)
             {
@@ -446,23 +443,23 @@ namespace APICalsarex.Controllers.V1
             #region Preco
             try
             {
-                var x = _precoRepositorio.PegarUltimoValor(assinante);
-                var response = new PrecoResponse();
+                var inicio = _precoRepositorio.PegarUltimoValor(assinante);
+                var precoPagina = new PrecoResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.ProdutoPreco(token.accessToken, x).Result;
+                    precoPagina = API_VarejoFacil.ProdutoPreco(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in precoPagina.items)
                     {
-                        var verify = _mapper.Map<Preco>(item);
-                        verify.assinante = assinante;
-                        verify.idVarejoFacil = item.id;
-                        _precoRepositorio.Adicionar(verify);
+                        var preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + precoPagina.count;
+                } while (inicio < precoPagina.total);
             }
             catch(Exception e)
             {
@@ -473,23 +470,23 @@ namespace APICalsarex.Controllers.V1
             #region Genero
             try
             {
-                var x = _generoRepositorio.PegarUltimoValor(assinante);
-                var response = new GeneroResponse();
+                var inicio = _generoRepositorio.PegarUltimoValor(assinante);
+                var generoPagina = new GeneroResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.ProdutoGenero(token.accessToken, x).Result;
+                    generoPagina = API_VarejoFacil.ProdutoGenero(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in generoPagina.items)
                     {
-                        var verify = _mapper.Map<Genero>(item);
-                        verify.idVarejoFacil = item.id;
-                        verify.assinante = assinante;
-                        _generoRepositorio.Adicionar(verify);
+                        var genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + generoPagina.count;
+                } while (inicio < generoPagina.total);
             }
             catch(Exception e)
             {
@@ -500,23 +497,23 @@ namespace APICalsarex.Controllers.V1
             #region Custo
             try
             {
-                var x = _custoRepositorio.PegarUltimoValor(assinante);
-                var response = new CustoResponse();
+                var inicio = _custoRepositorio.PegarUltimoValor(assinante);
+                var custoPagina = new CustoResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.ProdutoCusto(token.accessToken, x).Result;
+                    custoPagina = API_VarejoFacil.ProdutoCusto(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in custoPagina.items)
                     {
-                        var verify = _mapper.Map<Custo>(item);
-                        verify.idVarejoFacil = item.id;
-                        verify.assinante = assinante;
-                        _custoRepositorio.Adicionar(verify);
+                        var custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + custoPagina.count;
+                } while (inicio < custoPagina.total);
             }
             catch(Exception e)
             {
@@ -527,188 +524,188 @@ namespace APICalsarex.Controllers.V1
             #region Produto
             try
             {
-                var x = _produtoRepositorio.PegarUltimoValor(assinante);
-                var response = new ProdutoResponse();
+                var inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                var produtoPagina = new ProdutoResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
-                    response = API_VarejoFacil.ProdutoProduto(token.accessToken, x).Result;
+                    produtoPagina = API_VarejoFacil.ProdutoProduto(token.accessToken, inicio).Result;
 
-                    foreach (var item in response.items)
+                    foreach (var item in produtoPagina.items)
                     {
-                        var verify = new Produto();
-                        verify.assinante = assinante;
-                        verify.idVarejoFacil = item.id;
-                        verify.altura = item.altura;
-                        verify.ativoNoEcommerce = item.ativoNoEcommerce;
-                        verify.atualizaFamilia = item.atualizaFamilia;
-                        verify.baixaNaVendaComposto = item.baixaNaVendaComposto;
-                        verify.cest = item.cest;
-                        verify.codigoANP = item.codigoANP;
-                        verify.codigoInterno = item.codigoInterno;
-                        verify.comissaoCapitacao = item.comissaoCapitacao;
-                        verify.comissaoProducao = item.comissaoProducao;
-                        verify.comissaoVenda = item.comissaoVenda;
-                        verify.compoeTotalDaNota = item.compoeTotalDaNota;
-                        verify.composicao = item.composicao;
-                        verify.comprimento = item.comprimento;
-                        verify.controlaEstoque = item.controlaEstoque;
-                        verify.controlaNumeroSerie = item.controlaNumeroSerie;
-                        verify.controlaValidade = item.controlaValidade;
-                        verify.custoMedio = item.custoMedio;
-                        verify.dataAlteracao = item.dataAlteracao;
-                        verify.dataInclusao = item.dataInclusao;
-                        verify.dataSaida = item.dataSaida;
-                        verify.descontoMaximo1 = item.descontoMaximo1;
-                        verify.descontoMaximo2 = item.descontoMaximo2;
-                        verify.descontoMaximo3 = item.descontoMaximo3;
-                        verify.descricao = item.descricao;
-                        verify.descricaoReduzida = item.descricaoReduzida;
-                        verify.descricaoVariavel = item.descricaoVariavel;
-                        verify.diasDeSeguranca = item.diasDeSeguranca;
-                        verify.endereco = item.endereco;
-                        verify.enviaBalanca = item.enviaBalanca;
-                        verify.fatorBonificacao = item.fatorBonificacao;
-                        verify.fatorRendimentoCusto = item.fatorRendimentoCusto;
-                        verify.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
-                        verify.finalidadeProduto = item.finalidadeProduto;
-                        verify.foraDeLinha = item.foraDeLinha;
-                        verify.fornecedorId = item.fornecedorId;
-                        verify.frenteLoja = item.frenteLoja;
-                        verify.funcionarioId = item.funcionarioId;
-                        verify.generoId = item.generoId;
-                        verify.grupoId = item.grupoId;
-                        verify.identificadorDeOrigem = item.identificadorDeOrigem;
-                        verify.idExterno = item.idExterno;
-                        verify.imagem = item.imagem;
-                        verify.incentivoZonaFranca = item.incentivoZonaFranca;
-                        verify.incidenciaIPI = item.incidenciaIPI;
-                        verify.indiceAT = item.indiceAT;
-                        verify.ipi = item.ipi;
-                        verify.itensEmbalagem = item.itensEmbalagem;
-                        verify.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
-                        verify.itensEmbalagemVenda = item.itensEmbalagemVenda;
-                        verify.largura = item.largura;
-                        verify.localDeImpressaoId = item.localDeImpressaoId;
-                        verify.marcaId = item.marcaId;
-                        verify.medidaReferencial = item.medidaReferencial;
-                        verify.mix = item.mix;
-                        verify.modelo = item.modelo;
-                        verify.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
-                        verify.naturezaId = item.naturezaId;
-                        verify.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
-                        verify.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
-                        verify.pagaComissao = item.pagaComissao;
-                        verify.percentualPerda = item.percentualPerda;
-                        verify.permiteDesconto = item.permiteDesconto;
-                        verify.pesoBruto = item.pesoBruto;
-                        verify.pesoLiquido = item.pesoLiquido;
-                        verify.pesoVariavel = item.pesoVariavel;
-                        verify.precoVariavel = item.precoVariavel;
-                        verify.producao = item.producao;
-                        verify.produtoDestinoId = item.produtoDestinoId;
-                        verify.qtdMaximaVenda = item.qtdMaximaVenda;
-                        verify.quantidadeComposto = item.quantidadeComposto;
-                        verify.quantidadeEtiqueta = item.quantidadeEtiqueta;
-                        verify.secaoId = item.secaoId;
-                        verify.situacaoFiscalId = item.situacaoFiscalId;
-                        verify.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
-                        verify.subgrupoId = item.subgrupoId;
-                        verify.tabelaA = item.tabelaA;
-                        verify.textoDaReceita = item.textoDaReceita;
-                        verify.tipoAgregacao = item.tipoAgregacao;
-                        verify.tipoBonificacao = item.tipoBonificacao;
-                        verify.tipoFatorKit = item.tipoFatorKit;
-                        verify.tipoIPI = item.tipoIPI;
-                        verify.tributacaoId = item.tributacaoId;
-                        verify.unidadeDeCompra = item.unidadeDeCompra;
-                        verify.unidadeDeReferencia = item.unidadeDeReferencia;
-                        verify.unidadeDeTransferencia = item.unidadeDeTransferencia;
-                        verify.unidadeDeVenda = item.unidadeDeVenda;
-                        verify.validade = item.validade;
-                        verify.validadeMinima = item.validadeMinima;
-                        verify.valorAgregacao = item.valorAgregacao;
-                        verify.associacao = item.associacao;
+                        var produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
 
                         if (item.aplicacoesIds != null)
                         {
-                            foreach (var data2 in item.aplicacoesIds)
+                            foreach (var aplicacaoId in item.aplicacoesIds)
                             {
                                 var aplicacoesIds = new AplicacoesIds();
-                                aplicacoesIds.aplicacoesIds = data2;
-                                verify.AplicacoesIds.Add(aplicacoesIds);
+                                aplicacoesIds.aplicacoesIds = aplicacaoId;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
                         }
 
                         if (item.caracteristicasIds != null)
                         {
-                            foreach (var data2 in item.caracteristicasIds)
+                            foreach (var caracteristicaId in item.caracteristicasIds)
                             {
                                 var caracteristicasIds = new CaracteristicasIds();
-                                caracteristicasIds.caracteristicasIds = data2;
-                                verify.caracteristicasIds.Add(caracteristicasIds);
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
 
                         if (item.componentes != null)
                         {
-                            foreach (var data in item.componentes)
+                            foreach (var componenteResponse in item.componentes)
                             {
-                                var componentes = _mapper.Map<Componente>(data);
-                                componentes.ComponenteId = data.id;
+                                var componentes = _mapper.Map<Componente>(componenteResponse);
+                                componentes.ComponenteId = componenteResponse.id;
                                 // id is nulled so the component gets a database-generated key; the
                                 // remote id is kept in ComponenteId.
                                 componentes.id = null;
-                                verify.Componentes.Add(componentes);
+                                produto.Componentes.Add(componentes);
                             }
                         }
 
                         if (item.regimesDoProduto != null)
                         {
-                            foreach (var data in item.regimesDoProduto)
+                            foreach (var regimeEstadualProdutoResponse in item.regimesDoProduto)
                             {
-                                var regimesDoProduto = _mapper.Map<RegimeEstadualProduto>(data);
-                                verify.RegimeEstadualProduto.Add(regimesDoProduto);
+                                var regimesDoProduto = _mapper.Map<RegimeEstadualProduto>(regimeEstadualProdutoResponse);
+                                produto.RegimeEstadualProduto.Add(regimesDoProduto);
                             }
                         }
 
                         if (item.pautasDoProduto != null)
                         {
-                            foreach (var data in item.pautasDoProduto)
+                            foreach (var pautaDoProdutoResponse in item.pautasDoProduto)
                             {
-                                var pautasDoProduto = _mapper.Map<PautaDoProduto>(data);
-                                verify.PautaDoProduto.Add(pautasDoProduto);
+                                var pautasDoProduto = _mapper.Map<PautaDoProduto>(pautaDoProdutoResponse);
+                                produto.PautaDoProduto.Add(pautasDoProduto);
                             }
                         }
 
                         if (item.estoqueDoProduto != null)
                         {
-                            foreach (var data in item.estoqueDoProduto)
+                            foreach (var estoqueDoProdutoResponse in item.estoqueDoProduto)
                             {
-                                var estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(data);
+                                var estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoqueDoProdutoResponse);
 
-                                verify.EstoqueDoProduto.Add(estoqueDoProduto);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
 
                         if (item.itensImpostosFederais != null)
                         {
-                            foreach (var data in item.itensImpostosFederais)
+                            foreach (var itemImpostoFederalResponse in item.itensImpostosFederais)
                             {
-                                var itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(data);
-                                itemImpostoFederal.ItemImpostoFederalId = data.id;
+                                var itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(itemImpostoFederalResponse);
+                                itemImpostoFederal.ItemImpostoFederalId = itemImpostoFederalResponse.id;
                                 // The remote federal tax item id is moved to ItemImpostoFederalId
                                 // and the local key left null for the database.
                                 itemImpostoFederal.id = null;
-                                verify.ItemImpostoFederal.Add(itemImpostoFederal);
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
 
-                        _produtoRepositorio.Adicionar(verify);
+                        _produtoRepositorio.Adicionar(produto);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + produtoPagina.count;
+                } while (inicio < produtoPagina.total);
             }
             catch(Exception e)
             {
@@ -728,17 +725,17 @@ namespace APICalsarex.Controllers.V1
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
                     secaoResponse = API_VarejoFacil.ProdutoSecao(token.accessToken, SecaoIndex).Result;
                     
-                    foreach (var data in secaoResponse.items)
+                    foreach (var item in secaoResponse.items)
                     {
-                        var adicionar = _mapper.Map<Secao>(data);
-                        adicionar.assinante = assinante;
+                        var secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
                         // The remote id is stored as a string; ValidarId skips sections already
                         // stored for this subscriber, which matters here because the group pass
                         // reads every stored section.
-                        adicionar.idVarejoFacil = Convert.ToString(data.id);
-                        if (_secaoRepositorio.ValidarId(adicionar.idVarejoFacil, adicionar.assinante))
+                        secao.idVarejoFacil = Convert.ToString(item.id);
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
-                            _secaoRepositorio.Adicionar(adicionar);
+                            _secaoRepositorio.Adicionar(secao);
                         }
                     }
 
@@ -748,39 +745,39 @@ namespace APICalsarex.Controllers.V1
 
                 // Groups are fetched for every section stored for this subscriber, not only the
                 // ones added in this run, so each call re-pages all groups.
-                var secao = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
-                foreach (var data in secao)
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
+                foreach (var secao in secoes)
                 {
                     var GrupoIndex = 0;
-                    var response = new GrupoResponse();
+                    var grupoPagina = new GrupoResponse();
 
                     do
                     {
                         token = ApiRoutes.auth(autenticacao, usuario, senha);
-                        response = API_VarejoFacil.Grupo(token.accessToken, data.idVarejoFacil, GrupoIndex).Result;
+                        grupoPagina = API_VarejoFacil.Grupo(token.accessToken, secao.idVarejoFacil, GrupoIndex).Result;
 
-                        foreach (var item in response.items)
+                        foreach (var item in grupoPagina.items)
                         {
-                            var adicionar = _mapper.Map<Grupo>(item);
-                            adicionar.assinante = assinante;
-                            adicionar.idVarejoFacil = Convert.ToString(item.id);
+                            var grupo = _mapper.Map<Grupo>(item);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(item.id);
                             // A group is a duplicate only when id, subscriber and secaoId all
                             // match, so the same group id under another section is kept.
-                            if (_grupoRepositorio.ValidarId(adicionar.idVarejoFacil, adicionar.assinante, adicionar.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(adicionar);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
 
-                        GrupoIndex = GrupoIndex + response.count;
+                        GrupoIndex = GrupoIndex + grupoPagina.count;
 
-                    } while (GrupoIndex < response.total);
+                    } while (GrupoIndex < grupoPagina.total);
                 }
 
                 // Subgroups need both the group id and its secaoId, which is why they run after
                 // all groups are stored.
-                var grupo = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
-                foreach (var data in grupo)
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
+                foreach (var grupo in grupos)
                 {
                     var SubGrupoIndex = 0;
                     var subGrupoResponse = new SubGrupoResponse();
@@ -788,19 +785,19 @@ namespace APICalsarex.Controllers.V1
                     do
                     {
                         token = ApiRoutes.auth(autenticacao, usuario, senha);
-                        subGrupoResponse = API_VarejoFacil.SubGrupo(token.accessToken, data.idVarejoFacil, Convert.ToString(data.secaoId), SubGrupoIndex).Result;
+                        subGrupoResponse = API_VarejoFacil.SubGrupo(token.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), SubGrupoIndex).Result;
                         
                         foreach (var item in subGrupoResponse.items)
                         {
-                            var adicionar = _mapper.Map<SubGrupo>(item);
-                            adicionar.assinante = assinante;
-                            adicionar.idVarejoFacil = Convert.ToString(item.id);
+                            var subGrupo = _mapper.Map<SubGrupo>(item);
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(item.id);
 
                             // Same three-part duplicate check as groups, keyed by section rather
                             // than by group.
-                            if (_subGrupoRepositorio.ValidarId(adicionar.idVarejoFacil, adicionar.assinante, adicionar.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
-                                _subGrupoRepositorio.Adicionar(adicionar);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
                         SubGrupoIndex = SubGrupoIndex + subGrupoResponse.count;
@@ -816,59 +813,59 @@ namespace APICalsarex.Controllers.V1
             #region Venda
             try
             {
-                var x = _vendaRepositorio.PegarUltimoValor(assinante);
-                var response = new VendaResponse();
+                var inicio = _vendaRepositorio.PegarUltimoValor(assinante);
+                var vendaPagina = new VendaResponse();
                 do
                 {
                     token = ApiRoutes.auth(autenticacao, usuario, senha);
                     // Sales are requested 250 per page, while the offset still advances by the
                     // reported count.
-                    response = API_VarejoFacil.VendaCuponFiscal(token.accessToken, x, 250).Result;
-                    var adicionar = new Venda();
+                    vendaPagina = API_VarejoFacil.VendaCuponFiscal(token.accessToken, inicio, 250).Result;
+                    var venda = new Venda();
 
-                    foreach (var item in response.items)
+                    foreach (var item in vendaPagina.items)
                     {
-                        adicionar = new Venda();
-                        adicionar.assinante = assinante;
-                        adicionar.idVarejoFacil = item.id;
-                        adicionar.data = item.data;
-                        adicionar.lojaId = item.lojaId;
+                        venda = new Venda();
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
                         // The store CNPJ is read from stores already saved, so the Loja section
                         // must have run first; Convert.ToInt64 turns null into 0 and throws on
                         // text that is not a number, which ends the whole Venda section.
-                        adicionar.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
-                        adicionar.valor = item.valor;
-                        adicionar.acrescimo = item.acrescimo;
-                        adicionar.desconto = item.desconto;
-                        adicionar.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
-                        adicionar.valorItensCancelados = item.valorItensCancelados;
-                        adicionar.dataVenda = item.dataVenda;
-                        adicionar.hora = item.hora;
-                        adicionar.cancelada = item.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
                         // If ObterPorCNPJ found no subscriber, assinante is null here and this line
                         // throws for the first sale.
-                        adicionar.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
-                        adicionar.assinante = assinante;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
 
                         if (item.itensVenda != null)
                         {
-                            foreach (var data in item.itensVenda)
+                            foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                var adicionar2 = _mapper.Map<ItemVenda>(data);
-                                adicionar2.ItemVendaId = data.id;
+                                var itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
                                 // Each sale item keeps its parent's service id, and id is set to 0
                                 // so the database assigns the key.
-                                adicionar2.idVarejoFacilVenda = adicionar.idVarejoFacil;
-                                adicionar2.id = 0;
-                                adicionar.itensVenda.Add(adicionar2);
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.id = 0;
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
 
-                        _vendaRepositorio.Adicionar(adicionar);
+                        _vendaRepositorio.Adicionar(venda);
                     }
 
-                    x = x + response.count;
-                } while (x < response.total);
+                    inicio = inicio + vendaPagina.count;
+                } while (inicio < vendaPagina.total);
             }
             catch(Exception e)
             {

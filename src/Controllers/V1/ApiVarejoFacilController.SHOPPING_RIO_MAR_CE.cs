@@ -1,13 +1,8 @@
-using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using APICalsarex.Repositorio;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,16 +20,16 @@ namespace APICalsarex.Controllers.V1
         public ActionResult APIVarejoFacilSHOPPING_RIO_MAR_CE()
         {
             // Base address without the version segment, used only for the authentication call;
-            // every data request goes through apiCall below, which targets the v1 path.
-            var apiCall1 = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"]);
+            // every data request goes through clienteDados below, which targets the v1 path.
+            var clienteAutenticacao = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"]);
 
             // Client for all data endpoints; requests built from it are relative to the v1 path.
-            var apiCall = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"] + "v1");
+            var clienteDados = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_CE"] + "v1");
 
             //EndPoint com auntenticação, evitar chamada em varias ações. 
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RIO_MAR_CE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_RIO_MAR_CE"];
-            AuthResponse Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+            AuthResponse Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             // Set by the subscriber lookup below. If that lookup fails, the endpoint answers 400
             // and no later step runs.
@@ -50,13 +45,13 @@ namespace APICalsarex.Controllers.V1
                 // .Result blocks the request thread until the HTTP call finishes. A failure
                 // arrives wrapped in an AggregateException, which the catch below also answers
                 // with 400.
-                AssinanteResponse diretorio = apiCall.Assinante().Result;
+                AssinanteResponse assinanteResponse = clienteDados.Assinante().Result;
 
-                assinante = _mapper.Map<Assinante>(diretorio);
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
 
                 // The remote id is copied by hand after mapping, so the local key and the remote
                 // id remain separate fields.
-                assinante.idVarejoFacil = diretorio.id;
+                assinante.idVarejoFacil = assinanteResponse.id;
 
                 // Adicionar runs only when ValidarId returns true. Its result decides whether a
                 // second run of this endpoint inserts the subscriber again.
@@ -83,7 +78,7 @@ namespace APICalsarex.Controllers.V1
             {
                // The starting offset comes from local storage, so each run continues where the
                // previously saved records stop instead of starting again at zero.
-               int conteudo = _devolucaoRepositorio.PegarUltimoValor(assinante);
+               int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
 
                 DevolucaoResponse devolucao = null;
 
@@ -93,9 +88,9 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is requested before every page, which costs one extra round trip
                     // per page but avoids a token expiring during a long run.
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    devolucao = apiCall.FinanceiroMotivoDevolucao(Autenticacao.accessToken, conteudo).Result;
+                    devolucao = clienteDados.FinanceiroMotivoDevolucao(Autenticacao.accessToken, inicio).Result;
 
                     foreach (var item in devolucao.items)
                     {
@@ -113,9 +108,9 @@ namespace APICalsarex.Controllers.V1
                     // Example: start 0, count 50, total 120 gives pages at 0, 50 and 100, then 150
                     // >= 120 ends the loop. If the server ever reports count 0 while offset <
                     // total, the loop never ends.
-                    conteudo += devolucao.count;
+                    inicio += devolucao.count;
 
-                } while (conteudo < devolucao.total);
+                } while (inicio < devolucao.total);
 
 
                 
@@ -131,31 +126,31 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same offset-based paging as the return-reason step, here applied to finance
                 // categories.
-                int i = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
 
-                FinanceiroCategoriaResponse a = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    a = apiCall.FinanceiroCategoria(Autenticacao.accessToken, i).Result;
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(Autenticacao.accessToken, inicio).Result;
 
-                    foreach (var item in a.items)
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
 
-                        CategoriaFinanceira dev = _mapper.Map<CategoriaFinanceira>(item);
+                        CategoriaFinanceira categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
 
-                        dev.assinante = assinante;
+                        categoriaFinanceira.assinante = assinante;
 
-                        dev.idVarejoFacil = item.id;
+                        categoriaFinanceira.idVarejoFacil = item.id;
 
-                        _categoriaFinanceiraRepositorio.Adicionar(dev);
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    i += a.count;
+                    inicio += categoriaFinanceiraPagina.count;
 
-                } while (i < a.total);
+                } while (inicio < categoriaFinanceiraPagina.total);
 
 
 
@@ -172,15 +167,15 @@ namespace APICalsarex.Controllers.V1
             {
                 // Payments are fetched with an explicit page size of 500. The offset still
                 // advances by the count the server returns, not by 500.
-                int conteudo = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
                 
                 PDVPagamentoResponse pagamento = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    pagamento = apiCall.PDVPagamento(Autenticacao.accessToken, conteudo, 500).Result;
+                    pagamento = clienteDados.PDVPagamento(Autenticacao.accessToken, inicio, 500).Result;
 
 
                     foreach (var item in pagamento.items)
@@ -215,25 +210,25 @@ namespace APICalsarex.Controllers.V1
                         // would throw, and the catch would abandon all remaining payment pages.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var item2 in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
                                 DevolucaoPagamento dev = new DevolucaoPagamento();
                                 // Every returned coupon-return id becomes its own child row
                                 // attached to the payment.
-                                dev.IdDevolucao = item2; 
+                                dev.IdDevolucao = idDevolucao; 
                                 pag.devolucoesDeCupomIds.Add(dev);
                             }
                         }
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var item2 in item.finalizacoes)
+                            foreach (var finalizacao in item.finalizacoes)
                             {
-                                FinalizacaoPagamento fin = _mapper.Map<FinalizacaoPagamento>(item2);
+                                FinalizacaoPagamento fin = _mapper.Map<FinalizacaoPagamento>(finalizacao);
                                 // The remote finalization id moves into FinalizacaoPagamentoId and
                                 // id is zeroed, so the database treats the row as new instead of
                                 // reusing the remote key as the local key.
-                                fin.FinalizacaoPagamentoId = item2.id;
+                                fin.FinalizacaoPagamentoId = finalizacao.id;
                                 fin.id = 0;
                                 pag.finalizacoes.Add(fin);
                             }
@@ -243,12 +238,12 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var item2 in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
                                 // Payment items keep whatever id the mapper produces. Unlike the
                                 // finalizations, it is not reset here.
-                                ItemPagamento fin = _mapper.Map<ItemPagamento>(item2);
-                                pag.itensPagamento.Add(fin);
+                                ItemPagamento itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
+                                pag.itensPagamento.Add(itemPagamento);
                             }
                         }
 
@@ -258,9 +253,9 @@ namespace APICalsarex.Controllers.V1
                         _pagamentoRepositorio.Adicionar(pag);
                     }
 
-                    conteudo += pagamento.count;
+                    inicio += pagamento.count;
 
-                } while (conteudo < pagamento.total);
+                } while (inicio < pagamento.total);
 
 
 
@@ -276,93 +271,93 @@ namespace APICalsarex.Controllers.V1
             {
                 // Receipts use the server's default page size, because no limit argument is
                 // passed.
-                int conteudo = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
 
                 PDVRecebimentoResponse recebimentoResponse = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    recebimentoResponse = apiCall.PDVRecebimento(Autenticacao.accessToken, conteudo).Result;
+                    recebimentoResponse = clienteDados.PDVRecebimento(Autenticacao.accessToken, inicio).Result;
                     
                     foreach (var item in recebimentoResponse.items)
                     {
 
-                        Recebimento pag = new Recebimento();
-                        pag.assinante = assinante;
+                        Recebimento recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
 
                         // Cleared so the local key is not taken from the remote record. The remote
                         // id is kept separately in idVarejoFacil.
-                        pag.RecebimentoId = null;
+                        recebimento.RecebimentoId = null;
 
-                        pag.idVarejoFacil = item.id;
+                        recebimento.idVarejoFacil = item.id;
 
-                        pag.idExterno = item.idExterno;
+                        recebimento.idExterno = item.idExterno;
 
-                        pag.sequencial = item.sequencial;
+                        recebimento.sequencial = item.sequencial;
 
-                        pag.numeroCaixa = item.numeroCaixa;
+                        recebimento.numeroCaixa = item.numeroCaixa;
 
-                        pag.data = item.data;
+                        recebimento.data = item.data;
 
-                        pag.lojaId = item.lojaId;
+                        recebimento.lojaId = item.lojaId;
 
-                        pag.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
 
-                        pag.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
 
-                        pag.funcionarioId = item.funcionarioId;
+                        recebimento.funcionarioId = item.funcionarioId;
 
-                        pag.autorizadorId = item.autorizadorId;
+                        recebimento.autorizadorId = item.autorizadorId;
 
-                        pag.codigoImpressora = item.codigoImpressora;
+                        recebimento.codigoImpressora = item.codigoImpressora;
 
-                        pag.contadorDocumento = item.contadorDocumento;
+                        recebimento.contadorDocumento = item.contadorDocumento;
 
-                        pag.coo = item.coo;
+                        recebimento.coo = item.coo;
 
-                        pag.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
 
-                        pag.sequencialOperador = item.sequencialOperador;
+                        recebimento.sequencialOperador = item.sequencialOperador;
 
-                        pag.serieEquipamento = item.serieEquipamento;
+                        recebimento.serieEquipamento = item.serieEquipamento;
 
-                        pag.valor = item.valor;
+                        recebimento.valor = item.valor;
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var item2 in item.finalizacoes)
+                            foreach (var finalizacao in item.finalizacoes)
                             {
-                                FinalizacaoRecebimento fin = _mapper.Map<FinalizacaoRecebimento>(item2);
+                                FinalizacaoRecebimento fin = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
                                 // For receipt finalizations the remote id is stored in
                                 // FinalizacaoRecebimentoId, and the local id is zeroed so a new key is
                                 // generated.
-                                fin.FinalizacaoRecebimentoId = item2.id ;
+                                fin.FinalizacaoRecebimentoId = finalizacao.id ;
                                 fin.id = 0 ;
-                                pag.finalizacoes.Add(fin);
+                                recebimento.finalizacoes.Add(fin);
                             }
                         }
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var item2 in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                ItemRecebimento fin = _mapper.Map<ItemRecebimento>(item2);
+                                ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // The remote item id is kept in ItemRecebimentoId, and id is reset
                                 // so each item is inserted as a new row.
-                                fin.ItemRecebimentoId = item2.id;
-                                fin.id = 0;
-                                pag.itensRecebimento.Add(fin);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
                         }
 
-                        _recebimentoRepositorio.Adicionar(pag);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
 
-                    conteudo += recebimentoResponse.count;
+                    inicio += recebimentoResponse.count;
 
-                } while (conteudo < recebimentoResponse.total);
+                } while (inicio < recebimentoResponse.total);
 
 
 
@@ -379,14 +374,14 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Coupon returns are paged by offset in the same way as the other steps.
-                int conteudo = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
 
                 DevolucaoCupomResponse devolucao = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
-                    devolucao = apiCall.PDVTrocasDevolucaoCupon(Autenticacao.accessToken, conteudo).Result;
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucao = clienteDados.PDVTrocasDevolucaoCupon(Autenticacao.accessToken, inicio).Result;
 
                     foreach (var item in devolucao.items)
                     {
@@ -399,9 +394,9 @@ namespace APICalsarex.Controllers.V1
                         _devolucaoCupomRepositorio.Adicionar(dev);
                     }
 
-                    conteudo += devolucao.count;
+                    inicio += devolucao.count;
 
-                } while (conteudo < devolucao.total);
+                } while (inicio < devolucao.total);
 
 
 
@@ -421,14 +416,14 @@ namespace APICalsarex.Controllers.V1
             {
                 // Stores are synced before sales. The sales step reads each store's CNPJ from the
                 // records saved here.
-                int conteudo = _lojaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
 
                 LojaResponse loja = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
-                    loja = apiCall.Loja(Autenticacao.accessToken, conteudo).Result;
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    loja = clienteDados.Loja(Autenticacao.accessToken, inicio).Result;
 
                     foreach (var item in loja.items)
                     {
@@ -437,13 +432,13 @@ namespace APICalsarex.Controllers.V1
                         // locaisDaLojaId is checked for null, like the nested lists in other
                         // steps. A store without it is saved with no location rows.
                         if (item.locaisDaLojaId != null)
-                            foreach (var idlojas in item.locaisDaLojaId)
+                            foreach (var idLocal in item.locaisDaLojaId)
                             {
-                                LocaisDaLojaId id = new LocaisDaLojaId();
+                                LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
                                 // Each remote location id becomes its own child row linked to the
                                 // store.
-                                id.idLoja = idlojas;
-                                Lojaitem.locaisDaLojaId.Add(id);
+                                locaisDaLojaId.idLoja = idLocal;
+                                Lojaitem.locaisDaLojaId.Add(locaisDaLojaId);
 
                             }
                         
@@ -641,9 +636,9 @@ namespace APICalsarex.Controllers.V1
                         _lojaRepositorio.Adicionar(Lojaitem);
                     }
 
-                    conteudo += loja.count;
+                    inicio += loja.count;
 
-                } while (conteudo < loja.total);
+                } while (inicio < loja.total);
             }
             catch (Exception erro)
             {
@@ -655,34 +650,33 @@ namespace APICalsarex.Controllers.V1
 
             try
             {
-                // Prices are paged by offset. The variable name loja is reused here for the price
-                // response.
-                int conteudo = _precoRepositorio.PegarUltimoValor(assinante);
+                // Prices are paged by offset.
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
 
-                PrecoResponse loja = null;
+                PrecoResponse precoPagina = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                  
-                    loja = apiCall.ProdutoPreco(Autenticacao.accessToken, conteudo).Result;
+                    precoPagina = clienteDados.ProdutoPreco(Autenticacao.accessToken, inicio).Result;
 
-                    foreach (var item in loja.items)
+                    foreach (var item in precoPagina.items)
                     {
-                        Preco lojaitem = _mapper.Map<Preco>(item);
+                        Preco preco = _mapper.Map<Preco>(item);
 
-                        lojaitem.assinante = assinante;
+                        preco.assinante = assinante;
 
-                        lojaitem.idVarejoFacil = item.id;
+                        preco.idVarejoFacil = item.id;
 
 
 
-                        _precoRepositorio.Adicionar(lojaitem);
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    conteudo += loja.count;
+                    inicio += precoPagina.count;
 
-                } while (conteudo < loja.total);
+                } while (inicio < precoPagina.total);
             }
             catch (Exception erro)
             {
@@ -701,29 +695,29 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Product types (genero) follow the same offset-based paging.
-                int conteudo = _generoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
 
-                GeneroResponse loja = null;
+                GeneroResponse generoPagina = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
-                    loja = apiCall.ProdutoGenero(Autenticacao.accessToken, conteudo).Result;
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(Autenticacao.accessToken, inicio).Result;
 
-                    foreach (var item in loja.items)
+                    foreach (var item in generoPagina.items)
                     {
-                        Genero lojaitem = _mapper.Map<Genero>(item);
+                        Genero genero = _mapper.Map<Genero>(item);
 
-                        lojaitem.idVarejoFacil = item.id;
+                        genero.idVarejoFacil = item.id;
 
-                        lojaitem.assinante = assinante;
+                        genero.assinante = assinante;
 
-                        _generoRepositorio.Adicionar(lojaitem);
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    conteudo += loja.count;
+                    inicio += generoPagina.count;
 
-                } while (conteudo < loja.total);
+                } while (inicio < generoPagina.total);
             }
             catch (Exception erro)
             {
@@ -737,29 +731,29 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Costs follow the same offset-based paging.
-                int conteudo = _custoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
 
-                CustoResponse loja = null;
+                CustoResponse custoPagina = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
-                    loja = apiCall.ProdutoCusto(Autenticacao.accessToken, conteudo).Result;
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(Autenticacao.accessToken, inicio).Result;
 
-                    foreach (var item in loja.items)
+                    foreach (var item in custoPagina.items)
                     {
-                        Custo lojaitem = _mapper.Map<Custo>(item);
+                        Custo custo = _mapper.Map<Custo>(item);
 
-                        lojaitem.idVarejoFacil = item.id;
+                        custo.idVarejoFacil = item.id;
 
-                        lojaitem.assinante = assinante;
+                        custo.assinante = assinante;
 
-                        _custoRepositorio.Adicionar(lojaitem);
+                        _custoRepositorio.Adicionar(custo);
                     }
 
-                    conteudo += loja.count;
+                    inicio += custoPagina.count;
 
-                } while (conteudo < loja.total);
+                } while (inicio < custoPagina.total);
             }
             catch (Exception erro)
             {
@@ -775,14 +769,14 @@ namespace APICalsarex.Controllers.V1
             {
                 // Products resume from the locally stored offset, and each page's records are
                 // built by hand.
-                int conteudo = _produtoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
 
                 ProdutoResponse produtoResponse = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
-                    produtoResponse = apiCall.ProdutoProduto(Autenticacao.accessToken, conteudo).Result;
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoResponse = clienteDados.ProdutoProduto(Autenticacao.accessToken, inicio).Result;
 
                     foreach (var item in produtoResponse.items)
                     {
@@ -886,11 +880,11 @@ namespace APICalsarex.Controllers.V1
                         // Each collection of ids is expanded into one child row per id, and a null
                         // collection is skipped.
                         if (item.aplicacoesIds != null) {
-                            foreach (var teste in item.aplicacoesIds)
+                            foreach (var aplicacaoId in item.aplicacoesIds)
                             {
 
                                 AplicacoesIds aplicacoes = new AplicacoesIds();
-                                aplicacoes.aplicacoesIds = teste;
+                                aplicacoes.aplicacoesIds = aplicacaoId;
                                 produto.AplicacoesIds.Add(aplicacoes);
                             }
                         }
@@ -900,11 +894,11 @@ namespace APICalsarex.Controllers.V1
 
                           if (item.caracteristicasIds != null) { 
 
-                            foreach (var teste in item.caracteristicasIds)
+                            foreach (var caracteristicaId in item.caracteristicasIds)
                             {
 
                                 CaracteristicasIds caracteristica = new CaracteristicasIds();
-                                caracteristica.caracteristicasIds = teste;
+                                caracteristica.caracteristicasIds = caracteristicaId;
                                 produto.caracteristicasIds.Add(caracteristica);
 
                             }
@@ -915,11 +909,11 @@ namespace APICalsarex.Controllers.V1
 
 
                         if (item.componentes != null) {
-                            foreach (var teste in item.componentes)
+                            foreach (var componenteResponse in item.componentes)
                             {
 
-                                Componente componente = _mapper.Map<Componente>(teste);
-                                componente.ComponenteId = teste.id;
+                                Componente componente = _mapper.Map<Componente>(componenteResponse);
+                                componente.ComponenteId = componenteResponse.id;
                                 // The component's local id is set to null and the remote id is
                                 // kept in ComponenteId, so the database generates the key.
                                 componente.id = null;
@@ -929,12 +923,12 @@ namespace APICalsarex.Controllers.V1
                         }
 
                         if (item.regimesDoProduto != null) {
-                            foreach (var teste in item.regimesDoProduto)
+                            foreach (var regimeResponse in item.regimesDoProduto)
                             {
 
                                 // State regimes, tax schedules and stock entries keep the ids
                                 // produced by the mapper, with no reset.
-                                RegimeEstadualProduto regime = _mapper.Map<RegimeEstadualProduto>(teste);
+                                RegimeEstadualProduto regime = _mapper.Map<RegimeEstadualProduto>(regimeResponse);
 
                                 produto.RegimeEstadualProduto.Add(regime);
 
@@ -943,10 +937,10 @@ namespace APICalsarex.Controllers.V1
                         }
 
                         if (item.pautasDoProduto != null) {
-                            foreach (var teste in item.pautasDoProduto)
+                            foreach (var pautaResponse in item.pautasDoProduto)
                             {
 
-                                PautaDoProduto pauta = _mapper.Map<PautaDoProduto>(teste);
+                                PautaDoProduto pauta = _mapper.Map<PautaDoProduto>(pautaResponse);
 
                                 produto.PautaDoProduto.Add(pauta);
 
@@ -956,10 +950,10 @@ namespace APICalsarex.Controllers.V1
 
 
                         if (item.estoqueDoProduto != null) {
-                            foreach (var teste in item.estoqueDoProduto)
+                            foreach (var estoqueResponse in item.estoqueDoProduto)
                             {
 
-                                EstoqueDoProduto estoque = _mapper.Map<EstoqueDoProduto>(teste);
+                                EstoqueDoProduto estoque = _mapper.Map<EstoqueDoProduto>(estoqueResponse);
 
                                 produto.EstoqueDoProduto.Add(estoque);
 
@@ -969,11 +963,11 @@ namespace APICalsarex.Controllers.V1
 
 
                         if (item.itensImpostosFederais != null) { 
-                            foreach (var teste in item.itensImpostosFederais)
+                            foreach (var impostoResponse in item.itensImpostosFederais)
                             {
 
-                                ItemImpostoFederal imposto = _mapper.Map<ItemImpostoFederal>(teste);
-                                imposto.ItemImpostoFederalId = teste.id;
+                                ItemImpostoFederal imposto = _mapper.Map<ItemImpostoFederal>(impostoResponse);
+                                imposto.ItemImpostoFederalId = impostoResponse.id;
                                 // Same remapping as for components: the remote id goes to
                                 // ItemImpostoFederalId and the local id is cleared.
                                 imposto.id = null;
@@ -997,9 +991,9 @@ namespace APICalsarex.Controllers.V1
                         _produtoRepositorio.Adicionar(produto);
                     }
 
-                    conteudo += produtoResponse.count;
+                    inicio += produtoResponse.count;
 
-                } while (conteudo < produtoResponse.total);
+                } while (inicio < produtoResponse.total);
             }
             catch (Exception erro)
             {
@@ -1018,14 +1012,14 @@ namespace APICalsarex.Controllers.V1
             {
                 // The paging offset for sections comes from local storage. New sections are saved
                 // only when ValidarId returns true, so already-known ids are skipped.
-                int conteudo = _secaoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
 
                 SecaoResponse secao = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
-                    secao = apiCall.ProdutoSecao(Autenticacao.accessToken, conteudo).Result;
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secao = clienteDados.ProdutoSecao(Autenticacao.accessToken, inicio).Result;
 
                     foreach (var item in secao.items)
                     {
@@ -1034,54 +1028,54 @@ namespace APICalsarex.Controllers.V1
                         sec.idVarejoFacil = Convert.ToString(item.id);
                         // Sections are checked by remote id and subscriber before inserting,
                         // unlike the steps that insert every record they receive.
-                        if (_secaoRepositorio.ValidarId(sec.idVarejoFacil, sec.assinante) == true)
+                        if (_secaoRepositorio.ValidarId(sec.idVarejoFacil, sec.assinante))
                         {
                             _secaoRepositorio.Adicionar(sec);
                         }
                     }
 
-                    conteudo += secao.count;
+                    inicio += secao.count;
 
-                } while (conteudo < secao.total);
+                } while (inicio < secao.total);
 
 
 
                 // Every stored section for this subscriber, not only the new ones, is used to
                 // drive the group requests. Groups therefore are fetched for all sections on every
                 // run.
-                List<Secao> SecaoLista = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                List<Secao> SecaoLista = _secaoRepositorio.ObterTodos().Result.Where(secaoSalva => secaoSalva.assinante == assinante).ToList();
 
                 foreach (var item in SecaoLista)
                 {
                     // Group paging starts at 0 for every section instead of using a stored offset,
                     // because the repository check below filters out duplicates.
                     int grupocont = 0;
-                    GrupoResponse grupor = null;
+                    GrupoResponse grupoPagina = null;
 
                     do
                     {
-                        Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                        Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // The section id is passed as a string because idVarejoFacil on Secao is a
                         // string, converted when the section was saved.
-                        grupor = apiCall.Grupo(Autenticacao.accessToken, item.idVarejoFacil, grupocont).Result;
+                        grupoPagina = clienteDados.Grupo(Autenticacao.accessToken, item.idVarejoFacil, grupocont).Result;
 
-                        foreach (var teste in grupor.items)
+                        foreach (var itemGrupo in grupoPagina.items)
                         {
 
-                            Grupo grupo = _mapper.Map<Grupo>(teste);
+                            Grupo grupo = _mapper.Map<Grupo>(itemGrupo);
                             grupo.assinante = assinante;
-                            grupo.idVarejoFacil = Convert.ToString(teste.id);
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
                             // The duplicate check for groups also includes secaoId, so the same
                             // remote id under different sections is treated as a different group.
-                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId) == true)
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
                                 _grupoRepositorio.Adicionar(grupo);
                             }
                         }
 
-                        grupocont += grupor.count;
+                        grupocont += grupoPagina.count;
 
-                    } while (grupocont < grupor.total);
+                    } while (grupocont < grupoPagina.total);
                 }
 
 
@@ -1089,37 +1083,37 @@ namespace APICalsarex.Controllers.V1
                 
                 // Subgroups are fetched for every stored group of the subscriber. They need both
                 // the group id and its section id.
-                List<Grupo> GrupoLista = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                List<Grupo> GrupoLista = _grupoRepositorio.ObterTodos().Result.Where(grupoSalvo => grupoSalvo.assinante == assinante).ToList();
 
                 foreach (var item in GrupoLista)
                 {
                     int subgrupocont = 0;
-                    SubGrupoResponse subgrupoR = null;
+                    SubGrupoResponse subGrupoPagina = null;
 
                     do
                     {
-                        Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                        Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // secaoId is converted to a string to match the request parameter, and
                         // grupo's idVarejoFacil is already a string.
-                        subgrupoR = apiCall.SubGrupo(Autenticacao.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), subgrupocont).Result;
+                        subGrupoPagina = clienteDados.SubGrupo(Autenticacao.accessToken, item.idVarejoFacil,Convert.ToString(item.secaoId), subgrupocont).Result;
 
-                        foreach (var teste in subgrupoR.items)
+                        foreach (var itemSubGrupo in subGrupoPagina.items)
                         {
 
-                            SubGrupo subgrupo = _mapper.Map<SubGrupo>(teste);
+                            SubGrupo subgrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
                             subgrupo.assinante = assinante;
-                            subgrupo.idVarejoFacil = Convert.ToString(teste.id);
+                            subgrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
                             // The duplicate check for subgroups uses the remote id, the subscriber
                             // and secaoId.
-                            if (_subGrupoRepositorio.ValidarId(subgrupo.idVarejoFacil, subgrupo.assinante, subgrupo.secaoId) == true)
+                            if (_subGrupoRepositorio.ValidarId(subgrupo.idVarejoFacil, subgrupo.assinante, subgrupo.secaoId))
                             {
                                 _subGrupoRepositorio.Adicionar(subgrupo);
                             }
                         }
 
-                        subgrupocont += subgrupoR.count;
+                        subgrupocont += subGrupoPagina.count;
 
-                    } while (subgrupocont < subgrupoR.total);
+                    } while (subgrupocont < subGrupoPagina.total);
                 }
 
             }
@@ -1135,77 +1129,77 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sales run last, so the stores they look up for CNPJ have already been saved by
                 // the step above.
-                int conteudo = _vendaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
 
-                VendaResponse venda = null;
+                VendaResponse vendaPagina = null;
 
                 do
                 {
-                    Autenticacao = ApiRoutes.auth(apiCall1, usuario, senha);
+                    Autenticacao = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Sales use a smaller explicit page size of 250. The offset still advances by
                     // the count the server returns.
-                    venda = apiCall.VendaCuponFiscal(Autenticacao.accessToken, conteudo, 250).Result;
+                    vendaPagina = clienteDados.VendaCuponFiscal(Autenticacao.accessToken, inicio, 250).Result;
 
-                    foreach (var item in venda.items)
+                    foreach (var item in vendaPagina.items)
                     {
-                        Venda sec = new Venda();
+                        Venda venda = new Venda();
 
-                        sec.assinante = assinante;
+                        venda.assinante = assinante;
 
-                        sec.idVarejoFacil = item.id;
+                        venda.idVarejoFacil = item.id;
 
-                        sec.data = item.data;
+                        venda.data = item.data;
 
-                        sec.lojaId = item.lojaId;
+                        venda.lojaId = item.lojaId;
 
                         // Convert.ToInt64 throws if the stored CNPJ is not purely numeric, for
                         // example when it contains punctuation. That throw would end the whole
                         // sales step.
-                        sec.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
 
-                        sec.valor = item.valor;
+                        venda.valor = item.valor;
 
-                        sec.acrescimo = item.acrescimo;
+                        venda.acrescimo = item.acrescimo;
 
-                        sec.desconto = item.desconto;
+                        venda.desconto = item.desconto;
 
-                        sec.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
 
-                        sec.valorItensCancelados = item.valorItensCancelados;
+                        venda.valorItensCancelados = item.valorItensCancelados;
 
-                        sec.dataVenda = item.dataVenda;
+                        venda.dataVenda = item.dataVenda;
 
-                        sec.hora = item.hora;
+                        venda.hora = item.hora;
 
-                        sec.cancelada = item.cancelada;
+                        venda.cancelada = item.cancelada;
 
                         // The subscriber's CNPJ has to be purely numeric text for this conversion
                         // to succeed.
-                        sec.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
 
-                        sec.assinante = assinante;
+                        venda.assinante = assinante;
 
                         if (item.itensVenda != null)
                         {
-                            foreach (var teste in item.itensVenda)
+                            foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(teste);
-                                itemVenda.ItemVendaId = teste.id;
+                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
                                 // Each sale item carries its parent sale's remote id in addition
                                 // to the relationship, and id is zeroed so the row gets a new
                                 // local key.
-                                itemVenda.idVarejoFacilVenda= sec.idVarejoFacil;
+                                itemVenda.idVarejoFacilVenda= venda.idVarejoFacil;
                                 itemVenda.id = 0;
-                                sec.itensVenda.Add(itemVenda);
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
 
-                        _vendaRepositorio.Adicionar(sec);
+                        _vendaRepositorio.Adicionar(venda);
                     }
 
-                    conteudo += venda.count;
+                    inicio += vendaPagina.count;
 
-                } while (conteudo < venda.total);
+                } while (inicio < vendaPagina.total);
 
             }
             catch (Exception erro)

@@ -5,9 +5,7 @@ using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
 using Refit;
 
 namespace APICalsarex.Controllers.V1
@@ -17,17 +15,17 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilSHOPPING_RIO_MAR_SE")]
         public ActionResult APIVarejoFacilSHOPPING_RIO_MAR_SE()
         {
-            // Two clients share one interface. Client a is rooted at the API base and is used only
-            // for authentication. Client b is rooted at the v1 path and is used for every data
+            // Two clients share one interface. Client clienteAutenticacao is rooted at the API base and is used only
+            // for authentication. Client clienteDados is rooted at the v1 path and is used for every data
             // call. Keep each call on its own client, or the relative routes resolve against the
             // wrong root.
-            var a = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"]);
-            var b = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"] + "v1");
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"]);
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"] + "v1");
             // This first token is only used implicitly. The subscriber call takes no token, and
             // every paged block below authenticates again before each request.
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RIO_MAR_SE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_RIO_MAR_SE"];
-            AuthResponse authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
+            AuthResponse authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             #region ASSINANTE
             // This is set by the subscriber block; if that block throws, no later block runs. The
@@ -42,9 +40,9 @@ namespace APICalsarex.Controllers.V1
                 // Result blocks the request thread until the call completes. If the call fails,
                 // the exception is wrapped in an AggregateException, which the catch below
                 // answers with 400.
-                AssinanteResponse assi = b.Assinante().Result;
-                assinante = _mapper.Map<Assinante>(assi);
-                assinante.idVarejoFacil = assi.id ;
+                AssinanteResponse assinanteResponse = clienteDados.Assinante().Result;
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
+                assinante.idVarejoFacil = assinanteResponse.id ;
                 // The subscriber is added only when ValidarId accepts its remote id. Either way it
                 // is then read back by CNPJ, so later blocks get the stored row rather than the
                 // freshly mapped object.
@@ -54,7 +52,7 @@ namespace APICalsarex.Controllers.V1
                 }
                 assinante = _assinanteRepositorio.ObterPorCNPJ(assinante.cnpj);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 
                 // A failure here ends the whole import with a 400 carrying the exception's
@@ -69,33 +67,33 @@ namespace APICalsarex.Controllers.V1
                 // PegarUltimoValor gives the offset to resume from, so earlier pages are not
                 // requested again. Records are added here without a duplicate check, so this
                 // offset is what keeps reruns from re-adding rows.
-                int first = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse itemdevolucao = null;
+                int inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                DevolucaoResponse devolucaoPagina = null;
                 // The loop is do/while, so at least one page is always fetched, even when the
-                // stored offset is already at or past the remote total. For example, with first at
+                // stored offset is already at or past the remote total. For example, with inicio at
                 // 0, count at 500 and total at 1200, the offsets requested are 0, 500 and 1000.
                 // The next value, 1500, ends the loop.
                 do
                 {
                     // A new token is fetched before every page, so a long run never reuses a token
                     // across requests.
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    itemdevolucao = b.FinanceiroMotivoDevolucao(authentication.accessToken, first).Result;
-                    foreach (var item in itemdevolucao.items)
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(authentication.accessToken, inicio).Result;
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        Devolucao a1 = _mapper.Map<Devolucao>(item);
-                        a1.idVarejoFacil = item.id;
-                        a1.assinante = assinante;
-                        _devolucaoRepositorio.Adicionar(a1);
+                        Devolucao devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = assinante;
+                        _devolucaoRepositorio.Adicionar(devolucao);
 
 
                     }
                     // The offset advances by the number of items the page reports, not by a fixed
                     // size. A short last page therefore still moves the offset past the total.
-                    first = first + itemdevolucao.count;
-                } while (first < itemdevolucao.total);
+                    inicio = inicio + devolucaoPagina.count;
+                } while (inicio < devolucaoPagina.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 // Items added from pages before the failure stay added. The next run resumes from
@@ -109,26 +107,26 @@ namespace APICalsarex.Controllers.V1
             {
                 // Finance categories resume from their own stored offset, independent of the other
                 // sections.
-                int first = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse itemfinanceiro = null;
+                int inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    itemfinanceiro = b.FinanceiroCategoria(authentication.accessToken, first).Result;
-                    foreach (var item in itemfinanceiro.items)
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(authentication.accessToken, inicio).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        CategoriaFinanceira a1 = _mapper.Map<CategoriaFinanceira>(item);
-                        a1.assinante = assinante;
-                        a1.idVarejoFacil = item.id;
-                        _categoriaFinanceiraRepositorio.Adicionar(a1);
+                        CategoriaFinanceira categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
 
                     }
                     // The offset advances by the page's reported count, the same way as in the
                     // other blocks.
-                    first = first + itemfinanceiro.count;
-                } while (first < itemfinanceiro.total);
+                    inicio = inicio + categoriaFinanceiraPagina.count;
+                } while (inicio < categoriaFinanceiraPagina.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -139,91 +137,91 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Payments resume from the count already stored for this subscriber.
-                int first = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse itempagamento = null;
+                int inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Payments are requested 500 at a time. The other sections pass no size and
                     // rely on the call's default.
-                    itempagamento = b.PDVPagamento(authentication.accessToken, first, 500).Result;
-                    foreach (var item in itempagamento.items)
+                    pagamentoPagina = clienteDados.PDVPagamento(authentication.accessToken, inicio, 500).Result;
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // The payment is copied field by field instead of through the mapper.
                         // Because of this, a field added to both types is not carried over until a
                         // line is added here.
-                        Pagamento a1 = new Pagamento();
-                        a1.idVarejoFacil = item.id;
-                        a1.assinante = assinante;
-                        a1.autorizadorId = item.autorizadorId;
-                        a1.codigoImpressora = item.codigoImpressora;
-                        a1.contadorDocumento = item.contadorDocumento;
-                        a1.coo = item.coo;
-                        a1.data = item.data;
-                        a1.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
-                        a1.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
-                        a1.funcionarioId = item.funcionarioId;
-                        a1.hora = item.hora;
-                        a1.idExterno = item.idExterno;
-                        a1.lojaId = item.lojaId;
-                        a1.numeroCaixa = item.numeroCaixa;
-                        a1.numeroEquipamento = item.numeroEquipamento;
-                        a1.sequencial = item.sequencial;
-                        a1.sequencialOperador = item.sequencialOperador;
-                        a1.serieEquipamento = item.serieEquipamento;
-                        a1.valor = item.valor;
+                        Pagamento pagamento = new Pagamento();
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
                         
                         // Coupon return ids arrive as bare values. Each one is wrapped in its own
                         // row so it can be stored as a child of the payment. A null list is
                         // skipped and leaves the collection empty.
                         if (item.devolucoesDeCupomIds != null) { 
-                        foreach (var i in item.devolucoesDeCupomIds)
+                        foreach (var devolucaoCupomId in item.devolucoesDeCupomIds)
                         {
-                                DevolucaoPagamento dp = new DevolucaoPagamento();
-                                dp.IdDevolucao = i;
-                                a1.devolucoesDeCupomIds.Add(dp);
+                                DevolucaoPagamento devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = devolucaoCupomId;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                         }
                         }
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (FinalizacaoPagamentoResponse item4 in item.finalizacoes)
+                            foreach (FinalizacaoPagamentoResponse finalizacao in item.finalizacoes)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.FinalizacaoPagamento pg = _mapper.Map<FinalizacaoPagamento>(item4);
+                                FinalizacaoPagamento finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacao);
 
                                 // The remote id is kept in its own column before the key is
                                 // cleared.
-                                pg.FinalizacaoPagamentoId = item4.id;
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacao.id;
 
                                 // The key is reset to 0 so the database assigns it when the
                                 // payment graph is added. Keeping the remote id as the key could
                                 // collide across payments.
-                                pg.id = 0;
+                                finalizacaoPagamento.id = 0;
 
-                                a1.finalizacoes.Add(pg);
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                                 
                             }
                         }
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (ItemPagamentoResponse item6 in item.itensPagamento)
+                            foreach (ItemPagamentoResponse itemPagamentoResponse in item.itensPagamento)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento ip = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemPagamento>(item6);
+                                ItemPagamento itemPagamento = _mapper.Map<ItemPagamento>(itemPagamentoResponse);
                                 // Payment items keep whatever key the mapper gives them. Unlike
                                 // the finalizations above, this key is not reset here.
-                                a1.itensPagamento.Add(ip);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
-                        _pagamentoRepositorio.Adicionar(a1);
+                        _pagamentoRepositorio.Adicionar(pagamento);
 
 
                     }
                     // The offset moves forward by the count of the page just stored.
-                    first = first + itempagamento.count;
-                } while (first < itempagamento.total); ;
+                    inicio = inicio + pagamentoPagina.count;
+                } while (inicio < pagamentoPagina.total); ;
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -234,46 +232,46 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Receipts resume from their own stored offset.
-                int first = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                PDVRecebimentoResponse itempagamento = null;
+                int inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    itempagamento = b.PDVRecebimento(authentication.accessToken, first).Result;
-                    foreach (var item in itempagamento.items)
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoPagina = clienteDados.PDVRecebimento(authentication.accessToken, inicio).Result;
+                    foreach (var item in recebimentoPagina.items)
                     {
-                        Recebimento a1 = new Recebimento();
-                        a1.assinante = assinante;
+                        Recebimento recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // This is cleared explicitly, so the new receipt carries no link to
                         // another receipt.
-                        a1.RecebimentoId = null; 
-                        a1.idVarejoFacil = item.id;
-                        a1.idExterno = item.idExterno;
-                        a1.sequencial = item.sequencial;
-                        a1.numeroCaixa = item.numeroCaixa;
-                        a1.data = item.data;
-                        a1.lojaId = item.lojaId;
-                        a1.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
-                        a1.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
-                        a1.funcionarioId = item.funcionarioId;
-                        a1.autorizadorId = item.autorizadorId;
-                        a1.codigoImpressora = item.codigoImpressora;
-                        a1.contadorDocumento = item.contadorDocumento;
-                        a1.coo = item.coo;
-                        a1.numeroEquipamento = item.numeroEquipamento;
-                        a1.sequencialOperador = item.sequencialOperador;
-                        a1.serieEquipamento = item.serieEquipamento;
-                        a1.valor = item.valor;
+                        recebimento.RecebimentoId = null; 
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
                         if (item.finalizacoes != null)
                         {
                             foreach(FinalizacaoRecebimentoResponse finalizacao in item.finalizacoes)
                             {
-                                FinalizacaoRecebimento fr = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
+                                FinalizacaoRecebimento finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
                                 // The remote id of the finalization goes to FinalizacaoRecebimentoId. The
                                 // key is then zeroed so the database generates it.
-                                fr.FinalizacaoRecebimentoId = finalizacao.id;
-                                fr.id = 0;
-                                a1.finalizacoes.Add(fr);
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacao.id;
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
                         }
 
@@ -281,25 +279,25 @@ namespace APICalsarex.Controllers.V1
                         { 
                         foreach(ItemRecebimentoResponse itemrecebimentoresponse in item.itensRecebimento)
                         { 
-                            ItemRecebimento ir = _mapper.Map<ItemRecebimento>(itemrecebimentoresponse);
+                            ItemRecebimento itemRecebimento = _mapper.Map<ItemRecebimento>(itemrecebimentoresponse);
                                 // The remote id is kept in ItemRecebimentoId, and the key is
                                 // zeroed for the same reason as above.
-                                ir.ItemRecebimentoId = itemrecebimentoresponse.id;
-                                ir.id = 0;
-                                a1.itensRecebimento.Add(ir);
+                                itemRecebimento.ItemRecebimentoId = itemrecebimentoresponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                         }
                         }
                        
                         // The receipt and its child collections are handed to the repository
                         // together as one graph.
-                        _recebimentoRepositorio.Adicionar(a1);
+                        _recebimentoRepositorio.Adicionar(recebimento);
 
 
                     }
-                    first = first + itempagamento.count;
-                } while (first < itempagamento.total); ;
+                    inicio = inicio + recebimentoPagina.count;
+                } while (inicio < recebimentoPagina.total); ;
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -310,24 +308,24 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Coupon returns resume from their own stored offset.
-                int first = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse itemdevolucao = null;
+                int inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Each page is requested with a fresh token and the current offset.
-                    itemdevolucao = b.PDVTrocasDevolucaoCupon(authentication.accessToken, first).Result;
-                    foreach (var item in itemdevolucao.items)
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(authentication.accessToken, inicio).Result;
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        DevolucaoCupom a1 = _mapper.Map<DevolucaoCupom>(item);
-                        a1.idVarejoFacil = item.id;
-                        a1.assinante = assinante;
-                        _devolucaoCupomRepositorio.Adicionar(a1);
+                        DevolucaoCupom devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
-                    first = first + itemdevolucao.count;
-                } while (first < itemdevolucao.total);
+                    inicio = inicio + devolucaoCupomPagina.count;
+                } while (inicio < devolucaoCupomPagina.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -338,15 +336,15 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Stores resume from their own stored offset.
-                int first = _lojaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _lojaRepositorio.PegarUltimoValor(assinante);
                 LojaResponse lojaResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    lojaResponse = b.Loja(authentication.accessToken, first).Result;
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaResponse = clienteDados.Loja(authentication.accessToken, inicio).Result;
                     foreach (ItemLoja item in lojaResponse.items)
                     {
-                        Loja a1 = new Loja();
+                        Loja loja = new Loja();
 
                         // The list is checked for null here, like the id lists in the payment and
                         // product blocks. A store whose list is null is stored without location
@@ -355,118 +353,118 @@ namespace APICalsarex.Controllers.V1
                             foreach (var locaisDaLoja in item.locaisDaLojaId)
                             {
                                 // Each local id becomes a separate child row owned by the store.
-                                LocaisDaLojaId l1 = new LocaisDaLojaId();
-                                l1.idLoja = locaisDaLoja;
-                                a1.locaisDaLojaId.Add(l1);
+                                LocaisDaLojaId locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = locaisDaLoja;
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
-                        a1.assinante = assinante;
-                        a1.idVarejoFacil = item.id;
-                        a1.agenteValidacao = item.agenteValidacao;
-                        a1.aliquotaTotal = item.aliquotaTotal;
-                        a1.atividadeEconomicaEnum = item.atividadeEconomica;
-                        a1.ativo = item.ativo;
-                        a1.bairro = item.bairro;
-                        a1.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        a1.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        a1.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        a1.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        a1.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        a1.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        a1.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        a1.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        a1.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        a1.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        a1.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        a1.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        a1.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        a1.cei = item.cei;
-                        a1.cep = item.cep;
-                        a1.chaveDoServer = item.chaveDoServer;
-                        a1.codigoIbge = item.codigoIbge;
-                        a1.codigoPais = item.codigoPais;
-                        a1.codReceitaCOFINS = item.codReceitaCOFINS;
-                        a1.codReceitaICMS = item.codReceitaICMS;
-                        a1.codReceitaICMSST = item.codReceitaICMSST;
-                        a1.codReceitaPIS = item.codReceitaPIS;
-                        a1.codRecolherICMSST = item.codRecolherICMSST;
-                        a1.cofins = item.cofins;
-                        a1.complemento = item.complemento;
-                        a1.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        a1.conciliadora = item.conciliadora;
-                        a1.contaDeEmailId = item.contaDeEmailId;
-                        a1.controlaCartao = item.controlaCartao;
-                        a1.controlaValidade = item.controlaValidade;
-                        a1.cpp = item.cpp;
-                        a1.crt = item.crt;
-                        a1.csll = item.csll;
-                        a1.descricaoMunicipio = item.descricaoMunicipio;
-                        a1.ecommerce = item.ecommerce;
-                        a1.email = item.email;
-                        a1.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        a1.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        a1.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        a1.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        a1.faixaFinal = item.faixaFinal;
-                        a1.faixaInicial = item.faixaInicial;
-                        a1.fantasia = item.fantasia;
-                        a1.faturamedoInicial = item.faturamedoInicial;
-                        a1.fax = item.fax;
-                        a1.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        a1.holdingId = item.holdingId;
-                        a1.homePage = item.homePage;
-                        a1.icms = item.icms;
-                        a1.idExterno = item.idExterno;
-                        a1.inscricaoMunicipal = item.inscricaoMunicipal;
-                        a1.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        a1.ip = item.ip;
-                        a1.ipi = item.ipi;
-                        a1.irpj = item.irpj;
-                        a1.iss = item.iss;
-                        a1.logradouro = item.logradouro;
-                        a1.matriz = item.matriz;
-                        a1.meses = item.meses;
-                        a1.metroQuadrado = item.metroQuadrado;
-                        a1.mix = item.mix;
-                        a1.nome = item.nome;
-                        a1.numero = item.numero;
-                        a1.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        a1.numeroDoDocumento = item.numeroDoDocumento;
-                        a1.orgaoExpedidor = item.orgaoExpedidor;
-                        a1.perfilFiscal = item.perfilFiscal;
-                        a1.pis = item.pis;
-                        a1.pontoReferencia = item.pontoReferencia;
-                        a1.porta = item.porta;
-                        a1.precoAplicado = item.precoAplicado;
-                        a1.ramoAtuacaoId = item.ramoAtuacaoId;
-                        a1.redeSocial = item.redeSocial;
-                        a1.regimeEstadual = item.regimeEstadual;
-                        a1.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        a1.regimeFederal = item.regimeFederal;
-                        a1.regimeMunicipal = item.regimeMunicipal;
-                        a1.sigla = item.sigla;
-                        a1.suframa = item.suframa;
-                        a1.telefone1 = item.telefone1;
-                        a1.telefone2 = item.telefone2;
-                        a1.tipo = item.tipo;
-                        a1.tipoContribuinte = item.tipoContribuinte;
-                        a1.tokenBRWS = item.tokenBRWS;
-                        a1.tokenNetpoints = item.tokenNetpoints;
-                        a1.twitter = item.twitter;
-                        a1.uf = item.uf;
-                        a1.validarIcms = item.validarIcms;
-                        a1.validarPisCofins = item.validarPisCofins;
-                        a1.versaoDoPDV = item.versaoDoPDV;
-                        a1.versaoDoServer = item.versaoDoServer;
-                        a1.versaoNFe = item.versaoNFe;
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
                         
                         // Stores are added without ValidarId. Duplicates are kept out only by the
                         // resume offset.
-                        _lojaRepositorio.Adicionar(a1);
+                        _lojaRepositorio.Adicionar(loja);
                     }
-                    first = first + lojaResponse.count;
-                } while (first < lojaResponse.total);
+                    inicio = inicio + lojaResponse.count;
+                } while (inicio < lojaResponse.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -477,26 +475,26 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Prices resume from their own stored offset.
-                int first = _precoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _precoRepositorio.PegarUltimoValor(assinante);
                 PrecoResponse precoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    precoResponse = b.ProdutoPreco(authentication.accessToken, first).Result;
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoResponse = clienteDados.ProdutoPreco(authentication.accessToken, inicio).Result;
 
                     foreach (var item in precoResponse.items)
                     {
                         // The remote id is copied separately after mapping, so the local key and
                         // the remote id stay in different fields.
-                        Preco a1 = _mapper.Map<Preco>(item);
-                        a1.assinante = assinante;
-                        a1.idVarejoFacil = item.id;
-                        _precoRepositorio.Adicionar(a1);
+                        Preco preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
-                    first = first + precoResponse.count;
-                } while (first < precoResponse.total);
+                    inicio = inicio + precoResponse.count;
+                } while (inicio < precoResponse.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -507,23 +505,23 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Genres resume from their own stored offset.
-                int first = _generoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _generoRepositorio.PegarUltimoValor(assinante);
                 GeneroResponse generoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    generoResponse = b.ProdutoGenero(authentication.accessToken, first).Result;
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoResponse = clienteDados.ProdutoGenero(authentication.accessToken, inicio).Result;
                     foreach (var item in generoResponse.items)
                     {
-                        Genero a1 = _mapper.Map<Genero>(item);
-                        a1.idVarejoFacil = item.id;
-                        a1.assinante = assinante;
-                        _generoRepositorio.Adicionar(a1);
+                        Genero genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
-                    first = first + generoResponse.count;
-                } while (first < generoResponse.total);
+                    inicio = inicio + generoResponse.count;
+                } while (inicio < generoResponse.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -534,23 +532,23 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Costs resume from their own stored offset.
-                int first = _custoRepositorio.PegarUltimoValor(assinante);
+                int inicio = _custoRepositorio.PegarUltimoValor(assinante);
                 CustoResponse custoResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    custoResponse = b.ProdutoCusto(authentication.accessToken, first).Result;
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoResponse = clienteDados.ProdutoCusto(authentication.accessToken, inicio).Result;
                     foreach (var item in custoResponse.items)
                     {
-                        Custo a1 = _mapper.Map<Custo>(item);
-                        a1.idVarejoFacil = item.id;
-                        a1.assinante = assinante;
-                        _custoRepositorio.Adicionar(a1);
+                        Custo custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
-                    first = first + custoResponse.count;
-                } while (first < custoResponse.total);
+                    inicio = inicio + custoResponse.count;
+                } while (inicio < custoResponse.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -561,140 +559,140 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Products resume from their own stored offset.
-                int first = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse produto = null;
+                int inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    produto = b.ProdutoProduto(authentication.accessToken, first).Result;
-                    foreach (var item in produto.items)
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(authentication.accessToken, inicio).Result;
+                    foreach (var item in produtoPagina.items)
                     {
                         // The product is copied field by field. A field present in both types is
                         // carried over only if it is listed here.
-                        Produto a1 = new Produto();
-                        a1.assinante = assinante;
-                        a1.idVarejoFacil = item.id;
-                        a1.altura = item.altura;
-                        a1.ativoNoEcommerce = item.ativoNoEcommerce;
-                        a1.atualizaFamilia = item.atualizaFamilia;
-                        a1.baixaNaVendaComposto = item.baixaNaVendaComposto;
-                        a1.cest = item.cest;
-                        a1.codigoANP = item.codigoANP;
-                        a1.codigoInterno = item.codigoInterno;
-                        a1.comissaoCapitacao = item.comissaoCapitacao;
-                        a1.comissaoProducao = item.comissaoProducao;
-                        a1.comissaoVenda = item.comissaoVenda;
-                        a1.compoeTotalDaNota = item.compoeTotalDaNota;
-                        a1.composicao = item.composicao;
-                        a1.comprimento = item.comprimento;
-                        a1.controlaEstoque = item.controlaEstoque;
-                        a1.controlaNumeroSerie = item.controlaNumeroSerie;
-                        a1.controlaValidade = item.controlaValidade;
-                        a1.custoMedio = item.custoMedio;
-                        a1.dataAlteracao = item.dataAlteracao;
-                        a1.dataInclusao = item.dataInclusao;
-                        a1.dataSaida = item.dataSaida;
-                        a1.descontoMaximo1 = item.descontoMaximo1;
-                        a1.descontoMaximo2 = item.descontoMaximo2;
-                        a1.descontoMaximo3 = item.descontoMaximo3;
-                        a1.descricao = item.descricao;
-                        a1.descricaoReduzida = item.descricaoReduzida;
-                        a1.descricaoVariavel = item.descricaoVariavel;
-                        a1.diasDeSeguranca = item.diasDeSeguranca;
-                        a1.endereco = item.endereco;
-                        a1.enviaBalanca = item.enviaBalanca;
-                        a1.fatorBonificacao = item.fatorBonificacao;
-                        a1.fatorRendimentoCusto = item.fatorRendimentoCusto;
-                        a1.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
-                        a1.finalidadeProduto = item.finalidadeProduto;
-                        a1.foraDeLinha = item.foraDeLinha;
-                        a1.fornecedorId = item.fornecedorId;
-                        a1.frenteLoja = item.frenteLoja;
-                        a1.funcionarioId = item.funcionarioId;
-                        a1.generoId = item.generoId;
-                        a1.grupoId = item.grupoId;
-                        a1.identificadorDeOrigem = item.identificadorDeOrigem;
-                        a1.idExterno = item.idExterno;
-                        a1.imagem = item.imagem;
-                        a1.incentivoZonaFranca = item.incentivoZonaFranca;
-                        a1.incidenciaIPI = item.incidenciaIPI;
-                        a1.indiceAT = item.indiceAT;
-                        a1.ipi = item.ipi;
-                        a1.itensEmbalagem = item.itensEmbalagem;
-                        a1.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
-                        a1.itensEmbalagemVenda = item.itensEmbalagemVenda;
-                        a1.largura = item.largura;
-                        a1.localDeImpressaoId = item.localDeImpressaoId;
-                        a1.marcaId = item.marcaId;
-                        a1.medidaReferencial = item.medidaReferencial;
-                        a1.mix = item.mix;
-                        a1.modelo = item.modelo;
-                        a1.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
-                        a1.naturezaId = item.naturezaId;
-                        a1.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
-                        a1.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
-                        a1.pagaComissao = item.pagaComissao;
-                        a1.percentualPerda = item.percentualPerda;
-                        a1.permiteDesconto = item.permiteDesconto;
-                        a1.pesoBruto = item.pesoBruto;
-                        a1.pesoLiquido = item.pesoLiquido;
-                        a1.pesoVariavel = item.pesoVariavel;
-                        a1.precoVariavel = item.precoVariavel;
-                        a1.producao = item.producao;
-                        a1.produtoDestinoId = item.produtoDestinoId;
-                        a1.qtdMaximaVenda = item.qtdMaximaVenda;
-                        a1.quantidadeComposto = item.quantidadeComposto;
-                        a1.quantidadeEtiqueta = item.quantidadeEtiqueta;
-                        a1.secaoId = item.secaoId;
-                        a1.situacaoFiscalId = item.situacaoFiscalId;
-                        a1.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
-                        a1.subgrupoId = item.subgrupoId;
-                        a1.tabelaA = item.tabelaA;
-                        a1.textoDaReceita = item.textoDaReceita;
-                        a1.tipoAgregacao = item.tipoAgregacao;
-                        a1.tipoBonificacao = item.tipoBonificacao;
-                        a1.tipoFatorKit = item.tipoFatorKit;
-                        a1.tipoIPI = item.tipoIPI;
-                        a1.tributacaoId = item.tributacaoId;
-                        a1.unidadeDeCompra = item.unidadeDeCompra;
-                        a1.unidadeDeReferencia = item.unidadeDeReferencia;
-                        a1.unidadeDeTransferencia = item.unidadeDeTransferencia;
-                        a1.unidadeDeVenda = item.unidadeDeVenda;
-                        a1.validade = item.validade;
-                        a1.validadeMinima = item.validadeMinima;
-                        a1.valorAgregacao = item.valorAgregacao;
-                        a1.associacao = item.associacao;
+                        Produto produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = item.id;
+                        produto.altura = item.altura;
+                        produto.ativoNoEcommerce = item.ativoNoEcommerce;
+                        produto.atualizaFamilia = item.atualizaFamilia;
+                        produto.baixaNaVendaComposto = item.baixaNaVendaComposto;
+                        produto.cest = item.cest;
+                        produto.codigoANP = item.codigoANP;
+                        produto.codigoInterno = item.codigoInterno;
+                        produto.comissaoCapitacao = item.comissaoCapitacao;
+                        produto.comissaoProducao = item.comissaoProducao;
+                        produto.comissaoVenda = item.comissaoVenda;
+                        produto.compoeTotalDaNota = item.compoeTotalDaNota;
+                        produto.composicao = item.composicao;
+                        produto.comprimento = item.comprimento;
+                        produto.controlaEstoque = item.controlaEstoque;
+                        produto.controlaNumeroSerie = item.controlaNumeroSerie;
+                        produto.controlaValidade = item.controlaValidade;
+                        produto.custoMedio = item.custoMedio;
+                        produto.dataAlteracao = item.dataAlteracao;
+                        produto.dataInclusao = item.dataInclusao;
+                        produto.dataSaida = item.dataSaida;
+                        produto.descontoMaximo1 = item.descontoMaximo1;
+                        produto.descontoMaximo2 = item.descontoMaximo2;
+                        produto.descontoMaximo3 = item.descontoMaximo3;
+                        produto.descricao = item.descricao;
+                        produto.descricaoReduzida = item.descricaoReduzida;
+                        produto.descricaoVariavel = item.descricaoVariavel;
+                        produto.diasDeSeguranca = item.diasDeSeguranca;
+                        produto.endereco = item.endereco;
+                        produto.enviaBalanca = item.enviaBalanca;
+                        produto.fatorBonificacao = item.fatorBonificacao;
+                        produto.fatorRendimentoCusto = item.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = item.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = item.finalidadeProduto;
+                        produto.foraDeLinha = item.foraDeLinha;
+                        produto.fornecedorId = item.fornecedorId;
+                        produto.frenteLoja = item.frenteLoja;
+                        produto.funcionarioId = item.funcionarioId;
+                        produto.generoId = item.generoId;
+                        produto.grupoId = item.grupoId;
+                        produto.identificadorDeOrigem = item.identificadorDeOrigem;
+                        produto.idExterno = item.idExterno;
+                        produto.imagem = item.imagem;
+                        produto.incentivoZonaFranca = item.incentivoZonaFranca;
+                        produto.incidenciaIPI = item.incidenciaIPI;
+                        produto.indiceAT = item.indiceAT;
+                        produto.ipi = item.ipi;
+                        produto.itensEmbalagem = item.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = item.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = item.itensEmbalagemVenda;
+                        produto.largura = item.largura;
+                        produto.localDeImpressaoId = item.localDeImpressaoId;
+                        produto.marcaId = item.marcaId;
+                        produto.medidaReferencial = item.medidaReferencial;
+                        produto.mix = item.mix;
+                        produto.modelo = item.modelo;
+                        produto.naturezaDeImpostoFederalId = item.naturezaDeImpostoFederalId;
+                        produto.naturezaId = item.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = item.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = item.nomeclaturaMercosulId;
+                        produto.pagaComissao = item.pagaComissao;
+                        produto.percentualPerda = item.percentualPerda;
+                        produto.permiteDesconto = item.permiteDesconto;
+                        produto.pesoBruto = item.pesoBruto;
+                        produto.pesoLiquido = item.pesoLiquido;
+                        produto.pesoVariavel = item.pesoVariavel;
+                        produto.precoVariavel = item.precoVariavel;
+                        produto.producao = item.producao;
+                        produto.produtoDestinoId = item.produtoDestinoId;
+                        produto.qtdMaximaVenda = item.qtdMaximaVenda;
+                        produto.quantidadeComposto = item.quantidadeComposto;
+                        produto.quantidadeEtiqueta = item.quantidadeEtiqueta;
+                        produto.secaoId = item.secaoId;
+                        produto.situacaoFiscalId = item.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = item.situacaoFiscalSaidaId;
+                        produto.subgrupoId = item.subgrupoId;
+                        produto.tabelaA = item.tabelaA;
+                        produto.textoDaReceita = item.textoDaReceita;
+                        produto.tipoAgregacao = item.tipoAgregacao;
+                        produto.tipoBonificacao = item.tipoBonificacao;
+                        produto.tipoFatorKit = item.tipoFatorKit;
+                        produto.tipoIPI = item.tipoIPI;
+                        produto.tributacaoId = item.tributacaoId;
+                        produto.unidadeDeCompra = item.unidadeDeCompra;
+                        produto.unidadeDeReferencia = item.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = item.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = item.unidadeDeVenda;
+                        produto.validade = item.validade;
+                        produto.validadeMinima = item.validadeMinima;
+                        produto.valorAgregacao = item.valorAgregacao;
+                        produto.associacao = item.associacao;
                         // Each id list is checked for null before it is expanded into one child
                         // row per value.
                         if (item.aplicacoesIds != null)
                         {
-                            foreach (var aplic in item.aplicacoesIds)
+                            foreach (var aplicacaoId in item.aplicacoesIds)
                             {
-                                AplicacoesIds aa = new AplicacoesIds();
-                                aa.aplicacoesIds = aplic;
-                                a1.AplicacoesIds.Add(aa);
+                                AplicacoesIds aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = aplicacaoId;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
                         }
                         if (item.caracteristicasIds != null)
                         {
-                            foreach (var carac in item.caracteristicasIds)
+                            foreach (var caracteristicaId in item.caracteristicasIds)
                             {
-                                CaracteristicasIds cc = new CaracteristicasIds();
-                                cc.caracteristicasIds = carac;
-                                a1.caracteristicasIds.Add(cc);
+                                CaracteristicasIds caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristicaId;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         }
 
                         if (item.componentes != null)
                         {
-                            foreach (var componente in item.componentes)
+                            foreach (var componenteProduto in item.componentes)
                             {
-                                Componente c1 = _mapper.Map<Componente>(componente);
+                                Componente componente = _mapper.Map<Componente>(componenteProduto);
                                 // The remote component id goes to ComponenteId, and the key is
                                 // nulled so the database assigns it.
-                                c1.ComponenteId = componente.id;
-                                c1.id = null;
-                                a1.Componentes.Add(c1);
+                                componente.ComponenteId = componenteProduto.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
                             }
                         }
                         if (item.regimesDoProduto != null)
@@ -704,44 +702,44 @@ namespace APICalsarex.Controllers.V1
                                 // Regimes, price lists and stock rows keep the keys the mapper
                                 // gives them. Only components and federal tax items have their
                                 // keys cleared.
-                                RegimeEstadualProduto rp = _mapper.Map<RegimeEstadualProduto>(regime);
-                                a1.RegimeEstadualProduto.Add(rp);
+                                RegimeEstadualProduto regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regime);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
                         }
                         if (item.pautasDoProduto != null)
                         {
                             foreach (var pauta in item.pautasDoProduto)
                             {
-                                PautaDoProduto rp = _mapper.Map<PautaDoProduto>(pauta);
-                                a1.PautaDoProduto.Add(rp);
+                                PautaDoProduto pautaDoProduto = _mapper.Map<PautaDoProduto>(pauta);
+                                produto.PautaDoProduto.Add(pautaDoProduto);
                             }
                         }
                         if (item.estoqueDoProduto != null)
                         {
                             foreach (var estoque in item.estoqueDoProduto)
                             {
-                                EstoqueDoProduto rp = _mapper.Map<EstoqueDoProduto>(estoque);
-                                a1.EstoqueDoProduto.Add(rp);
+                                EstoqueDoProduto estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(estoque);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
                         }
                         if (item.itensImpostosFederais != null)
                         {
-                            foreach (var impostos in item.itensImpostosFederais)
+                            foreach (var impostoFederal in item.itensImpostosFederais)
                             {
-                                ItemImpostoFederal rp = _mapper.Map<ItemImpostoFederal>(impostos);
+                                ItemImpostoFederal itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(impostoFederal);
                                 // The remote id goes to ItemImpostoFederalId, and the key is
                                 // nulled so the database assigns it.
-                                rp.ItemImpostoFederalId = impostos.id;
-                                rp.id = null;
-                                a1.ItemImpostoFederal.Add(rp);
+                                itemImpostoFederal.ItemImpostoFederalId = impostoFederal.id;
+                                itemImpostoFederal.id = null;
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
                         }
-                        _produtoRepositorio.Adicionar(a1);
+                        _produtoRepositorio.Adicionar(produto);
                     }
-                    first = first + produto.count;
-                } while (first < produto.total);
+                    inicio = inicio + produtoPagina.count;
+                } while (inicio < produtoPagina.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);
@@ -754,95 +752,95 @@ namespace APICalsarex.Controllers.V1
                 // Sections resume from a stored offset. The groups and subgroups below always
                 // restart at 0 for each parent, because their remote lists are read per parent
                 // rather than as one stream.
-                int first = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse itemSecaoResponse = null;
+                int inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                    itemSecaoResponse = b.ProdutoSecao(authentication.accessToken, first).Result;
-                    foreach (var item in itemSecaoResponse.items)
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(authentication.accessToken, inicio).Result;
+                    foreach (var item in secaoPagina.items)
                     {
-                        Secao a1x = _mapper.Map<Secao>(item);
-                        a1x.assinante = assinante;
+                        Secao secao = _mapper.Map<Secao>(item);
+                        secao.assinante = assinante;
                         // The remote id is stored as a string here. This same string is passed
                         // back as the section argument of the group call.
-                        a1x.idVarejoFacil = Convert.ToString(item.id);
+                        secao.idVarejoFacil = Convert.ToString(item.id);
                         // Sections are added only when ValidarId accepts them. This is what
                         // prevents duplicates here when the group and subgroup passes below
                         // re-read everything.
-                        if (_secaoRepositorio.ValidarId(a1x.idVarejoFacil, a1x.assinante))
+                        if (_secaoRepositorio.ValidarId(secao.idVarejoFacil, secao.assinante))
                         {
 
-                            _secaoRepositorio.Adicionar(a1x);
+                            _secaoRepositorio.Adicionar(secao);
                         }
 
                     }
-                    first = first + itemSecaoResponse.count;
-                } while (first < itemSecaoResponse.total);
+                    inicio = inicio + secaoPagina.count;
+                } while (inicio < secaoPagina.total);
                 // All stored sections for this subscriber are re-read, not only the ones added on
                 // this run. Every known section therefore has its groups fetched again on each
                 // run.
-                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                List<Secao> secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
                 foreach (var item in secoes)
                 {
                     // The group offset restarts at 0 for each section.
-                    int firstS = 0;
-                    GrupoResponse itemgrupoResponse = null;
+                    int inicioGrupo = 0;
+                    GrupoResponse grupoPagina = null;
                     do
                     {
-                        authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
-                        itemgrupoResponse = b.Grupo(authentication.accessToken, item.idVarejoFacil, firstS).Result;
-                        foreach (var itemG in itemgrupoResponse.items)
+                        authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPagina = clienteDados.Grupo(authentication.accessToken, item.idVarejoFacil, inicioGrupo).Result;
+                        foreach (var itemGrupo in grupoPagina.items)
                         {
-                            Grupo a1x = _mapper.Map<Grupo>(itemG);
-                            a1x.assinante = assinante;
-                            a1x.idVarejoFacil = Convert.ToString(itemG.id);
+                            Grupo grupo = _mapper.Map<Grupo>(itemGrupo);
+                            grupo.assinante = assinante;
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
                             // Groups are checked by remote id, subscriber and section. The same
                             // remote group id under another section counts as a different group.
-                            if (_grupoRepositorio.ValidarId(a1x.idVarejoFacil, a1x.assinante, a1x.secaoId))
+                            if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                             {
-                                _grupoRepositorio.Adicionar(a1x);
+                                _grupoRepositorio.Adicionar(grupo);
                             }
                         }
-                        firstS = firstS + itemgrupoResponse.count;
-                    } while (firstS < itemgrupoResponse.total);
+                        inicioGrupo = inicioGrupo + grupoPagina.count;
+                    } while (inicioGrupo < grupoPagina.total);
 
                 }
                 // This reads all stored groups for the subscriber after the group pass. Groups
                 // added just above are included.
-                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
-                foreach (var itemG in grupos)
+                List<Grupo> grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
+                foreach (var grupo in grupos)
                 {
-                    int firstG = 0;
+                    int inicioSubGrupo = 0;
                     SubGrupoResponse subGrupoResponse = null;
                     do
                     {
-                        authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
+                        authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // A subgroup is addressed by both its group id and its section id. The
                         // section id is converted to text for the route.
-                        subGrupoResponse = b.SubGrupo(authentication.accessToken, itemG.idVarejoFacil, Convert.ToString(itemG.secaoId), firstG).Result;
-                        foreach (var itemsG in subGrupoResponse.items)
+                        subGrupoResponse = clienteDados.SubGrupo(authentication.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
+                        foreach (var itemSubGrupo in subGrupoResponse.items)
                         {
-                            SubGrupo a1x = _mapper.Map<SubGrupo>(itemsG);
-                            a1x.assinante = assinante;
-                            a1x.idVarejoFacil = Convert.ToString(itemsG.id);
+                            SubGrupo subGrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
+                            subGrupo.assinante = assinante;
+                            subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
                             // Subgroups are checked by remote id, subscriber and section before
                             // they are added. Repeat passes therefore do not duplicate them.
-                            if (_subGrupoRepositorio.ValidarId(a1x.idVarejoFacil, a1x.assinante, a1x.secaoId))
+                            if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
                             {
 
-                                _subGrupoRepositorio.Adicionar(a1x);
+                                _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
                         // Each page advances the per-group offset by its reported count.
-                        firstG = firstG + subGrupoResponse.count;
-                    } while (firstG < subGrupoResponse.total);
+                        inicioSubGrupo = inicioSubGrupo + subGrupoResponse.count;
+                    } while (inicioSubGrupo < subGrupoResponse.total);
 
                 }
 
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 // A failure anywhere in the section, group or subgroup passes ends all three for
@@ -856,58 +854,58 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Sales resume from their own stored offset.
-                int first = _vendaRepositorio.PegarUltimoValor(assinante);
+                int inicio = _vendaRepositorio.PegarUltimoValor(assinante);
                 VendaResponse vendaResponse = null;
                 do
                 {
-                    authentication = Helpers.ApiRoutes.auth(a, usuario, senha);
+                    authentication = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Sales are requested 250 at a time.
-                    vendaResponse = b.VendaCuponFiscal(authentication.accessToken, first, 250).Result;
+                    vendaResponse = clienteDados.VendaCuponFiscal(authentication.accessToken, inicio, 250).Result;
                     foreach (var item in vendaResponse.items)
                     {
-                        Venda v1 = new Venda();
-                        v1.assinante = assinante;
-                        v1.idVarejoFacil = item.id;
-                        v1.data = item.data;
-                        v1.lojaId = item.lojaId;
+                        Venda venda = new Venda();
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
                         // The store CNPJ is looked up from the stores stored earlier in this
                         // method. It must convert to a 64-bit integer. A null result becomes 0,
                         // while non-numeric text throws and ends the sales block.
-                        v1.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
-                        v1.valor = item.valor;
-                        v1.acrescimo = item.acrescimo;
-                        v1.desconto = item.desconto;
-                        v1.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
-                        v1.valorItensCancelados = item.valorItensCancelados;
-                        v1.dataVenda = item.dataVenda;
-                        v1.hora = item.hora;
-                        v1.cancelada = item.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
                         // The subscriber CNPJ is converted the same way. It throws here if the
                         // subscriber was never loaded.
-                        v1.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
-                        v1.assinante = assinante;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
                         if (item.itensVenda != null)
                         {
-                            foreach(var itemVenda in item.itensVenda)
+                            foreach(var itemVendaResponse in item.itensVenda)
                             {
-                                APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda iv = _mapper.Map<APICalsarex.Dominio.Entidades.VarejoFacil.ItemVenda>(itemVenda);
+                                ItemVenda itemVenda = _mapper.Map<ItemVenda>(itemVendaResponse);
                                 // The remote item id is kept in ItemVendaId. The parent's remote
                                 // id is copied onto each item so items can be matched to their
                                 // sale without the local key.
-                                iv.ItemVendaId = itemVenda.id;
-                                iv.idVarejoFacilVenda = v1.idVarejoFacil;
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
                                 // The key is zeroed so the database generates one for each sale
                                 // item.
-                                iv.id = 0;
-                                v1.itensVenda.Add(iv);
+                                itemVenda.id = 0;
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
-                        _vendaRepositorio.Adicionar(v1);
+                        _vendaRepositorio.Adicionar(venda);
                     }
-                    first = first + vendaResponse.count;
-                } while (first < vendaResponse.total);
+                    inicio = inicio + vendaResponse.count;
+                } while (inicio < vendaResponse.total);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
 
                 erros.Add(Ex.Message);

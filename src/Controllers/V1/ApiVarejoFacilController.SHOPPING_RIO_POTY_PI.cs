@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos.V1;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
-using APICalsarex.Dominio.Entidades;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 
@@ -32,7 +28,7 @@ namespace APICalsarex.Controllers.V1
             
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_RIO_POTY_PI"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_RIO_POTY_PI"];
-            var variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
+            var auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
           
             // Set by the subscriber section. If that section fails, the endpoint answers 400 and
             // no later section runs.
@@ -47,10 +43,10 @@ namespace APICalsarex.Controllers.V1
                 // Blocking on .Result keeps the request thread occupied until the remote call
                 // returns. A failed call surfaces here as an exception, usually wrapped in an
                 // AggregateException.
-                var returnRest = ApiVarejoV1.Assinante().Result;
+                var assinanteResponse = ApiVarejoV1.Assinante().Result;
             
-                assinante = _mapper.Map<Assinante>(returnRest);
-                assinante.idVarejoFacil = returnRest.id;
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
+                assinante.idVarejoFacil = assinanteResponse.id;
                
                 // Adds the subscriber only when ValidarId returns true for its remote id. On later
                 // runs the existing row is kept as it is.
@@ -75,32 +71,32 @@ namespace APICalsarex.Controllers.V1
             {
                 // Paging starts from the offset PegarUltimoValor returns for this subscriber, so a
                 // run continues where the stored data ends instead of starting from zero.
-                var devolucao = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse returnRest;
+                var inicio = _devolucaoRepositorio.PegarUltimoValor(assinante);
+                DevolucaoResponse devolucaoPagina;
                 // do/while always sends at least one request, even when the stored offset already
                 // equals the remote total.
                 do
                 {
                     // Authenticates again before every page, so each request carries a newly
                     // issued token however long the sync has run.
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest =
-                        ApiVarejoV1.FinanceiroMotivoDevolucao(variable.accessToken, devolucao).Result;
-                    foreach (var r in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    devolucaoPagina =
+                        ApiVarejoV1.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoPagina.items)
                     {
-                        var devol = _mapper.Map<Devolucao>(r);
-                        devol.idVarejoFacil = r.id;
-                        devol.assinante = assinante;
-                        _devolucaoRepositorio.Adicionar(devol);
+                        var devolucao = _mapper.Map<Devolucao>(item);
+                        devolucao.idVarejoFacil = item.id;
+                        devolucao.assinante = assinante;
+                        _devolucaoRepositorio.Adicionar(devolucao);
                     }
 
                     // Advances by the number of items actually returned, not by the requested page
                     // size. For example, with total 120 and pages of 50, 50 and 20, the offset
                     // goes 0 → 50 → 100 → 120 and the loop stops. The loop ends only once count
                     // has carried the offset up to total.
-                    devolucao += returnRest.count;
+                    inicio += devolucaoPagina.count;
 
-                } while (devolucao < returnRest.total);
+                } while (inicio < devolucaoPagina.total);
             
                 
             }
@@ -114,23 +110,23 @@ namespace APICalsarex.Controllers.V1
             {
                 // Same resume-and-page pattern as the returns section, keyed on this subscriber's
                 // stored categories.
-                var categoria = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse returnRest;
+                var inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.FinanceiroCategoria(variable.accessToken, categoria).Result;
-                    foreach (var co in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    categoriaFinanceiraPagina = ApiVarejoV1.FinanceiroCategoria(auth.accessToken, inicio).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
-                        var cat = _mapper.Map<CategoriaFinanceira>(co);
-                        cat.assinante = assinante;
-                        cat.idVarejoFacil = co.id;
-                        _categoriaFinanceiraRepositorio.Adicionar(cat);
+                        var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
+                        categoriaFinanceira.assinante = assinante;
+                        categoriaFinanceira.idVarejoFacil = item.id;
+                        _categoriaFinanceiraRepositorio.Adicionar(categoriaFinanceira);
                     }
 
-                    categoria += returnRest.count;
+                    inicio += categoriaFinanceiraPagina.count;
 
-                } while (categoria < returnRest.total);
+                } while (inicio < categoriaFinanceiraPagina.total);
             }
             catch (Exception e)
             {
@@ -142,84 +138,84 @@ namespace APICalsarex.Controllers.V1
             {
                 // Payments resume from the subscriber's stored offset and are requested 500 per
                 // page.
-                var pagamento = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse returnRest;
+                var inicio = _pagamentoRepositorio.PegarUltimoValor(assinante);
+                PDVPagamentoResponse pagamentoPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.PDVPagamento(variable.accessToken, pagamento, 500).Result;
-                    foreach (var item in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    pagamentoPagina = ApiVarejoV1.PDVPagamento(auth.accessToken, inicio, 500).Result;
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // Built field by field instead of through the mapper. Nested lists are
                         // copied separately below.
-                        var pag = new Pagamento();
-                        pag.idVarejoFacil = item.id;
-                        pag.assinante = assinante;
-                        pag.autorizadorId = item.autorizadorId;
-                        pag.codigoImpressora = item.codigoImpressora;
-                        pag.contadorDocumento = item.contadorDocumento;
-                        pag.coo = item.coo;
-                        pag.data = item.data;
-                        pag.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
-                        pag.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
-                        pag.funcionarioId = item.funcionarioId;
-                        pag.hora = item.hora;
-                        pag.idExterno = item.idExterno;
-                        pag.lojaId = item.lojaId;
-                        pag.numeroCaixa = item.numeroCaixa;
-                        pag.numeroEquipamento = item.numeroEquipamento;
-                        pag.sequencial = item.sequencial;
-                        pag.sequencialOperador = item.sequencialOperador;
-                        pag.serieEquipamento = item.serieEquipamento;
-                        pag.valor = item.valor;
+                        var pagamento = new Pagamento();
+                        pagamento.idVarejoFacil = item.id;
+                        pagamento.assinante = assinante;
+                        pagamento.autorizadorId = item.autorizadorId;
+                        pagamento.codigoImpressora = item.codigoImpressora;
+                        pagamento.contadorDocumento = item.contadorDocumento;
+                        pagamento.coo = item.coo;
+                        pagamento.data = item.data;
+                        pagamento.dataHoraAberturaPagamento = item.dataHoraAberturaPagamento;
+                        pagamento.dataHoraFechamentoPagamento = item.dataHoraFechamentoPagamento;
+                        pagamento.funcionarioId = item.funcionarioId;
+                        pagamento.hora = item.hora;
+                        pagamento.idExterno = item.idExterno;
+                        pagamento.lojaId = item.lojaId;
+                        pagamento.numeroCaixa = item.numeroCaixa;
+                        pagamento.numeroEquipamento = item.numeroEquipamento;
+                        pagamento.sequencial = item.sequencial;
+                        pagamento.sequencialOperador = item.sequencialOperador;
+                        pagamento.serieEquipamento = item.serieEquipamento;
+                        pagamento.valor = item.valor;
                         
                         // The API may send these lists as null, so each one is checked before it
                         // is iterated. The entity's own collections must already exist, because
                         // items are added to them directly.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var devolu in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
-                                var devoluC = new DevolucaoPagamento();
-                                devoluC.IdDevolucao = devolu;
+                                var devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = idDevolucao;
                                 // Each returned coupon-return id becomes its own
                                 // DevolucaoPagamento child row.
-                                pag.devolucoesDeCupomIds.Add(devoluC);
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
                         }
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var final in item.finalizacoes)
+                            foreach (var finalizacao in item.finalizacoes)
                             {
-                                var finalC = _mapper.Map<FinalizacaoPagamento>(final);
+                                var finalizacaoPagamento = _mapper.Map<FinalizacaoPagamento>(finalizacao);
                                 // The remote id is kept in FinalizacaoPagamentoId. Setting id to 0
                                 // lets Entity Framework treat the row as new and generate its key,
                                 // so it cannot collide with local keys.
-                                finalC.FinalizacaoPagamentoId = final.id;
-                                finalC.id = 0;
-                                pag.finalizacoes.Add(finalC);
+                                finalizacaoPagamento.FinalizacaoPagamentoId = finalizacao.id;
+                                finalizacaoPagamento.id = 0;
+                                pagamento.finalizacoes.Add(finalizacaoPagamento);
                             }
                         }
 
                         if (item.itensPagamento != null)
                         {
-                            foreach (var itensP in item.itensPagamento)
+                            foreach (var itemPagamentoResponse in item.itensPagamento)
                             {
-                                var itensC =_mapper.Map<ItemPagamento>(itensP);
-                                pag.itensPagamento.Add(itensC);
+                                var itemPagamento =_mapper.Map<ItemPagamento>(itemPagamentoResponse);
+                                pagamento.itensPagamento.Add(itemPagamento);
                             }
                         }
                         
                         
-                        _pagamentoRepositorio.Adicionar(pag);    
+                        _pagamentoRepositorio.Adicionar(pagamento);    
 
 
                     }
                     // Offset grows by the items received. With total 1200 and full pages, it goes
                     // 0 → 500 → 1000 → 1200.
-                    pagamento += returnRest.count;
-                }while (pagamento < returnRest.total);
+                    inicio += pagamentoPagina.count;
+                }while (inicio < pagamentoPagina.total);
                 
             }
             catch (Exception e)
@@ -231,71 +227,71 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Receipts resume from the stored offset and use the API's default page size.
-                var recebimento = _recebimentoRepositorio.PegarUltimoValor(assinante);
+                var inicio = _recebimentoRepositorio.PegarUltimoValor(assinante);
 
-                PDVRecebimentoResponse returnRest;
+                PDVRecebimentoResponse recebimentoPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.PDVRecebimento(variable.accessToken, recebimento).Result;
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    recebimentoPagina = ApiVarejoV1.PDVRecebimento(auth.accessToken, inicio).Result;
                     
-                    foreach (var item in returnRest.items)
+                    foreach (var item in recebimentoPagina.items)
                     {
-                        var receb = new Recebimento();
-                        receb.assinante = assinante;
+                        var recebimento = new Recebimento();
+                        recebimento.assinante = assinante;
                         // Cleared so the new receipt is not linked to an existing local row.
-                        receb.RecebimentoId = null;
-                        receb.idVarejoFacil = item.id;
-                        receb.idExterno = item.idExterno;
-                        receb.sequencial = item.sequencial;
-                        receb.numeroCaixa = item.numeroCaixa;
-                        receb.data = item.data;
-                        receb.lojaId = item.lojaId;
-                        receb.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
-                        receb.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
-                        receb.funcionarioId = item.funcionarioId;
-                        receb.autorizadorId = item.autorizadorId;
-                        receb.codigoImpressora = item.codigoImpressora;
-                        receb.contadorDocumento = item.contadorDocumento;
-                        receb.coo = item.coo;
-                        receb.numeroEquipamento = item.numeroEquipamento;
-                        receb.sequencialOperador = item.sequencialOperador;
-                        receb.serieEquipamento = item.serieEquipamento;
-                        receb.valor = item.valor;
+                        recebimento.RecebimentoId = null;
+                        recebimento.idVarejoFacil = item.id;
+                        recebimento.idExterno = item.idExterno;
+                        recebimento.sequencial = item.sequencial;
+                        recebimento.numeroCaixa = item.numeroCaixa;
+                        recebimento.data = item.data;
+                        recebimento.lojaId = item.lojaId;
+                        recebimento.dataHoraAberturaRecebimento = item.dataHoraAberturaRecebimento;
+                        recebimento.dataHoraFechamentoRecebimento = item.dataHoraFechamentoRecebimento;
+                        recebimento.funcionarioId = item.funcionarioId;
+                        recebimento.autorizadorId = item.autorizadorId;
+                        recebimento.codigoImpressora = item.codigoImpressora;
+                        recebimento.contadorDocumento = item.contadorDocumento;
+                        recebimento.coo = item.coo;
+                        recebimento.numeroEquipamento = item.numeroEquipamento;
+                        recebimento.sequencialOperador = item.sequencialOperador;
+                        recebimento.serieEquipamento = item.serieEquipamento;
+                        recebimento.valor = item.valor;
 
                         if (item.finalizacoes != null)
                         {
-                            foreach (var final in item.finalizacoes)
+                            foreach (var finalizacao in item.finalizacoes)
                             {
-                                var finalC = _mapper.Map<FinalizacaoRecebimento>(final);
+                                var finalizacaoRecebimento = _mapper.Map<FinalizacaoRecebimento>(finalizacao);
                                 // The remote id is stored in FinalizacaoRecebimentoId, and id is reset to 0
                                 // so the database assigns the key.
-                                finalC.FinalizacaoRecebimentoId = final.id;
-                                finalC.id = 0;
-                                receb.finalizacoes.Add(finalC);
+                                finalizacaoRecebimento.FinalizacaoRecebimentoId = finalizacao.id;
+                                finalizacaoRecebimento.id = 0;
+                                recebimento.finalizacoes.Add(finalizacaoRecebimento);
                             }
 
                         }
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var itensR in item.itensRecebimento)
+                            foreach (var itemRecebimentoResponse in item.itensRecebimento)
                             {
-                                var itensC =_mapper.Map<ItemRecebimento>(itensR);
+                                var itemRecebimento =_mapper.Map<ItemRecebimento>(itemRecebimentoResponse);
                                 // Same remapping as for finalizations: the remote id goes to
                                 // ItemRecebimentoId and the local key is left for the database to
                                 // assign.
-                                itensC.ItemRecebimentoId = itensR.id;
-                                itensC.id = 0;
-                                receb.itensRecebimento.Add(itensC);
+                                itemRecebimento.ItemRecebimentoId = itemRecebimentoResponse.id;
+                                itemRecebimento.id = 0;
+                                recebimento.itensRecebimento.Add(itemRecebimento);
                             }
 
                         }
                         
-                        _recebimentoRepositorio.Adicionar(receb);
+                        _recebimentoRepositorio.Adicionar(recebimento);
                     }
-                     recebimento += returnRest.count;
-                }while(recebimento < returnRest.total);
+                     inicio += recebimentoPagina.count;
+                }while(inicio < recebimentoPagina.total);
                 
             }catch (Exception e)
             {
@@ -306,24 +302,24 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Coupon returns resume from the stored offset for this subscriber.
-                var devolucaoCupom = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse returnRest;
+                var inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
+                DevolucaoCupomResponse devolucaoCupomPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest =
-                        ApiVarejoV1.PDVTrocasDevolucaoCupon(variable.accessToken, devolucaoCupom).Result;
-                    foreach (var r in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    devolucaoCupomPagina =
+                        ApiVarejoV1.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
-                        var devolucao = _mapper.Map<DevolucaoCupom>(r);
-                        devolucao.idVarejoFacil = r.id;
-                        devolucao.assinante = assinante;
-                        _devolucaoCupomRepositorio.Adicionar(devolucao);
+                        var devolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
+                        devolucaoCupom.idVarejoFacil = item.id;
+                        devolucaoCupom.assinante = assinante;
+                        _devolucaoCupomRepositorio.Adicionar(devolucaoCupom);
                     }
                 
-                    devolucaoCupom += returnRest.count;
+                    inicio += devolucaoCupomPagina.count;
                 
-                }while(devolucaoCupom < returnRest.total);
+                }while(inicio < devolucaoCupomPagina.total);
             }
             catch (Exception e)
             {
@@ -335,130 +331,130 @@ namespace APICalsarex.Controllers.V1
             {
                 // Stores resume from the stored offset. Later, sales look up each store's CNPJ
                 // from these rows, so this section has to run before the sales section.
-                var loja = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse returnRest;
+                var inicio = _lojaRepositorio.PegarUltimoValor(assinante);
+                LojaResponse lojaPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.Loja(variable.accessToken, loja).Result;
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    lojaPagina = ApiVarejoV1.Loja(auth.accessToken, inicio).Result;
                 
-                    foreach (var item in returnRest.items)
+                    foreach (var item in lojaPagina.items)
                     {
-                        var lojaN = new Loja();
+                        var loja = new Loja();
                         // Each id in locaisDaLojaId is saved as a separate LocaisDaLojaId child
                         // row. The list is iterated only when it is not null.
                         if (item.locaisDaLojaId != null)
                             foreach (var locaisIds in item.locaisDaLojaId)
                             {
-                                var locaisN = new LocaisDaLojaId();
-                                locaisN.idLoja = locaisIds;
-                                lojaN.locaisDaLojaId.Add(locaisN);
+                                var locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = locaisIds;
+                                loja.locaisDaLojaId.Add(locaisDaLojaId);
                             }
-                        lojaN.assinante = assinante;
-                        lojaN.idVarejoFacil = item.id;
-                        lojaN.agenteValidacao = item.agenteValidacao;
-                        lojaN.aliquotaTotal = item.aliquotaTotal;
-                        lojaN.atividadeEconomicaEnum = item.atividadeEconomica;
-                        lojaN.ativo = item.ativo;
-                        lojaN.bairro = item.bairro;
-                        lojaN.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
-                        lojaN.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
-                        lojaN.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
-                        lojaN.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
-                        lojaN.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
-                        lojaN.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
-                        lojaN.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
-                        lojaN.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
-                        lojaN.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
-                        lojaN.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
-                        lojaN.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
-                        lojaN.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
-                        lojaN.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
-                        lojaN.cei = item.cei;
-                        lojaN.cep = item.cep;
-                        lojaN.chaveDoServer = item.chaveDoServer;
-                        lojaN.codigoIbge = item.codigoIbge;
-                        lojaN.codigoPais = item.codigoPais;
-                        lojaN.codReceitaCOFINS = item.codReceitaCOFINS;
-                        lojaN.codReceitaICMS = item.codReceitaICMS;
-                        lojaN.codReceitaICMSST = item.codReceitaICMSST;
-                        lojaN.codReceitaPIS = item.codReceitaPIS;
-                        lojaN.codRecolherICMSST = item.codRecolherICMSST;
-                        lojaN.cofins = item.cofins;
-                        lojaN.complemento = item.complemento;
-                        lojaN.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
-                        lojaN.conciliadora = item.conciliadora;
-                        lojaN.contaDeEmailId = item.contaDeEmailId;
-                        lojaN.controlaCartao = item.controlaCartao;
-                        lojaN.controlaValidade = item.controlaValidade;
-                        lojaN.cpp = item.cpp;
-                        lojaN.crt = item.crt;
-                        lojaN.csll = item.csll;
-                        lojaN.descricaoMunicipio = item.descricaoMunicipio;
-                        lojaN.ecommerce = item.ecommerce;
-                        lojaN.email = item.email;
-                        lojaN.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
-                        lojaN.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
-                        lojaN.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
-                        lojaN.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
-                        lojaN.faixaFinal = item.faixaFinal;
-                        lojaN.faixaInicial = item.faixaInicial;
-                        lojaN.fantasia = item.fantasia;
-                        lojaN.faturamedoInicial = item.faturamedoInicial;
-                        lojaN.fax = item.fax;
-                        lojaN.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
-                        lojaN.holdingId = item.holdingId;
-                        lojaN.homePage = item.homePage;
-                        lojaN.icms = item.icms;
-                        lojaN.idExterno = item.idExterno;
-                        lojaN.inscricaoMunicipal = item.inscricaoMunicipal;
-                        lojaN.integracaoRmsAtiva = item.integracaoRmsAtiva;
-                        lojaN.ip = item.ip;
-                        lojaN.ipi = item.ipi;
-                        lojaN.irpj = item.irpj;
-                        lojaN.iss = item.iss;
-                        lojaN.logradouro = item.logradouro;
-                        lojaN.matriz = item.matriz;
-                        lojaN.meses = item.meses;
-                        lojaN.metroQuadrado = item.metroQuadrado;
-                        lojaN.mix = item.mix;
-                        lojaN.nome = item.nome;
-                        lojaN.numero = item.numero;
-                        lojaN.numeroDeIdentificacao = item.numeroDeIdentificacao;
-                        lojaN.numeroDoDocumento = item.numeroDoDocumento;
-                        lojaN.orgaoExpedidor = item.orgaoExpedidor;
-                        lojaN.perfilFiscal = item.perfilFiscal;
-                        lojaN.pis = item.pis;
-                        lojaN.pontoReferencia = item.pontoReferencia;
-                        lojaN.porta = item.porta;
-                        lojaN.precoAplicado = item.precoAplicado;
-                        lojaN.ramoAtuacaoId = item.ramoAtuacaoId;
-                        lojaN.redeSocial = item.redeSocial;
-                        lojaN.regimeEstadual = item.regimeEstadual;
-                        lojaN.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
-                        lojaN.regimeFederal = item.regimeFederal;
-                        lojaN.regimeMunicipal = item.regimeMunicipal;
-                        lojaN.sigla = item.sigla;
-                        lojaN.suframa = item.suframa;
-                        lojaN.telefone1 = item.telefone1;
-                        lojaN.telefone2 = item.telefone2;
-                        lojaN.tipo = item.tipo;
-                        lojaN.tipoContribuinte = item.tipoContribuinte;
-                        lojaN.tokenBRWS = item.tokenBRWS;
-                        lojaN.tokenNetpoints = item.tokenNetpoints;
-                        lojaN.twitter = item.twitter;
-                        lojaN.uf = item.uf;
-                        lojaN.validarIcms = item.validarIcms;
-                        lojaN.validarPisCofins = item.validarPisCofins;
-                        lojaN.versaoDoPDV = item.versaoDoPDV;
-                        lojaN.versaoDoServer = item.versaoDoServer;
-                        lojaN.versaoNFe = item.versaoNFe;
+                        loja.assinante = assinante;
+                        loja.idVarejoFacil = item.id;
+                        loja.agenteValidacao = item.agenteValidacao;
+                        loja.aliquotaTotal = item.aliquotaTotal;
+                        loja.atividadeEconomicaEnum = item.atividadeEconomica;
+                        loja.ativo = item.ativo;
+                        loja.bairro = item.bairro;
+                        loja.categoriaFinanceiraDeAcrescimosEmComprasId = item.categoriaFinanceiraDeAcrescimosEmComprasId;
+                        loja.categoriaFinanceiraDeAcrescimosEmVendasId = item.categoriaFinanceiraDeAcrescimosEmVendasId;
+                        loja.categoriaFinanceiraDeDescontosConcedidosId = item.categoriaFinanceiraDeDescontosConcedidosId;
+                        loja.categoriaFinanceiraDeEstornosDePagamentoId = item.categoriaFinanceiraDeEstornosDePagamentoId;
+                        loja.categoriaFinanceiraDeEstornosDeRecebimentoId = item.categoriaFinanceiraDeEstornosDeRecebimentoId;
+                        loja.categoriaFinanceiraDeJurosPagosId = item.categoriaFinanceiraDeJurosPagosId;
+                        loja.categoriaFinanceiraDeJurosRecebidosId = item.categoriaFinanceiraDeJurosRecebidosId;
+                        loja.categoriaFinanceiraDeMultasPagasId = item.categoriaFinanceiraDeMultasPagasId;
+                        loja.categoriaFinanceiraDeMultasRecebidasId = item.categoriaFinanceiraDeMultasRecebidasId;
+                        loja.categoriaFinanceiraDePagamentosId = item.categoriaFinanceiraDePagamentosId;
+                        loja.categoriaFinanceiraDeQuebraId = item.categoriaFinanceiraDeQuebraId;
+                        loja.categoriaFinanceiraDeRecebimentosId = item.categoriaFinanceiraDeRecebimentosId;
+                        loja.categoriaFinanceiraDeSobraId = item.categoriaFinanceiraDeSobraId;
+                        loja.cei = item.cei;
+                        loja.cep = item.cep;
+                        loja.chaveDoServer = item.chaveDoServer;
+                        loja.codigoIbge = item.codigoIbge;
+                        loja.codigoPais = item.codigoPais;
+                        loja.codReceitaCOFINS = item.codReceitaCOFINS;
+                        loja.codReceitaICMS = item.codReceitaICMS;
+                        loja.codReceitaICMSST = item.codReceitaICMSST;
+                        loja.codReceitaPIS = item.codReceitaPIS;
+                        loja.codRecolherICMSST = item.codRecolherICMSST;
+                        loja.cofins = item.cofins;
+                        loja.complemento = item.complemento;
+                        loja.comunicadorDeMensagensInstantaneas = item.comunicadorDeMensagensInstantaneas;
+                        loja.conciliadora = item.conciliadora;
+                        loja.contaDeEmailId = item.contaDeEmailId;
+                        loja.controlaCartao = item.controlaCartao;
+                        loja.controlaValidade = item.controlaValidade;
+                        loja.cpp = item.cpp;
+                        loja.crt = item.crt;
+                        loja.csll = item.csll;
+                        loja.descricaoMunicipio = item.descricaoMunicipio;
+                        loja.ecommerce = item.ecommerce;
+                        loja.email = item.email;
+                        loja.entradaDeNotaPorAtendimentoDePedido = item.entradaDeNotaPorAtendimentoDePedido;
+                        loja.entradaDeNotaPorConferenciaDeMercadoria = item.entradaDeNotaPorConferenciaDeMercadoria;
+                        loja.entradaDeNotaPorRecepcao = item.entradaDeNotaPorRecepcao;
+                        loja.especializacaoSimplesNacional = item.especializacaoSimplesNacional;
+                        loja.faixaFinal = item.faixaFinal;
+                        loja.faixaInicial = item.faixaInicial;
+                        loja.fantasia = item.fantasia;
+                        loja.faturamedoInicial = item.faturamedoInicial;
+                        loja.fax = item.fax;
+                        loja.hashMd5DoSysPDV = item.hashMd5DoSysPDV;
+                        loja.holdingId = item.holdingId;
+                        loja.homePage = item.homePage;
+                        loja.icms = item.icms;
+                        loja.idExterno = item.idExterno;
+                        loja.inscricaoMunicipal = item.inscricaoMunicipal;
+                        loja.integracaoRmsAtiva = item.integracaoRmsAtiva;
+                        loja.ip = item.ip;
+                        loja.ipi = item.ipi;
+                        loja.irpj = item.irpj;
+                        loja.iss = item.iss;
+                        loja.logradouro = item.logradouro;
+                        loja.matriz = item.matriz;
+                        loja.meses = item.meses;
+                        loja.metroQuadrado = item.metroQuadrado;
+                        loja.mix = item.mix;
+                        loja.nome = item.nome;
+                        loja.numero = item.numero;
+                        loja.numeroDeIdentificacao = item.numeroDeIdentificacao;
+                        loja.numeroDoDocumento = item.numeroDoDocumento;
+                        loja.orgaoExpedidor = item.orgaoExpedidor;
+                        loja.perfilFiscal = item.perfilFiscal;
+                        loja.pis = item.pis;
+                        loja.pontoReferencia = item.pontoReferencia;
+                        loja.porta = item.porta;
+                        loja.precoAplicado = item.precoAplicado;
+                        loja.ramoAtuacaoId = item.ramoAtuacaoId;
+                        loja.redeSocial = item.redeSocial;
+                        loja.regimeEstadual = item.regimeEstadual;
+                        loja.regimeEstadualTributarioId = item.regimeEstadualTributarioId;
+                        loja.regimeFederal = item.regimeFederal;
+                        loja.regimeMunicipal = item.regimeMunicipal;
+                        loja.sigla = item.sigla;
+                        loja.suframa = item.suframa;
+                        loja.telefone1 = item.telefone1;
+                        loja.telefone2 = item.telefone2;
+                        loja.tipo = item.tipo;
+                        loja.tipoContribuinte = item.tipoContribuinte;
+                        loja.tokenBRWS = item.tokenBRWS;
+                        loja.tokenNetpoints = item.tokenNetpoints;
+                        loja.twitter = item.twitter;
+                        loja.uf = item.uf;
+                        loja.validarIcms = item.validarIcms;
+                        loja.validarPisCofins = item.validarPisCofins;
+                        loja.versaoDoPDV = item.versaoDoPDV;
+                        loja.versaoDoServer = item.versaoDoServer;
+                        loja.versaoNFe = item.versaoNFe;
                         
-                        _lojaRepositorio.Adicionar(lojaN);
+                        _lojaRepositorio.Adicionar(loja);
                     }
         
-                    loja += returnRest.count;
-                }while(loja < returnRest.total);
+                    inicio += lojaPagina.count;
+                }while(inicio < lojaPagina.total);
                 
                 
             }
@@ -472,23 +468,23 @@ namespace APICalsarex.Controllers.V1
             {
                 // Prices resume from the stored offset and are saved through the mapper with the
                 // remote id copied in.
-                var vPreco = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse returnRest;
+                var inicio = _precoRepositorio.PegarUltimoValor(assinante);
+                PrecoResponse precoPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.ProdutoPreco(variable.accessToken, vPreco).Result;
-                    foreach (var re in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    precoPagina = ApiVarejoV1.ProdutoPreco(auth.accessToken, inicio).Result;
+                    foreach (var item in precoPagina.items)
                     {
-                        var reP = _mapper.Map<Preco>(re);
-                        reP.assinante = assinante;
-                        reP.idVarejoFacil = re.id;
-                        _precoRepositorio.Adicionar(reP);
+                        var preco = _mapper.Map<Preco>(item);
+                        preco.assinante = assinante;
+                        preco.idVarejoFacil = item.id;
+                        _precoRepositorio.Adicionar(preco);
                     }
 
-                    vPreco += returnRest.count;
+                    inicio += precoPagina.count;
 
-                } while (vPreco < returnRest.total);
+                } while (inicio < precoPagina.total);
                 
             }
             catch (Exception e)
@@ -500,23 +496,23 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Genres resume from the stored offset for this subscriber.
-                var genero = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse returnRest;
+                var inicio = _generoRepositorio.PegarUltimoValor(assinante);
+                GeneroResponse generoPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.ProdutoGenero(variable.accessToken, genero).Result;
-                    foreach (var ge in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    generoPagina = ApiVarejoV1.ProdutoGenero(auth.accessToken, inicio).Result;
+                    foreach (var item in generoPagina.items)
                     {
-                        var gen = _mapper.Map<Genero>(ge);
-                        gen.idVarejoFacil = ge.id;
-                        gen.assinante = assinante;
-                        _generoRepositorio.Adicionar(gen);
+                        var genero = _mapper.Map<Genero>(item);
+                        genero.idVarejoFacil = item.id;
+                        genero.assinante = assinante;
+                        _generoRepositorio.Adicionar(genero);
                     }
 
-                    genero += returnRest.count;
+                    inicio += generoPagina.count;
 
-                } while (genero < returnRest.total);
+                } while (inicio < generoPagina.total);
                 
             }
             catch (Exception e)
@@ -527,24 +523,24 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Costs resume from the stored offset for this subscriber.
-                var custo = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse returnRest;
+                var inicio = _custoRepositorio.PegarUltimoValor(assinante);
+                CustoResponse custoPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.ProdutoCusto(variable.accessToken, custo).Result;
-                    foreach (var cus in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    custoPagina = ApiVarejoV1.ProdutoCusto(auth.accessToken, inicio).Result;
+                    foreach (var item in custoPagina.items)
                     {
-                        var custoN = _mapper.Map<Custo>(cus);
-                        custoN.idVarejoFacil = cus.id;
-                        custoN.assinante = assinante;
-                        _custoRepositorio.Adicionar(custoN);
+                        var custo = _mapper.Map<Custo>(item);
+                        custo.idVarejoFacil = item.id;
+                        custo.assinante = assinante;
+                        _custoRepositorio.Adicionar(custo);
                     }
                     
-                    custo += returnRest.count;
+                    inicio += custoPagina.count;
                     
                     
-                }while(custo < returnRest.total);
+                }while(inicio < custoPagina.total);
                 
             }
             catch (Exception e)
@@ -557,204 +553,204 @@ namespace APICalsarex.Controllers.V1
             {
                 // Products resume from the stored offset. Each product is copied field by field,
                 // and its nested lists are copied after that.
-                var produto = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse returnRest;
+                var inicio = _produtoRepositorio.PegarUltimoValor(assinante);
+                ProdutoResponse produtoPagina;
                 do
                 {
                     
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.ProdutoProduto(variable.accessToken, produto).Result;
-                    foreach (var pr in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    produtoPagina = ApiVarejoV1.ProdutoProduto(auth.accessToken, inicio).Result;
+                    foreach (var itemProduto in produtoPagina.items)
                     {
         
-                        var prod = new Produto();
-                        prod.assinante = assinante;
-                        prod.idVarejoFacil = pr.id;
-                        prod.altura = pr.altura;
-                        prod.ativoNoEcommerce = pr.ativoNoEcommerce;
-                        prod.atualizaFamilia = pr.atualizaFamilia;
-                        prod.baixaNaVendaComposto = pr.baixaNaVendaComposto;
-                        prod.cest = pr.cest;
-                        prod.codigoANP = pr.codigoANP;
-                        prod.codigoInterno = pr.codigoInterno;
-                        prod.comissaoCapitacao = pr.comissaoCapitacao;
-                        prod.comissaoProducao = pr.comissaoProducao;
-                        prod.comissaoVenda = pr.comissaoVenda;
-                        prod.compoeTotalDaNota = pr.compoeTotalDaNota;
-                        prod.composicao = pr.composicao;
-                        prod.comprimento = pr.comprimento;
-                        prod.controlaEstoque = pr.controlaEstoque;
-                        prod.controlaNumeroSerie = pr.controlaNumeroSerie;
-                        prod.controlaValidade = pr.controlaValidade;
-                        prod.custoMedio = pr.custoMedio;
-                        prod.dataAlteracao = pr.dataAlteracao;
-                        prod.dataInclusao = pr.dataInclusao;
-                        prod.dataSaida = pr.dataSaida;
-                        prod.descontoMaximo1 = pr.descontoMaximo1;
-                        prod.descontoMaximo2 = pr.descontoMaximo2;
-                        prod.descontoMaximo3 = pr.descontoMaximo3;
-                        prod.descricao = pr.descricao;
-                        prod.descricaoReduzida = pr.descricaoReduzida;
-                        prod.descricaoVariavel = pr.descricaoVariavel;
-                        prod.diasDeSeguranca = pr.diasDeSeguranca;
-                        prod.endereco = pr.endereco;
-                        prod.enviaBalanca = pr.enviaBalanca;
-                        prod.fatorBonificacao = pr.fatorBonificacao;
-                        prod.fatorRendimentoCusto = pr.fatorRendimentoCusto;
-                        prod.fatorRendimentoUnidade = pr.fatorRendimentoUnidade;
-                        prod.finalidadeProduto = pr.finalidadeProduto;
-                        prod.foraDeLinha = pr.foraDeLinha;
-                        prod.fornecedorId = pr.fornecedorId;
-                        prod.frenteLoja = pr.frenteLoja;
-                        prod.funcionarioId = pr.funcionarioId;
-                        prod.generoId = pr.generoId;
-                        prod.grupoId = pr.grupoId;
-                        prod.identificadorDeOrigem = pr.identificadorDeOrigem;
-                        prod.idExterno = pr.idExterno;
-                        prod.imagem = pr.imagem;
-                        prod.incentivoZonaFranca = pr.incentivoZonaFranca;
-                        prod.incidenciaIPI = pr.incidenciaIPI;
-                        prod.indiceAT = pr.indiceAT;
-                        prod.ipi = pr.ipi;
-                        prod.itensEmbalagem = pr.itensEmbalagem;
-                        prod.itensEmbalagemTransferencia = pr.itensEmbalagemTransferencia;
-                        prod.itensEmbalagemVenda = pr.itensEmbalagemVenda;
-                        prod.largura = pr.largura;
-                        prod.localDeImpressaoId = pr.localDeImpressaoId;
-                        prod.marcaId = pr.marcaId;
-                        prod.medidaReferencial = pr.medidaReferencial;
-                        prod.mix = pr.mix;
-                        prod.modelo = pr.modelo;
-                        prod.naturezaDeImpostoFederalId = pr.naturezaDeImpostoFederalId;
-                        prod.naturezaId = pr.naturezaId;
-                        prod.nomeclaturaMercosulExcecaoId = pr.nomeclaturaMercosulExcecaoId;
-                        prod.nomeclaturaMercosulId = pr.nomeclaturaMercosulId;
-                        prod.pagaComissao = pr.pagaComissao;
-                        prod.percentualPerda = pr.percentualPerda;
-                        prod.permiteDesconto = pr.permiteDesconto;
-                        prod.pesoBruto = pr.pesoBruto;
-                        prod.pesoLiquido = pr.pesoLiquido;
-                        prod.pesoVariavel = pr.pesoVariavel;
-                        prod.precoVariavel = pr.precoVariavel;
-                        prod.producao = pr.producao;
-                        prod.produtoDestinoId = pr.produtoDestinoId;
-                        prod.qtdMaximaVenda = pr.qtdMaximaVenda;
-                        prod.quantidadeComposto = pr.quantidadeComposto;
-                        prod.quantidadeEtiqueta = pr.quantidadeEtiqueta;
-                        prod.secaoId = pr.secaoId;
-                        prod.situacaoFiscalId = pr.situacaoFiscalId;
-                        prod.situacaoFiscalSaidaId = pr.situacaoFiscalSaidaId;
-                        prod.subgrupoId = pr.subgrupoId;
-                        prod.tabelaA = pr.tabelaA;
-                        prod.textoDaReceita = pr.textoDaReceita;
-                        prod.tipoAgregacao = pr.tipoAgregacao;
-                        prod.tipoBonificacao = pr.tipoBonificacao;
-                        prod.tipoFatorKit = pr.tipoFatorKit;
-                        prod.tipoIPI = pr.tipoIPI;
-                        prod.tributacaoId = pr.tributacaoId;
-                        prod.unidadeDeCompra = pr.unidadeDeCompra;
-                        prod.unidadeDeReferencia = pr.unidadeDeReferencia;
-                        prod.unidadeDeTransferencia = pr.unidadeDeTransferencia;
-                        prod.unidadeDeVenda = pr.unidadeDeVenda;
-                        prod.validade = pr.validade;
-                        prod.validadeMinima = pr.validadeMinima;
-                        prod.valorAgregacao = pr.valorAgregacao;
-                        prod.associacao = pr.associacao;
+                        var produto = new Produto();
+                        produto.assinante = assinante;
+                        produto.idVarejoFacil = itemProduto.id;
+                        produto.altura = itemProduto.altura;
+                        produto.ativoNoEcommerce = itemProduto.ativoNoEcommerce;
+                        produto.atualizaFamilia = itemProduto.atualizaFamilia;
+                        produto.baixaNaVendaComposto = itemProduto.baixaNaVendaComposto;
+                        produto.cest = itemProduto.cest;
+                        produto.codigoANP = itemProduto.codigoANP;
+                        produto.codigoInterno = itemProduto.codigoInterno;
+                        produto.comissaoCapitacao = itemProduto.comissaoCapitacao;
+                        produto.comissaoProducao = itemProduto.comissaoProducao;
+                        produto.comissaoVenda = itemProduto.comissaoVenda;
+                        produto.compoeTotalDaNota = itemProduto.compoeTotalDaNota;
+                        produto.composicao = itemProduto.composicao;
+                        produto.comprimento = itemProduto.comprimento;
+                        produto.controlaEstoque = itemProduto.controlaEstoque;
+                        produto.controlaNumeroSerie = itemProduto.controlaNumeroSerie;
+                        produto.controlaValidade = itemProduto.controlaValidade;
+                        produto.custoMedio = itemProduto.custoMedio;
+                        produto.dataAlteracao = itemProduto.dataAlteracao;
+                        produto.dataInclusao = itemProduto.dataInclusao;
+                        produto.dataSaida = itemProduto.dataSaida;
+                        produto.descontoMaximo1 = itemProduto.descontoMaximo1;
+                        produto.descontoMaximo2 = itemProduto.descontoMaximo2;
+                        produto.descontoMaximo3 = itemProduto.descontoMaximo3;
+                        produto.descricao = itemProduto.descricao;
+                        produto.descricaoReduzida = itemProduto.descricaoReduzida;
+                        produto.descricaoVariavel = itemProduto.descricaoVariavel;
+                        produto.diasDeSeguranca = itemProduto.diasDeSeguranca;
+                        produto.endereco = itemProduto.endereco;
+                        produto.enviaBalanca = itemProduto.enviaBalanca;
+                        produto.fatorBonificacao = itemProduto.fatorBonificacao;
+                        produto.fatorRendimentoCusto = itemProduto.fatorRendimentoCusto;
+                        produto.fatorRendimentoUnidade = itemProduto.fatorRendimentoUnidade;
+                        produto.finalidadeProduto = itemProduto.finalidadeProduto;
+                        produto.foraDeLinha = itemProduto.foraDeLinha;
+                        produto.fornecedorId = itemProduto.fornecedorId;
+                        produto.frenteLoja = itemProduto.frenteLoja;
+                        produto.funcionarioId = itemProduto.funcionarioId;
+                        produto.generoId = itemProduto.generoId;
+                        produto.grupoId = itemProduto.grupoId;
+                        produto.identificadorDeOrigem = itemProduto.identificadorDeOrigem;
+                        produto.idExterno = itemProduto.idExterno;
+                        produto.imagem = itemProduto.imagem;
+                        produto.incentivoZonaFranca = itemProduto.incentivoZonaFranca;
+                        produto.incidenciaIPI = itemProduto.incidenciaIPI;
+                        produto.indiceAT = itemProduto.indiceAT;
+                        produto.ipi = itemProduto.ipi;
+                        produto.itensEmbalagem = itemProduto.itensEmbalagem;
+                        produto.itensEmbalagemTransferencia = itemProduto.itensEmbalagemTransferencia;
+                        produto.itensEmbalagemVenda = itemProduto.itensEmbalagemVenda;
+                        produto.largura = itemProduto.largura;
+                        produto.localDeImpressaoId = itemProduto.localDeImpressaoId;
+                        produto.marcaId = itemProduto.marcaId;
+                        produto.medidaReferencial = itemProduto.medidaReferencial;
+                        produto.mix = itemProduto.mix;
+                        produto.modelo = itemProduto.modelo;
+                        produto.naturezaDeImpostoFederalId = itemProduto.naturezaDeImpostoFederalId;
+                        produto.naturezaId = itemProduto.naturezaId;
+                        produto.nomeclaturaMercosulExcecaoId = itemProduto.nomeclaturaMercosulExcecaoId;
+                        produto.nomeclaturaMercosulId = itemProduto.nomeclaturaMercosulId;
+                        produto.pagaComissao = itemProduto.pagaComissao;
+                        produto.percentualPerda = itemProduto.percentualPerda;
+                        produto.permiteDesconto = itemProduto.permiteDesconto;
+                        produto.pesoBruto = itemProduto.pesoBruto;
+                        produto.pesoLiquido = itemProduto.pesoLiquido;
+                        produto.pesoVariavel = itemProduto.pesoVariavel;
+                        produto.precoVariavel = itemProduto.precoVariavel;
+                        produto.producao = itemProduto.producao;
+                        produto.produtoDestinoId = itemProduto.produtoDestinoId;
+                        produto.qtdMaximaVenda = itemProduto.qtdMaximaVenda;
+                        produto.quantidadeComposto = itemProduto.quantidadeComposto;
+                        produto.quantidadeEtiqueta = itemProduto.quantidadeEtiqueta;
+                        produto.secaoId = itemProduto.secaoId;
+                        produto.situacaoFiscalId = itemProduto.situacaoFiscalId;
+                        produto.situacaoFiscalSaidaId = itemProduto.situacaoFiscalSaidaId;
+                        produto.subgrupoId = itemProduto.subgrupoId;
+                        produto.tabelaA = itemProduto.tabelaA;
+                        produto.textoDaReceita = itemProduto.textoDaReceita;
+                        produto.tipoAgregacao = itemProduto.tipoAgregacao;
+                        produto.tipoBonificacao = itemProduto.tipoBonificacao;
+                        produto.tipoFatorKit = itemProduto.tipoFatorKit;
+                        produto.tipoIPI = itemProduto.tipoIPI;
+                        produto.tributacaoId = itemProduto.tributacaoId;
+                        produto.unidadeDeCompra = itemProduto.unidadeDeCompra;
+                        produto.unidadeDeReferencia = itemProduto.unidadeDeReferencia;
+                        produto.unidadeDeTransferencia = itemProduto.unidadeDeTransferencia;
+                        produto.unidadeDeVenda = itemProduto.unidadeDeVenda;
+                        produto.validade = itemProduto.validade;
+                        produto.validadeMinima = itemProduto.validadeMinima;
+                        produto.valorAgregacao = itemProduto.valorAgregacao;
+                        produto.associacao = itemProduto.associacao;
                         
                         
                         
                         // Each application id is wrapped in its own AplicacoesIds row. A null list
                         // adds nothing.
-                        if (pr.aplicacoesIds != null)
+                        if (itemProduto.aplicacoesIds != null)
                         {
-                            foreach (var item in pr.aplicacoesIds)
+                            foreach (var item in itemProduto.aplicacoesIds)
                             {
-                                var itens = new AplicacoesIds();
-                                itens.aplicacoesIds = item;
-                                prod.AplicacoesIds.Add(itens);
+                                var aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = item;
+                                produto.AplicacoesIds.Add(aplicacoesIds);
                             }
 
                         }
 
                         // Each characteristic id becomes one CaracteristicasIds child row.
-                        if (pr.caracteristicasIds != null)
+                        if (itemProduto.caracteristicasIds != null)
                         {
-                            foreach (var item in pr.caracteristicasIds)
+                            foreach (var item in itemProduto.caracteristicasIds)
                             {
-                                var itens = new CaracteristicasIds();
-                                itens.caracteristicasIds = item;
-                                prod.caracteristicasIds.Add(itens);
+                                var caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = item;
+                                produto.caracteristicasIds.Add(caracteristicasIds);
                             }
 
                         }
 
-                        if (pr.componentes != null)
+                        if (itemProduto.componentes != null)
                         {
-                            foreach (var item in pr.componentes)
+                            foreach (var item in itemProduto.componentes)
                             {
-                                var comp = _mapper.Map<Componente>(item);
+                                var componente = _mapper.Map<Componente>(item);
                                 // The remote component id moves to ComponenteId. The key is set to
                                 // null so the database assigns one.
-                                comp.ComponenteId = item.id;
-                                comp.id = null;
-                                prod.Componentes.Add(comp);
+                                componente.ComponenteId = item.id;
+                                componente.id = null;
+                                produto.Componentes.Add(componente);
                             }
 
                         }
 
-                        if (pr.regimesDoProduto != null)
+                        if (itemProduto.regimesDoProduto != null)
                         {
-                            foreach (var regimes in pr.regimesDoProduto)
+                            foreach (var regimes in itemProduto.regimesDoProduto)
                             {
                                 // Regimes, tariff schedules and stock entries are mapped as they
                                 // are, with no separate copy of the remote id.
-                                var re = _mapper.Map<RegimeEstadualProduto>(regimes);
-                                prod.RegimeEstadualProduto.Add(re);
+                                var regimeEstadualProduto = _mapper.Map<RegimeEstadualProduto>(regimes);
+                                produto.RegimeEstadualProduto.Add(regimeEstadualProduto);
                             }
 
                         }
 
-                        if (pr.pautasDoProduto != null)
+                        if (itemProduto.pautasDoProduto != null)
                         {
-                            foreach (var pautas in pr.pautasDoProduto)
+                            foreach (var pautas in itemProduto.pautasDoProduto)
                             {
-                                var p = _mapper.Map<PautaDoProduto>(pautas);
-                                prod.PautaDoProduto.Add(p);                          
+                                var pautaDoProduto = _mapper.Map<PautaDoProduto>(pautas);
+                                produto.PautaDoProduto.Add(pautaDoProduto);                          
                             }
 
                         }
 
-                        if (pr.estoqueDoProduto != null)
+                        if (itemProduto.estoqueDoProduto != null)
                         {
-                            foreach (var item in pr.estoqueDoProduto)
+                            foreach (var item in itemProduto.estoqueDoProduto)
                             {
-                                var est = _mapper.Map<EstoqueDoProduto>(item);
-                                prod.EstoqueDoProduto.Add(est);
+                                var estoqueDoProduto = _mapper.Map<EstoqueDoProduto>(item);
+                                produto.EstoqueDoProduto.Add(estoqueDoProduto);
                             }
 
                         }
 
-                        if (pr.itensImpostosFederais != null)
+                        if (itemProduto.itensImpostosFederais != null)
                         {
-                            foreach (var item in pr.itensImpostosFederais)
+                            foreach (var item in itemProduto.itensImpostosFederais)
                             {
-                                var impo = _mapper.Map<ItemImpostoFederal>(item);
+                                var itemImpostoFederal = _mapper.Map<ItemImpostoFederal>(item);
                                 // Same remapping as for components: the remote id goes to
                                 // ItemImpostoFederalId and the key is set to null.
-                                impo.ItemImpostoFederalId = item.id;
-                                impo.id = null;
-                                prod.ItemImpostoFederal.Add(impo);
+                                itemImpostoFederal.ItemImpostoFederalId = item.id;
+                                itemImpostoFederal.id = null;
+                                produto.ItemImpostoFederal.Add(itemImpostoFederal);
                             }
 
                         }
                         
                         
                         
-                        _produtoRepositorio.Adicionar(prod);
+                        _produtoRepositorio.Adicionar(produto);
                     }
-                    produto += returnRest.count;
+                    inicio += produtoPagina.count;
 
-                } while (produto < returnRest.total);
+                } while (inicio < produtoPagina.total);
                 
             }
             catch (Exception e)
@@ -767,14 +763,14 @@ namespace APICalsarex.Controllers.V1
             {
                 // Sections, groups and subgroups share one try block. A failure in any of these
                 // three steps skips the steps after it.
-                var secao = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse returnRest;
+                var inicio = _secaoRepositorio.PegarUltimoValor(assinante);
+                SecaoResponse secaoPagina;
                 do
                 {
                     
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.ProdutoSecao(variable.accessToken, secao).Result;
-                    foreach (var secaoRest in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    secaoPagina = ApiVarejoV1.ProdutoSecao(auth.accessToken, inicio).Result;
+                    foreach (var secaoRest in secaoPagina.items)
                     {
                         var secaoNova = _mapper.Map<Secao>(secaoRest);
                         secaoNova.assinante = assinante;
@@ -788,29 +784,29 @@ namespace APICalsarex.Controllers.V1
                         }
                     }
 
-                    secao += returnRest.count;
+                    inicio += secaoPagina.count;
 
-                } while (secao < returnRest.total);
+                } while (inicio < secaoPagina.total);
 
                 // Reads every stored section for this subscriber, including those saved on earlier
                 // runs, and fetches the groups of each one. The repository call is awaited through
                 // .Result.
-                var listaSecao = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var listaSecao = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante).ToList();
 
                 foreach (var item in listaSecao)
                 {
                     // Group paging always starts at 0 for each section. Re-fetched groups are not
                     // inserted again, because ValidarId also checks them against the section.
-                    var grupoPagina = 0;
-                    GrupoResponse returnRestG;
+                    var inicioGrupo = 0;
+                    GrupoResponse grupoPagina;
                     do
                     {
                       
-                        variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                        auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
                         // Groups are requested per section, using the section's remote id as
                         // stored.
-                        returnRestG = ApiVarejoV1.Grupo(variable.accessToken, item.idVarejoFacil, grupoPagina).Result;
-                        foreach (var grupoRest in returnRestG.items)
+                        grupoPagina = ApiVarejoV1.Grupo(auth.accessToken, item.idVarejoFacil, inicioGrupo).Result;
+                        foreach (var grupoRest in grupoPagina.items)
                         {
                             var grupoNovo = _mapper.Map<Grupo>(grupoRest);
                             grupoNovo.assinante = assinante;
@@ -826,29 +822,29 @@ namespace APICalsarex.Controllers.V1
                         
                         // Advances by the items received until it reaches the section's group
                         // total.
-                        grupoPagina += returnRestG.count;
+                        inicioGrupo += grupoPagina.count;
                         
-                    } while (grupoPagina < returnRestG.total);
+                    } while (inicioGrupo < grupoPagina.total);
                     
                 }
                 
                 // Loads every stored group for this subscriber, including older ones, so subgroups
                 // are fetched for all of them.
-                var listaGrupo = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante).ToList();
+                var listaGrupo = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante).ToList();
         
-                foreach (var itemG in listaGrupo)
+                foreach (var grupo in listaGrupo)
                 {
-                    var subgrupoPagina = 0;
-                    SubGrupoResponse returnRestSG;
+                    var inicioSubGrupo = 0;
+                    SubGrupoResponse subGrupoPagina;
                     do
                     {
                         
-                        variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                        auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
                         // The subgroup request needs both the group's remote id and its section
                         // id, which is passed as a string.
-                        returnRestSG = ApiVarejoV1.SubGrupo(variable.accessToken, itemG.idVarejoFacil,
-                            Convert.ToString(itemG.secaoId), subgrupoPagina).Result;
-                        foreach (var subgrupoRest in returnRestSG.items)
+                        subGrupoPagina = ApiVarejoV1.SubGrupo(auth.accessToken, grupo.idVarejoFacil,
+                            Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
+                        foreach (var subgrupoRest in subGrupoPagina.items)
                         {
                             var subGrupoNovo = _mapper.Map<SubGrupo>(subgrupoRest);
                             subGrupoNovo.assinante = assinante;
@@ -861,9 +857,9 @@ namespace APICalsarex.Controllers.V1
                             }
                         }
 
-                        subgrupoPagina += returnRestSG.count;
+                        inicioSubGrupo += subGrupoPagina.count;
 
-                    } while (subgrupoPagina < returnRestSG.total);
+                    } while (inicioSubGrupo < subGrupoPagina.total);
                 }
 
             }
@@ -876,59 +872,59 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Sales resume from the stored offset and are requested 250 per page.
-                var venda = _vendaRepositorio.PegarUltimoValor(assinante);
-                VendaResponse returnRest;
+                var inicio = _vendaRepositorio.PegarUltimoValor(assinante);
+                VendaResponse vendaPagina;
                 do
                 {
-                    variable = ApiRoutes.auth(ApiVarejo, usuario, senha);
-                    returnRest = ApiVarejoV1.VendaCuponFiscal(variable.accessToken, venda,250).Result;
-                    foreach (var item in returnRest.items)
+                    auth = ApiRoutes.auth(ApiVarejo, usuario, senha);
+                    vendaPagina = ApiVarejoV1.VendaCuponFiscal(auth.accessToken, inicio,250).Result;
+                    foreach (var item in vendaPagina.items)
                     {
-                        var ven = new Venda();
-                        ven.assinante = assinante;
-                        ven.idVarejoFacil = item.id;
-                        ven.data = item.data;
-                        ven.lojaId = item.lojaId;
+                        var venda = new Venda();
+                        venda.assinante = assinante;
+                        venda.idVarejoFacil = item.id;
+                        venda.data = item.data;
+                        venda.lojaId = item.lojaId;
                         // The store's CNPJ is read from the stored stores and converted to a
                         // number. A value that cannot be converted throws, which ends the sales
                         // section partway through a page.
-                        ven.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId,assinante));
-                        ven.valor = item.valor;
-                        ven.acrescimo = item.acrescimo;
-                        ven.desconto = item.desconto;
-                        ven.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
-                        ven.valorItensCancelados = item.valorItensCancelados;
-                        ven.dataVenda = item.dataVenda;
-                        ven.hora = item.hora;
-                        ven.cancelada = item.cancelada;
+                        venda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId,assinante));
+                        venda.valor = item.valor;
+                        venda.acrescimo = item.acrescimo;
+                        venda.desconto = item.desconto;
+                        venda.qtdUnidadesCanceladas = item.qtdUnidadesCanceladas;
+                        venda.valorItensCancelados = item.valorItensCancelados;
+                        venda.dataVenda = item.dataVenda;
+                        venda.hora = item.hora;
+                        venda.cancelada = item.cancelada;
                         // Converts the subscriber's CNPJ to a number for every sale. A null
                         // subscriber throws here.
-                        ven.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
-                        ven.assinante = assinante;
+                        venda.assinanteCNPJ = Convert.ToInt64(assinante.cnpj);
+                        venda.assinante = assinante;
                             
                         if (item.itensVenda != null)
                         {
-                            foreach (var itensR in item.itensVenda)
+                            foreach (var itemVendaResponse in item.itensVenda)
                             {
-                                var itensC =_mapper.Map<ItemVenda>(itensR);
-                                itensC.ItemVendaId = itensR.id;
+                                var itemVenda =_mapper.Map<ItemVenda>(itemVendaResponse);
+                                itemVenda.ItemVendaId = itemVendaResponse.id;
                                 // Each item keeps its parent sale's remote id as well as its own
                                 // remote id in ItemVendaId. Setting id to 0 leaves the key to the
                                 // database.
-                                itensC.idVarejoFacilVenda = ven.idVarejoFacil;
-                                itensC.id = 0;
-                                ven.itensVenda.Add(itensC);
+                                itemVenda.idVarejoFacilVenda = venda.idVarejoFacil;
+                                itemVenda.id = 0;
+                                venda.itensVenda.Add(itemVenda);
                             }
                         }
 
-                        _vendaRepositorio.Adicionar(ven);
+                        _vendaRepositorio.Adicionar(venda);
                     }
 
                     // Offset grows by the number of sales received. With total 600, it goes 0 →
                     // 250 → 500 → 600.
-                    venda += returnRest.count;
+                    inicio += vendaPagina.count;
                     
-                }while(venda < returnRest.total);
+                }while(inicio < vendaPagina.total);
                 
             }
             catch (Exception e)

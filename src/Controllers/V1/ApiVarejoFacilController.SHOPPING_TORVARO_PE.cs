@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using APICalsarex.Contratos;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Extensions.Configuration;
 using Refit;
 
 
@@ -33,7 +29,7 @@ namespace APICalsarex.Controllers.V1
             // before each page request.
             var usuario = _configuration["VarejoFacilUsuario:SHOPPING_TORVARO_PE"];
             var senha = _configuration["VarejoFacilSenha:SHOPPING_TORVARO_PE"];
-            var result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+            var auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
             // Set by the subscriber section. If that section throws, the endpoint answers 400 and
             // no later section runs.
             Assinante assinanteCriado = null;
@@ -73,19 +69,19 @@ namespace APICalsarex.Controllers.V1
             {
                 // The resume point is whatever the repository reports as the last value for this
                 // subscriber. It is sent to the service as the starting offset of the first page.
-                var IdInicial = _devolucaoRepositorio.PegarUltimoValor(assinanteCriado);
-                DevolucaoResponse resultado = null;
+                var inicio = _devolucaoRepositorio.PegarUltimoValor(assinanteCriado);
+                DevolucaoResponse devolucaoPagina = null;
                 // This is a do-while, so at least one page is always requested, even when the
                 // saved offset already equals the remote total.
                 do
                 {
                     // The token is requested again before every page, so each page call uses the
                     // token from the auth call made just before it.
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                    resultado = gerenciadorDados.FinanceiroMotivoDevolucao(result.accessToken, IdInicial).Result;
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    devolucaoPagina = gerenciadorDados.FinanceiroMotivoDevolucao(auth.accessToken, inicio).Result;
                     // Every item on the page is added without a duplicate check. Any overlap
                     // between the resume offset and records already stored is saved again.
-                    foreach (var item in resultado.items)
+                    foreach (var item in devolucaoPagina.items)
                     {
                         var devolucao = _mapper.Map<Devolucao>(item);
                         devolucao.idVarejoFacil = item.id;
@@ -96,8 +92,8 @@ namespace APICalsarex.Controllers.V1
                     // by a fixed page size. The loop ends once the offset reaches the reported
                     // total. Example: start 0, total 1200, pages of 500 give offsets 500, 1000 and
                     // 1500, so three requests are made.
-                    IdInicial += resultado.count;
-                } while (IdInicial < resultado.total);
+                    inicio += devolucaoPagina.count;
+                } while (inicio < devolucaoPagina.total);
 
             }
             catch (Exception e)
@@ -112,15 +108,15 @@ namespace APICalsarex.Controllers.V1
             {
                 // Unlike the other paged sections, this one authenticates once before the loop.
                 // Every page of financial categories reuses that single token.
-                result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                var IdInicial = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinanteCriado);
+                auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                var inicio = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinanteCriado);
                 FinanceiroCategoriaResponse financeiro = null;
 
                 do
                 {
                     // The page request passes no explicit page size, so the service decides how
                     // many items come back.
-                    financeiro = gerenciadorDados.FinanceiroCategoria(result.accessToken, IdInicial).Result;
+                    financeiro = gerenciadorDados.FinanceiroCategoria(auth.accessToken, inicio).Result;
                     foreach (var item in financeiro.items)
                     {
                         var categoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
@@ -130,8 +126,8 @@ namespace APICalsarex.Controllers.V1
                     }
                     // The loop condition uses the total from the latest page, so a total that
                     // changes between pages is followed as it changes.
-                    IdInicial += financeiro.count;
-                } while (IdInicial < financeiro.total);
+                    inicio += financeiro.count;
+                } while (inicio < financeiro.total);
             }
             catch (Exception e)
             {
@@ -142,15 +138,15 @@ namespace APICalsarex.Controllers.V1
             #region Pagamento
             try
             {
-                var IdInicial = _pagamentoRepositorio.PegarUltimoValor(assinanteCriado);
-                PDVPagamentoResponse resultado = null;
+                var inicio = _pagamentoRepositorio.PegarUltimoValor(assinanteCriado);
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Payments are requested in pages of 500. The offset still moves by the
                     // returned count, so a shorter page just means more iterations.
-                    resultado = gerenciadorDados.PDVPagamento(result.accessToken, IdInicial, 500).Result;
-                    foreach (var item in resultado.items)
+                    pagamentoPagina = gerenciadorDados.PDVPagamento(auth.accessToken, inicio, 500).Result;
+                    foreach (var item in pagamentoPagina.items)
                     {
 
                         // Payments are copied field by field, not through the mapper. A field
@@ -179,13 +175,13 @@ namespace APICalsarex.Controllers.V1
                         // "no children", and the entity keeps whatever collections it starts with.
                         if (item.devolucoesDeCupomIds != null)
                         {
-                            foreach (var devolucao in item.devolucoesDeCupomIds)
+                            foreach (var idDevolucao in item.devolucoesDeCupomIds)
                             {
                                 // Each returned coupon-return id is wrapped in its own
                                 // DevolucaoPagamento row under this payment.
-                                var idDevolucao = new DevolucaoPagamento();
-                                idDevolucao.IdDevolucao = devolucao;
-                                pagamento.devolucoesDeCupomIds.Add(idDevolucao);
+                                var devolucaoPagamento = new DevolucaoPagamento();
+                                devolucaoPagamento.IdDevolucao = idDevolucao;
+                                pagamento.devolucoesDeCupomIds.Add(devolucaoPagamento);
                             }
 
                         }
@@ -217,8 +213,8 @@ namespace APICalsarex.Controllers.V1
                         // and coupon-return links.
                         _pagamentoRepositorio.Adicionar(pagamento);
                     }
-                    IdInicial += resultado.count;
-                } while (IdInicial < resultado.total);
+                    inicio += pagamentoPagina.count;
+                } while (inicio < pagamentoPagina.total);
             }
             catch (Exception e)
             {
@@ -231,15 +227,15 @@ namespace APICalsarex.Controllers.V1
             try
             {
 
-                var IdInicial = _recebimentoRepositorio.PegarUltimoValor(assinanteCriado);
-                PDVRecebimentoResponse resultado = null;
+                var inicio = _recebimentoRepositorio.PegarUltimoValor(assinanteCriado);
+                PDVRecebimentoResponse recebimentoPagina = null;
 
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // No page size is passed, unlike payments and sales.
-                    resultado = gerenciadorDados.PDVRecebimento(result.accessToken, IdInicial).Result;
-                    foreach (var item in resultado.items)
+                    recebimentoPagina = gerenciadorDados.PDVRecebimento(auth.accessToken, inicio).Result;
+                    foreach (var item in recebimentoPagina.items)
                     {
                         var recebimento = new Recebimento();
                         recebimento.assinante = assinanteCriado;
@@ -279,12 +275,12 @@ namespace APICalsarex.Controllers.V1
 
                         if (item.itensRecebimento != null)
                         {
-                            foreach (var itemPag in item.itensRecebimento)
+                            foreach (var itemRecebimento in item.itensRecebimento)
                             {
-                                var novoItemRecebimento = _mapper.Map<ItemRecebimento>(itemPag);
+                                var novoItemRecebimento = _mapper.Map<ItemRecebimento>(itemRecebimento);
                                 // The remote receipt item id is kept in ItemRecebimentoId, and id
                                 // is set to 0 for a generated key.
-                                novoItemRecebimento.ItemRecebimentoId = itemPag.id;
+                                novoItemRecebimento.ItemRecebimentoId = itemRecebimento.id;
                                 novoItemRecebimento.id = 0;
                                 recebimento.itensRecebimento.Add(novoItemRecebimento);
                             }
@@ -294,8 +290,8 @@ namespace APICalsarex.Controllers.V1
                         // items.
                         _recebimentoRepositorio.Adicionar(recebimento);
                     }
-                    IdInicial += resultado.count;
-                } while (IdInicial < resultado.total);
+                    inicio += recebimentoPagina.count;
+                } while (inicio < recebimentoPagina.total);
             }
             catch (Exception e)
             {
@@ -306,14 +302,14 @@ namespace APICalsarex.Controllers.V1
             #region Devolucao Cupom
             try
             {
-                var IdInicial = _devolucaoCupomRepositorio.PegarUltimoValor(assinanteCriado);
+                var inicio = _devolucaoCupomRepositorio.PegarUltimoValor(assinanteCriado);
                 DevolucaoCupomResponse devolucaoCupom = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Coupon returns are mapped whole. Only the remote id and the owner are set on
                     // top of the mapping.
-                    devolucaoCupom = gerenciadorDados.PDVTrocasDevolucaoCupon(result.accessToken, IdInicial).Result;
+                    devolucaoCupom = gerenciadorDados.PDVTrocasDevolucaoCupon(auth.accessToken, inicio).Result;
                     foreach (var item in devolucaoCupom.items)
                     {
                         var novaDevolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
@@ -321,8 +317,8 @@ namespace APICalsarex.Controllers.V1
                         novaDevolucaoCupom.assinante = assinanteCriado;
                         _devolucaoCupomRepositorio.Adicionar(novaDevolucaoCupom);
                     }
-                    IdInicial += devolucaoCupom.count;
-                } while (IdInicial < devolucaoCupom.total);
+                    inicio += devolucaoCupom.count;
+                } while (inicio < devolucaoCupom.total);
             }
             catch (Exception e)
             {
@@ -334,12 +330,12 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // Stores resume from their own saved offset, like every other top-level section.
-                var IdInicial = _lojaRepositorio.PegarUltimoValor(assinanteCriado);
+                var inicio = _lojaRepositorio.PegarUltimoValor(assinanteCriado);
                 LojaResponse loja = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                    loja = gerenciadorDados.Loja(result.accessToken, IdInicial).Result;
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    loja = gerenciadorDados.Loja(auth.accessToken, inicio).Result;
                     foreach (var item in loja.items)
                     {
                         var novaLoja = new Loja();
@@ -458,8 +454,8 @@ namespace APICalsarex.Controllers.V1
                         // be saved before the sales section runs.
                         _lojaRepositorio.Adicionar(novaLoja);
                     }
-                    IdInicial += loja.count;
-                } while (IdInicial < loja.total);
+                    inicio += loja.count;
+                } while (inicio < loja.total);
             }
             catch (Exception e)
             {
@@ -469,24 +465,24 @@ namespace APICalsarex.Controllers.V1
             #region Preco
             try
             {
-                var IdInicial = _precoRepositorio.PegarUltimoValor(assinanteCriado);
-                PrecoResponse resultado = null;
+                var inicio = _precoRepositorio.PegarUltimoValor(assinanteCriado);
+                PrecoResponse precoPagina = null;
 
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Prices, product types and costs follow the same pattern: map the item, set
                     // the remote id and the owner, and add.
-                    resultado = gerenciadorDados.ProdutoPreco(result.accessToken, IdInicial).Result;
-                    foreach (var item in resultado.items)
+                    precoPagina = gerenciadorDados.ProdutoPreco(auth.accessToken, inicio).Result;
+                    foreach (var item in precoPagina.items)
                     {
                         var preco = _mapper.Map<Preco>(item);
                         preco.assinante = assinanteCriado;
                         preco.idVarejoFacil = item.id;
                         _precoRepositorio.Adicionar(preco);
                     }
-                    IdInicial += resultado.count;
-                } while (IdInicial < resultado.total);
+                    inicio += precoPagina.count;
+                } while (inicio < precoPagina.total);
             }
             catch (Exception e)
             {
@@ -496,13 +492,13 @@ namespace APICalsarex.Controllers.V1
             #region Genero
             try
             {
-                var IdInicial = _generoRepositorio.PegarUltimoValor(assinanteCriado);
+                var inicio = _generoRepositorio.PegarUltimoValor(assinanteCriado);
                 GeneroResponse genero = null;
 
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                    genero = gerenciadorDados.ProdutoGenero(result.accessToken, IdInicial).Result;
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    genero = gerenciadorDados.ProdutoGenero(auth.accessToken, inicio).Result;
                     foreach (var item in genero.items)
                     {
                         // This section is named Genero and fills the generoRepositorio.
@@ -511,8 +507,8 @@ namespace APICalsarex.Controllers.V1
                         novoGenero.assinante = assinanteCriado;
                         _generoRepositorio.Adicionar(novoGenero);
                     }
-                    IdInicial += genero.count;
-                } while (IdInicial < genero.total);
+                    inicio += genero.count;
+                } while (inicio < genero.total);
             }
             catch (Exception e)
             {
@@ -522,21 +518,21 @@ namespace APICalsarex.Controllers.V1
             #region Custo
             try
             {
-                var IdInicial = _custoRepositorio.PegarUltimoValor(assinanteCriado);
-                CustoResponse resultado = null;
+                var inicio = _custoRepositorio.PegarUltimoValor(assinanteCriado);
+                CustoResponse custoPagina = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                    resultado = gerenciadorDados.ProdutoCusto(result.accessToken, IdInicial).Result;
-                    foreach (var item in resultado.items)
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    custoPagina = gerenciadorDados.ProdutoCusto(auth.accessToken, inicio).Result;
+                    foreach (var item in custoPagina.items)
                     {
                         var custo = _mapper.Map<Custo>(item);
                         custo.idVarejoFacil = item.id;
                         custo.assinante = assinanteCriado;
                         _custoRepositorio.Adicionar(custo);
                     }
-                    IdInicial += resultado.count;
-                } while (IdInicial < resultado.total);
+                    inicio += custoPagina.count;
+                } while (inicio < custoPagina.total);
             }
             catch (Exception e)
             {
@@ -547,14 +543,14 @@ namespace APICalsarex.Controllers.V1
             #region Produto
             try
             {
-                var IdInicial = _produtoRepositorio.PegarUltimoValor(assinanteCriado);
-                ProdutoResponse resultado = null;
+                var inicio = _produtoRepositorio.PegarUltimoValor(assinanteCriado);
+                ProdutoResponse produtoPagina = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Each product page is requested with a fresh token, like the other sections.
-                    resultado = gerenciadorDados.ProdutoProduto(result.accessToken, IdInicial).Result;
-                    foreach (var item in resultado.items)
+                    produtoPagina = gerenciadorDados.ProdutoProduto(auth.accessToken, inicio).Result;
+                    foreach (var item in produtoPagina.items)
                     {
                         // Products are copied field by field. Nested lists are added below only
                         // when the response includes them.
@@ -730,8 +726,8 @@ namespace APICalsarex.Controllers.V1
                         // The product is added as one graph together with all of its child lists.
                         _produtoRepositorio.Adicionar(novoProduto);
                     }
-                    IdInicial += resultado.count;
-                } while (IdInicial < resultado.total);
+                    inicio += produtoPagina.count;
+                } while (inicio < produtoPagina.total);
             }
             catch (Exception e)
             {
@@ -741,19 +737,19 @@ namespace APICalsarex.Controllers.V1
             #region Secao
             try
             {
-                var IdInicial = _secaoRepositorio.PegarUltimoValor(assinanteCriado);
+                var inicio = _secaoRepositorio.PegarUltimoValor(assinanteCriado);
                 SecaoResponse secao = null;
                 do
                 {
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
-                    secao = gerenciadorDados.ProdutoSecao(result.accessToken, IdInicial).Result;
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    secao = gerenciadorDados.ProdutoSecao(auth.accessToken, inicio).Result;
                     foreach (var item in secao.items)
                     {
                         var novaSecao = _mapper.Map<Secao>(item);
                         novaSecao.assinante = assinanteCriado;
                         // Section ids are stored as strings. The same string form is used for the
                         // duplicate check and later in the group request.
-                        novaSecao.idVarejoFacil = System.Convert.ToString(item.id);
+                        novaSecao.idVarejoFacil = Convert.ToString(item.id);
                         // Unlike most sections, sections are added only when ValidarId returns
                         // true for this id and subscriber. This keeps the section table from
                         // repeating rows across runs.
@@ -762,8 +758,8 @@ namespace APICalsarex.Controllers.V1
                             _secaoRepositorio.Adicionar(novaSecao);
                         }
                     }
-                    IdInicial += secao.count;
-                } while (IdInicial < secao.total);
+                    inicio += secao.count;
+                } while (inicio < secao.total);
 
 
                 // This loads every section and filters to the current subscriber in memory. The
@@ -775,19 +771,19 @@ namespace APICalsarex.Controllers.V1
                     // Groups have no saved resume point. For every stored section, they are
                     // fetched again from offset 0, and ValidarId filters out the ones already
                     // present.
-                    var IdInicialGrupo = 0;
+                    var inicioGrupo = 0;
                     GrupoResponse grupoResult = null;
                     do
                     {
-                        result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                        auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                         // Groups are requested per section, using that section's remote id as a
                         // string.
-                        grupoResult = gerenciadorDados.Grupo(result.accessToken, secaoIn.idVarejoFacil, IdInicialGrupo).Result;
+                        grupoResult = gerenciadorDados.Grupo(auth.accessToken, secaoIn.idVarejoFacil, inicioGrupo).Result;
                         foreach (var itemGrupo in grupoResult.items)
                         {
                             var grupo = _mapper.Map<Grupo>(itemGrupo);
                             grupo.assinante = assinanteCriado;
-                            grupo.idVarejoFacil = System.Convert.ToString(itemGrupo.id);
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
                             // The duplicate check for groups also takes the group's secaoId, so
                             // the same group id under different sections counts as different.
                             if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
@@ -798,8 +794,8 @@ namespace APICalsarex.Controllers.V1
                         }
                         // Same paging rule as above: the offset moves by the returned count until
                         // it reaches that section's total.
-                        IdInicialGrupo += grupoResult.count;
-                    } while (IdInicialGrupo < grupoResult.total);
+                        inicioGrupo += grupoResult.count;
+                    } while (inicioGrupo < grupoResult.total);
                 }
                 // This runs only after every section's groups are in the repository, so groups
                 // added during this request are included in the subgroup pass.
@@ -808,19 +804,19 @@ namespace APICalsarex.Controllers.V1
                 {
                     // Subgroups also restart at offset 0 for every group and rely on ValidarId to
                     // skip repeats.
-                    var IdInicialSubGrupo = 0;
+                    var inicioSubGrupo = 0;
                     SubGrupoResponse subGrupoResult = null;
                     do
                     {
-                        result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                        auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                         // The subgroup request needs both the group id and the group's section id,
                         // each passed as a string.
-                        subGrupoResult = gerenciadorDados.SubGrupo(result.accessToken, grupoIn.idVarejoFacil, System.Convert.ToString(grupoIn.secaoId), IdInicialSubGrupo).Result;
+                        subGrupoResult = gerenciadorDados.SubGrupo(auth.accessToken, grupoIn.idVarejoFacil, Convert.ToString(grupoIn.secaoId), inicioSubGrupo).Result;
                         foreach (var itemSubGrupo in subGrupoResult.items)
                         {
                             var subGrupo = _mapper.Map<SubGrupo>(itemSubGrupo);
                             subGrupo.assinante = assinanteCriado;
-                            subGrupo.idVarejoFacil = System.Convert.ToString(itemSubGrupo.id);
+                            subGrupo.idVarejoFacil = Convert.ToString(itemSubGrupo.id);
                             // Subgroups are checked for duplicates by remote id, subscriber and
                             // secaoId.
                             if (_subGrupoRepositorio.ValidarId(subGrupo.idVarejoFacil, subGrupo.assinante, subGrupo.secaoId))
@@ -828,8 +824,8 @@ namespace APICalsarex.Controllers.V1
                                 _subGrupoRepositorio.Adicionar(subGrupo);
                             }
                         }
-                        IdInicialSubGrupo += subGrupoResult.count;
-                    } while (IdInicialSubGrupo < subGrupoResult.total);
+                        inicioSubGrupo += subGrupoResult.count;
+                    } while (inicioSubGrupo < subGrupoResult.total);
                 }
 
             }
@@ -843,14 +839,14 @@ namespace APICalsarex.Controllers.V1
             #region Venda
             try
             {
-                var IdInicial = _vendaRepositorio.PegarUltimoValor(assinanteCriado);
+                var inicio = _vendaRepositorio.PegarUltimoValor(assinanteCriado);
                 VendaResponse venda = null;
                 do
                 {
 
-                    result = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
+                    auth = ApiRoutes.auth(gerenciadorAutenticacao, usuario, senha);
                     // Sales are requested in pages of 250 items.
-                    venda = gerenciadorDados.VendaCuponFiscal(result.accessToken, IdInicial, 250).Result;
+                    venda = gerenciadorDados.VendaCuponFiscal(auth.accessToken, inicio, 250).Result;
                     foreach (var item in venda.items)
                     {
                         var novaVenda = new Venda();
@@ -861,7 +857,7 @@ namespace APICalsarex.Controllers.V1
                         // This looks up the store's CNPJ among the stores saved earlier.
                         // Convert.ToInt64 throws on text that is not numeric, which ends the whole
                         // sales section.
-                        novaVenda.lojaCNPJ = System.Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinanteCriado));
+                        novaVenda.lojaCNPJ = Convert.ToInt64(_lojaRepositorio.PegarCNPJ(item.lojaId, assinanteCriado));
                         novaVenda.valor = item.valor;
                         novaVenda.acrescimo = item.acrescimo;
                         novaVenda.desconto = item.desconto;
@@ -872,7 +868,7 @@ namespace APICalsarex.Controllers.V1
                         novaVenda.cancelada = item.cancelada;
                         // The subscriber CNPJ is stored as a number. Example: "12345678000190"
                         // becomes 12345678000190, which drops any leading zero.
-                        novaVenda.assinanteCNPJ = System.Convert.ToInt64(assinanteCriado.cnpj);
+                        novaVenda.assinanteCNPJ = Convert.ToInt64(assinanteCriado.cnpj);
                         novaVenda.assinante = assinanteCriado;
                         if (item.itensVenda != null)
                         {
@@ -891,8 +887,8 @@ namespace APICalsarex.Controllers.V1
                         // The sale is added together with its items.
                         _vendaRepositorio.Adicionar(novaVenda);
                     }
-                    IdInicial += venda.count;
-                } while (IdInicial < venda.total);
+                    inicio += venda.count;
+                } while (inicio < venda.total);
             }
             catch (Exception e)
             {

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AutoMapper;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
-using Microsoft.AspNetCore.Identity.UI.Services;
 using Microsoft.AspNetCore.Mvc;
 using Assinante = APICalsarex.Dominio.Entidades.VarejoFacil.Assinante;
 
@@ -24,13 +21,13 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients are built: this one, on the base path, is used only for authentication,
             // while the one below, whose base address ends in "/v1", serves every data call.
-            var clienteAPIVarejoFacil = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"]);
-            var clienteAPIVarejoFacilSemVersao = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"] + "v1");
+            var clienteAutenticacao = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"]);
+            var clienteDados = Refit.RestService.For<InterfaceConsumoVarejoFacil.IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPP_DOCA_BOULEVARD_PA"] + "v1");
             // This first token is never read: every paging loop below authenticates again before
             // its own request.
             var usuario = _configuration["VarejoFacilUsuario:SHOPP_DOCA_BOULEVARD_PA"];
             var senha = _configuration["VarejoFacilSenha:SHOPP_DOCA_BOULEVARD_PA"];
-            var auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
             // Set by the subscriber lookup below. If that lookup throws, the endpoint answers 400
             // and no later section runs.
@@ -42,7 +39,7 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks the request thread until the HTTP call finishes; a failed call
                 // surfaces here as an AggregateException, which the catch below answers with 400.
-                var assinanteFromAPI = clienteAPIVarejoFacilSemVersao.Assinante().Result;
+                var assinanteFromAPI = clienteDados.Assinante().Result;
                 assinante = _mapper.Map<Assinante>(assinanteFromAPI);
                 // The remote id is copied into idVarejoFacil on its own line, apart from the
                 // mapper, and is the key the duplicate check below uses.
@@ -76,8 +73,8 @@ namespace APICalsarex.Controllers.V1
                 {
                     // A new token is fetched before every page, so one token never has to outlive
                     // a single page request.
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    devolucaoPaginada = clienteAPIVarejoFacilSemVersao.FinanceiroMotivoDevolucao(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPaginada = clienteDados.FinanceiroMotivoDevolucao(auth.accessToken, skipValue).Result;
 
                     foreach (var item in devolucaoPaginada.items)
                     {
@@ -111,10 +108,10 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     financeiroCategoriaPaginada =
-                        clienteAPIVarejoFacilSemVersao.FinanceiroCategoria(auth.accessToken, skipValue).Result;
+                        clienteDados.FinanceiroCategoria(auth.accessToken, skipValue).Result;
                     foreach (var item in financeiroCategoriaPaginada.items)
                     {
                         var finCat = _mapper.Map<CategoriaFinanceira>(item);
@@ -139,12 +136,12 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     // Payments are requested with an explicit page size of 500; most other
                     // endpoints pass no size.
                     pagamentoPaginada =
-                        clienteAPIVarejoFacilSemVersao.PDVPagamento(auth.accessToken, skipValue, 500).Result;
+                        clienteDados.PDVPagamento(auth.accessToken, skipValue, 500).Result;
                     foreach (var item in pagamentoPaginada.items)
                     {
                         // Built field by field instead of through the mapper, so any field added
@@ -233,10 +230,10 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     recebimentoPaginada =
-                        clienteAPIVarejoFacilSemVersao.PDVRecebimento(auth.accessToken, skipValue).Result;
+                        clienteDados.PDVRecebimento(auth.accessToken, skipValue).Result;
                     foreach (var item in recebimentoPaginada.items)
                     {
                         var recebimento = new Recebimento();
@@ -309,8 +306,8 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    devolucaoPaginada = clienteAPIVarejoFacilSemVersao.PDVTrocasDevolucaoCupon(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPaginada = clienteDados.PDVTrocasDevolucaoCupon(auth.accessToken, skipValue).Result;
 
                     foreach (var item in devolucaoPaginada.items)
                     {
@@ -337,8 +334,8 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    lojaPaginada = clienteAPIVarejoFacilSemVersao.Loja(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPaginada = clienteDados.Loja(auth.accessToken, skipValue).Result;
 
                     foreach (var item in lojaPaginada.items)
                     {
@@ -477,9 +474,9 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Same resume-from-offset paging as the sections above.
-                    precoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoPreco(auth.accessToken, skipValue).Result;
+                    precoPaginada = clienteDados.ProdutoPreco(auth.accessToken, skipValue).Result;
 
                     foreach (var item in precoPaginada.items)
                     {
@@ -505,8 +502,8 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    generoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoGenero(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPaginada = clienteDados.ProdutoGenero(auth.accessToken, skipValue).Result;
 
                     foreach (var item in generoPaginada.items)
                     {
@@ -533,8 +530,8 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    custoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoCusto(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPaginada = clienteDados.ProdutoCusto(auth.accessToken, skipValue).Result;
 
                     foreach (var item in custoPaginada.items)
                     {
@@ -561,8 +558,8 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    produtoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoProduto(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPaginada = clienteDados.ProdutoProduto(auth.accessToken, skipValue).Result;
 
                     foreach (var itemProduto in produtoPaginada.items)
                     {
@@ -770,8 +767,8 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                    secaoPaginada = clienteAPIVarejoFacilSemVersao.ProdutoSecao(auth.accessToken, skipValue).Result;
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPaginada = clienteDados.ProdutoSecao(auth.accessToken, skipValue).Result;
 
                     foreach (var item in secaoPaginada.items)
                     {
@@ -791,54 +788,54 @@ namespace APICalsarex.Controllers.V1
                 } while (skipValue < secaoPaginada.total);
 
                 // Every stored section of this subscriber is walked, not only the ones added in
-                // this run, so each run asks for the groups of all known sections. x.assinante ==
+                // this run, so each run asks for the groups of all known sections. secao.assinante ==
                 // assinante compares the objects themselves.
-                var secaoGrupoPaginada = _secaoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante)?.ToList();
+                var secoes = _secaoRepositorio.ObterTodos().Result.Where(secao => secao.assinante == assinante)?.ToList();
 
-                foreach (var secao in secaoGrupoPaginada)
+                foreach (var secao in secoes)
                 {
                     // The offset is reset per section, since paging is scoped to one parent.
-                    var skipValueDois = 0;
+                    var inicioGrupo = 0;
 
                     GrupoResponse grupoPaginada = null;
 
                     do
                     {
-                        auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
-                        grupoPaginada = clienteAPIVarejoFacilSemVersao.Grupo(auth.accessToken, secao.idVarejoFacil, skipValueDois).Result;
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                        grupoPaginada = clienteDados.Grupo(auth.accessToken, secao.idVarejoFacil, inicioGrupo).Result;
 
-                        foreach (var itenGrupo in grupoPaginada.items)
+                        foreach (var itemGrupo in grupoPaginada.items)
                         {
-                            var grupo = _mapper.Map<Grupo>(itenGrupo);
+                            var grupo = _mapper.Map<Grupo>(itemGrupo);
                             grupo.assinante = assinante;
-                            grupo.idVarejoFacil = Convert.ToString(itenGrupo.id);
+                            grupo.idVarejoFacil = Convert.ToString(itemGrupo.id);
                             // The duplicate check is scoped by section as well as subscriber,
                             // using the secaoId the mapper set on the group.
                             if (_grupoRepositorio.ValidarId(grupo.idVarejoFacil, grupo.assinante, grupo.secaoId))
                                 _grupoRepositorio.Adicionar(grupo);
                         }
 
-                        skipValueDois += grupoPaginada.count;
-                    } while (skipValueDois < grupoPaginada.total);
+                        inicioGrupo += grupoPaginada.count;
+                    } while (inicioGrupo < grupoPaginada.total);
 
                 }
 
                 // Every stored group of this subscriber is walked in turn, including groups stored
                 // by earlier runs.
-                var secaoGruposPaginada = _grupoRepositorio.ObterTodos().Result.Where(x => x.assinante == assinante)?.ToList();
+                var grupos = _grupoRepositorio.ObterTodos().Result.Where(grupo => grupo.assinante == assinante)?.ToList();
 
-                foreach (var grupo in secaoGruposPaginada)
+                foreach (var grupo in grupos)
                 {
-                    var skipValueDois = 0;
+                    var inicioSubGrupo = 0;
 
                     SubGrupoResponse subGrupoPaginada = null;
 
                     do
                     {
-                        auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // The subgroup route needs both the group id and its section id; secaoId
                         // is converted to a string to fit the call.
-                        subGrupoPaginada = clienteAPIVarejoFacilSemVersao.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), skipValueDois).Result;
+                        subGrupoPaginada = clienteDados.SubGrupo(auth.accessToken, grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicioSubGrupo).Result;
 
                         foreach (var itemSubGrupo in subGrupoPaginada.items)
                         {
@@ -850,8 +847,8 @@ namespace APICalsarex.Controllers.V1
                                 _subGrupoRepositorio.Adicionar(subGrupo);
                         }
 
-                        skipValueDois += subGrupoPaginada.count;
-                    } while (skipValueDois < subGrupoPaginada.total);
+                        inicioSubGrupo += subGrupoPaginada.count;
+                    } while (inicioSubGrupo < subGrupoPaginada.total);
                 }
             }
             catch (Exception e)
@@ -866,10 +863,10 @@ namespace APICalsarex.Controllers.V1
 
                 do
                 {
-                    auth = ApiRoutes.auth(clienteAPIVarejoFacil, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // Sales pages are requested 250 at a time.
                     vendaPaginada =
-                        clienteAPIVarejoFacilSemVersao.VendaCuponFiscal(auth.accessToken, skipValue, 250).Result;
+                        clienteDados.VendaCuponFiscal(auth.accessToken, skipValue, 250).Result;
                     foreach (var item in vendaPaginada.items)
                     {
                         var venda = new Venda();

@@ -1,13 +1,10 @@
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Refit;
 
@@ -26,13 +23,13 @@ namespace APICalsarex.Controllers.V1
         {
             // Two clients for one host. The one without "v1" is used only to authenticate, and
             // every data call goes through the "v1" client.
-            var API_VAREJO_FACIL = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"]);
-            var API_VAREJO_FACIL_v1 = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"] + "v1");
+            var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"]);
+            var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SYREVEX_SHOPPING_PB"] + "v1");
             // This token is never used for a data call, because every page loop signs in again
             // before each request.
             var usuario = _configuration["VarejoFacilUsuario:SYREVEX_SHOPPING_PB"];
             var senha = _configuration["VarejoFacilSenha:SYREVEX_SHOPPING_PB"];
-            var responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
+            var responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
             // Set by the subscriber step. If that step fails, the endpoint answers 400 and no later
             // section runs.
             Assinante assinante = null;
@@ -45,11 +42,11 @@ namespace APICalsarex.Controllers.V1
             {
                 // .Result blocks the request thread until the HTTP call finishes. Any failure
                 // comes out as an AggregateException, and the catch below answers 400 with it.
-                var aux = API_VAREJO_FACIL_v1.Assinante().Result;
-                assinante = _mapper.Map<Assinante>(aux);
+                var assinanteResponse = clienteDados.Assinante().Result;
+                assinante = _mapper.Map<Assinante>(assinanteResponse);
                 // The remote id is copied by hand after mapping, so the stored record keeps the
                 // cloud id apart from its own local key.
-                assinante.idVarejoFacil = aux.id;
+                assinante.idVarejoFacil = assinanteResponse.id;
 
                 // The subscriber is added only when ValidarId returns true for this remote id, so
                 // repeated runs do not insert it again.
@@ -77,18 +74,18 @@ namespace APICalsarex.Controllers.V1
                 // subscriber, not from zero. For example, with 120 rows stored and pages of 50
                 // with a total of 300, the requests go to 120, 170, 220 and 270.
                 var inicio_pag = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse aux = null;
+                DevolucaoResponse devolucaoPagina = null;
                 // The do/while runs at least one request even when the stored offset is already at
                 // or past the total. Any items that request returns are added again.
                 do
                 {
                     // Signing in on every page means a long run never reuses a token that may have
                     // expired, at the cost of one extra call per page.
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.FinanceiroMotivoDevolucao(responseAuth.accessToken, inicio_pag).Result;
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoPagina = clienteDados.FinanceiroMotivoDevolucao(responseAuth.accessToken, inicio_pag).Result;
                     // Records are added one by one with no duplicate check in this section, unlike
                     // the subscriber and the section/group/subgroup steps.
-                    foreach (var item in aux.items)
+                    foreach (var item in devolucaoPagina.items)
                     {
                         var auxDevolucao = _mapper.Map<Devolucao>(item);
                         auxDevolucao.idVarejoFacil = item.id;
@@ -97,8 +94,8 @@ namespace APICalsarex.Controllers.V1
                     }
                     // The offset moves forward by the count the server reports. If a page comes
                     // back with count 0 while the offset is below the total, the loop never ends.
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += devolucaoPagina.count;
+                } while (inicio_pag < devolucaoPagina.total);
             }
             catch(Exception e1)
             {
@@ -110,22 +107,22 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 // The financial categories use the same offset-resume scheme as the return
-                // reasons, with a repository held in a field named without "Repositorio".
+                // reasons.
                 var inicio_pag = _categoriaFinanceiraRepositorio.PegarUltimoValor(assinante);
-                FinanceiroCategoriaResponse aux2 = null;
+                FinanceiroCategoriaResponse categoriaFinanceiraPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux2 = API_VAREJO_FACIL_v1.FinanceiroCategoria(responseAuth.accessToken, inicio_pag).Result;
-                    foreach (var item in aux2.items)
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    categoriaFinanceiraPagina = clienteDados.FinanceiroCategoria(responseAuth.accessToken, inicio_pag).Result;
+                    foreach (var item in categoriaFinanceiraPagina.items)
                     {
                         var auxCategoriaFinanceira = _mapper.Map<CategoriaFinanceira>(item);
                         auxCategoriaFinanceira.assinante = assinante;
                         auxCategoriaFinanceira.idVarejoFacil = item.id;
                         _categoriaFinanceiraRepositorio.Adicionar(auxCategoriaFinanceira);
                     }
-                    inicio_pag += aux2.count;
-                } while (inicio_pag < aux2.total);
+                    inicio_pag += categoriaFinanceiraPagina.count;
+                } while (inicio_pag < categoriaFinanceiraPagina.total);
             }
             catch(Exception e1)
             {
@@ -139,16 +136,16 @@ namespace APICalsarex.Controllers.V1
                 // Payments ask for 500 per page. The offset still moves by the returned count, so
                 // a server cap on page size stays correct.
                 var inicio_pag = _pagamentoRepositorio.PegarUltimoValor(assinante);
-                PDVPagamentoResponse aux = null;
+                PDVPagamentoResponse pagamentoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     // The second argument is the start offset and the third is the page size, in
                     // the order the interface declares them.
-                    aux = API_VAREJO_FACIL_v1.PDVPagamento(responseAuth.accessToken,
+                    pagamentoPagina = clienteDados.PDVPagamento(responseAuth.accessToken,
                     inicio_pag, 500).Result;
 
-                    foreach (var item in aux.items)
+                    foreach (var item in pagamentoPagina.items)
                     {
                         // Payments are copied field by field instead of through AutoMapper. A new
                         // field on the response is not stored until it is added here.
@@ -216,8 +213,8 @@ namespace APICalsarex.Controllers.V1
                         }
                         _pagamentoRepositorio.Adicionar(auxPagamento);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += pagamentoPagina.count;
+                } while (inicio_pag < pagamentoPagina.total);
             }
             catch(Exception e1)
             {
@@ -230,13 +227,13 @@ namespace APICalsarex.Controllers.V1
             {
                 // Receipts follow the same offset scheme, using the server's default page size.
                 var inicio_pag = _recebimentoRepositorio.PegarUltimoValor(assinante);
-                PDVRecebimentoResponse aux = null;
+                PDVRecebimentoResponse recebimentoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.PDVRecebimento(responseAuth.accessToken, inicio_pag
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    recebimentoPagina = clienteDados.PDVRecebimento(responseAuth.accessToken, inicio_pag
                         ).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in recebimentoPagina.items)
                     {
                         var auxRecebimento = new Recebimento();
                         auxRecebimento.assinante = assinante;
@@ -286,8 +283,8 @@ namespace APICalsarex.Controllers.V1
                         _recebimentoRepositorio.Adicionar(auxRecebimento);
 
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += recebimentoPagina.count;
+                } while (inicio_pag < recebimentoPagina.total);
             }
             catch(Exception e1)
             {
@@ -301,20 +298,20 @@ namespace APICalsarex.Controllers.V1
                 // Coupon returns resume from the stored offset and are added without a duplicate
                 // check.
                 var inicio_pag = _devolucaoCupomRepositorio.PegarUltimoValor(assinante);
-                DevolucaoCupomResponse aux = null;
+                DevolucaoCupomResponse devolucaoCupomPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.PDVTrocasDevolucaoCupon(responseAuth.accessToken, inicio_pag).Result;
-                    foreach (var item in aux.items)
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    devolucaoCupomPagina = clienteDados.PDVTrocasDevolucaoCupon(responseAuth.accessToken, inicio_pag).Result;
+                    foreach (var item in devolucaoCupomPagina.items)
                     {
                         var auxDevolucaoCupom = _mapper.Map<DevolucaoCupom>(item);
                         auxDevolucaoCupom.idVarejoFacil = item.id;
                         auxDevolucaoCupom.assinante = assinante;
                         _devolucaoCupomRepositorio.Adicionar(auxDevolucaoCupom);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += devolucaoCupomPagina.count;
+                } while (inicio_pag < devolucaoCupomPagina.total);
             }
             catch(Exception e)
             {
@@ -328,13 +325,13 @@ namespace APICalsarex.Controllers.V1
                 // Stores resume from the stored offset. Sales later use this table to look up a
                 // store's CNPJ.
                 var inicio_pag = _lojaRepositorio.PegarUltimoValor(assinante);
-                LojaResponse aux = null;
+                LojaResponse lojaPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.Loja(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    lojaPagina = clienteDados.Loja(responseAuth.accessToken,
                         inicio_pag).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in lojaPagina.items)
                     {
                         var auxLoja = new Loja();
                         // This list is checked for null, like the child lists elsewhere. A store
@@ -448,8 +445,8 @@ namespace APICalsarex.Controllers.V1
                         auxLoja.versaoNFe = item.versaoNFe;
                         _lojaRepositorio.Adicionar(auxLoja);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += lojaPagina.count;
+                } while (inicio_pag < lojaPagina.total);
             }
             catch(Exception e1)
             {
@@ -463,21 +460,21 @@ namespace APICalsarex.Controllers.V1
                 // Prices are mapped entirely by AutoMapper, and only the remote id and the
                 // subscriber are set by hand.
                 var inicio_pag = _precoRepositorio.PegarUltimoValor(assinante);
-                PrecoResponse aux = null;
+                PrecoResponse precoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.ProdutoPreco(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    precoPagina = clienteDados.ProdutoPreco(responseAuth.accessToken,
                         inicio_pag).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in precoPagina.items)
                     {
                         var auxPreco = _mapper.Map<Preco>(item);
                         auxPreco.assinante = assinante;
                         auxPreco.idVarejoFacil = item.id;
                         _precoRepositorio.Adicionar(auxPreco);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += precoPagina.count;
+                } while (inicio_pag < precoPagina.total);
             }
             catch(Exception e1)
             {
@@ -490,21 +487,21 @@ namespace APICalsarex.Controllers.V1
             {
                 // Genres follow the same offset-resume and map-then-add pattern as prices.
                 var inicio_pag = _generoRepositorio.PegarUltimoValor(assinante);
-                GeneroResponse aux = null;
+                GeneroResponse generoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.ProdutoGenero(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    generoPagina = clienteDados.ProdutoGenero(responseAuth.accessToken,
                         inicio_pag).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in generoPagina.items)
                     {
                         var auxGenero = _mapper.Map<Genero>(item);
                         auxGenero.idVarejoFacil = item.id;
                         auxGenero.assinante = assinante;
                         _generoRepositorio.Adicionar(auxGenero);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += generoPagina.count;
+                } while (inicio_pag < generoPagina.total);
             }
             catch(Exception e1)
             {
@@ -516,21 +513,21 @@ namespace APICalsarex.Controllers.V1
             {
                 // Costs follow the same offset-resume and map-then-add pattern.
                 var inicio_pag = _custoRepositorio.PegarUltimoValor(assinante);
-                CustoResponse aux = null;
+                CustoResponse custoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.ProdutoCusto(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    custoPagina = clienteDados.ProdutoCusto(responseAuth.accessToken,
                         inicio_pag).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in custoPagina.items)
                     {
                         var auxCusto = _mapper.Map<Custo>(item);
                         auxCusto.idVarejoFacil = item.id;
                         auxCusto.assinante = assinante;
                         _custoRepositorio.Adicionar(auxCusto);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += custoPagina.count;
+                } while (inicio_pag < custoPagina.total);
             }
             catch(Exception e1)
             {
@@ -544,13 +541,13 @@ namespace APICalsarex.Controllers.V1
                 // Products are copied field by field. Their child collections are then built from
                 // the nullable lists on the response.
                 var inicio_pag = _produtoRepositorio.PegarUltimoValor(assinante);
-                ProdutoResponse aux = null;
+                ProdutoResponse produtoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.ProdutoProduto(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    produtoPagina = clienteDados.ProdutoProduto(responseAuth.accessToken,
                         inicio_pag).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in produtoPagina.items)
                     {
                         var auxProduto = new Produto();
 
@@ -720,8 +717,8 @@ namespace APICalsarex.Controllers.V1
                         }
                         _produtoRepositorio.Adicionar(auxProduto);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += produtoPagina.count;
+                } while (inicio_pag < produtoPagina.total);
             }
             catch(Exception e1)
             {
@@ -735,13 +732,13 @@ namespace APICalsarex.Controllers.V1
                 // Sections must be saved before groups, and groups before subgroups. The next
                 // loops read the stored rows to build the URLs for their children.
                 var inicio_pag = _secaoRepositorio.PegarUltimoValor(assinante);
-                SecaoResponse aux3 = null;
+                SecaoResponse secaoPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux3 = API_VAREJO_FACIL_v1.ProdutoSecao(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    secaoPagina = clienteDados.ProdutoSecao(responseAuth.accessToken,
                         inicio_pag).Result;
-                    foreach (var item in aux3.items)
+                    foreach (var item in secaoPagina.items)
                     {
                         var auxSecao = _mapper.Map<Secao>(item);
                         auxSecao.assinante = assinante;
@@ -754,28 +751,28 @@ namespace APICalsarex.Controllers.V1
                             _secaoRepositorio.Adicionar(auxSecao);
                         }
                     }
-                    inicio_pag += aux3.count;
-                } while (inicio_pag < aux3.total);
+                    inicio_pag += secaoPagina.count;
+                } while (inicio_pag < secaoPagina.total);
                 // This reads every stored section and filters them in memory by subscriber. The
                 // filter compares references, so it depends on the same tracked subscriber
                 // instance being returned.
                 var listSecao = _secaoRepositorio.ObterTodos().Result
-                    .Where(x => x.assinante == assinante)
+                    .Where(secao => secao.assinante == assinante)
                     .ToList();
                 foreach (var secao in listSecao)
                 {
                     // Group paging always starts at 0 for each section, because no resume offset
                     // is kept per parent. Groups already stored are filtered out by ValidarId.
                     int inicio_pag_grupo = 0;
-                    GrupoResponse aux4 = null;
+                    GrupoResponse grupoPagina = null;
 
                     do
                     {
-                        responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
+                        responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // Groups are requested per section, using the section's remote id.
-                        aux4 = API_VAREJO_FACIL_v1.Grupo(responseAuth.accessToken,
+                        grupoPagina = clienteDados.Grupo(responseAuth.accessToken,
                             secao.idVarejoFacil, inicio_pag_grupo).Result;
-                        foreach (var item in aux4.items)
+                        foreach (var item in grupoPagina.items)
                         {
                             var auxGrupo = _mapper.Map<Grupo>(item);
                             auxGrupo.assinante = assinante;
@@ -788,14 +785,14 @@ namespace APICalsarex.Controllers.V1
                                 _grupoRepositorio.Adicionar(auxGrupo);
                             }
                         }
-                        inicio_pag_grupo += aux4.count;
-                    } while (inicio_pag_grupo < aux4.total);
+                        inicio_pag_grupo += grupoPagina.count;
+                    } while (inicio_pag_grupo < grupoPagina.total);
                 }
 
                 // This re-reads the groups, including any just added, so that their subgroups are
                 // fetched too.
                 var listGrupo = _grupoRepositorio.ObterTodos().Result
-                    .Where(x => x.assinante == assinante)
+                    .Where(grupo => grupo.assinante == assinante)
                     .ToList();
 
                 foreach (var grupo in listGrupo)
@@ -803,16 +800,16 @@ namespace APICalsarex.Controllers.V1
                     // Subgroup paging restarts at 0 for each group, for the same reason as the
                     // groups.
                     int inicio_pag_subgrupo = 0;
-                    SubGrupoResponse aux5 = null;
+                    SubGrupoResponse subGrupoPagina = null;
 
                     do
                     {
-                        responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
+                        responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         // Subgroups need both the group's remote id and its section id, and the
                         // section id is converted to a string for the route.
-                        aux5 = API_VAREJO_FACIL_v1.SubGrupo(responseAuth.accessToken,
+                        subGrupoPagina = clienteDados.SubGrupo(responseAuth.accessToken,
                             grupo.idVarejoFacil, Convert.ToString(grupo.secaoId), inicio_pag_subgrupo).Result;
-                        foreach (var item in aux5.items)
+                        foreach (var item in subGrupoPagina.items)
                         {
                             var auxSubGrupo = _mapper.Map<SubGrupo>(item);
                             auxSubGrupo.assinante = assinante;
@@ -824,8 +821,8 @@ namespace APICalsarex.Controllers.V1
                                 _subGrupoRepositorio.Adicionar(auxSubGrupo);
                             }
                         }
-                        inicio_pag_subgrupo += aux5.count;
-                    } while (inicio_pag_subgrupo < aux5.total);
+                        inicio_pag_subgrupo += subGrupoPagina.count;
+                    } while (inicio_pag_subgrupo < subGrupoPagina.total);
                 }
 
             }
@@ -841,13 +838,13 @@ namespace APICalsarex.Controllers.V1
                 // Sales ask for 250 per page and resume from the stored offset. They run last
                 // because each sale looks up its store's CNPJ, and stores were saved above.
                 var inicio_pag = _vendaRepositorio.PegarUltimoValor(assinante);
-                VendaResponse aux = null;
+                VendaResponse vendaPagina = null;
                 do
                 {
-                    responseAuth = ApiRoutes.auth(API_VAREJO_FACIL, usuario, senha);
-                    aux = API_VAREJO_FACIL_v1.VendaCuponFiscal(responseAuth.accessToken,
+                    responseAuth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
+                    vendaPagina = clienteDados.VendaCuponFiscal(responseAuth.accessToken,
                         inicio_pag, 250).Result;
-                    foreach (var item in aux.items)
+                    foreach (var item in vendaPagina.items)
                     {
                         var auxVenda = new Venda();
                         auxVenda.assinante = assinante;
@@ -889,8 +886,8 @@ namespace APICalsarex.Controllers.V1
 
                         _vendaRepositorio.Adicionar(auxVenda);
                     }
-                    inicio_pag += aux.count;
-                } while (inicio_pag < aux.total);
+                    inicio_pag += vendaPagina.count;
+                } while (inicio_pag < vendaPagina.total);
             }
             catch(Exception e1)
             {

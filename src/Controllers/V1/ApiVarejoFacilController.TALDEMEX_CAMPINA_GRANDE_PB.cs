@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AutoMapper;
 using APICalsarex.Contratos.V1.VarejoFacilResponses;
-using APICalsarex.Dominio.Contratos;
 using APICalsarex.Dominio.Entidades.VarejoFacil;
 using APICalsarex.Helpers;
 using APICalsarex.InterfaceConsumoVarejoFacil;
@@ -20,11 +18,11 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilTALDEMEX_CAMPINA_GRANDE_PB")]
         public ActionResult APIVarejoFacilTALDEMEX_CAMPINA_GRANDE_PB()
         {
-            var apiVarejoFacilHelper = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"]);
+            var clienteAutenticacao = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"]);
             var apiVarejoFacil = Refit.RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:TALDEMEX_CAMPINA_GRANDE_PB"] + "v1");
             var usuario = _configuration["VarejoFacilUsuario:TALDEMEX_CAMPINA_GRANDE_PB"];
             var senha = _configuration["VarejoFacilSenha:TALDEMEX_CAMPINA_GRANDE_PB"];
-            var auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+            var auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
             Assinante assinante = null;
             // The message of each step below that fails; the answer reports them.
             var erros = new List<string>();
@@ -49,13 +47,13 @@ namespace APICalsarex.Controllers.V1
             try
             {
                 var ultimoResultado = _devolucaoRepositorio.PegarUltimoValor(assinante);
-                DevolucaoResponse devolucaoCupom;
+                DevolucaoResponse devolucaoPagina;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
-                    devolucaoCupom = apiVarejoFacil.FinanceiroMotivoDevolucao(auth.accessToken, ultimoResultado).Result;
-                    foreach (var item in devolucaoCupom.items)
+                    devolucaoPagina = apiVarejoFacil.FinanceiroMotivoDevolucao(auth.accessToken, ultimoResultado).Result;
+                    foreach (var item in devolucaoPagina.items)
                     {
                         var devolucaoDto = _mapper.Map<Devolucao>(item);
                         devolucaoDto.idVarejoFacil = item.id;
@@ -63,8 +61,8 @@ namespace APICalsarex.Controllers.V1
                         _devolucaoRepositorio.Adicionar(devolucaoDto);
                     }
 
-                    ultimoResultado = ultimoResultado + devolucaoCupom.count;
-                } while (ultimoResultado < devolucaoCupom.total);
+                    ultimoResultado = ultimoResultado + devolucaoPagina.count;
+                } while (ultimoResultado < devolucaoPagina.total);
             }
             catch (Exception e)
             {
@@ -81,7 +79,7 @@ namespace APICalsarex.Controllers.V1
                 FinanceiroCategoriaResponse financeiroCategoriaResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     financeiroCategoriaResponse =
                         apiVarejoFacil.FinanceiroCategoria(auth.accessToken, ultimoResultado).Result;
@@ -112,7 +110,7 @@ namespace APICalsarex.Controllers.V1
                 PDVPagamentoResponse pdvPagamentoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     pdvPagamentoResponse = apiVarejoFacil.PDVPagamento(auth.accessToken, ultimoResultado, 500).Result;
                     foreach (var item in pdvPagamentoResponse.items)
                     {
@@ -181,7 +179,7 @@ namespace APICalsarex.Controllers.V1
                 PDVRecebimentoResponse pdvRecebimentoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     pdvRecebimentoResponse = apiVarejoFacil.PDVRecebimento(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in pdvRecebimentoResponse.items)
                     {
@@ -246,7 +244,7 @@ namespace APICalsarex.Controllers.V1
                 DevolucaoCupomResponse devolucaoCupomResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     devolucaoCupomResponse = apiVarejoFacil.PDVTrocasDevolucaoCupon(auth.accessToken, ultimoResultado)
                         .Result;
                     foreach (var item in devolucaoCupomResponse.items)
@@ -276,7 +274,7 @@ namespace APICalsarex.Controllers.V1
                 LojaResponse lojaResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
 
                     lojaResponse = apiVarejoFacil.Loja(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in lojaResponse.items)
@@ -285,9 +283,9 @@ namespace APICalsarex.Controllers.V1
                         if (item.locaisDaLojaId != null)
                             foreach (var itemLojaId in item.locaisDaLojaId)
                             {
-                                var obj = new LocaisDaLojaId();
-                                obj.idLoja = itemLojaId;
-                                lojaDto.locaisDaLojaId.Add(obj);
+                                var locaisDaLojaId = new LocaisDaLojaId();
+                                locaisDaLojaId.idLoja = itemLojaId;
+                                lojaDto.locaisDaLojaId.Add(locaisDaLojaId);
                             }
 
                         lojaDto.assinante = assinante;
@@ -416,7 +414,7 @@ namespace APICalsarex.Controllers.V1
                 PrecoResponse precoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     precoResponse = apiVarejoFacil.ProdutoPreco(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in precoResponse.items)
                     {
@@ -444,7 +442,7 @@ namespace APICalsarex.Controllers.V1
                 GeneroResponse generoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     generoResponse = apiVarejoFacil.ProdutoGenero(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in generoResponse.items)
                     {
@@ -472,7 +470,7 @@ namespace APICalsarex.Controllers.V1
                 CustoResponse custoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     custoResponse = apiVarejoFacil.ProdutoCusto(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in custoResponse.items)
                     {
@@ -500,7 +498,7 @@ namespace APICalsarex.Controllers.V1
                 ProdutoResponse produtoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     produtoResponse = apiVarejoFacil.ProdutoProduto(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in produtoResponse.items)
                     {
@@ -604,17 +602,17 @@ namespace APICalsarex.Controllers.V1
                         if (!ReferenceEquals(item.aplicacoesIds, null))
                             foreach (var aplicacoesIdsDto in item.aplicacoesIds)
                             {
-                                var apani = new AplicacoesIds();
-                                apani.aplicacoesIds = aplicacoesIdsDto;
-                                produtoDto.AplicacoesIds.Add(apani);
+                                var aplicacoesIds = new AplicacoesIds();
+                                aplicacoesIds.aplicacoesIds = aplicacoesIdsDto;
+                                produtoDto.AplicacoesIds.Add(aplicacoesIds);
                             }
 
                         if (!ReferenceEquals(item.caracteristicasIds, null))
                             foreach (var caracteristicasIdsDto in item.caracteristicasIds)
                             {
-                                var apani = new CaracteristicasIds();
-                                apani.caracteristicasIds = caracteristicasIdsDto;
-                                produtoDto.caracteristicasIds.Add(apani);
+                                var caracteristicasIds = new CaracteristicasIds();
+                                caracteristicasIds.caracteristicasIds = caracteristicasIdsDto;
+                                produtoDto.caracteristicasIds.Add(caracteristicasIds);
                             }
                         if (!ReferenceEquals(item.componentes, null))
                             foreach (var componenteProduto in item.componentes)
@@ -682,7 +680,7 @@ namespace APICalsarex.Controllers.V1
                 SecaoResponse secaoResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     secaoResponse = apiVarejoFacil.ProdutoSecao(auth.accessToken, ultimoResultado).Result;
                     foreach (var item in secaoResponse.items)
                     {
@@ -698,14 +696,14 @@ namespace APICalsarex.Controllers.V1
                 } while (ultimoResultado < secaoResponse.total);
 
                 var listSecao = _secaoRepositorio.ObterTodos().Result
-                    .Where(x => x.assinante == assinante).ToList();
+                    .Where(secao => secao.assinante == assinante).ToList();
                 foreach (var itemSecao in listSecao)
                 {
                     var ultimoResultadoGrupo = 0;
                     GrupoResponse grupoResponse;
                     do
                     {
-                        auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         grupoResponse = apiVarejoFacil.Grupo(auth.accessToken, itemSecao.idVarejoFacil, ultimoResultadoGrupo)
                             .Result;
                         foreach (var item in grupoResponse.items)
@@ -724,14 +722,14 @@ namespace APICalsarex.Controllers.V1
                 }
 
                 var listGrupo = _grupoRepositorio.ObterTodos().Result
-                    .Where(x => x.assinante == assinante).ToList();
+                    .Where(grupo => grupo.assinante == assinante).ToList();
                 foreach (var itemGrupo in listGrupo)
                 {
                     var ultimoResultadoSubGrupo = 0;
                     SubGrupoResponse subGrupoResponse;
                     do
                     {
-                        auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                        auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                         subGrupoResponse = apiVarejoFacil.SubGrupo(auth.accessToken, itemGrupo.idVarejoFacil,
                             Convert.ToString(itemGrupo.secaoId), ultimoResultadoSubGrupo).Result;
                         foreach (var item in subGrupoResponse.items)
@@ -763,7 +761,7 @@ namespace APICalsarex.Controllers.V1
                 VendaResponse vendaResponse;
                 do
                 {
-                    auth = ApiRoutes.auth(apiVarejoFacilHelper, usuario, senha);
+                    auth = ApiRoutes.auth(clienteAutenticacao, usuario, senha);
                     vendaResponse = apiVarejoFacil.VendaCuponFiscal(auth.accessToken, ultimoResultado, 250).Result;
                     foreach (var item in vendaResponse.items)
                     {
