@@ -1,5 +1,3 @@
-using APICalsarex.Dominio.Enumerados;
-
 namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 {
     /// <summary>

@@ -1,6 +1,3 @@
-using APICalsarex.Dominio.Enumerados;
-using Microsoft.AspNetCore.Http;
-
 namespace APICalsarex.Contratos.V1.VarejoFacilResponses
 {
     /// <summary>
