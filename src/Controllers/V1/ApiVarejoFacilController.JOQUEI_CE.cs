@@ -59,11 +59,11 @@ namespace APICalsarex.Controllers.V1
                 // whatever the repository returns for a miss.
                 novoAssinante = _assinanteRepositorio.ObterPorCNPJ(novoAssinante.cnpj);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
                 // The request ends here with a 400 carrying the failure's message. No later step
                 // runs.
-                return BadRequest(erro.Message);
+                return BadRequest(e.Message);
             }
 
             try
@@ -97,9 +97,9 @@ namespace APICalsarex.Controllers.V1
                     index += devolucaoPagina.count;
                 } while (index < devolucaoPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -119,9 +119,9 @@ namespace APICalsarex.Controllers.V1
                     index += categoriaFinanceiraPagina.count;
                 } while (index < categoriaFinanceiraPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -197,9 +197,9 @@ namespace APICalsarex.Controllers.V1
                     index += pagamentos.count;
                 } while (index < pagamentos.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -263,9 +263,9 @@ namespace APICalsarex.Controllers.V1
                     index += recebimentos.count;
                 } while (index < recebimentos.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -285,9 +285,9 @@ namespace APICalsarex.Controllers.V1
                     index += devolucaoCupomPagina.count;
                 } while (index < devolucaoCupomPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -419,9 +419,9 @@ namespace APICalsarex.Controllers.V1
                     index += lojaPagina.count;
                 } while (index < lojaPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -441,9 +441,9 @@ namespace APICalsarex.Controllers.V1
                     index += precoPagina.count;
                 } while (index < precoPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -463,9 +463,9 @@ namespace APICalsarex.Controllers.V1
                     index += generoPagina.count;
                 } while (index < generoPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -485,9 +485,9 @@ namespace APICalsarex.Controllers.V1
                     index += custoPagina.count;
                 } while (index < custoPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -668,9 +668,9 @@ namespace APICalsarex.Controllers.V1
                     index += produtoPagina.count;
                 } while (index < produtoPagina.total);
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -761,9 +761,9 @@ namespace APICalsarex.Controllers.V1
 
 
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             try
             {
@@ -823,9 +823,9 @@ namespace APICalsarex.Controllers.V1
                 } while (index < vendaPagina.total);
 
             }
-            catch (Exception erro)
+            catch (Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
             return erros.Count == 0 ? Ok() : BadRequest(erros);
         }

@@ -48,8 +48,8 @@ namespace APICalsarex.Controllers.V1
                 // endpoint answers 400 and no later section runs.
                 assinanteSalva = _assinanteRepositorio.ObterPorCNPJ(assinanteSalva.cnpj);
             }
-            catch(Exception erro){
-                return BadRequest(erro.Message);
+            catch(Exception e){
+                return BadRequest(e.Message);
             }
 
             // This pagination pattern repeats in every section below. The offset starts at
@@ -89,8 +89,8 @@ namespace APICalsarex.Controllers.V1
                 }
                 while (contadorOffSetDevolucao < devolucaoPagina.total);
             }
-            catch(Exception erro){
-                erros.Add(erro.Message);
+            catch(Exception e){
+                erros.Add(e.Message);
             }
 
             try
@@ -115,8 +115,8 @@ namespace APICalsarex.Controllers.V1
                 }
                 while (contadorOffSetFinanceiroCategoria < categoriaFinanceiraPagina.total);
             }
-            catch(Exception erro){
-                erros.Add(erro.Message);
+            catch(Exception e){
+                erros.Add(e.Message);
             }
 
             // Payments are mapped field by field. Their nested lists are rebuilt as new local
@@ -199,9 +199,9 @@ namespace APICalsarex.Controllers.V1
                 }
                 while(contadorOffSetPagamento < pagamentoPagina.total);
             }
-            catch(Exception erro)
+            catch(Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
 
             // Receipts follow the payment pattern. RecebimentoId is set to null here.
@@ -272,8 +272,8 @@ namespace APICalsarex.Controllers.V1
                     inicio += respostaRecebimento.count;
                 } while (inicio < respostaRecebimento.total);
             }
-            catch(Exception erro){
-                erros.Add(erro.Message);
+            catch(Exception e){
+                erros.Add(e.Message);
             }
 
             try
@@ -299,8 +299,8 @@ namespace APICalsarex.Controllers.V1
                 }
                 while (contadorOffSetDevolucaoCupom < devolucaoCupomPagina.total);
             }
-            catch(Exception erro){
-                erros.Add(erro.Message);
+            catch(Exception e){
+                erros.Add(e.Message);
             }
 
             // Stores must be saved before the sales section, because each sale looks up its
@@ -441,8 +441,8 @@ namespace APICalsarex.Controllers.V1
                     inicio = inicio + respostaLoja.count;
                 } while (inicio < respostaLoja.total);
             }
-            catch (Exception erro ){
-                erros.Add(erro.Message);
+            catch (Exception e ){
+                erros.Add(e.Message);
             }
 
             try
@@ -470,9 +470,9 @@ namespace APICalsarex.Controllers.V1
 
                 } while (inicio < respostaPreco.total);
             }
-            catch(Exception erro)
+            catch(Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
 
             try{
@@ -498,8 +498,8 @@ namespace APICalsarex.Controllers.V1
                 } while (inicio < respostaGenero.total);
 
             }
-            catch (Exception erro){
-                erros.Add(erro.Message);
+            catch (Exception e){
+                erros.Add(e.Message);
             }
 
             try{                
@@ -524,8 +524,8 @@ namespace APICalsarex.Controllers.V1
                     inicio = inicio + respostaCusto.count;
                 } while (inicio < respostaCusto.total);
             }
-            catch(Exception erro){
-                erros.Add(erro.Message);
+            catch(Exception e){
+                erros.Add(e.Message);
             }
 
             try
@@ -718,9 +718,9 @@ namespace APICalsarex.Controllers.V1
                     inicio = inicio + respostaProduto.count;
                 }while (inicio < respostaProduto.total);
             }
-            catch(Exception erro)
+            catch(Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
 
             // Sections, groups and subgroups share one try block because each level needs the
@@ -827,9 +827,9 @@ namespace APICalsarex.Controllers.V1
                     }while(inicioSubGrupo < respostaSubGrupo.total);
                 }
             }
-            catch(Exception erro)
+            catch(Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
 
             try
@@ -891,9 +891,9 @@ namespace APICalsarex.Controllers.V1
                     inicio = inicio + respostaVenda.count;
                 } while (inicio < respostaVenda.total);
             }
-            catch(Exception erro)
+            catch(Exception e)
             {
-                erros.Add(erro.Message);
+                erros.Add(e.Message);
             }
 
             // Ok is returned only when no section failed; otherwise 400 with the messages of the
