@@ -21,8 +21,8 @@ namespace APICalsarex.Controllers.V1
         public ActionResult APIVarejoFacilMELVORIO()
         {
             
-            // Two clients on the same host. `clienteAutenticacao` is used only for sign-in and `clienteDados` for every
-            // data call, because their base paths differ.
+            // Two clients on the same host. `clienteAutenticacao` is used only for sign-in and
+            // `clienteDados` for every data call, because their base paths differ.
             var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"]);
             var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:MELVORIO"] + "v1");
 

@@ -15,10 +15,10 @@ namespace APICalsarex.Controllers.V1
         [HttpGet("api/APIVarejoFacilSHOPPING_RIO_MAR_SE")]
         public ActionResult APIVarejoFacilSHOPPING_RIO_MAR_SE()
         {
-            // Two clients share one interface. Client clienteAutenticacao is rooted at the API base and is used only
-            // for authentication. Client clienteDados is rooted at the v1 path and is used for every data
-            // call. Keep each call on its own client, or the relative routes resolve against the
-            // wrong root.
+            // Two clients share one interface. Client clienteAutenticacao is rooted at the API base
+            // and is used only for authentication. Client clienteDados is rooted at the v1 path and
+            // is used for every data call. Keep each call on its own client, or the relative routes
+            // resolve against the wrong root.
             var clienteAutenticacao = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"]);
             var clienteDados = RestService.For<IAPIVarejoFacil>(_configuration["VarejoFacil:SHOPPING_RIO_MAR_SE"] + "v1");
             // This first token is only used implicitly. The subscriber call takes no token, and
